@@ -1,0 +1,26 @@
+using System;
+
+/// <summary>
+/// Zooms the view out one step and is enabled only while the view reports it can still zoom out.
+/// </summary>
+internal sealed class DecreaseZoomCommand : ZoomableViewCommand
+{
+    private void OnZoomChanged(object sender, EventArgs e)
+    {
+        RaiseCanExecuteChanged();
+    }
+
+    #region Public methods
+
+    public override void Execute(object parameter)
+    {
+        View.DecreaseZoom();
+    }
+
+    public override bool CanExecute(object parameter)
+    {
+        return View.CanDecreaseZoom;
+    }
+
+    #endregion
+}

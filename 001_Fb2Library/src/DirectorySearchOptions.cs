@@ -1,0 +1,25 @@
+internal sealed class DirectorySearchOptions : Builder<FileSystemImportSource>
+{
+	public bool IncludeSubDirs
+	{
+		get
+		{
+			return this.includeSubDirs;
+		}
+		set
+		{
+			this.includeSubDirs = value;
+		}
+	}
+
+	/// <summary>
+	/// Only DatabaseId is set here; CloneOptions copies the shared options afterwards.
+	/// </summary>
+	protected override FileSystemImportSource CreateTarget()
+	{
+		FileSystemImportSource source = new FileSystemImportSource(DatabaseId);
+		return source;
+	}
+
+	private bool includeSubDirs;
+}

@@ -1,0 +1,55 @@
+using System;
+using BLToolkit.Mapping;
+using BLToolkit.DataAccess;
+using BLToolkit.Reflection;
+using BLToolkit.Reflection.Extension;
+using Fb2Library.Data;
+
+namespace Fb2Library.Entities
+{
+	[TableName(Name = "Authors")]
+	public partial class Author : IPropertyProcessing
+	{
+		/// <summary>
+		/// Not updatable, so an Update call never writes AuthorId; it comes from the database.
+		/// </summary>
+		[MapValue(null)]
+		[NonUpdatable]        
+        public virtual int AuthorId { get; set; } 
+		public virtual string LastName { get; set; } 
+		public virtual string MiddleName { get; set; } 
+		public virtual string FirstName { get; set; } 
+
+        #region IPropertyProcessing members
+
+        /// <summary>
+        /// Any of the three name columns that is null or empty is replaced by UnknownIdentity.
+        /// Every other column passes through unchanged.
+        /// </summary>
+        public Func<string> GetProcessor(PropertyProcessingContext context, string value)
+        {
+            const string lastNameColumnName = "LastName";
+            const string firstNameColumnName = "FirstName";
+            const string middleNameColumnName = "MiddleName";
+
+            switch(context.ColumnName)
+            {
+                case lastNameColumnName:
+                case firstNameColumnName:
+                case middleNameColumnName:
+
+                    if (String.IsNullOrEmpty(value))
+                        value = UnknownIdentity;
+
+                    // The closure captures the substituted value, so the caller sees
+                    // UnknownIdentity rather than the empty input.
+                    return new Func<string>(() => value);
+
+                default:
+                    return new Func<string>(() => value);
+            }
+        }
+
+        #endregion
+	} 
+} 

@@ -1,0 +1,104 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.Data;
+using System.Diagnostics;
+using System.Threading;
+using FirebirdSql.Data.FirebirdClient;
+
+namespace Fb2Library.Services
+{
+    [Export(typeof (ISearchCatalogManager))]
+    [Export(typeof (LuceneSearchCatalog))]
+    internal sealed partial class LuceneSearchCatalog : ISearchCatalogManager, System.ComponentModel.Composition.IPartImportsSatisfiedNotification
+    {
+        private sealed partial class BookReader : IEnumerable<Book>, IEnumerator<Book>
+        {
+            [DebuggerHidden]
+            public BookReader(int state)
+            {
+                lkt = state;
+                lku = Thread.CurrentThread.ManagedThreadId;
+            }
+
+            bool IEnumerator.MoveNext()
+            {
+                bool completed = false;
+                try
+                {
+                    // States: 0 before the first call, 1 while reading, 2 after yielding a book;
+                    // any other value ends enumeration.
+                    switch (lkt)
+                    {
+                        case 0:
+                            // A failure during setup leaves state -1, so later calls return false.
+                            lkt = -1;
+                            llb = global::StringTable.ejy(2004289529);
+                            llc = new DbCommandWrapper(new FbCommand(llb, lkv));
+                            llc.CommandType = CommandType.Text;
+                            lld = llc.OpenReader<Book>();
+                            lkt = 1;
+                            break;
+                        case 2:
+                            lkt = 1;
+                            break;
+                        default:
+                            completed = true;
+                            return false;
+                    }
+
+                    while ((lle = lld.Read()) != null)
+                    {
+                        // Half-open window: a date equal to lkx passes, one equal to lkz does not.
+                        // An unset date never excludes a book, so a book with neither date set
+                        // always passes.
+                        if (lle.DateInserted.HasValue &&
+                            !(lle.DateInserted >= lkx && lle.DateInserted < lkz))
+                        {
+                            continue;
+                        }
+
+                        // Both dates must lie in the window when set, so a book inserted before
+                        // lkx but updated inside it is skipped.
+                        if (lle.DateUpdated.HasValue &&
+                            !(lle.DateUpdated >= lkx && lle.DateUpdated < lkz))
+                        {
+                            continue;
+                        }
+
+                        lks = lle;
+                        lkt = 2;
+                        completed = true;
+                        return true;
+                    }
+
+                    llg();
+                    completed = true;
+                    return false;
+                }
+                finally
+                {
+                    // Only an escaping exception gets here with completed false; the enumerator is
+                    // disposed before it propagates.
+                    if (!completed)
+                    {
+                        ((IDisposable)this).Dispose();
+                    }
+                }
+            }
+
+            Book IEnumerator<Book>.Current
+            {
+                [DebuggerHidden]
+                get { return lks; }
+            }
+
+            object IEnumerator.Current
+            {
+                [DebuggerHidden]
+                get { return lks; }
+            }
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using Fb2Library.Converters;
+using BLToolkit.Data;
+using BLToolkit.DataAccess;
+using Fb2Library.Entities;
+using Fb2Library.FictionBook;
+using Fb2Library.Import;
+
+internal sealed class ImportBookAuthorsCommand : ImportBookAuthorCommandBase
+{
+    private static readonly Func<DbManager, ImportBookAuthorsCommand, int> DbFactory;
+
+    #region Overrides of ImportBookAuthorCommandBase
+
+    /// <summary>
+    /// Runs the static DbFactory with this command; the context is not passed on.
+    /// </summary>
+    public override void Execute(DbManager db, BatchImportContext context)
+    {
+        DbFactory(db, this);
+    }
+
+    #endregion
+}

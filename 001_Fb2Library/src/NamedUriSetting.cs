@@ -1,0 +1,37 @@
+internal sealed class NamedUriSetting : ImportEntryBase<ImportRecord>
+{
+	public string NameURI
+	{
+		get
+		{
+			return this.nameUri;
+		}
+		set
+		{
+			this.nameUri = value;
+		}
+	}
+
+	public int? Id
+	{
+		get
+		{
+			return this.id;
+		}
+		set
+		{
+			this.id = value;
+		}
+	}
+
+	protected override ImportRecord CreateEntry()
+	{
+		// Only NameURI reaches the record; Id is not passed on.
+		var record = new ImportRecord(NameURI);
+		return record;
+	}
+
+	private string nameUri;
+
+	private int? id;
+}

@@ -1,0 +1,12 @@
+using System.Windows.Input;
+
+/// <summary>
+/// Ties the editor command handling to ApplicationCommands.Paste.
+/// </summary>
+internal sealed class PasteCommandHandler : EditorCommandBase
+{
+    protected override RoutedCommand Command
+    {
+        get { return ApplicationCommands.Paste; }
+    }
+}

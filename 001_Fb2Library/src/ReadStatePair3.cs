@@ -1,0 +1,66 @@
+using System.Collections.Generic;
+using System.Diagnostics;
+
+/// <summary>
+/// Immutable pair holding a value and its read flag, compared by value on both parts. Null parts
+/// are allowed.
+/// </summary>
+internal sealed class ReadStatePair3<T0, T1>
+{
+  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+  private readonly T0 first;
+  [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+  private readonly T1 second;
+
+  [DebuggerHidden]
+  public ReadStatePair3(T0 first, T1 second)
+  {
+    this.first = first;
+    this.second = second;
+  }
+
+  public T0 First
+  {
+    get
+    {
+      return this.first;
+    }
+  }
+
+  public T1 isRead
+  {
+    get
+    {
+      return this.second;
+    }
+  }
+
+  [DebuggerHidden]
+  public override string ToString()
+  {
+    return StringTable.ejy(2004157510) + this.first + StringTable.ejy(2004158078) + this.second + StringTable.ejy(2004158265);
+  }
+
+  [DebuggerHidden]
+  public override bool Equals(object obj)
+  {
+    // Only a ReadStatePair3 with the same type arguments can be equal. Any other type or null
+    // gives false.
+    ReadStatePair3<T0, T1> anonymousType = obj as ReadStatePair3<T0, T1>;
+    if (anonymousType == null)
+      return false;
+    if (EqualityComparer<T0>.Default.Equals(this.first, anonymousType.first))
+      return EqualityComparer<T1>.Default.Equals(this.second, anonymousType.second);
+    return false;
+  }
+
+  [DebuggerHidden]
+  public override int GetHashCode()
+  {
+    // The seed differs from the other pair types. The multiplier folds the two parts in order, and
+    // overflow wraps without throwing.
+    int num1 = 1872894482;
+    int num2 = -1521134295 * num1 + EqualityComparer<T0>.Default.GetHashCode(this.first);
+    return -1521134295 * num2 + EqualityComparer<T1>.Default.GetHashCode(this.second);
+  }
+}

@@ -1,0 +1,12 @@
+namespace Fb2Library
+{
+	/// <summary>
+	/// Window edge where a tool window is docked.
+	/// </summary>
+	public enum ToolWindowAnchor
+	{
+		Left,
+		Bottom,
+		Right
+	}
+}
