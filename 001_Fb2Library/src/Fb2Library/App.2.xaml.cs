@@ -26,6 +26,7 @@ namespace Fb2Library
 
     using OleClipboard = System.Windows.Clipboard;
     using Fb2Library.Properties;
+    using ProductUpdater.CommandLine;
     using System.ComponentModel.Composition;
 
     public sealed partial class App : IServiceLocator

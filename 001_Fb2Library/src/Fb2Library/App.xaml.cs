@@ -27,6 +27,7 @@ namespace Fb2Library
     using Fb2Library.Entities;
 	using BLToolkit.Reflection;
 	using Fb2Library.Properties;
+    using ProductUpdater.CommandLine;
 
     public sealed partial class App : Application, IServiceLocator, IServiceProvider
     {

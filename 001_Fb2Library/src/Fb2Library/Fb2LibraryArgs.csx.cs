@@ -1,3 +1,6 @@
+using ProductUpdater.CommandLine;
+using CommandLine = ProductUpdater.CommandLine;
+
 namespace Fb2Library
 {
     /// <summary>

@@ -24,4 +24,37 @@ namespace ProductUpdater.CommandLine
     }
 
     public delegate void ErrorReporter(string message);
+
+    /// <summary>
+    /// Marks a public field as a named option. LongName defaults to the field's name; an empty
+    /// ShortName gives the option no short form. DefaultValue is stored when the option is absent.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Field)]
+    public class ArgumentAttribute : Attribute
+    {
+        public ArgumentAttribute(ArgumentType type)
+        {
+            Type = type;
+        }
+
+        public ArgumentType Type { get; private set; }
+
+        public string ShortName { get; set; }
+
+        public string LongName { get; set; }
+
+        public object DefaultValue { get; set; }
+    }
+
+    /// <summary>
+    /// Marks the field that takes the values given without an option name.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Field)]
+    public class DefaultArgumentAttribute : ArgumentAttribute
+    {
+        public DefaultArgumentAttribute(ArgumentType type)
+            : base(type)
+        {
+        }
+    }
 }
