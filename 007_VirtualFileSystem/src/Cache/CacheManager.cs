@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 
-namespace VirtualFileSystem.cache
+namespace VirtualFileSystem.Cache
 {
     /// <summary>
     /// Methods for storing and retrieving objects from the cache.

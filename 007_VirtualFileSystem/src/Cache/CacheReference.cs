@@ -1,6 +1,6 @@
 using System;
 
-namespace VirtualFileSystem.cache
+namespace VirtualFileSystem.Cache
 {
     /// <summary>
     /// Non generic base class for CacheReference

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using VirtualFileSystem.Cache;
 
-namespace VirtualFileSystem.cache
+namespace VirtualFileSystem.Cache
 {
     /// <summary> A IFilesCache that uses weak references, for a true cache.
     /// </summary>

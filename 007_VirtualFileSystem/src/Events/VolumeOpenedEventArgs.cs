@@ -1,6 +1,6 @@
 using System;
 
-namespace VirtualFileSystem.events
+namespace VirtualFileSystem.Events
 {
     public class VolumeOpenedEventArgs : EventArgs
     {
