@@ -37,8 +37,7 @@ internal abstract class ArchiveExporter
             Directory.CreateDirectory(Path.GetDirectoryName(result));
 		}
 
-		// The archive is a COM object, so it is released in finally even when opening the file or
-		// compressing fails.
+		// The archive is released in finally even when opening the file or compressing fails.
 		var archive = CreateOutArchive();
 		try
 		{
@@ -53,7 +52,7 @@ internal abstract class ArchiveExporter
 		}
 		finally
 		{
-			System.Runtime.InteropServices.Marshal.ReleaseComObject(archive);
+			archive.Dispose();
 		}
 
 		return result;

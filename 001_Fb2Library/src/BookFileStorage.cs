@@ -333,9 +333,8 @@ sealed class BookFileStorage: BookStorageBase, IStorageService, IPartImportsSati
                         outArchive.UpdateItems(wrapper, 1, new SevenZipUpdateCallback(content, simpleName, book.FileDate));
                     }
                     finally {
-                        // The COM archive object is released even if packing throws, so the native
-                        // handle does not outlive the call.
-                        Marshal.ReleaseComObject(outArchive);
+                        // The archive object is released even if packing throws.
+                        outArchive.Dispose();
                     }
                 }
                 else {
@@ -610,7 +609,7 @@ sealed class BookFileStorage: BookStorageBase, IStorageService, IPartImportsSati
                         outArchive.UpdateItems(wrapper, 1, new SevenZipUpdateCallback(content, simpleName, book.FileDate));
                     }
                     finally {
-                        Marshal.ReleaseComObject(outArchive);
+                        outArchive.Dispose();
                     }
                 }
                 else {

@@ -327,9 +327,8 @@ internal sealed class FileStorageService : BookStorageBase, IStorageService, IPa
 				}
 				finally
 				{
-					// The 7-Zip archive is a COM object; releasing it here frees the native handle
-					// even when UpdateItems throws.
-					System.Runtime.InteropServices.Marshal.ReleaseComObject(outArchive);
+					// The archive is released here even when UpdateItems throws.
+					outArchive.Dispose();
 				}
 			}
 		}

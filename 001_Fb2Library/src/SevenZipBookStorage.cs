@@ -207,7 +207,7 @@ internal class SevenZipBookStorage : BookStorageBase, IStorageService, IPartImpo
 		}
 		finally
 		{
-			System.Runtime.InteropServices.Marshal.ReleaseComObject(archive);
+			archive.Dispose();
 		}
 	}
 
@@ -262,7 +262,7 @@ internal class SevenZipBookStorage : BookStorageBase, IStorageService, IPartImpo
 				}
 				finally
 				{
-					System.Runtime.InteropServices.Marshal.ReleaseComObject(archive);
+					archive.Dispose();
 				}
 
 				// A zipped book is stored under the zip extension, e.g. "a.fb2" becomes "a.zip".

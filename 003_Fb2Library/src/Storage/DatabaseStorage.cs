@@ -201,8 +201,8 @@ namespace Fb2Library.Storage
                     // Runs even when opening or extracting fails, so the caller's stream is closed
                     // on every path through the unpacking branch.
                     contentStream.Close(); // Close original storage stream! Don't need it any more. 
-                    // Releases the COM archive object at once instead of waiting for finalization.
-                    Marshal.ReleaseComObject(archive);
+                    // Releases the archive at once.
+                    archive.Dispose();
                 }
             }
             return contentStream;
@@ -258,7 +258,7 @@ namespace Fb2Library.Storage
                     }
                     finally
                     {
-                        Marshal.ReleaseComObject(archive);
+                        archive.Dispose();
                     }
                     // The stored name takes the archive's extension, since the row now holds zip
                     // bytes.

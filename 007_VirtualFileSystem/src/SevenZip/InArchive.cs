@@ -56,6 +56,11 @@ namespace VirtualFileSystem.SevenZip
             }
         }
 
+        public void Dispose()
+        {
+            Close();
+        }
+
         public UInt32 GetNumberOfItems()
         {
             return (UInt32) entries.Count;

@@ -19,6 +19,11 @@ namespace VirtualFileSystem.SevenZip
             this.format = format;
         }
 
+        /// <summary> Holds nothing between calls: UpdateItems releases its writer itself.</summary>
+        public void Dispose()
+        {
+        }
+
         private static PropVariant getProperty(IArchiveUpdateCallback updateCallback, Int32 index, ItemPropId propID)
         {
             PropVariant value = new PropVariant();

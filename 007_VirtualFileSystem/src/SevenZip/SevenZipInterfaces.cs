@@ -106,8 +106,8 @@ namespace VirtualFileSystem.SevenZip
         void SetOperationResult(Int32 operationResult);
     }
 
-    /// <summary> An archive opened for reading.</summary>
-    public interface IInArchive
+    /// <summary> An archive opened for reading; disposing releases it (closes it when open).</summary>
+    public interface IInArchive : IDisposable
     {
         /// <summary> Opens the archive in stream; 0 when the stream holds an archive of this format.</summary>
         int Open(IInStream stream, ref UInt64 maxCheckStartPosition, IArchiveOpenCallback openArchiveCallback);
@@ -124,8 +124,8 @@ namespace VirtualFileSystem.SevenZip
         int Extract(UInt32[] indices, UInt32 numItems, int testMode, IArchiveExtractCallback extractCallback);
     }
 
-    /// <summary> Writes an archive.</summary>
-    public interface IOutArchive
+    /// <summary> Writes an archive; disposing releases it.</summary>
+    public interface IOutArchive : IDisposable
     {
         /// <summary> Writes a new archive of numItems items, described by updateCallback, to outStream.</summary>
         int UpdateItems(ISequentialOutStream outStream, Int32 numItems, IArchiveUpdateCallback updateCallback);

@@ -348,10 +348,9 @@ namespace Fb2Library.Httpd.Modules
                             }
                             finally
                             {
-                                // The archive is a COM object created per request and released
-                                // here even if packing throws, so each request holds no handle
-                                // past its body.
-                                Marshal.ReleaseComObject(archive);
+                                // The archive is created per request and released here even if
+                                // packing throws, so each request holds nothing past its body.
+                                archive.Dispose();
                             }
                         };
                         return response;
