@@ -233,23 +233,56 @@ namespace Fb2Library.Tests
             }
         }
 
-        [Fact]
-        public void ZipNamesAreWrittenInCodePage866AndArchivesOfOtherFormatsAreRefused()
+        private MemoryStream WriteZip(string name)
         {
             MemoryStream archiveStream = new MemoryStream();
             using (IOutArchive archive = library.CreateOutArchive(SevenZipLibrary.GetClassIdFromKnownFormat(KnownSevenZipFormat.Zip)))
             {
-                archive.UpdateItems(new OutStreamWrapper(archiveStream), 1, new UpdateCallback(new MemoryStream(new byte[] { 1 }), "Кн.fb2", DateTime.Now));
+                archive.UpdateItems(new OutStreamWrapper(archiveStream), 1, new UpdateCallback(new MemoryStream(new byte[] { 1 }), name, DateTime.Now));
             }
+            archiveStream.Seek(0, SeekOrigin.Begin);
+            return archiveStream;
+        }
+
+        private string ReadZipName(MemoryStream archiveStream)
+        {
+            using (IInArchive archive = library.CreateInArchive(SevenZipLibrary.GetClassIdFromKnownFormat(KnownSevenZipFormat.Zip)))
+            {
+                ulong checkPosition = 1 << 17;
+                archive.Open(new InStreamWrapper(archiveStream), ref checkPosition, null);
+                PropVariant value = new PropVariant();
+                archive.GetProperty(0, ItemPropId.Path, ref value);
+                string name = Marshal.PtrToStringBSTR(value.pointerValue);
+                Marshal.FreeBSTR(value.pointerValue);
+                return name;
+            }
+        }
+
+        [Fact]
+        public void ZipNamesAreWrittenInCodePage866WhenItHoldsThemAndInUtf8Otherwise()
+        {
+            MemoryStream cyrillic = WriteZip("Кн.fb2");
+            MemoryStream other = WriteZip("Tōkyō і.fb2");
 
             byte[] name = Encoding.GetEncoding(866).GetBytes("Кн.fb2");
-            byte[] header = archiveStream.ToArray().Skip(30).Take(name.Length).ToArray();
-            Assert.Equal(name, header);
-            archiveStream.Seek(0, SeekOrigin.Begin);
+            Assert.Equal(name, cyrillic.ToArray().Skip(30).Take(name.Length).ToArray());
+            Assert.Equal("Кн.fb2", ReadZipName(cyrillic));
+            Assert.Equal("Tōkyō і.fb2", ReadZipName(other));
+        }
+
+        [Fact]
+        public void ArchivesOfAnotherOrNoKnownFormatAreRefused()
+        {
             ulong checkPosition = 1 << 17;
             Assert.Equal(1, library.CreateInArchive(SevenZipLibrary.GetClassIdFromKnownFormat(KnownSevenZipFormat.SevenZip))
-                .Open(new InStreamWrapper(archiveStream), ref checkPosition, null));
+                .Open(new InStreamWrapper(WriteZip("a.fb2")), ref checkPosition, null));
             Assert.Equal(Guid.Empty, SevenZipLibrary.GetClassIdFromMimeType("application/x-fictionbook+xml"));
+
+            string damaged = Path.Combine(root, "Битый.zip");
+            File.WriteAllBytes(damaged, new byte[] { 0x50, 0x4B, 0x03, 0x04, 1, 2, 3, 4, 5, 6, 7, 8 });
+            IFileObject file = manager.ResolveFile(damaged);
+            Assert.True(manager.CanCreateFileSystem(file));
+            Assert.Throws<FileSystemException>(() => manager.CreateFileSystem(file));
         }
     }
 }

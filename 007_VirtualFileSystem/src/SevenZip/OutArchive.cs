@@ -31,11 +31,11 @@ namespace VirtualFileSystem.SevenZip
             return value;
         }
 
-        private AbstractWriter createWriter(Stream output)
+        private AbstractWriter createWriter(Stream output, String[] names)
         {
             if (format == KnownSevenZipFormat.Zip)
             {
-                return new ZipWriter(output, new ZipWriterOptions(CompressionType.Deflate) { LeaveStreamOpen = true, ArchiveEncoding = SevenZipLibrary.NameEncoding });
+                return new ZipWriter(output, new ZipWriterOptions(CompressionType.Deflate) { LeaveStreamOpen = true, ArchiveEncoding = SevenZipLibrary.getNameEncoding(names) });
             }
             return new SevenZipWriter(output, new SevenZipWriterOptions(CompressionType.LZMA) { LeaveStreamOpen = true });
         }
@@ -67,7 +67,7 @@ namespace VirtualFileSystem.SevenZip
             }
             updateCallback.SetTotal(total);
             UInt64 completed = 0;
-            using (AbstractWriter writer = createWriter(output))
+            using (AbstractWriter writer = createWriter(output, names))
             {
                 for (int i = 0; i < numItems; i++)
                 {

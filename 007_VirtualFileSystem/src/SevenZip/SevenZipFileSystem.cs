@@ -45,18 +45,27 @@ namespace VirtualFileSystem.SevenZip
         public override void init()
         {
             archiveStream = ParentLayer.Content.InputStream;
-            foreach (KnownSevenZipFormat format in Enum.GetValues(typeof(KnownSevenZipFormat)))
+            try
             {
-                Guid classId = SevenZipLibrary.GetClassIdFromKnownFormat(format);
-                IInArchive candidate = library.CreateInArchive(classId);
-                UInt64 checkPosition = 1 << 17;
-                archiveStream.Seek(0, SeekOrigin.Begin);
-                if (candidate.Open(new InStreamWrapper(archiveStream), ref checkPosition, null) == 0)
+                foreach (KnownSevenZipFormat format in Enum.GetValues(typeof(KnownSevenZipFormat)))
                 {
-                    archive = candidate;
-                    formatId = classId;
-                    break;
+                    Guid classId = SevenZipLibrary.GetClassIdFromKnownFormat(format);
+                    IInArchive candidate = library.CreateInArchive(classId);
+                    UInt64 checkPosition = 1 << 17;
+                    archiveStream.Seek(0, SeekOrigin.Begin);
+                    if (candidate.Open(new InStreamWrapper(archiveStream), ref checkPosition, null) == 0)
+                    {
+                        archive = candidate;
+                        formatId = classId;
+                        break;
+                    }
                 }
+            }
+            catch (Exception e)
+            {
+                // A damaged archive fails like one of no known format.
+                archiveStream.Close();
+                throw new FileSystemException(String.Format("Could not open archive file \"{0}\".", ParentLayer.Name), e);
             }
             if (archive == null)
             {

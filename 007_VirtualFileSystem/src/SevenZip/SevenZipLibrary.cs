@@ -42,18 +42,40 @@ namespace VirtualFileSystem.SevenZip
             }
         }
 
-        /// <summary> The encoding of item names, by DefaultCodePage.</summary>
+        /// <summary> The encoding of item names read from zip archives, by DefaultCodePage.</summary>
         internal static ArchiveEncoding NameEncoding
         {
             get
             {
-                ArchiveEncoding encoding = new ArchiveEncoding();
-                if (DefaultCodePage != 0)
-                {
-                    encoding.Default = Encoding.GetEncoding(DefaultCodePage);
-                }
+                return getNameEncoding(new String[0]);
+            }
+        }
+
+        /// <summary>
+        /// The encoding to write names in: DefaultCodePage when it holds every name, otherwise
+        /// UTF-8 (which zip archives mark as such), as 7-Zip does.
+        /// </summary>
+        internal static ArchiveEncoding getNameEncoding(String[] names)
+        {
+            ArchiveEncoding encoding = new ArchiveEncoding();
+            if (DefaultCodePage == 0)
+            {
                 return encoding;
             }
+            Encoding codePage = Encoding.GetEncoding(DefaultCodePage, EncoderFallback.ExceptionFallback, DecoderFallback.ExceptionFallback);
+            try
+            {
+                foreach (String name in names)
+                {
+                    codePage.GetBytes(name);
+                }
+                encoding.Default = codePage;
+            }
+            catch (EncoderFallbackException)
+            {
+                encoding.Default = Encoding.UTF8;
+            }
+            return encoding;
         }
 
         public static Guid GetClassIdFromKnownFormat(KnownSevenZipFormat format)
