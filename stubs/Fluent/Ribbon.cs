@@ -31,8 +31,8 @@ namespace Fluent
 			get { return localization; }
 		}
 
-		public ObservableCollection<RibbonTabItem> Tabs { get; private set; }
-		public ObservableCollection<RibbonContextualTabGroup> ContextualGroups { get; private set; }
+		public ObservableCollection<RibbonTabItem> Tabs { get; }
+		public ObservableCollection<RibbonContextualTabGroup> ContextualGroups { get; }
 
 		public RibbonTabItem SelectedTabItem
 		{
@@ -66,7 +66,7 @@ namespace Fluent
 			Items = new ObservableCollection<RibbonTabItem>();
 		}
 
-		public ObservableCollection<RibbonTabItem> Items { get; private set; }
+		public ObservableCollection<RibbonTabItem> Items { get; }
 	}
 
 	public class RibbonTabItem : TabItem

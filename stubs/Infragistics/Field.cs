@@ -120,8 +120,8 @@ namespace Infragistics.Windows.DataPresenter
 		}
 
 		public object Key { get; set; }
-		public FieldCollection Fields { get; private set; }
-		public FieldSortDescriptionCollection SortedFields { get; private set; }
+		public FieldCollection Fields { get; }
+		public FieldSortDescriptionCollection SortedFields { get; }
 		public DataPresenterBase DataPresenter { get; internal set; }
 
 		public bool HasSortedFields

@@ -103,8 +103,8 @@ namespace Infragistics.Windows.DataPresenter
 		}
 
 		public object DataItem { get; private set; }
-		public CellCollection Cells { get; private set; }
-		public ExpandableFieldRecordCollection ChildRecords { get; private set; }
+		public CellCollection Cells { get; }
+		public ExpandableFieldRecordCollection ChildRecords { get; }
 
 		public override bool HasChildren
 		{
@@ -131,7 +131,7 @@ namespace Infragistics.Windows.DataPresenter
 			get { return RecordType.ExpandableFieldRecord; }
 		}
 
-		public RecordCollectionBase ChildRecords { get; private set; }
+		public RecordCollectionBase ChildRecords { get; }
 
 		public override bool HasChildren
 		{
@@ -270,6 +270,6 @@ namespace Infragistics.Windows.DataPresenter
 			Records = new SelectedRecordCollection();
 		}
 
-		public SelectedRecordCollection Records { get; private set; }
+		public SelectedRecordCollection Records { get; }
 	}
 }

@@ -64,8 +64,8 @@ namespace Infragistics.Windows.DataPresenter
 			set { SetValue(GroupByAreaLocationProperty, value); }
 		}
 
-		public FieldLayoutCollection FieldLayouts { get; private set; }
-		public SelectedItemHolder SelectedItems { get; private set; }
+		public FieldLayoutCollection FieldLayouts { get; }
+		public SelectedItemHolder SelectedItems { get; }
 
 		public RecordCollectionBase Records
 		{
