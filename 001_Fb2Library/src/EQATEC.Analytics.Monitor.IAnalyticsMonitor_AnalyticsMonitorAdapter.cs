@@ -110,6 +110,45 @@ internal sealed class AnalyticsMonitorAdapter : IAnalyticsMonitor, IPartImportsS
 		return AnalyticsMonitorFactory.Create(settings);
 	}
 
+	public void Start()
+	{
+		monitorLock.EnterReadLock();
+		try
+		{
+			monitor.Start();
+		}
+		finally
+		{
+			monitorLock.ExitReadLock();
+		}
+	}
+
+	public void Stop()
+	{
+		monitorLock.EnterReadLock();
+		try
+		{
+			monitor.Stop();
+		}
+		finally
+		{
+			monitorLock.ExitReadLock();
+		}
+	}
+
+	public void Dispose()
+	{
+		monitorLock.EnterWriteLock();
+		try
+		{
+			monitor.Dispose();
+		}
+		finally
+		{
+			monitorLock.ExitWriteLock();
+		}
+	}
+
 	public void TrackException(Exception exception)
 	{
 		// A read lock lets tracking calls run concurrently while blocking the write-locked swap.
