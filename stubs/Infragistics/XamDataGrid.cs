@@ -36,6 +36,7 @@ namespace Infragistics.Windows.DataPresenter
 		}
 
 		public event EventHandler<RecordActivatedEventArgs> RecordActivated;
+		public event EventHandler<RecordActivatedEventArgs> ActiveRecordChanged;
 		public event EventHandler<InitializeRecordEventArgs> InitializeRecord;
 		public event EventHandler<ExecutingCommandEventArgs> ExecutingCommand;
 		public event EventHandler<FieldLayoutInitializedEventArgs> FieldLayoutInitialized;
@@ -90,6 +91,10 @@ namespace Infragistics.Windows.DataPresenter
 				if (value != null && RecordActivated != null)
 				{
 					RecordActivated(this, new RecordActivatedEventArgs(value));
+				}
+				if (ActiveRecordChanged != null)
+				{
+					ActiveRecordChanged(this, new RecordActivatedEventArgs(value));
 				}
 			}
 		}
