@@ -699,7 +699,7 @@ internal sealed class WeakCollectionListener<T0, T1, T2> where T0 : class
     /// Passes the live source to OnEventAction. Once the source has been collected, it detaches
     /// instead.
     /// </summary>
-    public void RaiseEvent(T1 arg1, T2 arg2)
+    public void OnEvent(T1 arg1, T2 arg2)
     {
         // Copying Target into a local keeps the source alive from the null check through the
         // callback.
