@@ -59,8 +59,7 @@ namespace Fluent
 
 	public enum DismissPopupMode
 	{
-		Always,
-		MouseNotOver
+		Always
 	}
 
 	/// <summary>

@@ -197,7 +197,6 @@ namespace Infragistics.Windows.DataPresenter
 	public enum GroupByAreaLocation
 	{
 		None,
-		AboveDataArea,
-		OnLeftOfDataArea
+		AboveDataArea
 	}
 }

@@ -10,9 +10,7 @@ namespace Infragistics.Windows.DataPresenter
 	public enum RecordType
 	{
 		DataRecord,
-		ExpandableFieldRecord,
-		GroupByField,
-		SummaryRecord
+		ExpandableFieldRecord
 	}
 
 	public abstract class Record

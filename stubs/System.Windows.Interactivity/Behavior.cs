@@ -12,17 +12,7 @@ namespace System.Windows.Interactivity
 			OnAttached();
 		}
 
-		public void Detach()
-		{
-			OnDetaching();
-			AssociatedObject = null;
-		}
-
 		protected virtual void OnAttached()
-		{
-		}
-
-		protected virtual void OnDetaching()
 		{
 		}
 	}

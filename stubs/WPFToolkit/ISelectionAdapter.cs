@@ -19,7 +19,7 @@ namespace System.Windows.Controls
 	/// <summary>
 	/// Adapter over a Selector template part: Return commits the selected item, Escape cancels.
 	/// </summary>
-	public class SelectorSelectionAdapter : ISelectionAdapter
+	internal class SelectorSelectionAdapter : ISelectionAdapter
 	{
 		private readonly Selector selector;
 
