@@ -1,0 +1,33 @@
+// BLToolkit: a working replacement over linq2db. The Sql members the project calls inside queries; linq2db
+// translates each through its own LinqToDB.Sql member.
+using System;
+using System.Linq.Expressions;
+using LinqToDB;
+
+namespace BLToolkit.Data.Linq
+{
+	public static class Sql
+	{
+		public static DateTime CurrentTimestamp
+		{
+			[ExpressionMethod(nameof(CurrentTimestampExpression))]
+			get { return LinqToDB.Sql.CurrentTimestamp; }
+		}
+
+		[ExpressionMethod(nameof(CharIndexExpression))]
+		public static int? CharIndex(string value, string str)
+		{
+			return LinqToDB.Sql.CharIndex(value, str);
+		}
+
+		private static Expression<Func<DateTime>> CurrentTimestampExpression()
+		{
+			return () => LinqToDB.Sql.CurrentTimestamp;
+		}
+
+		private static Expression<Func<string, string, int?>> CharIndexExpression()
+		{
+			return (value, str) => LinqToDB.Sql.CharIndex(value, str);
+		}
+	}
+}
