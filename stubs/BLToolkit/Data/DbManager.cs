@@ -23,14 +23,14 @@ namespace BLToolkit.Data
 		private IDbDataParameter[] commandParameters;
 
 		public DbManager(DataProviderBase dataProvider, string connectionString)
-			: base(dataProvider.LinqProvider, connectionString, MetadataReader.Schema)
+			: base(dataProvider.LinqProvider, connectionString, MetadataReader.Schema, dataProvider.Configure)
 		{
 			AddInterceptor(new DataProviderBase.CommandObjectInterceptor(dataProvider));
 			AddInterceptor(new ExceptionWrapper());
 		}
 
 		public DbManager(DataProviderBase dataProvider, IDbConnection connection)
-			: base(dataProvider.LinqProvider, (DbConnection)connection, MetadataReader.Schema)
+			: base(dataProvider.LinqProvider, (DbConnection)connection, MetadataReader.Schema, dataProvider.Configure)
 		{
 			AddInterceptor(new DataProviderBase.CommandObjectInterceptor(dataProvider));
 			AddInterceptor(new ExceptionWrapper());

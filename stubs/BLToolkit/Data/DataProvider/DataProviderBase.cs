@@ -4,6 +4,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using BLToolkit.Data.Sql.SqlProvider;
+using LinqToDB;
 using LinqToDB.DataProvider;
 using LinqToDB.Interceptors;
 
@@ -31,6 +32,12 @@ namespace BLToolkit.Data.DataProvider
 		}
 
 		internal abstract IDataProvider CreateLinqProvider();
+
+		/// <summary>The provider's own linq2db options for a DbManager.</summary>
+		internal virtual DataOptions Configure(DataOptions options)
+		{
+			return options;
+		}
 
 		/// <summary>Passes every command linq2db creates through CreateCommandObject.</summary>
 		internal sealed class CommandObjectInterceptor : CommandInterceptor

@@ -29,6 +29,12 @@ namespace BLToolkit.Data.DataProvider
 			return new LinqProvider(CreateSqlProvider());
 		}
 
+		/// <summary>Identifiers go out unquoted, as BLToolkit wrote them, so Firebird folds their case.</summary>
+		internal override DataOptions Configure(DataOptions options)
+		{
+			return options.WithOptions<FirebirdOptions>(o => new FirebirdOptions(o.BulkCopyType, FirebirdIdentifierQuoteMode.None, o.IsLiteralEncodingSupported));
+		}
+
 		private sealed class LinqProvider : FirebirdDataProvider
 		{
 			private readonly ISqlOptimizer optimizer;

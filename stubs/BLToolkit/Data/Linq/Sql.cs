@@ -1,5 +1,5 @@
 // BLToolkit: a working replacement over linq2db. The Sql members the project calls inside queries; linq2db
-// translates each through its own LinqToDB.Sql member.
+// translates each into SQL (CharIndex through its own LinqToDB.Sql.CharIndex).
 using System;
 using System.Linq.Expressions;
 using LinqToDB;
@@ -8,9 +8,9 @@ namespace BLToolkit.Data.Linq
 {
 	public static class Sql
 	{
+		[LinqToDB.Sql.Property("CURRENT_TIMESTAMP", ServerSideOnly = true, CanBeNull = false)]
 		public static DateTime CurrentTimestamp
 		{
-			[ExpressionMethod(nameof(CurrentTimestampExpression))]
 			get { return LinqToDB.Sql.CurrentTimestamp; }
 		}
 
@@ -18,11 +18,6 @@ namespace BLToolkit.Data.Linq
 		public static int? CharIndex(string value, string str)
 		{
 			return LinqToDB.Sql.CharIndex(value, str);
-		}
-
-		private static Expression<Func<DateTime>> CurrentTimestampExpression()
-		{
-			return () => LinqToDB.Sql.CurrentTimestamp;
 		}
 
 		private static Expression<Func<string, string, int?>> CharIndexExpression()

@@ -78,9 +78,10 @@ namespace BLToolkit.Data.Sql
 			get { return QueryElementType.SqlField; }
 		}
 
+		/// <summary>The column's name in the database, as the rules compare it.</summary>
 		public string Name
 		{
-			get { return ((L.SqlField)Element).Name; }
+			get { return ((L.SqlField)Element).PhysicalName; }
 		}
 
 		public ISqlTableSource Table
@@ -100,6 +101,7 @@ namespace BLToolkit.Data.Sql
 			get { return QueryElementType.SqlTable; }
 		}
 
+		/// <summary>The table's name in the database, as the rules compare it.</summary>
 		public string Name
 		{
 			get { return ((L.SqlTable)Element).TableName.Name; }
