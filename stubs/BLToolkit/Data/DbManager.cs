@@ -9,6 +9,7 @@ using System.Linq;
 using System.Reflection;
 using System.Transactions;
 using BLToolkit.Data.DataProvider;
+using BLToolkit.Data.Linq;
 using BLToolkit.Mapping;
 using LinqToDB;
 using LinqToDB.Data;
@@ -46,9 +47,9 @@ namespace BLToolkit.Data
 			}
 		}
 
-		public ITable<T> GetTable<T>() where T : class
+		public Table<T> GetTable<T>() where T : class
 		{
-			return DataExtensions.GetTable<T>(this);
+			return new Table<T>(DataExtensions.GetTable<T>(this));
 		}
 
 		#region Commands
