@@ -47,7 +47,7 @@ namespace BLToolkit.Mapping
 			if (columnName != null)
 				result.Add(new ColumnAttribute(columnName.Name));
 			else if (memberInfo.DeclaringType != type && TableName(type) == null && TableName(memberInfo.DeclaringType) != null
-				&& !memberInfo.IsDefined(typeof(System.Data.Linq.Mapping.ColumnAttribute), true))
+				&& !memberInfo.IsDefined(typeof(System.Data.Linq.Mapping.ColumnAttribute), true) && !IsHidden(type, memberInfo))
 				result.Add(new ColumnAttribute(memberInfo.Name));
 			if (memberInfo.IsDefined(typeof(DataAccess.PrimaryKeyAttribute), true)
 				|| type.GetCustomAttributes(typeof(DataAccess.PrimaryKeyAttribute), true).Cast<DataAccess.PrimaryKeyAttribute>().Any(a => a.MemberName == memberInfo.Name))
@@ -60,6 +60,17 @@ namespace BLToolkit.Mapping
 			if (nullable != null)
 				result.Add(new LinqToDB.Mapping.NullableAttribute(nullable.IsNullable));
 			return result.ToArray();
+		}
+
+		/// <summary>Whether a class between the type and the member's declaring class declares a member of the same name.</summary>
+		private static bool IsHidden(Type type, MemberInfo memberInfo)
+		{
+			for (Type t = type; t != null && t != memberInfo.DeclaringType; t = t.BaseType)
+			{
+				if (t.GetMember(memberInfo.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly).Length > 0)
+					return true;
+			}
+			return false;
 		}
 
 		/// <summary>A class's own [TableName], or an inherited one when the class has no System.Data.Linq [Table].</summary>
