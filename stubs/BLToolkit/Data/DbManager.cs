@@ -7,7 +7,6 @@ using System.Data.Common;
 using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
-using System.Transactions;
 using BLToolkit.Data.DataProvider;
 using BLToolkit.Data.Linq;
 using BLToolkit.Mapping;
@@ -20,12 +19,14 @@ namespace BLToolkit.Data
 	public class DbManager : DataConnection
 	{
 		private static Action<string, string> writeTraceLine;
+		private readonly DataProviderBase dataProvider;
 		private string commandText;
 		private IDbDataParameter[] commandParameters;
 
 		public DbManager(DataProviderBase dataProvider, string connectionString)
 			: base(dataProvider.LinqProvider, connectionString, MetadataReader.Schema, dataProvider.Configure)
 		{
+			this.dataProvider = dataProvider;
 			AddInterceptor(new DataProviderBase.CommandObjectInterceptor(dataProvider));
 			AddInterceptor(new ExceptionWrapper());
 		}
@@ -33,6 +34,7 @@ namespace BLToolkit.Data
 		public DbManager(DataProviderBase dataProvider, IDbConnection connection)
 			: base(dataProvider.LinqProvider, (DbConnection)connection, MetadataReader.Schema, dataProvider.Configure)
 		{
+			this.dataProvider = dataProvider;
 			AddInterceptor(new DataProviderBase.CommandObjectInterceptor(dataProvider));
 			AddInterceptor(new ExceptionWrapper());
 		}
@@ -132,15 +134,15 @@ namespace BLToolkit.Data
 			return ExecuteReader(CommandBehavior.Default);
 		}
 
-		/// <summary>A plain ADO reader over the command; it runs in the open transaction, if any.</summary>
+		/// <summary>A plain ADO reader over the provider's command; it runs in the open transaction, if any.</summary>
 		public new IDataReader ExecuteReader(CommandBehavior commandBehavior)
 		{
-			DbCommand command = OpenDbConnection().CreateCommand();
+			IDbCommand command = this.dataProvider.CreateCommandObject(OpenDbConnection());
 			command.Transaction = Transaction;
 			command.CommandText = this.commandText;
 			foreach (IDbDataParameter p in this.commandParameters)
 			{
-				DbParameter parameter = command.CreateParameter();
+				IDbDataParameter parameter = command.CreateParameter();
 				parameter.ParameterName = p.ParameterName;
 				parameter.Value = p.Value;
 				parameter.Direction = p.Direction;
