@@ -1,6 +1,23 @@
+using System;
+using Fb2Library.Entities;
 using Fb2Library.EventBroker;
 
 namespace Fb2Library.Events {
+    /// <summary>
+    /// Данный класс содержит информацию о событии <see cref="AuthorAddedEvent"/>.
+    /// </summary>
+    public class AuthorAddedEventArgs : EventArgs {
+        private readonly Author author;
+
+        public AuthorAddedEventArgs(Author author) {
+            this.author = author;
+        }
+
+        public Author Author {
+            get { return author; }
+        }
+    }
+
     /// <summary>
     /// Публикуется перед добавлением нового автора в базу данных.
     /// </summary>

@@ -1,8 +1,32 @@
 using System.ComponentModel;
+using System;
 using Fb2Library.EventBroker;
-using Fb2Library.ObjectModel.Configuration;
 
 namespace Fb2Library.Events {
+    /// <summary>
+    /// Данный класс содержит информацию о событии <see cref="CurrentUserChangedEvent"/>.
+    /// </summary>
+    public class CurrentUserChangedEventArgs : EventArgs {
+        private readonly int oldUserId;
+        private readonly string oldUserName;
+
+        /// <summary>
+        /// Takes the user that was current before the change.
+        /// </summary>
+        public CurrentUserChangedEventArgs(int oldUserId, string oldUserName) {
+            this.oldUserId = oldUserId;
+            this.oldUserName = oldUserName;
+        }
+
+        public int OldUserId {
+            get { return oldUserId; }
+        }
+
+        public string OldUserName {
+            get { return oldUserName; }
+        }
+    }
+
     /// <summary>
     /// Событие публикуется перед изменением текущего пользователя.
     /// </summary>
