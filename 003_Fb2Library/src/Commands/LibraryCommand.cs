@@ -24,6 +24,8 @@ namespace Fb2Library.Commands
         /// </summary>
         public LibraryCommand()
         {
+            this.CanExecute += this.OnCanExecute;
+            this.Executed += this.OnExecute;
         }
 
         /// <summary>
@@ -47,8 +49,8 @@ namespace Fb2Library.Commands
         public LibraryCommand(string name, Type ownerType, InputGestureCollection inputGestures)
             : base(name, ownerType, inputGestures)
         {
-            // Only these named constructors wire the virtual OnCanExecute and OnExecute overrides.
-            // The parameterless constructor adds no handlers, so it creates no binding.
+            // Like the parameterless constructor, this wires the virtual OnCanExecute and
+            // OnExecute overrides through the class binding.
             this.CanExecute += this.OnCanExecute;
             this.Executed += this.OnExecute;
         }
