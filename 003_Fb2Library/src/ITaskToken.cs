@@ -34,5 +34,10 @@ namespace Fb2Library
 		void ReportProgress(double progress);
 
 		void EndTask();
+
+		/// <summary>
+		/// Asks the task to stop; the same as setting IsTaskCanceled.
+		/// </summary>
+		void Cancel();
 	}
 }

@@ -15,5 +15,12 @@ namespace Fb2Library.Dialogs
 		No = 0x0008,
 		Retry = 0x0010,
 		Close = 0x0020,
+		Abort = 0x0040,
+		Continue = 0x0080,
+		Delete = 0x0100,
+		Quit = 0x0200,
+		Refresh = 0x0400,
+		TryAgain = 0x0800,
+		Ok = OK,
 	}
 }

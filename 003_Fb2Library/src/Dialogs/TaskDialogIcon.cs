@@ -10,6 +10,9 @@ namespace Fb2Library.Dialogs
 		Error,
 		Information,
 		Question,
-		Shield
+		Shield,
+		SecurityWarning,
+		SecurityShieldBlue,
+		Exclamation = Warning
 	}
 }

@@ -73,6 +73,11 @@ namespace Fb2Library.Services
 			return new SubTaskToken(this, header, tickCount, totalWork);
 		}
 
+		public void Cancel()
+		{
+			IsTaskCanceled = true;
+		}
+
 		public void Dispose()
 		{
 			EndTask();
