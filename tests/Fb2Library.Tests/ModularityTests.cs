@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.Linq;
+using Fb2Library.Modularity;
+using Xunit;
+
+namespace Fb2Library.Tests
+{
+    public class ModularityTests
+    {
+        private static readonly List<string> initialized = new List<string>();
+
+        public abstract class RecordingModule : IModule
+        {
+            public void Initialize()
+            {
+                initialized.Add(GetType().Name);
+            }
+        }
+
+        [ModuleExport(typeof(ToolsModule), DependsOnModuleNames = new[] { "ViewsModule" })]
+        public class ToolsModule : RecordingModule { }
+
+        [ModuleExport(typeof(ViewsModule), DependsOnModuleNames = new[] { "CoreModule" })]
+        public class ViewsModule : RecordingModule { }
+
+        [ModuleExport(typeof(OnDemandModule), InitializationMode = InitializationMode.OnDemand)]
+        public class OnDemandModule : RecordingModule { }
+
+        [ModuleExport(typeof(CoreModule), FriendlyName = "Core")]
+        public class CoreModule : RecordingModule { }
+
+        [ModuleExport(typeof(LateModule))]
+        public class LateModule : RecordingModule { }
+
+        // Composed as App.LoadModules does: the catalog and the aggregate catalog are exported
+        // values, the manager comes from the container. The parts are given by type because the
+        // program's assemblies can't be reflected without WPF.
+        private static IModuleManager ComposeModuleManager(ModuleCatalog catalog, params Type[] modules)
+        {
+            initialized.Clear();
+            var aggregate = new AggregateCatalog();
+            aggregate.Catalogs.Add(new TypeCatalog(new[] { typeof(ModuleManager), typeof(ModuleTypeLoader) }.Concat(modules)));
+            var container = new CompositionContainer(aggregate);
+            container.ComposeExportedValue<IModuleCatalog>(catalog);
+            container.ComposeExportedValue(aggregate);
+            return container.GetExportedValue<IModuleManager>();
+        }
+
+        [Fact]
+        public void RunInitializesTheCatalogsModulesInDependencyOrderAndSkipsOnDemandOnes()
+        {
+            var catalog = new ModuleCatalog();
+            IModuleManager manager = ComposeModuleManager(catalog, typeof(ToolsModule), typeof(ViewsModule), typeof(OnDemandModule), typeof(CoreModule));
+
+            Assert.Empty(initialized);
+            manager.Run();
+
+            Assert.Equal(new[] { "CoreModule", "ViewsModule", "ToolsModule" }, initialized);
+            Assert.Equal(new[] { "CoreModule", "ViewsModule", "ToolsModule", "OnDemandModule" }, catalog.Modules.Select(m => m.ModuleName));
+            ModuleInfo onDemand = catalog.Modules.Single(m => m.ModuleName == "OnDemandModule");
+            Assert.Equal(ModuleState.NotLoaded, onDemand.State);
+            Assert.Equal("Core", catalog.Modules.First().FriendlyName);
+            Assert.All(catalog.Modules.Where(m => m != onDemand), m => Assert.Equal(ModuleState.Initialized, m.State));
+        }
+
+        [Fact]
+        public void ModuleNotYetImportedIsLoadedFromItsRefAndThenInitialized()
+        {
+            var catalog = new ModuleCatalog();
+            var lateInfo = new ModuleInfo { ModuleName = "LateModule", Ref = new Uri(typeof(LateModule).Assembly.Location).AbsoluteUri };
+            lateInfo.DependsOn.Add("CoreModule");
+            catalog.AddModule(lateInfo);
+            IModuleManager manager = ComposeModuleManager(catalog, typeof(CoreModule));
+
+            manager.Run();
+
+            // The loaded assembly (this one) brings its other modules along; only the order of
+            // these two is fixed.
+            Assert.Contains("LateModule", initialized);
+            Assert.True(initialized.IndexOf("CoreModule") < initialized.IndexOf("LateModule"));
+            ModuleInfo late = catalog.Modules.Single(m => m.ModuleName == "LateModule");
+            Assert.Equal(typeof(LateModule).AssemblyQualifiedName, late.ModuleType);
+            Assert.Equal(ModuleState.Initialized, late.State);
+        }
+
+        [Fact]
+        public void CatalogWithADependencyCycleCannotBeOrdered()
+        {
+            var catalog = new ModuleCatalog();
+            var a = new ModuleInfo { ModuleName = "A" };
+            a.DependsOn.Add("B");
+            var b = new ModuleInfo { ModuleName = "B" };
+            b.DependsOn.Add("A");
+            catalog.AddModule(a);
+            catalog.AddModule(b);
+
+            Assert.Throws<InvalidOperationException>(() => catalog.Modules.ToList());
+        }
+    }
+}
