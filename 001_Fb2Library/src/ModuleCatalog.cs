@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Globalization;
 using System.Linq;
 using System.Threading;
 using Fb2Library.Modularity;
@@ -46,23 +45,21 @@ public partial class ModuleCatalog
    }
 
    /// <summary>
-   /// Returns the module names so that each follows the modules it depends on. A dependency that
-   /// names no module of the list, or a cycle, throws.
+   /// Returns the module names so that each follows the modules it depends on. Modules whose
+   /// dependencies are not in the list (yet), or form a cycle, come last in the order they were
+   /// added; the module manager never starts them.
    /// </summary>
    private static string[] OrderModules(IEnumerable<ModuleInfo> modules)
    {
       List<ModuleInfo> pending = modules.ToList();
       List<string> ordered = new List<string>(pending.Count);
-      while (pending.Count > 0)
+      ModuleInfo next;
+      while ((next = pending.FirstOrDefault(m => m.DependsOn.All(ordered.Contains))) != null)
       {
-         ModuleInfo next = pending.FirstOrDefault(m => m.DependsOn.All(ordered.Contains));
-         if (next == null)
-         {
-            throw new InvalidOperationException(string.Format(CultureInfo.CurrentCulture, "The dependencies of module '{0}' are missing or cyclic.", pending[0].ModuleName));
-         }
          ordered.Add(next.ModuleName);
          pending.Remove(next);
       }
+      ordered.AddRange(pending.Select(m => m.ModuleName));
       return ordered.ToArray();
    }
 

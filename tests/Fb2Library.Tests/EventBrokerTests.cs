@@ -10,11 +10,21 @@ namespace Fb2Library.Tests
 {
     public class EventBrokerTests
     {
-        // The aggregator as App gets it: MEF hands on the one exported instance.
-        private static IEventAggregator ComposeAggregator()
+        // The aggregator as App gets it: MEF hands on the one exported instance, built on a
+        // thread whose synchronization context is the given one (the UI thread's in the program).
+        private static IEventAggregator ComposeAggregator(SynchronizationContext uiContext)
         {
-            var container = new CompositionContainer(new TypeCatalog(typeof(EventAggregator)));
-            return container.GetExportedValue<IEventAggregator>();
+            SynchronizationContext previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(uiContext);
+            try
+            {
+                var container = new CompositionContainer(new TypeCatalog(typeof(EventAggregator)));
+                return container.GetExportedValue<IEventAggregator>();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
         }
 
         [Theory]
@@ -24,7 +34,7 @@ namespace Fb2Library.Tests
         [InlineData(ThreadOption.UIThread, true)]
         public void PublishedEventReachesSubscriberOnEachThreadOption(ThreadOption option, bool onPublisherThread)
         {
-            IEventAggregator aggregator = ComposeAggregator();
+            IEventAggregator aggregator = ComposeAggregator(null);
             var received = new ManualResetEventSlim();
             string propertyName = null;
             int subscriberThread = 0;
@@ -57,17 +67,7 @@ namespace Fb2Library.Tests
         public void UIThreadSubscriberIsPostedToTheContextTheAggregatorWasBuiltOn()
         {
             var context = new RecordingContext();
-            SynchronizationContext previous = SynchronizationContext.Current;
-            IEventAggregator aggregator;
-            SynchronizationContext.SetSynchronizationContext(context);
-            try
-            {
-                aggregator = ComposeAggregator();
-            }
-            finally
-            {
-                SynchronizationContext.SetSynchronizationContext(previous);
-            }
+            IEventAggregator aggregator = ComposeAggregator(context);
             int calls = 0;
             aggregator.GetEvent<ScreenOrientationChangedEvent>().Subscribe(ThreadOption.UIThread, true, e => calls++);
             aggregator.GetEvent<ScreenOrientationChangedEvent>().Subscribe(ThreadOption.Publisher, true, e => calls++);
@@ -81,7 +81,7 @@ namespace Fb2Library.Tests
         [Fact]
         public void SubscriberWhoseTokenWasRemovedGetsNothing()
         {
-            IEventAggregator aggregator = ComposeAggregator();
+            IEventAggregator aggregator = ComposeAggregator(null);
             int removedCalls = 0, keptCalls = 0;
             ViewClosedEvent viewClosed = aggregator.GetEvent<ViewClosedEvent>();
             SubscriptionToken token = viewClosed.Subscribe(ThreadOption.PublisherThread, true, e => removedCalls++);
@@ -127,7 +127,7 @@ namespace Fb2Library.Tests
         [Fact]
         public void WeakSubscriberThatWasCollectedGetsNothingWhileAKeptOneStillDoes()
         {
-            IEventAggregator aggregator = ComposeAggregator();
+            IEventAggregator aggregator = ComposeAggregator(null);
             ConnectionStringChangedEvent changed = aggregator.GetEvent<ConnectionStringChangedEvent>();
             Subscriber.Calls = 0;
             SubscribeFromAnotherThread(changed, false);

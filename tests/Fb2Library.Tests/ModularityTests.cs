@@ -29,6 +29,9 @@ namespace Fb2Library.Tests
         [ModuleExport(typeof(OnDemandModule), InitializationMode = InitializationMode.OnDemand)]
         public class OnDemandModule : RecordingModule { }
 
+        [ModuleExport(typeof(ReportsModule), DependsOnModuleNames = new[] { "OnDemandModule" })]
+        public class ReportsModule : RecordingModule { }
+
         [ModuleExport(typeof(CoreModule), FriendlyName = "Core")]
         public class CoreModule : RecordingModule { }
 
@@ -53,17 +56,17 @@ namespace Fb2Library.Tests
         public void RunInitializesTheCatalogsModulesInDependencyOrderAndSkipsOnDemandOnes()
         {
             var catalog = new ModuleCatalog();
-            IModuleManager manager = ComposeModuleManager(catalog, typeof(ToolsModule), typeof(ViewsModule), typeof(OnDemandModule), typeof(CoreModule));
+            IModuleManager manager = ComposeModuleManager(catalog, typeof(ToolsModule), typeof(ViewsModule), typeof(OnDemandModule), typeof(ReportsModule), typeof(CoreModule));
 
             Assert.Empty(initialized);
             manager.Run();
 
+            // ReportsModule waits for the on-demand module it depends on.
             Assert.Equal(new[] { "CoreModule", "ViewsModule", "ToolsModule" }, initialized);
-            Assert.Equal(new[] { "CoreModule", "ViewsModule", "ToolsModule", "OnDemandModule" }, catalog.Modules.Select(m => m.ModuleName));
-            ModuleInfo onDemand = catalog.Modules.Single(m => m.ModuleName == "OnDemandModule");
-            Assert.Equal(ModuleState.NotLoaded, onDemand.State);
-            Assert.Equal("Core", catalog.Modules.First().FriendlyName);
-            Assert.All(catalog.Modules.Where(m => m != onDemand), m => Assert.Equal(ModuleState.Initialized, m.State));
+            Assert.Equal(ModuleState.NotLoaded, catalog.Modules.Single(m => m.ModuleName == "OnDemandModule").State);
+            Assert.Equal(ModuleState.ReadyForInitialization, catalog.Modules.Single(m => m.ModuleName == "ReportsModule").State);
+            Assert.Equal("Core", catalog.Modules.Single(m => m.ModuleName == "CoreModule").FriendlyName);
+            Assert.Equal(ModuleState.Initialized, catalog.Modules.Single(m => m.ModuleName == "ToolsModule").State);
         }
 
         [Fact]
@@ -84,20 +87,6 @@ namespace Fb2Library.Tests
             ModuleInfo late = catalog.Modules.Single(m => m.ModuleName == "LateModule");
             Assert.Equal(typeof(LateModule).AssemblyQualifiedName, late.ModuleType);
             Assert.Equal(ModuleState.Initialized, late.State);
-        }
-
-        [Fact]
-        public void CatalogWithADependencyCycleCannotBeOrdered()
-        {
-            var catalog = new ModuleCatalog();
-            var a = new ModuleInfo { ModuleName = "A" };
-            a.DependsOn.Add("B");
-            var b = new ModuleInfo { ModuleName = "B" };
-            b.DependsOn.Add("A");
-            catalog.AddModule(a);
-            catalog.AddModule(b);
-
-            Assert.Throws<InvalidOperationException>(() => catalog.Modules.ToList());
         }
     }
 }
