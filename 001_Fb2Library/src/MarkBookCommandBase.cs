@@ -199,11 +199,11 @@ internal abstract class MarkBookCommandBase : LibraryCommand
                 {
                     // Runs on the thread that started the worker, so the task is closed and the
                     // worker disposed even after a failure.
-                    task.Complete();
+                    task.EndTask();
                     sw.Dispose();
                 };
 
-                sw.ProgressChanged += (sender, e) => task.Report(e.ProgressPercentage);
+                sw.ProgressChanged += (sender, e) => task.Step(1);
 
                 sw.RunWorkerAsync();
             }

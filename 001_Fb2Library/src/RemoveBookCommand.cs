@@ -196,7 +196,7 @@ internal sealed class RemoveBookCommand : LibraryCommand
       foreach (var item in books)
       {
         // Cancellation is checked before each book, and books already removed stay removed.
-        if (token.CancelRequested)
+        if (token.CancellationPending)
         {
           break;
         }
@@ -241,14 +241,14 @@ internal sealed class RemoveBookCommand : LibraryCommand
     // Raised on the thread that started the worker, so the token is updated from the UI thread.
     worker.ProgressChanged += new ProgressChangedEventHandler(delegate(object s, ProgressChangedEventArgs e)
     {
-      token.Percent = e.ProgressPercentage;
-      token.Caption = books[e.ProgressPercentage].Description.BookTitle;
+      token.Step(1);
+      token.CurrentOperation = books[e.ProgressPercentage].Description.BookTitle;
     });
 
     // Ends the progress task whether the loop finished, was cancelled or threw.
     worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(delegate(object s, RunWorkerCompletedEventArgs e)
     {
-      token.EndProcess();
+      token.EndTask();
     });
 
     worker.RunWorkerAsync();

@@ -226,7 +226,7 @@ namespace Fb2Library.Commands
 					                           				// book already being written is finished and books
 					                           				// already rated stay rated; there is no rollback of
 					                           				// earlier updates.
-					                           				if (token.Canceled || backgroundWorker.CancellationPending)
+					                           				if (token.CancellationPending || backgroundWorker.CancellationPending)
 					                           				{
 					                           					args.Cancel = true;
 					                           					return;
@@ -234,13 +234,13 @@ namespace Fb2Library.Commands
 					                           				UpdateRating(db, new BookInfo {BookId = book.BookId}, ModeToRating(_mode));
 					                           				// The count of books done so far, not a percentage,
 					                           				// is passed as the progress value; it matches the
-					                           				// total of items.Count given to BeginTask, so the
-					                           				// handler forwards it unchanged to the token.
+					                           				// total of items.Count given to BeginTask, and each
+					                           				// report steps the token by one book.
 					                           				backgroundWorker.ReportProgress(++done);
 					                           			}
 					                           		}
 					                           	};
-					backgroundWorker.ProgressChanged += (sender, args) => token.SetProgress(args.ProgressPercentage);
+					backgroundWorker.ProgressChanged += (sender, args) => token.Step(1);
 					backgroundWorker.RunWorkerCompleted += (sender, args) =>
 					                                       	{
 					                                       		// An error thrown inside DoWork surfaces only here,
