@@ -112,9 +112,9 @@ namespace Fb2Library.Services
 
 		/// <summary>
 		/// A part of a parent task: its totalWork units fill tickCount units of the parent, and
-		/// cancelling the parent cancels it.
+		/// cancelling the parent cancels it. A <see cref="ProgressHeaderBase"/> header follows it.
 		/// </summary>
-		public class SubTaskToken : AbstractTaskToken
+		public class SubTaskToken : AbstractTaskToken, IProgessStatus
 		{
 			private readonly AbstractTaskToken parent;
 			private readonly object header;
@@ -123,6 +123,7 @@ namespace Fb2Library.Services
 			private int workDone;
 			private int ticksPassed;
 			private bool isCompleted;
+			private readonly DateTime timeStartedUtc = DateTime.UtcNow;
 
 			public SubTaskToken(AbstractTaskToken parent, object header, int tickCount, int totalWork)
 			{
@@ -131,6 +132,31 @@ namespace Fb2Library.Services
 				this.tickCount = tickCount;
 				this.totalWork = totalWork;
 				parent.TaskCanceled += (sender, e) => OnTaskCanceled();
+				ProgressHeaderBase progressHeader = header as ProgressHeaderBase;
+				if (progressHeader != null)
+				{
+					progressHeader.Entity = this;
+				}
+			}
+
+			public int TotalWork
+			{
+				get { return totalWork; }
+			}
+
+			public int ProgressValue
+			{
+				get { return workDone; }
+			}
+
+			public double Progress
+			{
+				get { return totalWork > 0 ? (double)workDone / totalWork * 100d : 0d; }
+			}
+
+			public TimeSpan TimeElapsed
+			{
+				get { return DateTime.UtcNow - timeStartedUtc; }
 			}
 
 			public object Header
@@ -147,6 +173,7 @@ namespace Fb2Library.Services
 			{
 				workDone += work;
 				PassTicks(totalWork > 0 ? (int)((long)Math.Min(workDone, totalWork) * tickCount / totalWork) : 0);
+				NotifyPropertyChanged("ProgressValue");
 				NotifyPropertyChanged("Progress");
 			}
 
@@ -154,6 +181,7 @@ namespace Fb2Library.Services
 			{
 				workDone = (int)(totalWork * progress / 100d);
 				PassTicks((int)(tickCount * Math.Min(progress, 100d) / 100d));
+				NotifyPropertyChanged("ProgressValue");
 				NotifyPropertyChanged("Progress");
 			}
 
