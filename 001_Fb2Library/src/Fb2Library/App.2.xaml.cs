@@ -237,7 +237,7 @@ namespace Fb2Library
             catalog.Catalogs.Add(new AssemblyCatalog(typeof(Httpd.HttpdModule).Assembly));
 
             this.container = new CompositionContainer(catalog);
-            this.serviceLocator = new MefServiceLocatorAdapter(container);
+            this.serviceLocator = new ExportServiceLocator(container);
 
             var moduleCatalog = new Fb2ModuleCatalog();
 

@@ -275,7 +275,7 @@ namespace Fb2Library
             catalog.Catalogs.Add(new AssemblyCatalog(typeof(HttpdModule).Assembly));
 
             compositionContainer = new CompositionContainer(catalog);
-            serviceLocator = new UnityServiceLocator(compositionContainer);
+            serviceLocator = new ExportServiceLocator(compositionContainer);
 
             var catalogBuilder = new ModuleCatalogBuilder();
 
