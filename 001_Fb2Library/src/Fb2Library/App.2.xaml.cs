@@ -239,7 +239,7 @@ namespace Fb2Library
             this.container = new CompositionContainer(catalog);
             this.serviceLocator = new ExportServiceLocator(container);
 
-            var moduleCatalog = new Fb2ModuleCatalog();
+            var moduleCatalog = new ModuleCatalog();
 
             try
             {

@@ -277,7 +277,7 @@ namespace Fb2Library
             compositionContainer = new CompositionContainer(catalog);
             serviceLocator = new ExportServiceLocator(compositionContainer);
 
-            var catalogBuilder = new ModuleCatalogBuilder();
+            var catalogBuilder = new ModuleCatalog();
 
             try
             {
