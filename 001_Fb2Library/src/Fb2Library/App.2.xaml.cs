@@ -237,9 +237,9 @@ namespace Fb2Library
             catalog.Catalogs.Add(new AssemblyCatalog(typeof(Httpd.HttpdModule).Assembly));
 
             this.container = new CompositionContainer(catalog);
-            this.serviceLocator = new MefServiceLocatorAdapter(container);
+            this.serviceLocator = new ExportServiceLocator(container);
 
-            var moduleCatalog = new Fb2ModuleCatalog();
+            var moduleCatalog = new ModuleCatalog();
 
             try
             {
