@@ -1,5 +1,6 @@
 using System;
 using System.CodeDom.Compiler;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -13,6 +14,11 @@ using Microsoft.CSharp.RuntimeBinder;
 /// </summary>
 internal sealed class CustomMigrationSqlGenerator : MigrationSqlGenerator
 {
+    public CustomMigrationSqlGenerator(IEnumerable<MigrationOperation> operations )
+        : base(operations)
+    {
+    }
+
     /// <summary>
     /// Table names are returned unchanged, so they must already be valid SQL as written.
     /// </summary>
@@ -186,7 +192,7 @@ internal sealed class CustomMigrationSqlGenerator : MigrationSqlGenerator
             {
                 indentedTextWriter.Write(StringTable.ejy(2004219580));
                 var createSequenceOperation =
-                    MigrationOperations.OfType<CreateSequenceOperation>().FirstOrDefault(seq => seq.Table == createTableOperation.Name);
+                    MigrationOperations.OfType<CreateSequenceOperation>().FirstOrDefault(seq => seq.TableName == createTableOperation.TableName);
                 // A sequence made for this table is turned into an inline keyword and dropped from
                 // the pending operations, so it is not generated separately as well.
                 if (createSequenceOperation != null)
@@ -280,7 +286,7 @@ internal sealed class CustomMigrationSqlGenerator : MigrationSqlGenerator
             }
             // ToArray takes a copy so the loop can remove these operations from
             // MigrationOperations without changing the sequence it iterates.
-            var foreignKeyOperationList = MigrationOperations.OfType<AddForeignKeyOperation>().Where(fko => fko.PrincipalTable == createTableOperation.Name).ToArray();
+            var foreignKeyOperationList = MigrationOperations.OfType<AddForeignKeyOperation>().Where(fko => fko.SubsetTableName == createTableOperation.TableName).ToArray();
             if (foreignKeyOperationList.Length > 0)
             {
                 indentedTextWriter.WriteLine(StringTable.ejy(2004219196));
@@ -326,7 +332,7 @@ internal sealed class CustomMigrationSqlGenerator : MigrationSqlGenerator
             stringBuilder.Append(StringTable.ejy(2004217066));
             stringBuilder.Append(column.Collate);
         }
-        if (column.SortOrder != SortOrder.Default)
+        if (column.SortOrder != SortOrder.NotSpecified)
         {
             if (column.SortOrder == SortOrder.Descending)
             {

@@ -23,7 +23,7 @@ internal sealed class SqliteSeriesSchema : Migration
             )
             .ForeignKey("BookId")
                 .References("BOOK")
-                .OnDelete(ReferentialAction.CASCADE)
+                .OnDelete(ReferentialAction.Cascade)
             .Unique("BookId", "ContentType");
 
         // After the table is created, resets user_version to 0, sets every book's Flags to 0 and

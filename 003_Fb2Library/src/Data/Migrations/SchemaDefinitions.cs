@@ -50,7 +50,38 @@ namespace Fb2Library.Data.Migrations
 		TimeStamp,
 		TimeSpan,
 		Binary,
-		VarBinary,
-		Custom
+		VarBinary = Binary,
+		Custom,
+		SByte,
+		UInt16,
+		UInt32,
+		UInt64,
+		DateTimeOffset,
+		RowVersion,
+		FixedLengthBinaryMax,
+
+		// The names TSqlMigrationGenerator writes its types under.
+		Short = SmallInt,
+		Long = BigInt,
+		String = NVarChar,
+		StringMax = NVarCharMax,
+		FixedLengthString = NChar,
+		AnsiString = VarChar,
+		AnsiStringMax = VarCharMax,
+		FixedLengthAnsiString = Char,
+		StringFixedMax = Text,
+		NStringFixedMax = NText,
+		DateTime2 = DateTime,
+		Plain = Custom,
+
+		// The names CustomMigrationSqlGenerator (SQLite) writes its types under; a length-less string,
+		// a long text and a binary column fall to its string and binary kinds.
+		Byte = TinyInt,
+		Int16 = SmallInt,
+		Int32 = Int,
+		Int64 = BigInt,
+		Timestamp = TimeStamp,
+		StringFixedLength = NVarCharMax,
+		AnsiStringFixedLength = NText
 	}
 }

@@ -21,7 +21,7 @@ namespace Fb2Library.SqlServer.ConnectionProvider.Migrations {
 
             this.CreateTable("GENRE_STATS")
                 .WithColumns(
-                    Column.String("GENREID", size: 25).AsPrimaryKey(),
+                    Column.String("GENREID", length: 25).AsPrimaryKey(),
                     Column.Int("BOOK_COUNT").NotNull().DefaultValue(0)
                 )
                 .ForeignKey("GENREID").References("GENRE").OnDelete(ReferentialAction.Cascade);
