@@ -1,4 +1,6 @@
 using System;
+using System.Linq.Expressions;
+using BLToolkit.Data.Linq;
 using BLToolkit.Mapping;
 using BLToolkit.DataAccess;
 using BLToolkit.Reflection;
@@ -19,6 +21,31 @@ namespace Fb2Library.Entities
 		public virtual string LastName { get; set; } 
 		public virtual string MiddleName { get; set; } 
 		public virtual string FirstName { get; set; } 
+		public virtual string NickName { get; set; }
+		public virtual string FullName { get; set; }
+		public virtual string FullNameFl { get; set; }
+		public virtual string FullNameRu { get; set; }
+		public virtual string DisplayName { get; set; }
+		public virtual string EMail { get; set; }
+		public virtual string Homepage { get; set; }
+		public virtual string Info { get; set; }
+		public virtual int? LibraryId { get; set; }
+		public virtual bool Visible { get; set; }
+
+		[MapIgnore]
+		[MethodExpression("IdExpression")]
+		public virtual int Id
+		{
+			get { return AuthorId; }
+			set { AuthorId = value; }
+		}
+
+		private static Expression<Func<Author, int>> IdExpression()
+		{
+			return x => x.AuthorId;
+		}
+
+        private const string UnknownIdentity = PropertyProcessingContext.UnknownIdentity;
 
         #region IPropertyProcessing members
 

@@ -13,7 +13,10 @@ namespace Fb2Library.Entities
 		/// </summary>
 		public virtual string DatabaseId { get; set; } 
 		public virtual string DatabaseName { get; set; } 
-		public virtual int Version { get; set; } 
+		public virtual string Version { get; set; } 
+		public virtual string NamingPattern { get; set; }
+		public virtual string MountPoint { get; set; }
+		public virtual int WorkMode { get; set; }
 		public virtual string Description { get; set; } 
 		public virtual int Limit { get; set; } 
 		public virtual long ObjectCount { get; set; } 

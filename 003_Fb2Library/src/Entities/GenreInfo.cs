@@ -1,4 +1,6 @@
 using System;
+using System.Linq.Expressions;
+using BLToolkit.Data.Linq;
 using BLToolkit.Mapping;
 using BLToolkit.DataAccess;
 using BLToolkit.Reflection;
@@ -15,6 +17,53 @@ namespace Fb2Library.Entities
 		public virtual string GenreCode { get; set; } 
 		public virtual string GenreAlias { get; set; } 
 		public virtual string ParentCode { get; set; } 
+		public virtual string RuDescription { get; set; }
+		public virtual string EnDescription { get; set; }
+
+		/// <summary>
+		/// The genre's code names it (BookGenre.GenreId holds it) and its parent code names its
+		/// group.
+		/// </summary>
+		[MapIgnore]
+		[MethodExpression("NameExpression")]
+		public virtual string Name
+		{
+			get { return GenreCode; }
+			set { GenreCode = value; }
+		}
+
+		private static Expression<Func<GenreInfo, string>> NameExpression()
+		{
+			return x => x.GenreCode;
+		}
+
+		[MapIgnore]
+		[MethodExpression("GroupIdExpression")]
+		public virtual string GroupId
+		{
+			get { return ParentCode; }
+			set { ParentCode = value; }
+		}
+
+		private static Expression<Func<GenreInfo, string>> GroupIdExpression()
+		{
+			return x => x.ParentCode;
+		}
+
+		[MapIgnore]
+		[MethodExpression("IdExpression")]
+		public virtual int Id
+		{
+			get { return GenreId; }
+			set { GenreId = value; }
+		}
+
+		private static Expression<Func<GenreInfo, int>> IdExpression()
+		{
+			return x => x.GenreId;
+		}
+
+        private const string UnknownIdentity = PropertyProcessingContext.UnknownIdentity;
 
         #region IPropertyProcessing members
 

@@ -1,4 +1,6 @@
 using System;
+using System.Linq.Expressions;
+using BLToolkit.Data.Linq;
 using BLToolkit.Mapping;
 using BLToolkit.DataAccess;
 using BLToolkit.Reflection;
@@ -13,6 +15,36 @@ namespace Fb2Library.Entities
 		[NonUpdatable]
 		public virtual int SequenceId { get; set; } 
 		public virtual string SequenceName { get; set; } 
+		public virtual int? SequenceNumber { get; set; }
+		public virtual int? ParentId { get; set; }
+
+		[MapIgnore]
+		[MethodExpression("IdExpression")]
+		public virtual int Id
+		{
+			get { return SequenceId; }
+			set { SequenceId = value; }
+		}
+
+		private static Expression<Func<SequenceInfo, int>> IdExpression()
+		{
+			return x => x.SequenceId;
+		}
+
+		[MapIgnore]
+		[MethodExpression("NameExpression")]
+		public virtual string Name
+		{
+			get { return SequenceName; }
+			set { SequenceName = value; }
+		}
+
+		private static Expression<Func<SequenceInfo, string>> NameExpression()
+		{
+			return x => x.SequenceName;
+		}
+
+        private const string UnknownIdentity = PropertyProcessingContext.UnknownIdentity;
 
         #region IPropertyProcessing members
 

@@ -16,5 +16,6 @@ namespace Fb2Library.Entities
 		public virtual string CollectionId { get; set; } 
 		public virtual string UpdateUrl { get; set; } 
 		public virtual string Version { get; set; } 
+		public virtual int? LastBookId { get; set; }
 	} 
 } 

@@ -1,0 +1,7 @@
+namespace Fb2Library.ObjectModel
+{
+    public interface IAnnotationInfoNode
+    {
+        string Annotation { get; }
+    }
+}

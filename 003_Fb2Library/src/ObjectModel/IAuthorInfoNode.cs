@@ -1,0 +1,12 @@
+namespace Fb2Library.ObjectModel
+{
+    public interface IAuthorInfoNode
+    {
+        string Id { get; }
+        string FirstName { get; }
+        string MiddleName { get; }
+        string LastName { get; }
+        string NickName { get; }
+        string DisplayName { get; }
+    }
+}
