@@ -9,10 +9,10 @@ namespace Fb2Library.ObjectModel
     /// </summary>
     public interface IFictionBook
     {
-        ITitleInfoNode TitleInfo { get; }
-        ITitleInfoNode SrcTitleInfo { get; }
-        IDocumentInfoNode DocumentInfo { get; }
-        IPublishInfoNode PublishInfo { get; }
+        ITitleInfoNode TitleInfo { get; set; }
+        ITitleInfoNode SrcTitleInfo { get; set; }
+        IDocumentInfoNode DocumentInfo { get; set; }
+        IPublishInfoNode PublishInfo { get; set; }
         IList<ICustomInfoNode> CustomInfo { get; }
         object BookId { get; }
         IMimeType MimeType { get; }

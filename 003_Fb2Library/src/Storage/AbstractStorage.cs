@@ -436,10 +436,19 @@ namespace Fb2Library.Storage
                 get { return bookMetadata.BookId; }
             }
 
-            public ICoverpage Coverpage
+            public byte[] CoverpageImage
             {
-                get { return bookMetadata.Coverpage; }
-                set { bookMetadata.Coverpage = value; }
+                get { return bookMetadata.CoverpageImage; }
+            }
+
+            public void SetCoverpageImage(byte[] content, string contentType, string fileName)
+            {
+                bookMetadata.SetCoverpageImage(content, contentType, fileName);
+            }
+
+            public void ClearCoverpageImage()
+            {
+                bookMetadata.ClearCoverpageImage();
             }
 
             public IMimeType MimeType
