@@ -114,6 +114,17 @@ namespace Fb2Library.Storage
             return false;
         }
 
+        /// <summary>
+        /// The stored file comes out of the book's row and is unpacked when it was zipped on save.
+        /// </summary>
+        protected override Stream GetBookContent(BLToolkit.Data.DbManager db, BookInfo book, IMimeType mimeType)
+        {
+            var stored = (from b in db.GetTable<BookInfo>()
+                          where b.BookId == book.BookId
+                          select new { b.Text, b.FileName }).First();
+            return GetBookContent(book, new MemoryStream(stored.Text), stored.FileName, mimeType);
+        }
+
         protected Stream GetBookContent(BookInfo book, Stream contentStream, string filename, IMimeType mimeType)
         {
             var archiveFormats = MimeUtils.KnownArchiveFormats;
