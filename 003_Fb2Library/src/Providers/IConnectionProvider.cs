@@ -1,5 +1,6 @@
 using System.Data;
 using BLToolkit.Data;
+using BLToolkit.Data.DataProvider;
 using Fb2Library.Data;
 using Fb2Library.Data.Migrations;
 using Fb2Library.Import;
@@ -11,6 +12,7 @@ namespace Fb2Library.Providers
 	{
 		string ConnectionString { get; }
 		string DataProviderName { get; }
+		DataProviderBase DataProvider { get; }
 
 		bool IsReadOnly { get; }
 		bool IsEmbedded { get; }

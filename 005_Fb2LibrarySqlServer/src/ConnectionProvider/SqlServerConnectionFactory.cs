@@ -126,6 +126,11 @@ namespace Fb2Library.SqlServer.ConnectionProvider
                 [Pure]
                 get { return provider.Name; }
             }
+
+            public DataProviderBase DataProvider
+            {
+                get { return provider; }
+            }
    
             public bool IsReadOnly
             {
