@@ -25,9 +25,8 @@ namespace Fb2Library.Data.Migrations
         /// Key columns go into the table's primary key in the order given; each auto-increment
         /// column records a sequence right after the table.
         /// </summary>
-        public FluentAddTableOptions WithColumns(FluentColumn column, params FluentColumn[] columns)
+        public FluentAddTableOptions WithColumns(params FluentColumn[] columns)
         {
-            AddColumn(column);
             foreach (var col in columns)
                 AddColumn(col);
 
