@@ -92,6 +92,12 @@ namespace Fb2Library.Entities
 		public virtual byte[] Coverpage { get; set; }
 		public virtual byte[] Text { get; set; }
 		public virtual int Userid { get; set; }
+		public virtual string Username { get; set; }
+		/// <summary>
+		/// The title and authors squeezed into one upper-case key, so that one book listed twice is
+		/// found again.
+		/// </summary>
+		public virtual string SurrogateId { get; set; }
 
 		[MapIgnore]
 		public virtual List<Author> BookAuthors { get; set; }

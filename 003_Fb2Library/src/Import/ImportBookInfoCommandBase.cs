@@ -1,3 +1,6 @@
+using Fb2Library.Entities;
+using Fb2Library.ObjectModel;
+
 namespace Fb2Library.Import {
     /// <summary>
     /// Base of the commands that write a book of the catalogue. The sequence fields stay unset for a book in no series.
@@ -19,5 +22,28 @@ namespace Fb2Library.Import {
         public string SequenceNumber { get; set; }
         public string Md5 { get; set; }
         public string DownloadUrl { get; set; }
+
+        /// <summary>
+        /// The book's record as the command's fields give it; a subtitle follows the title after
+        /// a point.
+        /// </summary>
+        protected virtual BookInfo CreateBookInfo() {
+            var bookInfo = new BookInfo();
+            bookInfo.BookId = Id;
+            bookInfo.BookTitle = string.IsNullOrEmpty(SubTitle) ? Title : Title + ". " + SubTitle;
+            bookInfo.Genrelist = GenreList;
+            bookInfo.AuthorList = AuthorList;
+            bookInfo.Lang = Lang;
+            bookInfo.SrcLang = SrcLang;
+            bookInfo.Version = VersionHelpers.StandardizeVersion(Version);
+            bookInfo.SequenceId = SequenceId;
+            bookInfo.Sequence = SequenceName;
+            bookInfo.SequenceNumber = SequenceNumber;
+            bookInfo.Extension = FileType;
+            bookInfo.FileSize = FileSize;
+            bookInfo.FilePath = DownloadUrl;
+            bookInfo.DateInserted = Created;
+            return bookInfo;
+        }
     }
 }

@@ -2,6 +2,7 @@ namespace Fb2Library.ObjectModel
 {
     public interface IAnnotationInfoNode
     {
-        string Annotation { get; }
+        string Id { get; set; }
+        string Annotation { get; set; }
     }
 }

@@ -7,8 +7,8 @@ namespace Fb2Library.ObjectModel
     /// </summary>
     public interface ISequenceInfoNode
     {
-        string Name { get; }
-        int? Number { get; }
+        string Name { get; set; }
+        int? Number { get; set; }
         IList<ISequenceInfoNode> Children { get; }
     }
 }

@@ -13,7 +13,12 @@ namespace Fb2Library.ObjectModel
 
         private XmlNamespaceManager namespaceManager;
 
-        public abstract void ReadXml(XmlElement element);
+        /// <summary>
+        /// A node that is only written, such as a proxy over another node, reads nothing.
+        /// </summary>
+        public virtual void ReadXml(XmlElement element)
+        {
+        }
 
         /// <summary>
         /// Returns the element written, or null when there was nothing to write.

@@ -1,4 +1,3 @@
-using System;
 using System.Globalization;
 
 namespace Fb2Library.ObjectModel
@@ -22,14 +21,12 @@ namespace Fb2Library.ObjectModel
         }
 
         /// <summary>
-        /// Reads a version written with a point or a comma; null when it is no number.
+        /// A catalogue's version as the library stores it: the shortest invariant text, e.g. 1 gives
+        /// "1" and 1.25 gives "1.25".
         /// </summary>
-        public static float? StandardizeVersion(string value)
+        public static string StandardizeVersion(float value)
         {
-            float version;
-            if (value != null && float.TryParse(value.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out version))
-                return version;
-            return null;
+            return ToInvariantString(value);
         }
     }
 }
