@@ -2,12 +2,12 @@ using System.Threading.Tasks;
 
 namespace Fb2Library.Services
 {
-	public enum LoadingPriority { Low, High }
+	public enum LoadingPriority { Low, High, IndividualBook }
 
 	public interface IImageLoadingService
 	{
 		/// <summary>
-		/// Priority is either Low or High.
+		/// Priority is Low, High, or IndividualBook for one book's cover asked for on its own.
 		/// </summary>
 		Task<byte[]> GetBookCoverpage(LoadingPriority priority, int bookid);
 	}
