@@ -59,6 +59,7 @@ namespace HttpServer
         {
             if (listener != null)
             {
+                listener.Stop();
                 listener.Close();
             }
         }
