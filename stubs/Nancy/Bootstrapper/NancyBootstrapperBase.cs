@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Nancy.ViewEngines;
 
 namespace Nancy.Bootstrapper
@@ -61,11 +62,12 @@ namespace Nancy.Bootstrapper
                 {
                     try
                     {
-                        return a.GetExportedTypes();
+                        return a.GetTypes();
                     }
-                    catch (Exception)
+                    catch (ReflectionTypeLoadException ex)
                     {
-                        return Type.EmptyTypes;
+                        // Types that can't load here (WPF ones under Mono) are passed over.
+                        return ex.Types.Where(t => t != null).ToArray();
                     }
                 })
                 .Where(t => !t.IsAbstract && baseType.IsAssignableFrom(t));
