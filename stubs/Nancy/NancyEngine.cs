@@ -81,7 +81,17 @@ namespace Nancy
                 var list = new List<Route>();
                 foreach (Type moduleType in bootstrapper.GetModuleTypes())
                 {
-                    NancyModule module = bootstrapper.GetModule(moduleType, null);
+                    NancyModule module;
+                    try
+                    {
+                        module = bootstrapper.GetModule(moduleType, null);
+                    }
+                    catch (Exception ex)
+                    {
+                        // A module that can't be built (a part it takes is missing) serves nothing.
+                        Trace.TraceError(moduleType + ": " + ex);
+                        continue;
+                    }
                     for (int i = 0; i < module.Routes.Count; i++)
                     {
                         index.Add(new KeyValuePair<Type, int>(moduleType, i));

@@ -55,9 +55,15 @@ namespace Nancy.Bootstrapper
 
         protected internal abstract NancyModule GetModule(Type moduleType, NancyContext context);
 
+        /// <summary>
+        /// Types of Nancy and of the loaded assemblies that reference it; a type that can't load
+        /// here (a WPF one under Mono) is passed over.
+        /// </summary>
         protected static IEnumerable<Type> GetLoadedTypes(Type baseType)
         {
-            return AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic)
+            string nancy = typeof(NancyModule).Assembly.GetName().Name;
+            return AppDomain.CurrentDomain.GetAssemblies()
+                .Where(a => !a.IsDynamic && (a == typeof(NancyModule).Assembly || a.GetReferencedAssemblies().Any(r => r.Name == nancy)))
                 .SelectMany(a =>
                 {
                     try
@@ -66,11 +72,20 @@ namespace Nancy.Bootstrapper
                     }
                     catch (ReflectionTypeLoadException ex)
                     {
-                        // Types that can't load here (WPF ones under Mono) are passed over.
                         return ex.Types.Where(t => t != null).ToArray();
                     }
                 })
-                .Where(t => !t.IsAbstract && baseType.IsAssignableFrom(t));
+                .Where(t =>
+                {
+                    try
+                    {
+                        return !t.IsAbstract && baseType.IsAssignableFrom(t);
+                    }
+                    catch (TypeLoadException)
+                    {
+                        return false;
+                    }
+                });
         }
     }
 }
