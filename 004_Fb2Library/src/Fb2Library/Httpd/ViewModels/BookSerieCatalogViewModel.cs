@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using BLToolkit.Data;
 using BLToolkit.Data.Linq;
 using Fb2Library.Providers;
@@ -26,6 +27,23 @@ namespace Fb2Library.Httpd.ViewModels
             : this(provider, mimeDatabase, downloadManager, manager, sequenceId, 0)
         {
 
+        }
+
+        /// <summary>
+        /// The series' books, MaxItemsPerQuery a page.
+        /// </summary>
+        public BookSerieCatalogViewModel(IConnectionProvider provider, IMimeDatabase mimeDatabase, IDownloadManager downloadManager, IConfigManager manager, int sequenceId, int pageNo)
+        {
+            this.sequenceId = sequenceId;
+            this.pageNo = pageNo;
+            int pageSize = manager.GetConfigSection<Fb2Library.Httpd.Config.HttpdModuleConfigSection>("HttpdModule").Catalog.MaxItemsPerQuery;
+            using (DbManager db = provider.CreateDbManager(provider.ConnectionString))
+            {
+                var bookIds = from bs in db.GetTable<BookSequence>()
+                              where bs.SequenceId == sequenceId
+                              select bs.BookId;
+                entries = BookQuery.LoadPage(db, bookIds, mimeDatabase, pageNo, pageSize, out hasMoreItems);
+            }
         }
 
         public override string Title {   get { return null; } }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using BLToolkit.Data.Linq;
 
 using Fb2Library.Providers;
@@ -14,6 +15,33 @@ namespace Fb2Library.Httpd.ViewModels
 		private readonly string groupId;
 
         private readonly List<GenreViewModel> entries;
+
+        /// <summary>
+        /// The genres of one group, each with its number of books.
+        /// </summary>
+        public GenreGroupCatalogViewModel(IConnectionProvider provider, string groupId)
+        {
+            this.groupId = groupId;
+            using (var context = provider.CreateDbManager(provider.ConnectionString))
+            {
+                var counted = from x in context.GetTable<BookGenre>()
+                              group x by x.GenreId into gr
+                              select new { GenreId = gr.Key, BookCount = gr.Count() };
+                var models = from g in context.GetTable<GenreInfo>()
+                             join c in counted on g.Name equals c.GenreId into j
+                             from c in j.DefaultIfEmpty()
+                             where g.GroupId == groupId
+                             select new GenreViewModel
+                             {
+                                 GenreId = g.Name,
+                                 GroupId = g.GroupId,
+                                 EnDescription = g.EnDescription,
+                                 RuDescription = g.RuDescription,
+                                 Count = c.BookCount
+                             };
+                entries = models.ToList();
+            }
+        }
 
 		public override string Id
 		{ 
