@@ -6,7 +6,6 @@ using System.Text;
 using DevExpress.Data.Filtering;
 using DevExpress.Data.Db;
 using DevExpress.Data.Helpers;
-using DevExpress.Xpo.DB.Helpers;
 
 /// <summary>
 /// Walks a DevExpress criteria tree and renders each node as filter text; every Visit returns a
@@ -45,8 +44,8 @@ sealed class CriteriaFormatter : ICriteriaVisitor {
             case BinaryOperatorType.Equal:
             case BinaryOperatorType.NotEqual: {
                 if (StringColumns.Contains(leftOperand)) {
-                    var op = theBinaryOperator.OperatorType == BinaryOperatorType.Equal ? "=" : ">";
-                    return string.Format("CONTAINING('{0}') {1} 1", leftOperand, rightOperand, op);
+                    var op = theBinaryOperator.OperatorType == BinaryOperatorType.Equal ? "" : "NOT ";
+                    return string.Format("{2}({0} CONTAINING {1})", leftOperand, rightOperand, op);
                 }
                 return BaseFormatterHelper.DefaultFormatBinary(theBinaryOperator.OperatorType, leftOperand, rightOperand);
             }
@@ -57,20 +56,20 @@ sealed class CriteriaFormatter : ICriteriaVisitor {
                 var operandValue = (OperandValue)theBinaryOperator.RightOperand;
                 string value = string.Format("{0}", operandValue.Value);
 
-                if (value.EndsWith("%")) {
+                if (value.EndsWith("%") && !value.StartsWith("%")) {
                     // The operand value is changed in place, so the caller's criteria object loses
                     // its '%'.
                     operandValue.Value = value.Substring(0, value.Length - 1);
-                    return string.Format("NOT {0}) STARTING WITH {1})", leftOperand, FormatCriteria(operandValue));
+                    return string.Format("({0} STARTING WITH {1})", leftOperand, FormatCriteria(operandValue));
                 }
-                if (value.StartsWith("%")) {
+                if (value.StartsWith("%") && !value.EndsWith("%")) {
                     operandValue.Value = value.Substring(1);
-                    return string.Format("NOT {0}) STARTING WITH {1})", leftOperand, FormatCriteria(operandValue));
+                    return string.Format("{0}.EndsWith({1})", leftOperand, FormatCriteria(operandValue));
                 }
                 // Strips one character from each end; a value shorter than two characters throws
                 // here.
                 operandValue.Value = value.Substring(1, value.Length - 2);
-                return string.Format("NOT {0}) CONTAINING {1})", leftOperand, FormatCriteria(operandValue));
+                return string.Format("({0} CONTAINING {1})", leftOperand, FormatCriteria(operandValue));
             }
         }
         return BaseFormatterHelper.DefaultFormatBinary(theBinaryOperator.OperatorType, leftOperand,
@@ -102,7 +101,7 @@ sealed class CriteriaFormatter : ICriteriaVisitor {
         }
         // Each operand is wrapped in parentheses and joined with the operator name, e.g.
         // "(a)And(b)".
-        return "(" + StringListHelper.DelimitedText(collection1, ")" + theGroupOperator.OperatorType.ToString() + ")") + ")";
+        return "(" + StringListHelper.DelimitedText(collection1, ")" + theGroupOperator.OperatorType.ToString() + "(") + ")";
     }
     object ICriteriaVisitor.Visit(OperandValue theOperand) {
         if (theOperand.Value is string) {
