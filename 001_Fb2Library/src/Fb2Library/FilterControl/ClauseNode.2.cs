@@ -18,7 +18,7 @@ namespace Fb2Library.FilterControl
             {
                 foreach (ClauseType clause in Enum.GetValues(typeof(ClauseType)))
                 {
-                    if (IsOperationSupported(clause, firstOperandColumn.DataType))
+                    if (IsSuitableOperation(clause, firstOperandColumn.DataType))
                     {
                         yield return new KeyValuePair<ClauseType, string>(clause, GetOperationText(clause));
                     }

@@ -16,7 +16,7 @@ namespace Fb2Library.FilterControl
   /// One condition row of the filter: a field, a comparison and its value operands. Any change
   /// raises "RootNode.RawValue" so the whole filter is rebuilt.
   /// </summary>
-  class ClauseNode : FilterNodeBase, IClauseNode
+  partial class ClauseNode : FilterNodeBase, IClauseNode
   {
     readonly ObservableCollection<CriteriaOperator> _additionalOperands = new ObservableCollection<CriteriaOperator>();
 
