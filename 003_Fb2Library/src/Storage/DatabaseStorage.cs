@@ -114,6 +114,17 @@ namespace Fb2Library.Storage
             return false;
         }
 
+        /// <summary>
+        /// The stored file comes out of the book's row and is unpacked when it was zipped on save.
+        /// </summary>
+        protected override Stream GetBookContent(BLToolkit.Data.DbManager db, BookInfo book, IMimeType mimeType)
+        {
+            var stored = (from b in db.GetTable<BookInfo>()
+                          where b.BookId == book.BookId
+                          select new { b.Text, b.FileName }).First();
+            return GetBookContent(book, new MemoryStream(stored.Text), stored.FileName, mimeType);
+        }
+
         protected Stream GetBookContent(BookInfo book, Stream contentStream, string filename, IMimeType mimeType)
         {
             var archiveFormats = MimeUtils.KnownArchiveFormats;
@@ -201,8 +212,8 @@ namespace Fb2Library.Storage
                     // Runs even when opening or extracting fails, so the caller's stream is closed
                     // on every path through the unpacking branch.
                     contentStream.Close(); // Close original storage stream! Don't need it any more. 
-                    // Releases the COM archive object at once instead of waiting for finalization.
-                    Marshal.ReleaseComObject(archive);
+                    // Releases the archive at once.
+                    archive.Dispose();
                 }
             }
             return contentStream;
@@ -258,7 +269,7 @@ namespace Fb2Library.Storage
                     }
                     finally
                     {
-                        Marshal.ReleaseComObject(archive);
+                        archive.Dispose();
                     }
                     // The stored name takes the archive's extension, since the row now holds zip
                     // bytes.
