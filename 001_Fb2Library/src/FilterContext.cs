@@ -1,7 +1,8 @@
 /// <summary>
-/// What a filter node needs from the editor that owns it: the columns that can be filtered on.
+/// What a filter node needs from the editor that owns it: the columns that can be filtered on, and
+/// the factory for new nodes.
 /// </summary>
-internal interface FilterContext
+internal interface FilterContext : DevExpress.Data.Filtering.Helpers.INodesFactory
 {
 	Fb2Library.FilterColumnCollection FilterColumns { get; }
 

@@ -9,6 +9,7 @@ using System.Linq;
 using System.Reflection;
 using System.Transactions;
 using BLToolkit.Data.DataProvider;
+using BLToolkit.Data.Linq;
 using BLToolkit.Mapping;
 using LinqToDB;
 using LinqToDB.Data;
@@ -23,14 +24,14 @@ namespace BLToolkit.Data
 		private IDbDataParameter[] commandParameters;
 
 		public DbManager(DataProviderBase dataProvider, string connectionString)
-			: base(dataProvider.LinqProvider, connectionString, MetadataReader.Schema)
+			: base(dataProvider.LinqProvider, connectionString, MetadataReader.Schema, dataProvider.Configure)
 		{
 			AddInterceptor(new DataProviderBase.CommandObjectInterceptor(dataProvider));
 			AddInterceptor(new ExceptionWrapper());
 		}
 
 		public DbManager(DataProviderBase dataProvider, IDbConnection connection)
-			: base(dataProvider.LinqProvider, (DbConnection)connection, MetadataReader.Schema)
+			: base(dataProvider.LinqProvider, (DbConnection)connection, MetadataReader.Schema, dataProvider.Configure)
 		{
 			AddInterceptor(new DataProviderBase.CommandObjectInterceptor(dataProvider));
 			AddInterceptor(new ExceptionWrapper());
@@ -46,9 +47,9 @@ namespace BLToolkit.Data
 			}
 		}
 
-		public ITable<T> GetTable<T>() where T : class
+		public Table<T> GetTable<T>() where T : class
 		{
-			return DataExtensions.GetTable<T>(this);
+			return new Table<T>(DataExtensions.GetTable<T>(this));
 		}
 
 		#region Commands
