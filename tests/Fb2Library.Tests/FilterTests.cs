@@ -64,5 +64,24 @@ namespace Fb2Library.Tests
 
             Assert.Equal(new[] { 1, 2, 3, 4 }, ids);
         }
+
+        public class AuthorRow
+        {
+            public System.Collections.Generic.List<string> Authors { get; set; }
+            public int Rating { get; set; }
+        }
+
+        [Fact]
+        public void CriteriaEvaluatorVisitorMatchesListItemsAndComparesTextWithText()
+        {
+            // A list matches Equal and Like when any item does; a text operand makes the comparison textual.
+            var row = new AuthorRow { Authors = new System.Collections.Generic.List<string> { "Tolstoy", "Chekhov" }, Rating = 5 };
+            var descriptor = new EvaluatorContextDescriptorDefault(TypeDescriptor.GetProperties(typeof(AuthorRow)));
+
+            Assert.True(new CriteriaEvaluatorVisitor(descriptor, CriteriaOperator.Parse("[Authors] = 'Chekhov'")).Evaluate(row));
+            Assert.True(new CriteriaEvaluatorVisitor(descriptor, CriteriaOperator.Parse("[Authors] Like 'Tol%'")).Evaluate(row));
+            Assert.True(new CriteriaEvaluatorVisitor(descriptor, CriteriaOperator.Parse("[Rating] = '5'")).Evaluate(row));
+            Assert.False(new CriteriaEvaluatorVisitor(descriptor, CriteriaOperator.Parse("[Authors] = 'Gogol'")).Evaluate(row));
+        }
     }
 }
