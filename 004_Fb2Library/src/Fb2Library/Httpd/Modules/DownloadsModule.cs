@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Collections.Generic;
 using Fb2Library.Entities;
-using Fb2Library.Models.Downloads;
 using Fb2Library.Providers;
 using Fb2Library.Services;
 using VirtualFileSystem;

@@ -1,6 +1,5 @@
 using System;
 using Fb2Library.Config;
-using Fb2Library.Extensibility;
 using Fb2Library.Httpd.ViewModels;
 using Fb2Library.Providers;
 using Fb2Library.Services;

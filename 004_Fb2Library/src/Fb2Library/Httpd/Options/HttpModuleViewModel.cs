@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Input;
-using Fb2Library.Framework;
 
 namespace Fb2Library.Httpd.Options
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net;
 using Fb2Library.Config;
 using Fb2Library.Httpd.Config;
-using Fb2Library.Options;
 
 namespace Fb2Library.Httpd.Options
 {

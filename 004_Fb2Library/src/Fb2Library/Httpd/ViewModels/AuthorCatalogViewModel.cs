@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Fb2Library.Config;
-using Fb2Library.Framework;
 using Fb2Library.Httpd.Config;
 using Fb2Library.Providers;
 using Fb2Library.Services;
-using Fb2Library.XmlOpds;
 using BLToolkit.Data;
 using System.Xml;
 

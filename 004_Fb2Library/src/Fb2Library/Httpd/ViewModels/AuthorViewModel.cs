@@ -8,7 +8,6 @@ using BLToolkit.Data.Linq;
 using Fb2Library.Entities;
 using Fb2Library.Services;
 using Fb2Library.Providers;
-using Fb2Library.Extensions;
 namespace Fb2Library.Httpd.ViewModels
 {
     /// <summary>

@@ -25,17 +25,7 @@ namespace Fb2Library.Httpd.ViewModels
                 .Skip(pageNo * pageSize)
                 .Take(pageSize + 1)
                 .AsEnumerable()
-                .Select(b => new BookViewModel
-                {
-                    BookId = b.BookId,
-                    BookTitle = b.BookTitle,
-                    Annotation = b.Annotation,
-                    Lang = b.Lang,
-                    Extension = b.Extension,
-                    FileUrl = b.FileName,
-                    BookCreated = b.DateInserted,
-                    BookUpdated = b.DateUpdated
-                })
+                .Select(ToViewModel)
                 .ToList();
             hasMoreItems = books.Count > pageSize;
             if (hasMoreItems)
@@ -44,6 +34,37 @@ namespace Fb2Library.Httpd.ViewModels
             }
             Fill(db, books, mimeDatabase);
             return books;
+        }
+
+        /// <summary>
+        /// The books of the given ids, in that order; an id with no book is passed over.
+        /// </summary>
+        public static List<BookViewModel> Load(DbManager db, IList<int> ids, IMimeDatabase mimeDatabase)
+        {
+            Dictionary<int, BookViewModel> found = (from b in db.GetTable<BookInfo>()
+                                                    where ids.Contains(b.BookId)
+                                                    select b)
+                .AsEnumerable()
+                .Select(ToViewModel)
+                .ToDictionary(x => x.BookId);
+            List<BookViewModel> books = ids.Where(found.ContainsKey).Select(x => found[x]).ToList();
+            Fill(db, books, mimeDatabase);
+            return books;
+        }
+
+        private static BookViewModel ToViewModel(BookInfo b)
+        {
+            return new BookViewModel
+            {
+                BookId = b.BookId,
+                BookTitle = b.BookTitle,
+                Annotation = b.Annotation,
+                Lang = b.Lang,
+                Extension = b.Extension,
+                FileUrl = b.FileName,
+                BookCreated = b.DateInserted,
+                BookUpdated = b.DateUpdated
+            };
         }
 
         /// <summary>

@@ -9,7 +9,6 @@ using Fb2Library.Entities;
 using Nancy.Extensions;
 using Fb2Library.Config;
 using System.Xml;
-using Fb2Library.Extensions;
 
 namespace Fb2Library.Httpd.ViewModels
 {

@@ -8,6 +8,13 @@ using Lucene.Net.Search;
 using Lucene.Net.Index;
 using System.Xml;
 using System.Security;
+using BLToolkit.Data;
+using Fb2Library.Config;
+using Fb2Library.Httpd.Config;
+using Fb2Library.Providers;
+using Lucene.Net.Analysis.Standard;
+using Lucene.Net.QueryParsers.Classic;
+using Lucene.Net.Util;
 
 namespace Fb2Library.Httpd.ViewModels
 {
@@ -28,20 +35,21 @@ namespace Fb2Library.Httpd.ViewModels
         /// </summary>
         private static IEnumerable<Int32> Search(ILibraryDataStore dataStore, Query query, int maxItems)
         {
-            if (!IndexReader.IndexExists(dataStore.FullTextCatalog))
+            if (!DirectoryReader.IndexExists(dataStore.FullTextCatalog))
                 yield break;
 
-            IndexSearcher searcher = new IndexSearcher(dataStore.FullTextCatalog, true);
-            // The finally closes the searcher once enumeration ends or the enumerator is disposed;
+            IndexReader reader = DirectoryReader.Open(dataStore.FullTextCatalog);
+            IndexSearcher searcher = new IndexSearcher(reader);
+            // The finally closes the reader once enumeration ends or the enumerator is disposed;
             // a caller that stops early must still dispose.
             try {
 
                 TopDocs docs = searcher.Search(query, maxItems);
-                int totalCount = docs.totalHits;
+                int totalCount = docs.TotalHits;
 
                 yield return totalCount;
 
-                foreach(String value in docs.scoreDocs.Select(scored =>  searcher.Doc(scored.doc).Get("BookId"))) {
+                foreach(String value in docs.ScoreDocs.Select(scored =>  searcher.Doc(scored.Doc).Get("BookId"))) {
                     // BookId is stored as a string field; a missing or non-numeric value throws
                     // here.
                     var id = Convert.ToInt32(value);
@@ -49,7 +57,35 @@ namespace Fb2Library.Httpd.ViewModels
                 }
             }
             finally {
-                searcher.Close();
+                reader.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Page pageNo (from 0) of the books whose index entries match the terms in any indexed
+        /// field, in hit order, MaxItemsPerQuery a page.
+        /// </summary>
+        public SearchResultViewModel(IConnectionProvider provider, IMimeDatabase mimeDatabase, IDownloadManager downloadManager, ILibraryDataStore dataStore, IConfigManager configManager, string queryString, int pageNo)
+        {
+            this.queryString = queryString;
+            this.pageNo = pageNo;
+            this.pageSize = configManager.GetConfigSection<HttpdModuleConfigSection>("HttpdModule").Catalog.MaxItemsPerQuery;
+            this.entries = new List<BookViewModel>();
+            if (!DirectoryReader.IndexExists(dataStore.FullTextCatalog))
+                return;
+
+            string[] fields;
+            using (IndexReader reader = DirectoryReader.Open(dataStore.FullTextCatalog))
+                fields = MultiFields.GetIndexedFields(reader).ToArray();
+            Query query = new MultiFieldQueryParser(LuceneVersion.LUCENE_48, fields, new StandardAnalyzer(LuceneVersion.LUCENE_48)).Parse(queryString);
+
+            List<int> hits = Search(dataStore, query, (pageNo + 1) * pageSize).ToList();
+            this.totalCount = hits[0];
+            this.hasMoreItems = totalCount > (pageNo + 1) * pageSize;
+            List<int> ids = hits.Skip(1 + pageNo * pageSize).ToList();
+            using (DbManager db = provider.CreateDbManager(provider.ConnectionString))
+            {
+                this.entries = BookQuery.Load(db, ids, mimeDatabase);
             }
         }
 
