@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
+using System.Security;
 using Nancy.ViewEngines;
 
 namespace Fb2Library.Httpd.ViewEngines
@@ -14,8 +14,8 @@ namespace Fb2Library.Httpd.ViewEngines
     }
 
     /// <summary>
-    /// Base of the compiled views: writes literals as they stand and values HTML-encoded, unless they
-    /// are IHtmlString (Html.Raw, helpers).
+    /// Base of the compiled views: writes literals as they stand and values escaped for XML (the
+    /// views are Atom and OpenSearch documents), unless they are IHtmlString (Html.Raw, helpers).
     /// </summary>
     public abstract class NancyRazorViewBase<TModel> : IRazorView
     {
@@ -59,7 +59,7 @@ namespace Fb2Library.Httpd.ViewEngines
                 return;
             }
             var html = value as IHtmlString;
-            writer.Write(html != null ? html.ToHtmlString() : WebUtility.HtmlEncode(Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture)));
+            writer.Write(html != null ? html.ToHtmlString() : SecurityElement.Escape(Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture)));
         }
 
         public static void WriteLiteralTo(TextWriter writer, object value)
