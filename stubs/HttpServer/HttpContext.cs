@@ -1,7 +1,9 @@
 // A working replacement for the web-server library's client context, over System.Net.HttpListenerContext.
+using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Text.RegularExpressions;
 using HttpServer.Headers;
 using HttpServer.Logging;
 using HttpServer.Messages;
@@ -68,7 +70,16 @@ namespace HttpServer
             output.KeepAlive = response.Connection.Type == ConnectionType.KeepAlive;
             foreach (IHeader header in response.Headers.Where(h => h.Name != "Content-Type" && h.Name != "Content-Length" && h.Name != "Connection"))
             {
-                output.AddHeader(header.Name, header.HeaderValue);
+                try
+                {
+                    output.AddHeader(header.Name, header.HeaderValue);
+                }
+                catch (ArgumentException)
+                {
+                    // System.Net takes only ASCII in a header value (a book's file name may not be):
+                    // the rest goes out percent-encoded in UTF-8.
+                    output.AddHeader(header.Name, Regex.Replace(header.HeaderValue, @"[^\x20-\x7E]+", m => Uri.EscapeDataString(m.Value)));
+                }
             }
             if (response.ContentType != null && !string.IsNullOrEmpty(response.ContentType.HeaderValue))
             {

@@ -128,11 +128,11 @@ namespace HttpServer
             }
             catch (Exception ex)
             {
-                // the client went away
                 if (Logger != null)
                 {
                     Logger.Debug("Response not sent", ex);
                 }
+                context.Disconnect();
             }
         }
     }
