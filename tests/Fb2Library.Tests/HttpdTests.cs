@@ -6,7 +6,9 @@ using System.Reflection;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using Fb2Library.Config;
 using Fb2Library.Httpd;
+using Fb2Library.Httpd.Config;
 using Xunit;
 
 namespace Fb2Library.Tests
@@ -81,6 +83,31 @@ namespace Fb2Library.Tests
             var listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             listener.Stop();
+        }
+
+        [Fact]
+        public void OptionsPageEditsReachTheSectionOnlyWhenAccepted()
+        {
+            // The Web Server page edits its section through a wrapper; a dialog works on a snapshot.
+            var section = new HttpdModuleConfigSection();
+            var page = new ConfigSectionWrapper(section);
+            var changed = new System.Collections.Generic.List<string>();
+            page.ConfigurationChanged += (s, e) => changed.Add(e.PropertyName);
+
+            page.SetValue("ServerPort", 9090);
+            Assert.Equal(8080, section.ServerPort);
+            page.RejectChanges();
+            Assert.Equal(8080, page.GetValue("ServerPort"));
+
+            ConfigSectionWrapper dialog = page.CreateSnapshot();
+            dialog.SetValue("ServerPort", 9191);
+            dialog.AcceptChanges();
+            Assert.Equal(9191, page.GetValue("ServerPort"));
+            Assert.Equal(8080, section.ServerPort);
+
+            page.AcceptChanges();
+            Assert.Equal(9191, section.ServerPort);
+            Assert.Equal(new[] { "ServerPort" }, changed);
         }
     }
 }
