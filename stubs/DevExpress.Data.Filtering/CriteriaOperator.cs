@@ -121,8 +121,13 @@ namespace DevExpress.Data.Filtering
 			OperatorType = type;
 		}
 
+		public BinaryOperator(string propertyName, object value, BinaryOperatorType type)
+			: this(new OperandProperty(propertyName), new OperandValue(value), type)
+		{
+		}
+
 		public BinaryOperator(string propertyName, object value)
-			: this(new OperandProperty(propertyName), new OperandValue(value), BinaryOperatorType.Equal)
+			: this(propertyName, value, BinaryOperatorType.Equal)
 		{
 		}
 

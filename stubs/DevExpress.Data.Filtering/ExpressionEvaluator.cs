@@ -69,7 +69,8 @@ namespace DevExpress.Data.Filtering.Helpers
 	}
 
 	/// <summary>
-	/// A Like pattern: '%' stands for any run of characters, '_' for one character.
+	/// A Like pattern: '%' and '#' stand for any run of characters, '_' for one character, and brackets for one of
+	/// the characters they hold, so "[#]" is a plain '#' (the filter box writes "#text#" for "holds text").
 	/// </summary>
 	public class LikeData
 	{
@@ -78,9 +79,19 @@ namespace DevExpress.Data.Filtering.Helpers
 		public LikeData(string pattern, bool caseSensitive)
 		{
 			StringBuilder builder = new StringBuilder("^");
-			foreach (char c in pattern)
+			for (int i = 0; i < pattern.Length; i++)
 			{
-				if (c == '%')
+				char c = pattern[i];
+				int close = c == '[' ? pattern.IndexOf(']', i + 1) : -1;
+				if (close > i + 1)
+				{
+					builder.Append('[');
+					foreach (char member in pattern.Substring(i + 1, close - i - 1))
+						builder.Append(member == '\\' || member == '^' || member == '-' ? "\\" + member : member.ToString());
+					builder.Append(']');
+					i = close;
+				}
+				else if (c == '%' || c == '#')
 					builder.Append(".*");
 				else if (c == '_')
 					builder.Append('.');

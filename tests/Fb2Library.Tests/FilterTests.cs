@@ -80,6 +80,8 @@ namespace Fb2Library.Tests
 
             Assert.True(new CriteriaEvaluatorVisitor(descriptor, CriteriaOperator.Parse("[Authors] = 'Chekhov'")).Evaluate(row));
             Assert.True(new CriteriaEvaluatorVisitor(descriptor, CriteriaOperator.Parse("[Authors] Like 'Tol%'")).Evaluate(row));
+            // The filter box's form: "#text#" holds text anywhere.
+            Assert.True(new CriteriaEvaluatorVisitor(descriptor, CriteriaOperator.Parse("[Authors] Like '#hekh#'")).Evaluate(row));
             Assert.True(new CriteriaEvaluatorVisitor(descriptor, CriteriaOperator.Parse("[Rating] = '5'")).Evaluate(row));
             Assert.False(new CriteriaEvaluatorVisitor(descriptor, CriteriaOperator.Parse("[Authors] = 'Gogol'")).Evaluate(row));
         }
