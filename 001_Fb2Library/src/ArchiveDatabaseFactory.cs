@@ -12,11 +12,13 @@ using System.ComponentModel.Composition.Hosting;
 using System.Data;
 using System.Data.SQLite;
 using System.Collections;
+using System.Linq;
 using BLToolkit.Data;
 using BLToolkit.Data.DataProvider;
 
 using Fb2Library.Data;
 using Fb2Library.Data.Migrations;
+using Fb2Library.Entities;
 using Fb2Library.Import;
 using Fb2Library.Providers;
 using Fb2Library.Services;
@@ -385,6 +387,37 @@ sealed partial class ArchiveDatabaseFactory : IConnectionFactory
         public IStorageService CreateStorage()
         {
             return database.Value;
+        }
+
+        public ISchemaVersion SchemaVersion
+        {
+            get
+            {
+                using (var db = CreateDbManager(cnn))
+                {
+                    Version version;
+                    if (!Version.TryParse(db.GetTable<DatabaseInfo>().Select(x => x.Version).First(), out version))
+                    {
+                        return new SchemaVersion(new Version());
+                    }
+                    return db.GetTable<SchemaInfo>().Where(x => x.Prefix == MigrationHistoryRepository2.Prefix).Select(x => new SchemaVersion(version, x.Version.ToString())).FirstOrDefault() ?? new SchemaVersion(version);
+                }
+            }
+        }
+
+        public IImportCommandFactory CreateCommandFactory()
+        {
+            return ((SqliteConnectionProviderFactory)factory).CreateCommandFactory();
+        }
+
+        public DbManager CreateDbManager(string connectionString)
+        {
+            return new DbManager(dataProvider, connectionString);
+        }
+
+        public DbManager CreateDbManager(IDbConnection connection)
+        {
+            return new DbManager(dataProvider, connection);
         }
 
         #endregion

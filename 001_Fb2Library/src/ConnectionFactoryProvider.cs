@@ -17,8 +17,8 @@ internal sealed class ConnectionFactoryProvider : Fb2Library.Providers.IConnecti
 		this.mainWindow = window;
 	}
 	/// <summary>
-	/// Maps a type name to a factory: "SQLite" gives LegacyDatabaseFactory and "Firebird" gives
-	/// ArchiveDatabaseFactory. The match is exact and case-sensitive, and each call asks the
+	/// Maps a type name to a factory: "SQLite" gives ArchiveDatabaseFactory and "Firebird" gives
+	/// LegacyDatabaseFactory. The match is exact and case-sensitive, and each call asks the
 	/// container again.
 	/// </summary>
 	public Fb2Library.Data.IConnectionFactory GetConnectionFactory(string dbmsType)
@@ -34,12 +34,12 @@ internal sealed class ConnectionFactoryProvider : Fb2Library.Providers.IConnecti
 			{
 				if (text == "Firebird")
 				{
-					return this.container.GetExportedValue<ArchiveDatabaseFactory>();
+					return this.container.GetExportedValue<LegacyDatabaseFactory>();
 				}
 			}
 			else
 			{
-				return this.container.GetExportedValue<LegacyDatabaseFactory>();
+				return this.container.GetExportedValue<ArchiveDatabaseFactory>();
 			}
 		}
 		// Any other name throws here.

@@ -13,6 +13,11 @@ public sealed class DbCommandWrapper : IDbCommand
  #endregion
 
  #region Constructors
+ internal DbCommandWrapper(DbCommand command)
+  : this(command, true)
+ {
+ }
+
  internal DbCommandWrapper(DbCommand command, bool disposeCommand)
  {
   if (command == null)

@@ -7,8 +7,10 @@ using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Reflection;
 using System.Text;
+using BLToolkit.Data;
 using BLToolkit.Data.DataProvider;
 using BLToolkit.Data.Sql;
 using BLToolkit.Data.Sql.SqlProvider;
@@ -18,6 +20,7 @@ using Fb2Library;
 using Fb2Library.Data;
 using Fb2Library.Data.Migrations;
 using Fb2Library.Dialogs;
+using Fb2Library.Entities;
 using Fb2Library.Import;
 using Fb2Library.Providers;
 using Fb2Library.Services;
@@ -242,7 +245,7 @@ protected IEnumerable<ExportFactory<Migration, IMigrationMetadata>> Migrations
 				// The bundled scripts are gzip-compressed and are decoded as windows-1251 text.
 				using (var reader = new StreamReader(gzipStream, Encoding.GetEncoding("windows-1251")))
 				{
-					script = new FbScript(reader);
+					script = new FbScript(reader.ReadToEnd());
 					script.Parse();
 				}
 			}
@@ -253,7 +256,8 @@ protected IEnumerable<ExportFactory<Migration, IMigrationMetadata>> Migrations
 		using (var conn = new FbConnection(connectionString))
 		{
 			conn.Open();
-			var execution = new FbBatchExecution(conn, script);
+			var execution = new FbBatchExecution(conn);
+			execution.AppendSqlStatements(script);
 			execution.Execute(true);
 		}
 
@@ -533,6 +537,37 @@ private readonly Lazy<IStorageService> storageService;
 		{
 			return this.storageService.Value;
 		}
+
+		public ISchemaVersion SchemaVersion
+		{
+			get
+			{
+				using (var db = this.CreateDbManager(this.connectionString))
+				{
+					Version version;
+					if (!Version.TryParse(db.GetTable<DatabaseInfo>().Select(x => x.Version).First(), out version))
+					{
+						return new SchemaVersion(new Version());
+					}
+					return db.GetTable<SchemaInfo>().Where(x => x.Prefix == MigrationHistoryRepository2.Prefix).Select(x => new SchemaVersion(version, x.Version.ToString())).FirstOrDefault() ?? new SchemaVersion(version);
+				}
+			}
+		}
+
+		public IImportCommandFactory CreateCommandFactory()
+		{
+			return ((ProviderFactory)this.factory).CreateCommandFactory();
+		}
+
+		public DbManager CreateDbManager(string connectionString)
+		{
+			return new DbManager(fbDataProvider, connectionString);
+		}
+
+		public DbManager CreateDbManager(IDbConnection connection)
+		{
+			return new DbManager(fbDataProvider, connection);
+		}
 	}
 
 	private sealed class ProviderFactory : IConnectionProviderFactory
@@ -564,7 +599,7 @@ public ProviderFactory(CompositionContainer container, FbConnectionStringBuilder
 
 					using (var cmd = new DbCommandWrapper(conn.CreateCommand()))
 					{
-						cmd.CommandText = "SELECT RDB$GET_CONTEXT('SYSTEM', 'EXT_CONN_POOL_SIZE')";
+						cmd.CommandText = "SELECT RDB$CHARACTER_SET_NAME FROM RDB$DATABASE";
 						cmd.CommandType = CommandType.Text;
 
 						charset = cmd.ReadFirstValue<string>();
@@ -579,7 +614,7 @@ public ProviderFactory(CompositionContainer container, FbConnectionStringBuilder
 					// The read-only flag is read once here and stays fixed for the provider's
 					// lifetime.
 					var databaseInfo = new FbDatabaseInfo(conn);
-					isReadOnly = databaseInfo.ReadOnly;
+					isReadOnly = databaseInfo.GetReadOnly();
 				}
 
 				// If the reported value differs and is not NONE, the pool for the old string is

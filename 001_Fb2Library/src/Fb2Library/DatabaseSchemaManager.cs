@@ -183,7 +183,7 @@ namespace Fb2Library
 					{
 						schemaVersion = db.GetTable<SchemaInfo>()
 							.Where(info1 => info1.Prefix == Strings.SOURCE_NAME)
-							.Select(info1 => new SchemaVersion(version, info1.Version))
+							.Select(info1 => new SchemaVersion(version, info1.Version.ToString()))
 							.FirstOrDefault();
 					}
 

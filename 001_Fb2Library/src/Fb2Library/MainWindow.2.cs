@@ -85,11 +85,11 @@ namespace Fb2Library
         case ".sqlite":
         case ".db":
           analyticsMonitor.TrackFeature(@"File.Open.SQLite");
-          this.OpenDatabaseFile<LegacyDatabaseFactory>(filename);
+          this.OpenDatabaseFile<ArchiveDatabaseFactory>(filename);
           break;
         case ".mdb":
           analyticsMonitor.TrackFeature(@"File.Open.SQLite");
-          this.OpenDatabaseFile<ArchiveDatabaseFactory>(filename);
+          this.OpenDatabaseFile<LegacyDatabaseFactory>(filename);
           break;
         case ".settings":
           analyticsMonitor.TrackFeature(@"File.Open.ConnectionSettings");

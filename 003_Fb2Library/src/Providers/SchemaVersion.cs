@@ -153,5 +153,14 @@ namespace Fb2Library.Providers
           {
                get { return hasImportHistoryTable; }
           }
+
+          /// <summary>
+          /// The statistic tables come with SQL Server's own migrations; a library this class
+          /// describes has none.
+          /// </summary>
+          public virtual bool HasStatisticTables
+          {
+               get { return false; }
+          }
      }
 }
