@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
+using System.Configuration;
 using System.Data;
 using System.Diagnostics;
 using System.IO;
@@ -154,12 +155,14 @@ protected IEnumerable<ExportFactory<Migration, IMigrationMetadata>> Migrations
 	private static FbConnectionStringBuilder CreateOptions(string fileName)
 	{
 		// Embedded connections have an empty DataSource and use a fixed account. They always ask
-		// for dialect 3 and UTF8.
+		// for dialect 3 and UTF8. The setting "Fb2Library.Firebird.DataSource" sends these files
+		// to a Firebird server on that host instead, with the same account.
+		string dataSource = ConfigurationManager.AppSettings["Fb2Library.Firebird.DataSource"];
 		return new FbConnectionStringBuilder
 		{
-			DataSource = string.Empty,
+			DataSource = dataSource ?? string.Empty,
 			Pooling = true,
-			ServerType = FbServerType.Embedded,
+			ServerType = string.IsNullOrEmpty(dataSource) ? FbServerType.Embedded : FbServerType.Default,
 			Database = fileName,
 			UserID = "sysdba",
 			Password = "masterkey",
