@@ -19,8 +19,7 @@ namespace Nancy
         private readonly IPipelines pipelines;
         private readonly IViewFactory viewFactory;
         private readonly object routesLock = new object();
-        private List<KeyValuePair<Type, int>> routeIndex;
-        private List<Route> routes;
+        private List<Tuple<Type, int, Route>> routes;
 
         public NancyEngine(NancyBootstrapperBase bootstrapper, IPipelines pipelines, IViewFactory viewFactory)
         {
@@ -47,18 +46,17 @@ namespace Nancy
 
         private Response Dispatch(NancyContext context)
         {
-            EnsureRoutes();
-            for (int i = 0; i < routes.Count; i++)
+            foreach (Tuple<Type, int, Route> entry in GetRoutes())
             {
-                DynamicDictionary parameters = routes[i].Match(context.Request.Method, context.Request.Path);
+                DynamicDictionary parameters = entry.Item3.Match(context.Request.Method, context.Request.Path);
                 if (parameters == null)
                 {
                     continue;
                 }
-                NancyModule module = bootstrapper.GetModule(routeIndex[i].Key, context);
+                NancyModule module = bootstrapper.GetModule(entry.Item1, context);
                 module.Context = context;
                 module.ViewFactory = viewFactory;
-                context.Response = module.Before.Invoke(context) ?? (Response)module.Routes[routeIndex[i].Value].Action(parameters);
+                context.Response = module.Before.Invoke(context) ?? (Response)module.Routes[entry.Item2].Action(parameters);
                 module.After.Invoke(context);
                 return context.Response;
             }
@@ -66,19 +64,21 @@ namespace Nancy
         }
 
         /// <summary>
-        /// The route table is read once, off one instance of each module; each request then gets a
-        /// module of its own.
+        /// The route table, read off one instance of each module; each request then gets a module
+        /// of its own. It is kept once every module could be built; till then (a part a module
+        /// takes is not there yet, e.g. no library is open) it is read again on the next request
+        /// and the modules that can't be built serve nothing.
         /// </summary>
-        private void EnsureRoutes()
+        private List<Tuple<Type, int, Route>> GetRoutes()
         {
             lock (routesLock)
             {
                 if (routes != null)
                 {
-                    return;
+                    return routes;
                 }
-                var index = new List<KeyValuePair<Type, int>>();
-                var list = new List<Route>();
+                var table = new List<Tuple<Type, int, Route>>();
+                bool complete = true;
                 foreach (Type moduleType in bootstrapper.GetModuleTypes())
                 {
                     NancyModule module;
@@ -88,18 +88,20 @@ namespace Nancy
                     }
                     catch (Exception ex)
                     {
-                        // A module that can't be built (a part it takes is missing) serves nothing.
                         Trace.TraceError(moduleType + ": " + ex);
+                        complete = false;
                         continue;
                     }
                     for (int i = 0; i < module.Routes.Count; i++)
                     {
-                        index.Add(new KeyValuePair<Type, int>(moduleType, i));
-                        list.Add(module.Routes[i]);
+                        table.Add(Tuple.Create(moduleType, i, module.Routes[i]));
                     }
                 }
-                routeIndex = index;
-                routes = list;
+                if (complete)
+                {
+                    routes = table;
+                }
+                return table;
             }
         }
     }
