@@ -1,6 +1,13 @@
+using System;
 using System.ComponentModel;
+using System.Data.Linq.Mapping;
+using System.Data.SQLite;
+using System.IO;
 using System.Linq;
 using System.Linq.Dynamic;
+using BLToolkit.Data;
+using BLToolkit.Data.DataProvider;
+using BLToolkit.Data.Linq;
 using DevExpress.Data.Filtering;
 using DevExpress.Data.Filtering.Helpers;
 using Xunit;
@@ -10,12 +17,13 @@ namespace Fb2Library.Tests
     public class FilterTests
     {
         // Shaped like the rows of a smart collection's base query (BookId, BookTitle, AuthorList, Rating).
+        [Table(Name = "BOOK_ROWS")]
         public class BookRow
         {
-            public int BookId { get; set; }
-            public string BookTitle { get; set; }
-            public string AuthorList { get; set; }
-            public int? Rating { get; set; }
+            [Column(Name = "BOOKID")] public int BookId { get; set; }
+            [Column(Name = "TITLE")] public string BookTitle { get; set; }
+            [Column(Name = "AUTHORS")] public string AuthorList { get; set; }
+            [Column(Name = "RATING")] public int? Rating { get; set; }
         }
 
         // A smart collection's filter as the program stores it: Like, author equality and rating, with And/Or/Not.
@@ -29,16 +37,47 @@ namespace Fb2Library.Tests
             new BookRow { BookId = 4, BookTitle = "Dune", AuthorList = "Herbert", Rating = 1 },
         };
 
+        /// <summary>
+        /// A library database holding the books and a smart collection whose stored filter is given; the filter is read
+        /// back from the collection row and applied as FilteredBookCollectionViewModel.GetQuery does.
+        /// </summary>
+        static int[] SelectThroughSmartCollection(string filter)
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".db");
+            try
+            {
+                using (var connection = new SQLiteConnection("Data Source=" + file))
+                using (var command = connection.CreateCommand())
+                {
+                    connection.Open();
+                    command.CommandText = "CREATE TABLE COLLECTION (COLLECTIONID INTEGER PRIMARY KEY, PARENTID INTEGER, NAME TEXT, TYPE INTEGER, FILTER TEXT, " +
+                                          "LFT INTEGER, RGT INTEGER, UID TEXT, LIMITED INTEGER, MAX_LIMIT INTEGER);" +
+                                          "CREATE TABLE BOOK_ROWS (BOOKID INTEGER PRIMARY KEY, TITLE TEXT, AUTHORS TEXT, RATING INTEGER)";
+                    command.ExecuteNonQuery();
+                }
+                using (var db = new DbManager(new SqliteDataProvider(), "Data Source=" + file))
+                {
+                    foreach (BookRow book in Books)
+                        db.GetTable<BookRow>().Insert(() => new BookRow { BookId = book.BookId, BookTitle = book.BookTitle, AuthorList = book.AuthorList, Rating = book.Rating });
+                    db.GetTable<BookCollectionTable>().Insert(() => new BookCollectionTable { CollectionId = 1, Name = "Smart", Type = 1, Filter = filter });
+
+                    string stored = db.GetTable<BookCollectionTable>().Single(c => c.CollectionId == 1).Filter;
+                    CriteriaOperator criteria = CriteriaOperator.Parse(stored);
+                    string statement = CriteriaFormatter.ToFilterString(criteria);
+                    return db.GetTable<BookRow>().Where(statement, db).OrderBy(b => b.BookId).Select(b => b.BookId).ToArray();
+                }
+            }
+            finally
+            {
+                SQLiteConnection.ClearAllPools();
+                File.Delete(file);
+            }
+        }
+
         [Fact]
         public void StoredFilterBecomesWhereTextThatSelectsTheBooks()
         {
-            // As FilteredBookCollectionViewModel.GetQuery does, over in-memory rows instead of a library database.
-            CriteriaOperator criteria = CriteriaOperator.Parse(StoredFilter);
-            string statement = CriteriaFormatter.ToFilterString(criteria);
-
-            int[] ids = Books.AsQueryable().Where(statement).Select(b => b.BookId).ToArray();
-
-            Assert.Equal(new[] { 1, 3 }, ids);
+            Assert.Equal(new[] { 1, 3 }, SelectThroughSmartCollection(StoredFilter));
         }
 
         [Fact]
@@ -57,10 +96,7 @@ namespace Fb2Library.Tests
         public void LikePatternsBetweenAndInBecomeWhereText()
         {
             // Like 'x%' starts with, Like '%x' ends with, Between is inclusive at both ends, In lists values.
-            CriteriaOperator criteria = CriteriaOperator.Parse("[BookTitle] Like 'War%' Or [BookTitle] Like '%Worlds' Or [Rating] Between(2, 2) Or [BookId] In (4, 9)");
-            string statement = CriteriaFormatter.ToFilterString(criteria);
-
-            int[] ids = Books.AsQueryable().Where(statement).Select(b => b.BookId).ToArray();
+            int[] ids = SelectThroughSmartCollection("[BookTitle] Like 'War%' Or [BookTitle] Like '%Worlds' Or [Rating] Between(2, 2) Or [BookId] In (4, 9)");
 
             Assert.Equal(new[] { 1, 2, 3, 4 }, ids);
         }
