@@ -14,8 +14,6 @@ static class DynamicLinqFormatterHelper {
                 return string.Format("({0} = null)", operand);
             case UnaryOperatorType.Minus:
                 return string.Format("-({0})", operand);
-            case UnaryOperatorType.Plus:
-                return operand;
         }
         throw new NotSupportedException();
     }

@@ -24,9 +24,9 @@ namespace DevExpress.Data.Filtering
 		object Visit(JoinOperand theOperand);
 	}
 
-	public enum BinaryOperatorType { Equal, NotEqual, Greater, Less, LessOrEqual, GreaterOrEqual, Like, BitwiseAnd, BitwiseOr, BitwiseXor, Divide, Modulo, Multiply, Plus, Minus }
+	public enum BinaryOperatorType { Equal, NotEqual, Greater, Less, LessOrEqual, GreaterOrEqual, Like, BitwiseAnd, BitwiseOr, BitwiseXor }
 
-	public enum UnaryOperatorType { BitwiseNot, Plus, Minus, Not, IsNull }
+	public enum UnaryOperatorType { Not, IsNull, Minus }
 
 	public enum GroupOperatorType { And, Or }
 
@@ -70,10 +70,6 @@ namespace DevExpress.Data.Filtering
 
 	public class OperandProperty : CriteriaOperator
 	{
-		public OperandProperty()
-		{
-		}
-
 		public OperandProperty(string propertyName)
 		{
 			PropertyName = propertyName;

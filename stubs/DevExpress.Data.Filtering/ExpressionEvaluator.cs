@@ -57,11 +57,6 @@ namespace DevExpress.Data.Filtering.Helpers
 			this.source = source;
 		}
 
-		public object Source
-		{
-			get { return source; }
-		}
-
 		public object GetPropertyValue(string propertyName)
 		{
 			return descriptor.GetPropertyValue(source, propertyName);
@@ -149,7 +144,7 @@ namespace DevExpress.Data.Filtering.Helpers
 
 		protected abstract EvaluatorContext GetCurrentContext();
 
-		public object Process(CriteriaOperator operand)
+		protected object Process(CriteriaOperator operand)
 		{
 			if (ReferenceEquals(operand, null))
 				return null;

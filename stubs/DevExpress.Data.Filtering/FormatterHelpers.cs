@@ -24,12 +24,7 @@ namespace DevExpress.Data.Db
 				case BinaryOperatorType.Like: sign = "LIKE"; break;
 				case BinaryOperatorType.BitwiseAnd: sign = "&"; break;
 				case BinaryOperatorType.BitwiseOr: sign = "|"; break;
-				case BinaryOperatorType.BitwiseXor: sign = "^"; break;
-				case BinaryOperatorType.Divide: sign = "/"; break;
-				case BinaryOperatorType.Modulo: sign = "%"; break;
-				case BinaryOperatorType.Multiply: sign = "*"; break;
-				case BinaryOperatorType.Plus: sign = "+"; break;
-				default: sign = "-"; break;
+				default: sign = "^"; break;
 			}
 			return "(" + leftOperand + " " + sign + " " + rightOperand + ")";
 		}
