@@ -15,6 +15,8 @@ using Fb2Library.Utils;
 
 [Export]
 sealed class RecentListProvider {
+	// Each list holds at most this many entries; a new one pushes out the oldest unpinned entry.
+	private const int MaxRecentCount = 10;
 	private readonly String _aplExePath;
 	private readonly BoundedRecentList <RecentItem> _recentitems;
 	private readonly BoundedRecentList <RecentItem> _recentplaces;
@@ -25,8 +27,8 @@ sealed class RecentListProvider {
 		_aplExePath = Assembly.GetEntryAssembly().Location;
 		var mruItems = configManager.GetConfigSection <MruListConfigSection>(StringTable.GetString(2004125296));
 
-		_recentitems = new BoundedRecentList <RecentItem>();
-		_recentplaces = new BoundedRecentList <RecentItem>();
+		_recentitems = new BoundedRecentList <RecentItem>(MaxRecentCount);
+		_recentplaces = new BoundedRecentList <RecentItem>(MaxRecentCount);
 
 		if(WindowsVersion.RunningOnWin7) {
 			IApplicationDocumentLists aplDocLists = (IApplicationDocumentLists)new CApplicationDocumentLists();
@@ -71,14 +73,14 @@ sealed class RecentListProvider {
 	}
 
 
-	public ICollection <RecentItem> RecentItems {
+	public BoundedRecentList <RecentItem> RecentItems {
 		get {
 			return _recentitems;
 		}
 	}
 
 
-	public ICollection <RecentItem> RecentPlaces {
+	public BoundedRecentList <RecentItem> RecentPlaces {
 		get {
 			return _recentplaces;
 		}

@@ -37,6 +37,16 @@ public sealed class FileConfigElement : ConfigurationElement
 		properties = propertyCollection;
 	}
 
+	public FileConfigElement()
+	{
+	}
+
+	public FileConfigElement(Fb2Library.RecentItem item)
+	{
+		Filename = item.Filename;
+		Pinned = item.Pinned;
+	}
+
 	protected override ConfigurationPropertyCollection Properties { get { return properties; } }
 
 	[ConfigurationProperty("Filename", IsRequired = true, IsKey = true)]

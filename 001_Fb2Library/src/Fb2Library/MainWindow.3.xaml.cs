@@ -68,7 +68,7 @@ namespace Fb2Library
                 // Save MRU list
                 if (this.jumpListManager.RecentItems.Count > 0)
                 {
-                    MruListConfigSection mruListConfig = this.configManager.GetConfigSection<MruListConfigSection>("mruSettings");
+                    MruListConfigSection mruListConfig = this.configManager.GetConfigSection<MruListConfigSection>(StringTable.GetString(2004125296));
                     // The stored list is replaced entirely, so its order and contents follow the
                     // jump list.
                     mruListConfig.Items.Clear();

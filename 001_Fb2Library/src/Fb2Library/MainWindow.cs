@@ -49,7 +49,7 @@ namespace Fb2Library
   [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
   public partial class MainWindow : RibbonWindow, INotificationManager, IProgressMonitor, INotifyPropertyChanged,
     IObjectFactory, IConnectionProvider, IUserInfoProvider, IPartImportsSatisfiedNotification,
-    IViewManager, IAsyncManager, Fb2Library.Providers.IServiceProvider, IComponentConnector, IStyleConnector
+    IViewManager, IAsyncManager, Fb2Library.Providers.IServiceProvider
   {
     private readonly global::BusyScope monitor = new global::BusyScope();
     private readonly List<TaskToken> taskList = new List<TaskToken>();
@@ -547,17 +547,6 @@ namespace Fb2Library
     private RibbonContextualTabGroup lastTabSet;
     private RibbonTabItem lastRibbonTab;
     private global::NavigationJournalTracker journalAccessor;
-    internal MainWindow mainWindow;
-    internal Popup fullScreenPopup;
-    internal Ribbon ribbon;
-    internal Fluent.Button browseBackButton;
-    internal Fluent.Button browseForwardButton;
-    internal InRibbonGallery viewModesGallery;
-    internal ProgressBar progressBar;
-    internal ContentPresenter rightPartContent;
-    internal BusyIndicator busyIndicator;
-    internal Frame viewFrame;
-    private bool _contentLoaded;
 
     #region Common
     #region Properties

@@ -3,6 +3,7 @@ using System.ComponentModel.Composition;
 using System.Windows.Input;
 using Fb2Library.Commands;
 using System.Windows.Data;
+using Fb2Library.ObjectModel;
 
 namespace Fb2Library.ViewModels
 {

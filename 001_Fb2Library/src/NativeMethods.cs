@@ -1,0 +1,24 @@
+using System;
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// Shell calls the file type lists use: a file type's name, icon and icon location.
+/// </summary>
+internal static class NativeMethods
+{
+	[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+	public struct SHFILEINFO
+	{
+		public IntPtr hIcon;
+		public int index;
+		public uint dwAttributes;
+		// With SHGFI_ICONLOCATION the shell puts the file holding the icon here.
+		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
+		public string szIconLocation;
+		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 80)]
+		public string szTypeName;
+	}
+
+	[DllImport("shell32.dll", CharSet = CharSet.Unicode)]
+	public static extern IntPtr SHGetFileInfo(string pszPath, uint dwFileAttributes, ref SHFILEINFO psfi, int cbFileInfo, uint uFlags);
+}
