@@ -1,0 +1,116 @@
+using System;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.ComponentModel.Composition.Primitives;
+using System.Configuration;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Fb2Library.Config;
+using Fb2Library.Credits;
+using Fb2Library.DatabaseTools;
+using Fb2Library.EventBroker;
+using Fb2Library.Modularity;
+using Fb2Library.Services;
+using Xunit;
+
+namespace Fb2Library.Tests
+{
+    public class StartTests
+    {
+        // Stands for ConfigManager (still out of the build): sections of one config file, kept
+        // and saved the way ConfigManager keeps them.
+        private sealed class FileConfigManager : IConfigManager
+        {
+            private readonly System.Configuration.Configuration config;
+
+            public FileConfigManager(string path)
+            {
+                var map = new ExeConfigurationFileMap { ExeConfigFilename = path };
+                config = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
+            }
+
+            public T GetConfigSection<T>(string sectionName) where T : ConfigurationSection, new()
+            {
+                var result = config.Sections[sectionName] as T;
+                if (result == null)
+                {
+                    result = new T();
+                    config.Sections.Add(sectionName, result);
+                }
+                return result;
+            }
+
+            public bool IsSectionExists<T>(string sectionName) where T : ConfigurationSection
+            {
+                return config.Sections[sectionName] is T;
+            }
+
+            public void SaveChanges()
+            {
+                config.Save(ConfigurationSaveMode.Modified);
+            }
+
+            public ParallelOptions CreateTaskParallelOptions(int minThreadCount) { throw new NotSupportedException(); }
+            public IDatabaseConfigSection GetDatabaseConfigSection() { throw new NotSupportedException(); }
+            public IGeneralConfigSection GetGeneralConfigSection() { throw new NotSupportedException(); }
+        }
+
+        // Stands for LocalizationManager (still out of the build).
+        private sealed class FixedLocalizationManager : ILocalizationManager
+        {
+            public CultureInfo Culture { get { return CultureInfo.GetCultureInfo("pl-PL"); } }
+        }
+
+        private sealed class NullLoggerFacade : ILoggerFacade
+        {
+            public void Log(string message, Category category, Priority priority) { }
+        }
+
+        private static string NewConfigPath()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "fb2start-" + Guid.NewGuid().ToString("N") + ".config");
+            File.WriteAllText(path, "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration></configuration>");
+            return path;
+        }
+
+        [Fact]
+        public void StartCompositionHasOneExportPerImportAndRunsTheModules()
+        {
+            // As App.LoadModules: catalogs over the core, the program, DatabaseTools and Credits;
+            // the assemblies built with WPF can't be reflected here, so their exported start types
+            // are named instead.
+            var catalog = new AggregateCatalog();
+            catalog.Catalogs.Add(new TypeCatalog(typeof(EventAggregator), typeof(ModuleTypeLoader)));
+            catalog.Catalogs.Add(new TypeCatalog(typeof(ModuleManager), typeof(RecentListProvider)));
+            catalog.Catalogs.Add(new TypeCatalog(typeof(DatabaseToolsModule)));
+            catalog.Catalogs.Add(new AssemblyCatalog(typeof(CreditsModule).Assembly));
+            var container = new CompositionContainer(catalog);
+            container.ComposeExportedValue<IConfigManager>(new FileConfigManager(NewConfigPath()));
+            container.ComposeExportedValue<ILocalizationManager>(new FixedLocalizationManager());
+            container.ComposeExportedValue(container);
+            var moduleCatalog = new ModuleCatalog();
+            container.ComposeExportedValue<IModuleCatalog>(moduleCatalog);
+            container.ComposeExportedValue<ILoggerFacade>(new NullLoggerFacade());
+            container.ComposeExportedValue(catalog);
+
+            foreach (ComposablePartDefinition part in catalog.Parts)
+            {
+                foreach (ImportDefinition import in part.ImportDefinitions)
+                {
+                    int count = container.GetExports(import).Count();
+                    Assert.True(import.Cardinality == ImportCardinality.ZeroOrMore || count == 1,
+                        part + " imports " + import.ContractName + ": " + count + " exports");
+                }
+            }
+
+            container.GetExportedValue<IModuleManager>().Run();
+
+            Assert.Equal(ModuleState.Initialized, moduleCatalog.Modules.Single(m => m.ModuleName == "DatabaseToolsModule").State);
+            Assert.Equal(ModuleState.Initialized, moduleCatalog.Modules.Single(m => m.ModuleName == "CreditsModule").State);
+            // DatabaseToolsModule.Initialize takes its strings' culture from the localization manager.
+            Assert.Equal("pl-PL", Fb2Library.DatabaseTools.Properties.Strings.Culture.Name);
+        }
+    }
+}
