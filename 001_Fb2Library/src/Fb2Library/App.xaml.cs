@@ -19,6 +19,8 @@ namespace Fb2Library
     using Fb2Library.Credits;
     using Fb2Library.DatabaseTools;
     using Fb2Library.Dialogs;
+    using Fb2Library.EventBroker;
+    using Fb2Library.Events;
     using Fb2Library.Httpd;
     using Fb2Library.Modularity;
     using Fb2Library.Services;
@@ -189,6 +191,7 @@ namespace Fb2Library
             var args = new Fb2LibraryArgs();
             CommandLineParser.ParseArguments(e.Args, args);
 			args.FirstInstance = true;
+			Fb2LibraryArgs.Args = args;
 
             // Tracing stays off unless the parsed flag is exactly true.
             if ( args.Trace == true )
@@ -217,8 +220,10 @@ namespace Fb2Library
             }
 
             MainWindow.Show();
-            
-            MainWindow.ProcessCommandLineArgs(args);
+
+            // The window processes the arguments (Fb2LibraryArgs.Args) once, on this event; the
+            // updates manager starts its schedule on it too.
+            compositionContainer.GetExportedValue<IEventAggregator>().GetEvent<ApplicationReadyEvent>().Publish(EventArgs.Empty);
         }
         else
         {
@@ -253,7 +258,10 @@ namespace Fb2Library
                 compositionContainer.Dispose();
             }
 
-            analyticsMonitor.Stop();            
+            if (analyticsMonitor != null)
+            {
+                analyticsMonitor.Stop();
+            }
         }
 
 		#endregion

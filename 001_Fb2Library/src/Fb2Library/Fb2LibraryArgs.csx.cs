@@ -28,6 +28,12 @@ namespace Fb2Library
         private bool firstInstance;
 
         /// <summary>
+        /// The arguments App parsed at start; the main window reads them once the application is
+        /// ready.
+        /// </summary>
+        public static Fb2LibraryArgs Args { get; set; }
+
+        /// <summary>
         /// Has no argument attribute, so it is set by code, not the command line.
         /// </summary>
         public bool FirstInstance

@@ -309,7 +309,7 @@ namespace Fb2Library
 
 			// Views are instantiated in metadata Order; only those flagged ShowOnStartup get a
 			// page now, the rest keep just their factory.
-			foreach (var view in views.OrderBy(o => o.Metadata.Order))
+			foreach (var view in views.OrderBy(o => o.Metadata.Position))
 			{
 				if (view.Metadata.ShowOnStartup)
 				{
@@ -336,6 +336,12 @@ namespace Fb2Library
 			}
 
 			pages = new Dictionary<Uri, TabItem>();
+
+			// The startup views get their tabs now; tabControl_Loaded puts them in the tab control.
+			foreach (KeyValuePair<Uri, Page> activeView in activeViews)
+			{
+				AddPageTab(activeView.Key, activeView.Value, pageCreators[activeView.Key].Metadata);
+			}
 
 			networkStatus = new NetworkStatusViewModel(networkStatusProvider);
 
@@ -498,8 +504,7 @@ namespace Fb2Library
 				throw new ArgumentNullException("args");
 			}
 
-			// Queued on the dispatcher rather than run inline; the args themselves are only
-			// checked for null here.
+			// Queued on the dispatcher rather than run inline.
 			Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
 			{
 				ConfirmationsConfigSection confirmations = Confirmations;
@@ -507,6 +512,29 @@ namespace Fb2Library
 				if (confirmations != null)
 				{
 					confirmations.Reset();
+				}
+
+				if (args.File != null)
+				{
+					try
+					{
+						OpenFile(args.File);
+					}
+					catch (UserCanceledException)
+					{
+					}
+				}
+
+				// The view to start in; when several switches are given, the first in this order wins.
+				string startView = args.AuthorsView ? "/BooksByAuthors.xaml"
+					: args.GenresView ? "/BooksByGenres.xaml"
+					: args.SeriesView ? "/BooksBySeries.xaml"
+					: args.LibraryBrowserView ? "/LibraryBrowser.xaml"
+					: null;
+
+				if (startView != null)
+				{
+					viewFrame.NavigationService.Navigate(new NavigationTarget(new Uri(startView, UriKind.Relative)));
 				}
 			}));
 		}
@@ -678,6 +706,14 @@ namespace Fb2Library
 		{
 			tabControl = (TabControl)e.Source;
 
+			foreach (TabItem tabItem in pages.Values)
+			{
+				if (!tabControl.Items.Contains(tabItem))
+				{
+					tabControl.Items.Add(tabItem);
+				}
+			}
+
 			if (delayedAction != null)
 			{
 				delayedAction();
@@ -742,6 +778,51 @@ namespace Fb2Library
 				{
 					ct.Page = activeViews[relativeUri];
 				}
+				else
+				{
+					// A view not shown at start is created from its page creator on the first
+					// navigation to it, and gets a tab of its own.
+					Uri pageUri = GetPageUri(ct, absoluteUri);
+
+					if (pageCreators.ContainsKey(pageUri))
+					{
+						ExportFactory<Page, IPageMetadataView> pageCreator = pageCreators[pageUri];
+						Page page = pageCreator.CreateExport().Value;
+
+						activeViews.Add(relativeUri, page);
+						AddPageTab(relativeUri, page, pageCreator.Metadata);
+
+						ct.Page = page;
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// The page that shows a target: a book opens in the reader, an author in the author view,
+		/// search results in the search view; other targets name their page by their path.
+		/// </summary>
+		private static Uri GetPageUri(NavigationTarget target, Uri absoluteUri)
+		{
+			if (target is BookNavigationTarget2)
+				return new Uri("/Fb2Reader.xaml", UriKind.Relative);
+			if (target is AuthorInfoNavigationTarget)
+				return new Uri("/AuthorInfoView.xaml", UriKind.Relative);
+			if (target is SearchResultsPage)
+				return new Uri("/SearchView.xaml", UriKind.Relative);
+			return new Uri(absoluteUri.LocalPath, UriKind.Relative);
+		}
+
+		private void AddPageTab(Uri viewUri, Page page, IPageMetadataView metadata)
+		{
+			// NavigateToTabPage reads the view back from the tab's Tag.
+			TabItem tabItem = new TabItem { Header = metadata.PageTitle, Tag = page };
+
+			pages.Add(viewUri, tabItem);
+
+			if (tabControl != null)
+			{
+				tabControl.Items.Add(tabItem);
 			}
 		}
 
