@@ -4,7 +4,6 @@ using Fb2Library.Commands;
 using Fb2Library.Resources;
 using VirtualFileSystem;
 
-[Export (typeof (ArchiveScanCommand))]
 internal sealed partial class ArchiveScanCommand : LibraryCommand, IPartImportsSatisfiedNotification
 {
 	/// <summary>

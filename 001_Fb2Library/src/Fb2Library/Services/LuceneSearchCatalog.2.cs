@@ -9,8 +9,6 @@ using FirebirdSql.Data.FirebirdClient;
 
 namespace Fb2Library.Services
 {
-    [Export(typeof (ISearchCatalogManager))]
-    [Export(typeof (LuceneSearchCatalog))]
     internal sealed partial class LuceneSearchCatalog : ISearchCatalogManager, System.ComponentModel.Composition.IPartImportsSatisfiedNotification
     {
         private sealed partial class BookReader : IEnumerable<Book>, IEnumerator<Book>
