@@ -5,8 +5,10 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text;
+using System.Xml.Serialization;
 using BLToolkit.Data;
 using BLToolkit.Data.DataProvider;
+using Fb2Library.Data;
 using Fb2Library.Data.Migrations;
 using Fb2Library.Entities;
 using Microsoft.CSharp.RuntimeBinder;
@@ -112,12 +114,38 @@ namespace Fb2Library.Tests
                     db.SetCommand("INSERT INTO DPoint (DOWN, UP, TXT, FORMAT, PID) VALUES (@down, @up, @txt, @format, @pid)",
                         db.Parameter("@down", "a"), db.Parameter("@up", "b"), db.Parameter("@txt", "text"), db.Parameter("@format", "fb2"), db.Parameter("@pid", 7)).ExecuteNonQuery();
                     Assert.Equal(7, db.SetCommand("SELECT PID FROM DPoint WHERE DOWN = @down", db.Parameter("@down", "a")).ExecuteScalar<int>());
+
+                    // The user row MainWindow.AuthenticateUser looks up by name and whose password it compares.
+                    db.SetCommand("INSERT INTO USERS (UserName, UserPass, HasPassword, IsOwner) VALUES (@name, @pass, 1, 1)",
+                        db.Parameter("@name", "reader"), db.Parameter("@pass", "secret")).ExecuteNonQuery();
+                    UserInfo user = db.GetTable<UserInfo>().FirstOrDefault(ui => ui.UserName == "reader");
+                    Assert.True(user.UserId > 0);
+                    Assert.True(user.HasPassword);
+                    Assert.True(user.IsOwner);
+                    Assert.Equal("secret", user.UserPass);
                 }
             }
             finally
             {
                 FbConnection.DropDatabase(connectionString);
             }
+        }
+
+        [Fact]
+        public void ConnectionSettingsFileKeepsThePasswordProtected()
+        {
+            var serializer = new XmlSerializer(typeof(ConnectionSettings));
+            var writer = new StringWriter();
+            serializer.Serialize(writer, new ConnectionSettings { ServerName = "127.0.0.1", Database = "library.fdb", Username = "SYSDBA", PlainTextPassword = "masterkey" });
+
+            Assert.DoesNotContain("masterkey", writer.ToString());
+            var settings = (ConnectionSettings)serializer.Deserialize(new StringReader(writer.ToString()));
+            Assert.Equal("127.0.0.1", settings.ServerName);
+            Assert.Equal("masterkey", settings.PlainTextPassword);
+            Assert.True(settings.HasCredentials);
+
+            settings.Password = Convert.ToBase64String(new byte[32]);
+            Assert.Null(settings.PlainTextPassword);
         }
 
         [Fact]

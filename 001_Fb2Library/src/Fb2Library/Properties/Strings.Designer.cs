@@ -2247,5 +2247,17 @@ namespace Fb2Library.Properties {
                 return ResourceManager.GetString(global::StringTable.GetString(2004152942), resourceCulture);
             }
         }
+        
+        internal static string KEY_DATABASE_SECTION {
+            get {
+                return ResourceManager.GetString("KEY_DATABASE_SECTION", resourceCulture);
+            }
+        }
+        
+        internal static string SOURCE_NAME {
+            get {
+                return ResourceManager.GetString("SOURCE_NAME", resourceCulture);
+            }
+        }
     }
 }
