@@ -57,7 +57,7 @@ namespace Fb2Library.Tests
             public IGeneralConfigSection GetGeneralConfigSection() { throw new NotSupportedException(); }
         }
 
-        // Stands for LocalizationManager (still out of the build).
+        // Stands for LocalizationManager, whose general settings section needs WPF to load.
         private sealed class FixedLocalizationManager : ILocalizationManager
         {
             public CultureInfo Culture { get { return CultureInfo.GetCultureInfo("pl-PL"); } }
