@@ -115,7 +115,7 @@ internal sealed class BookUpdateEventArgs : System.EventArgs
 	{
 		set
 		{
-			this.actions.Add(book => book.IsFavorite = value);
+			this.actions.Add(book => book.Favorite = value);
 		}
 	}
 	
@@ -188,7 +188,7 @@ internal sealed class BookUpdateEventArgs : System.EventArgs
 		// A null change set means no further changes to apply.
 		if (ChangeSet != null)
 		{
-			ChangeSet.__n15acbf127ad123f958c37b5c(book);
+			ChangeSet.ApplyToViewModel(book);
 		}
 	}
 }

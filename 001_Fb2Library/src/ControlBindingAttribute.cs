@@ -11,6 +11,12 @@ public sealed class ControlBindingAttribute : Attribute
     private Type _controlType;
     private Type _elementType;
 
+    public ControlBindingAttribute(Type controlType, Type elementType)
+    {
+        _controlType = controlType;
+        _elementType = elementType;
+    }
+
     /// <summary>
     /// Gets the type of the control.
     /// </summary>
@@ -18,8 +24,6 @@ public sealed class ControlBindingAttribute : Attribute
     public Type ControlType
     {
         get { return _controlType; }
-        // The setters are private and there is no constructor taking values, so attribute usage
-        // cannot set them.
         private set { _controlType = value; }
     }
 

@@ -493,7 +493,7 @@ namespace Fb2Library
 
         private void PageInitialized(object sender, EventArgs e)
         {
-            bookList.DataSource = BookViewModel.CurrentDataSource;
+            bookList.DataSource = BookViewModel.Empty;
         }
 
         private void LoadTextFormattingMode()

@@ -366,7 +366,7 @@ namespace Fb2Library
 
 		private void OnGenreTreeLoaded(object sender, EventArgs e)
 		{
-			bookList.DataSource = BookViewModel.GlobalBookList;
+			bookList.DataSource = BookViewModel.Empty;
 		}
 
 		/// <summary>

@@ -288,7 +288,7 @@ namespace Fb2Library {
 
     protected override void OnInitialized(EventArgs e) {
       base.OnInitialized(e);
-      bookList.DataSource = BookViewModel.VisualBookModels;
+      bookList.DataSource = BookViewModel.Empty;
     }
 
     #region Event handlers

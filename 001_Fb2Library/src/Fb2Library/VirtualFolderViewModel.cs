@@ -6,6 +6,7 @@ using System.Linq.Dynamic;
 using System.Linq;
 using BLToolkit.Data;
 using BLToolkit.Data.Linq;
+using Fb2Library.Entities;
 
 namespace Fb2Library
 {
@@ -25,6 +26,37 @@ namespace Fb2Library
 		/// Subclasses build the query for the given user; callers rerun it when QueryChanged fires.
 		/// </summary>
 		internal abstract 		IQueryable<BookViewModel>	GetQuery(DbManager db, Int32 userid);
+
+		/// <summary>
+		/// Every book with the given user's marks: read and favourite from History, to read from
+		/// the user's ToRead rows not yet read, the rating from Grade. Subclasses narrow it.
+		/// </summary>
+		protected IQueryable<BookViewModel> GetBaseQuery(DbManager db, Int32 userid)
+		{
+			return from b in db.GetTable<BookInfo>()
+				   from h in db.GetTable<History>().Where(h => h.BookId == b.BookId && h.UserId == userid).DefaultIfEmpty()
+				   from t in db.GetTable<ToRead>().Where(t => t.BookId == b.BookId && t.UserId == userid).DefaultIfEmpty()
+				   from g in db.GetTable<Grade>().Where(g => g.BookId == b.BookId && g.UserId == userid).DefaultIfEmpty()
+				   select new BookViewModel
+				   {
+					   BookId = b.BookId,
+					   BookTitle = b.BookTitle,
+					   AuthorList = b.AuthorList,
+					   Genrelist = b.Genrelist,
+					   Sequence = b.Sequence,
+					   SequenceNumber = b.SequenceNumber,
+					   SequenceId = b.SequenceId,
+					   FileSize = b.FileSize,
+					   FilePath = b.FilePath,
+					   Extension = b.Extension,
+					   Lang = b.Lang,
+					   DateInserted = b.DateInserted,
+					   Readed = h != null && h.Read,
+					   Favorite = h != null && h.Favorite,
+					   ToRead = t != null && !t.Read,
+					   Rating = g != null ? g.Score : 0
+				   };
+		}
 
 		protected VirtualFolderViewModel( [Localizable(false)] String name): base(name)
 		{
