@@ -14,6 +14,12 @@ public sealed partial class FilteredBookCollectionViewModel : BookCollectionView
     private bool limit;
     private int maxCount;
 
+    public FilteredBookCollectionViewModel(Fb2Library.Providers.IConnectionProvider connectionProvider, string filter, string name, int collectionId)
+        : base(connectionProvider, name, collectionId)
+    {
+        this.filter = filter;
+    }
+
     public string Filter
     {
         get { return this.filter; }

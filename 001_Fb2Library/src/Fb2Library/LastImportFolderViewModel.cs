@@ -1,6 +1,9 @@
 using System.ComponentModel;
+using System.Linq;
 using BLToolkit.Data;
+using BLToolkit.Data.Linq;
 using Fb2Library.Entities;
+using Fb2Library.Models;
 
 namespace Fb2Library
 {
@@ -17,6 +20,22 @@ namespace Fb2Library
         public LastImportFolderViewModel([Localizable(false)] string name, string databaseId) : base(name)
         {
             this.databaseId = databaseId;
+        }
+
+        /// <summary>
+        /// The books added after the last book the database's collection record remembers from
+        /// before the latest import; with no record, or none remembered, every book.
+        /// </summary>
+        internal override IQueryable<BookViewModel> GetQuery(DbManager db, int userid)
+        {
+            CollectionInfo collectionInfo = db.GetTable<CollectionInfo>().FirstOrDefault(c => c.DatabaseId == databaseId);
+            IQueryable<BookViewModel> query = GetBaseQuery(db, userid);
+            if (collectionInfo != null && collectionInfo.LastBookId != null)
+            {
+                int lastBookId = collectionInfo.LastBookId.Value;
+                query = query.Where(b => b.BookId > lastBookId);
+            }
+            return query;
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
+using Fb2Library.Properties;
 
 namespace Fb2Library {
 	public class LibraryRoot : AbstractFolderViewModel {

@@ -19,6 +19,11 @@ namespace Fb2Library
 
 				new SelectorPair<BookViewModel>(x => x.SequenceId, x => x.Sequence) };
 
+		protected StandardFolderViewModel(string name)
+			: base(name)
+		{
+		}
+
 		/// <summary>
 		/// Returns the array itself, not a copy.
 		/// </summary>

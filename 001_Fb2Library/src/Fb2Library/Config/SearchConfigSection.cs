@@ -7,6 +7,8 @@ namespace Fb2Library.Config
     /// </summary>
     public sealed class SearchConfigSection : ConfigurationSection
     {
+        public const string SectionName = "Search";
+
         private static readonly ConfigurationProperty maxSearchResults;
         private static readonly ConfigurationPropertyCollection properties;
 

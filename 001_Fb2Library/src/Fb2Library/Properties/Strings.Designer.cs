@@ -2259,5 +2259,11 @@ namespace Fb2Library.Properties {
                 return ResourceManager.GetString("SOURCE_NAME", resourceCulture);
             }
         }
+        
+        internal static string LibraryName {
+            get {
+                return ResourceManager.GetString("LibraryName", resourceCulture);
+            }
+        }
     }
 }
