@@ -7,7 +7,7 @@ using System.Threading;
 using System.Xml;
 using Fb2Library;
 
-internal sealed partial class FictionBookReader
+internal static partial class FictionBookReader
 {
    private sealed partial class ElementEnumerator : IEnumerable<DocumentNode>, IEnumerator<DocumentNode>, IEnumerable, IEnumerator, System.IDisposable
    {

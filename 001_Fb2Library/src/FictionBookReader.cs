@@ -8,7 +8,7 @@ using Fb2Library;
 using Fb2Library.ObjectModel;
 using Fb2Library.Services;
 
-internal static class FictionBookReader
+internal static partial class FictionBookReader
 {
   /// <summary>
   /// Candidate exact patterns for date attributes, tried in order by TryParseExact. A value

@@ -8,6 +8,7 @@ using Fb2Library;
 using Fb2Library.BookFormats;
 using Fb2Library.Import;
 using Fb2Library.ObjectModel;
+using Fb2Library.Providers;
 using Fb2Library.Services;
 using VirtualFileSystem;
 using VirtualFileSystem.Provider;
@@ -374,7 +375,7 @@ internal sealed class FileSystemImportStrategy : IImportStrategy
 
 	public ImportLogSerializer CreateOptions()
 	{
-		return new ImportFileSystemSettings();
+		return new ImportEntrySerializer();
 	}
 
 	#region Nested type: FileSystemImportScope

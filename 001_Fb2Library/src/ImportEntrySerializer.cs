@@ -29,9 +29,9 @@ internal sealed class ImportEntrySerializer : ImportXmlSerializerBase<FileSystem
             || name == XmlConstants.ElementImportSourceCollection);
     }
 
-    public override IEnumerable<ImportEntry> ReadDocumentEntries(XmlReader reader)
+    public override IEnumerable<ImportEntry> ReadImportEntries(XmlReader reader)
     {
-        IEnumerable<ImportEntry> entries = base.ReadDocumentEntries(reader);
+        IEnumerable<ImportEntry> entries = base.ReadImportEntries(reader);
         // The name map is built only when no source ids were read, so matching by file name is the
         // fallback for documents without ids.
         if (_idToEntryMap.Count == 0)

@@ -50,7 +50,7 @@ internal abstract class ImportXmlSerializerBase<TSource, TSourceBuilder, TEntry,
     /// The reader must already be on the root element. Reading stops at the root's end tag, or at
     /// the first entry-list or document-list element, which then stays current for the caller.
     /// </summary>
-    public virtual ImportSourceBase ReadSettings( XmlReader reader )
+    public override ImportSourceBase ReadSettings( XmlReader reader )
     {
         if( reader == null ) {
             throw new ArgumentNullException( StringTable.ejy( 2004103256 ) );
@@ -70,7 +70,7 @@ internal abstract class ImportXmlSerializerBase<TSource, TSourceBuilder, TEntry,
             switch( reader.NodeType ) {
             case XmlNodeType.EndElement:
                 if( IsTargetElement( reader.Name ) ) {
-                    return (ImportSourceBase)builder.die();
+                    return (ImportSourceBase)builder.CloneOptions();
                 }
                 break;
             case XmlNodeType.Element:
@@ -98,7 +98,7 @@ internal abstract class ImportXmlSerializerBase<TSource, TSourceBuilder, TEntry,
                                     builder.DatabaseId = reader.ReadString();
                                 } else {
                                     if( name == StringTable.ejy( 2004108820 ) || name == StringTable.ejy( 2004108902 ) || name == StringTable.ejy( 2004108907 ) ) {
-                                        return (ImportSourceBase)builder.die();
+                                        return (ImportSourceBase)builder.CloneOptions();
                                     }
 
                                     // An element not recognised here or by a subclass makes the
@@ -116,7 +116,7 @@ internal abstract class ImportXmlSerializerBase<TSource, TSourceBuilder, TEntry,
             }
         }
 
-        return (ImportSourceBase)builder.die();
+        return (ImportSourceBase)builder.CloneOptions();
     }
 
     /// <summary>
@@ -170,7 +170,7 @@ internal abstract class ImportXmlSerializerBase<TSource, TSourceBuilder, TEntry,
     /// Returns an empty list when the entry-list element is missing or empty. Any child element
     /// other than an entry throws.
     /// </summary>
-    public virtual IEnumerable<ImportEntry> ReadImportEntries( XmlReader reader )
+    public override IEnumerable<ImportEntry> ReadImportEntries( XmlReader reader )
     {
         if( reader == null ) {
             throw new ArgumentNullException( StringTable.ejy( 2004103256 ) );
@@ -282,7 +282,7 @@ internal abstract class ImportXmlSerializerBase<TSource, TSourceBuilder, TEntry,
     /// Reads the document list the same way ReadImportEntries reads the entry list. Empty document
     /// elements are dropped.
     /// </summary>
-    public virtual IEnumerable<Fb2DocumentEntry> ReadDocumentEntries( XmlReader reader )
+    public override IEnumerable<Fb2DocumentEntry> ReadDocumentEntries( XmlReader reader )
     {
         if( reader == null ) {
             throw new ArgumentNullException( StringTable.ejy( 2004103256 ) );
@@ -410,7 +410,7 @@ internal abstract class ImportXmlSerializerBase<TSource, TSourceBuilder, TEntry,
     /// All four arguments are required. Settings must be a TSource, or the cast throws. The finally
     /// blocks close the elements even when writing fails partway.
     /// </summary>
-    public void WriteDocument( XmlWriter writer, ImportSourceBase settings, IEnumerable<ImportEntry> entries, IEnumerable<Fb2DocumentEntry> documents )
+    public override void WriteDocument( XmlWriter writer, ImportSourceBase settings, IEnumerable<ImportEntry> entries, IEnumerable<Fb2DocumentEntry> documents )
     {
         if( writer == null ) {
             throw new ArgumentNullException( StringTable.ejy( 2004105552 ) );
