@@ -9,6 +9,7 @@ namespace Fb2Library.ObjectModel
         IList<IAuthorInfoNode> Authors { get; }
         IList<IAuthorInfoNode> Translators { get; }
         IList<IGenreInfoNode> Genres { get; }
+        IList<ISequenceInfoNode> Sequences { get; }
         IAnnotationInfoNode Annotation { get; }
         string Keywords { get; }
         DateTime? Date { get; }

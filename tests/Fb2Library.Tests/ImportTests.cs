@@ -1,0 +1,196 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Composition.Hosting;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Xml;
+using Fb2Library.BookFormats;
+using Fb2Library.Import;
+using Fb2Library.ObjectModel;
+using Fb2Library.Providers;
+using Fb2Library.Services;
+using VirtualFileSystem;
+using VirtualFileSystem.impl;
+using VirtualFileSystem.Provider.Local;
+using Xunit;
+
+namespace Fb2Library.Tests
+{
+    /// <summary>
+    /// FictionBookReader names every FB2 element through the string table, which here gives a
+    /// marker made from the id; the books these tests make are spelled in those markers (the ids
+    /// are the ones FictionBookReader reads for each part), so the reader's own logic reads them.
+    /// A book spelled in FB2's real names can't be read (see ARealFictionBookIsAParsingError).
+    /// </summary>
+    public class ImportTests : IDisposable
+    {
+        private readonly string root = Path.Combine(Path.GetTempPath(), "import-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly CompositionContainer container;
+        private readonly DefaultFileSystemManager manager;
+
+        public ImportTests()
+        {
+            Directory.CreateDirectory(root);
+            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            container = new CompositionContainer(new TypeCatalog(typeof(MimeDatabase), typeof(BookFormatFactory), typeof(FictionBookMetadataService)));
+            manager = new DefaultFileSystemManager();
+            manager.init();
+            manager.addProvider("file", new DefaultLocalFileProvider());
+        }
+
+        public void Dispose()
+        {
+            manager.close();
+            container.Dispose();
+            Directory.Delete(root, true);
+        }
+
+        private static string N(int id)
+        {
+            return StringTable.GetString(id);
+        }
+
+        internal sealed class Person
+        {
+            public string First, Middle, Last, Id;
+        }
+
+        /// <summary>An FB2 book in the string table's markers.</summary>
+        internal sealed class Book
+        {
+            public string Title, Genre, Lang = "ru", SrcLang, DocumentId, Version = "1.0", Isbn, Sequence, Annotation;
+            public int? SequenceNumber, GenreMatch;
+            public Person[] Authors = new Person[0], Translators = new Person[0];
+            public byte[] Cover;
+
+            private static void WritePerson(XmlWriter w, int element, Person p)
+            {
+                w.WriteStartElement(N(element));
+                if (p.First != null) w.WriteElementString(N(2004106386), p.First);
+                if (p.Middle != null) w.WriteElementString(N(2004106467), p.Middle);
+                if (p.Last != null) w.WriteElementString(N(2004106481), p.Last);
+                if (p.Id != null) w.WriteElementString(N(2004207457), p.Id);
+                w.WriteEndElement();
+            }
+
+            public string Write(string path)
+            {
+                string coverRef = N(2004092262) + "cover.jpg";
+                using (XmlWriter w = XmlWriter.Create(path, new XmlWriterSettings { Encoding = new UTF8Encoding(false) }))
+                {
+                    w.WriteStartElement(N(2004106543));
+                    w.WriteStartElement(N(2004106557));
+                    w.WriteStartElement(N(2004106507));
+                    w.WriteStartElement(N(2004158469));
+                    if (GenreMatch != null) w.WriteAttributeString(N(2004106355), GenreMatch.ToString());
+                    w.WriteString(Genre);
+                    w.WriteEndElement();
+                    foreach (Person a in Authors) WritePerson(w, 2004158512, a);
+                    w.WriteElementString(N(2004106071), Title);
+                    if (Annotation != null)
+                    {
+                        w.WriteStartElement(N(2004106148));
+                        foreach (string line in Annotation.Split('\n')) w.WriteElementString("p", "  " + line + "  ");
+                        w.WriteEndElement();
+                    }
+                    if (Cover != null)
+                    {
+                        w.WriteStartElement(N(2004219320));
+                        w.WriteStartElement(N(2004102584));
+                        w.WriteAttributeString("l", N(2004104553), "http://www.w3.org/1999/xlink", coverRef);
+                        w.WriteEndElement();
+                        w.WriteEndElement();
+                    }
+                    w.WriteElementString(N(2004102160), Lang);
+                    if (SrcLang != null) w.WriteElementString(N(2004106123), SrcLang);
+                    foreach (Person t in Translators) WritePerson(w, 2004106421, t);
+                    if (Sequence != null)
+                    {
+                        w.WriteStartElement(N(2004106036));
+                        w.WriteAttributeString(N(2004194184), Sequence);
+                        if (SequenceNumber != null) w.WriteAttributeString(N(2004106085), SequenceNumber.ToString());
+                        w.WriteEndElement();
+                    }
+                    w.WriteEndElement();
+                    w.WriteStartElement(N(2004106613));
+                    w.WriteElementString(N(2004207457), DocumentId);
+                    w.WriteElementString(N(2004105769), Version);
+                    w.WriteEndElement();
+                    if (Isbn != null)
+                    {
+                        w.WriteStartElement(N(2004106561));
+                        w.WriteElementString(N(2004105810), Isbn);
+                        w.WriteEndElement();
+                    }
+                    w.WriteEndElement();
+                    if (Cover != null)
+                    {
+                        w.WriteStartElement(N(2004105864));
+                        w.WriteAttributeString(N(2004207457), coverRef.Substring(1));
+                        w.WriteString(Convert.ToBase64String(Cover));
+                        w.WriteEndElement();
+                    }
+                    w.WriteEndElement();
+                }
+                return path;
+            }
+        }
+
+        private IFictionBook ReadThroughFactory(string path)
+        {
+            IBookFormatFactory factory = container.GetExportedValue<IBookFormatFactory>();
+            IMimeType mimeType = container.GetExportedValue<IMimeDatabase>().GetFileType(path);
+            IFileObject file = manager.ResolveFile(path);
+            Assert.True(factory.CanReadMetadata(file, mimeType));
+            return factory.ReadMetadata(file, mimeType);
+        }
+
+        [Fact]
+        public void MetadataIsReadThroughTheBookFormatFactory()
+        {
+            byte[] cover = { 0xFF, 0xD8, 0xFF, 0xE0, 1, 2, 3 };
+            string path = new Book
+            {
+                Title = "Пикник на обочине", Genre = "sf", GenreMatch = 80, DocumentId = "doc-1", Version = "1.5", Isbn = "5-17-000000-0",
+                Authors = new[] { new Person { First = "Аркадий", Last = "Стругацкий" }, new Person { First = "Борис", Middle = "Натанович", Last = "Стругацкий" } },
+                Translators = new[] { new Person { First = "Antonina", Last = "Bouis" } }, SrcLang = "en",
+                Sequence = "Мир Полудня", SequenceNumber = 3, Annotation = "Первая строка\nВторая   строка", Cover = cover
+            }.Write(Path.Combine(root, "picnic.fb2"));
+
+            IFictionBook book = ReadThroughFactory(path);
+
+            Assert.Equal("Пикник на обочине", book.TitleInfo.BookTitle);
+            Assert.Equal(new[] { "Аркадий  Стругацкий", "Борис Натанович Стругацкий" }, book.TitleInfo.Authors.Select(a => a.FirstName + " " + a.MiddleName + " " + a.LastName).ToArray());
+            Assert.Equal("Bouis", book.TitleInfo.Translators.Single().LastName);
+            Assert.Equal("sf", book.TitleInfo.Genres.Single().Genre);
+            Assert.Equal(80, book.TitleInfo.Genres.Single().Match);
+            Assert.Equal("Мир Полудня", book.TitleInfo.Sequences.Single().Name);
+            Assert.Equal(3, book.TitleInfo.Sequences.Single().Number);
+            Assert.Equal("ru", book.TitleInfo.Lang);
+            Assert.Equal("en", book.TitleInfo.SourceLang);
+            Assert.Equal("Первая строка\nВторая строка\n", book.TitleInfo.Annotation.Annotation);
+            Assert.Equal("doc-1", book.DocumentInfo.Id);
+            Assert.Equal(1.5f, book.DocumentInfo.Version);
+            Assert.Equal("5-17-000000-0", book.PublishInfo.ISBN);
+            Assert.Equal(cover, book.CoverpageImage);
+            Assert.Equal(DefaultMimeTypes.Fb2, book.MimeType);
+        }
+
+        [Fact]
+        public void ARealFictionBookIsAParsingError()
+        {
+            string path = Path.Combine(root, "real.fb2");
+            File.WriteAllText(path, "<?xml version=\"1.0\" encoding=\"utf-8\"?><FictionBook xmlns=\"http://www.gribuser.ru/xml/fictionbook/2.0\"><description><title-info><book-title>Книга</book-title></title-info></description></FictionBook>");
+            Assert.Throws<InvalidFictionBookFormatException>(() => ReadThroughFactory(path));
+        }
+
+        [Fact]
+        public void MalformedXmlFailsTheRead()
+        {
+            string path = Path.Combine(root, "broken.fb2");
+            File.WriteAllText(path, "<" + N(2004106543) + "><" + N(2004106557) + ">");
+            Assert.Throws<XmlException>(() => ReadThroughFactory(path));
+        }
+    }
+}
