@@ -65,9 +65,8 @@ internal sealed class ImportEntrySerializer : ImportXmlSerializerBase<FileSystem
                     ret.IncludeSubDirs = true;
                     return true;
                 }
-                // Takes xs:boolean text such as "true", "false", "1" or "0" and moves past the
-                // element; other text throws.
-                ret.IncludeSubDirs = reader.ReadElementContentAsBoolean();
+                // Takes xs:boolean text such as "true", "false", "1" or "0"; other text throws.
+                ret.IncludeSubDirs = XmlConvert.ToBoolean(reader.ReadString());
                 return true;
             default:
                 return false;
@@ -118,7 +117,7 @@ internal sealed class ImportEntrySerializer : ImportXmlSerializerBase<FileSystem
                         ret.OriginalFileName = reader.ReadString();
                         break;
                     case XmlConstants.ElementSourceId:
-                        ret.EntryId = reader.ReadElementContentAsInt();
+                        ret.EntryId = XmlConvert.ToInt32(reader.ReadString());
                         break;
                     case XmlConstants.ElementOverrideMetadata:
                         ret.OverrideMetadata = reader.ReadString();

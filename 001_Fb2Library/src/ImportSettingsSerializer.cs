@@ -8,13 +8,13 @@ using Fb2Library.Import.MyHomeLib;
 
 sealed class ImportSettingsSerializer : ImportXmlSerializerBase<ImportSettingsModel, ImportSettingsTarget, BookImportEntry, BookItemFactory, BookDocumentEntry, BookKeyConverter> {
 
-	readonly ImportService _importService;
+	readonly IImportStrategy _importService;
 
 	ImportSettingsSerializer.BookCollection2 _bookCollection;
 
 	ImportSettingsSerializer.ImportEntryCollection _importEntries;
 
-	public ImportSettingsSerializer(ImportService importService) {
+	public ImportSettingsSerializer(IImportStrategy importService) {
 		this._importService = importService;
 	}
 
@@ -42,7 +42,7 @@ sealed class ImportSettingsSerializer : ImportXmlSerializerBase<ImportSettingsMo
 
 	public override ImportSourceBase ReadImportSource(XmlReader reader) {
 		ImportSourceBase source = base.ReadImportSource(reader);
-		IEnumerable<ImportEntry> entries = _importService.GetImportEntries(source, new NullTaskToken());
+		IEnumerable<ImportEntry> entries = _importService.EnumerateEntries(source, new NullTaskToken());
 		_bookCollection = new ImportSettingsSerializer.BookCollection2();
 		if (entries != null) {
 			LibraryBookNode book;

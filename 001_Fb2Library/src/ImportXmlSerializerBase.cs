@@ -83,11 +83,11 @@ internal abstract class ImportXmlSerializerBase<TSource, TSourceBuilder, TEntry,
                         if( reader.IsEmptyElement ) {
                             builder.SelectFoundFiles = true;
                         } else {
-                            builder.SelectFoundFiles = reader.ReadElementContentAsBoolean();
+                            builder.SelectFoundFiles = XmlConvert.ToBoolean( reader.ReadString() );
                         }
                     } else {
                         if( name == StringTable.ejy( 2004208478 ) ) {
-                            builder.DontCheckForDuplicate = reader.ReadElementContentAsBoolean();
+                            builder.DontCheckForDuplicate = XmlConvert.ToBoolean( reader.ReadString() );
                         } else {
                             if( name == StringTable.ejy( 2004159227 ) ) {
                                 if( !reader.IsEmptyElement ) {
@@ -250,14 +250,14 @@ internal abstract class ImportXmlSerializerBase<TSource, TSourceBuilder, TEntry,
                     if( !reader.IsEmptyElement ) {
                         // An empty book id element leaves BookId unset, since reading int content
                         // from an empty element would throw.
-                        builder.BookId = reader.ReadElementContentAsInt();
+                        builder.BookId = XmlConvert.ToInt32( reader.ReadString() );
                     }
                 } else if( name == StringTable.ejy( 2004205645 ) ) {
                     builder.FileName = reader.ReadString();
                 } else if( name == StringTable.ejy( 2004108884 ) ) {
-                    builder.FileDate = reader.ReadElementContentAsDateTime();
+                    builder.FileDate = XmlConvert.ToDateTime( reader.ReadString(), XmlDateTimeSerializationMode.RoundtripKind );
                 } else if( name == StringTable.ejy( 2004107160 ) ) {
-                    builder.FileSize = reader.ReadElementContentAsLong();
+                    builder.FileSize = XmlConvert.ToInt64( reader.ReadString() );
                 } else if( name == StringTable.ejy( 2004108967 ) ) {
                     builder.ErrorText = reader.ReadString();
                 } else if( name == StringTable.ejy( 2004108983 ) ) {

@@ -45,7 +45,7 @@ internal sealed partial class LibraryImportStrategy : IImportStrategy
 	}
 
 	// Получить список файлов для обработки.
-	public IEnumerable<ImportEntry> GetImportEntries(ImportSourceBase source, ITaskToken token)
+	public IEnumerable<ImportEntry> EnumerateEntries(ImportSourceBase source, ITaskToken token)
 	{
 		DatabaseSettings importSource = source as DatabaseSettings;
 
@@ -104,7 +104,7 @@ internal sealed partial class LibraryImportStrategy : IImportStrategy
 	}
 
 	// Получить дополнительную информацию об источнике.
-	public IImportScope BeginImportScope(ImportSourceBase source, IEnumerable<ImportEntry> entries)
+	public IImportScope CreateScope(ImportSourceBase source, IEnumerable<ImportEntry> entries)
 	{
 		DatabaseSettings importSource = source as DatabaseSettings;
 
@@ -239,7 +239,7 @@ internal sealed partial class LibraryImportStrategy : IImportStrategy
 	}
 
 	// Чтение данных из документа.
-	public IFictionBook ImportFictionBook(IImportScope scope, ImportEntry entry)
+	public IFictionBook GetMetadata(IImportScope scope, ImportEntry entry)
 	{
 		Book2 book = entry as Book2;
 
@@ -573,9 +573,9 @@ internal sealed partial class LibraryImportStrategy : IImportStrategy
 		return null;
 	}
 
-	public ImportLogSerializer GetImportKey()
+	public ImportLogSerializer CreateOptions()
 	{
-		return new ProgressSink();
+		return new ImportSettingsSerializer(this);
 	}
 
 	/// <summary>

@@ -192,5 +192,54 @@ namespace Fb2Library.Tests
             File.WriteAllText(path, "<" + N(2004106543) + "><" + N(2004106557) + ">");
             Assert.Throws<XmlException>(() => ReadThroughFactory(path));
         }
+
+        [Fact]
+        public void TheProcessLogIsSavedAndReadBack()
+        {
+            var source = new FileSystemImportSource("library-1") { SelectFoundFiles = true, IncludeSubDirs = true, DontCheckForDuplicate = true };
+            var added = new ImportRecord("file:///books/a.fb2") { IsChecked = true };
+            var broken = new ImportRecord("file:///books/b.fb2") { IsChecked = true };
+            var waiting = new ImportRecord("file:///books/c.fb2");
+            var addedTask = new ImportTask(added) { BookId = 7, FileDate = new DateTime(2020, 5, 1, 12, 0, 0, DateTimeKind.Local), FileSize = 1234 };
+            addedTask.Status = ImportStatus.Added;
+            var brokenTask = new ImportTask(broken) { ErrorText = "bad root", FileSize = 10 };
+            brokenTask.Status = ImportStatus.ParsingError;
+            string path = Path.Combine(root, "import.log");
+
+            ImportLogSerializer writer = new ImportEntrySerializer();
+            using (XmlWriter xml = XmlWriter.Create(path))
+                writer.WriteDocument(xml, source, new ImportEntry[] { added, broken, waiting }, new Fb2DocumentEntry[] { addedTask, brokenTask });
+
+            // Read as MainWindow opens a log: the root element names the strategy, the serializer
+            // reads on from it.
+            ImportLogSerializer reader = new ImportEntrySerializer();
+            FileSystemImportSource read;
+            using (var xml = new XmlTextReader(path))
+            {
+                xml.MoveToContent();
+                Assert.Equal("FileSystemState", xml.Name);
+                read = (FileSystemImportSource)reader.ReadContext(xml);
+            }
+
+            Assert.Equal("library-1", read.DatabaseId);
+            Assert.True(read.SelectFoundFiles);
+            Assert.True(read.DontCheckForDuplicate);
+            List<ImportRecord> entries = reader.ImportEntries.Cast<ImportRecord>().ToList();
+            Assert.Equal(new[] { "file:///books/a.fb2", "file:///books/b.fb2", "file:///books/c.fb2" }, entries.Select(x => x.NameURI));
+            Assert.Equal(new[] { ImportStatus.Added, ImportStatus.ParsingError, ImportStatus.ReadyToProcess }, entries.Select(x => x.Status).ToArray());
+            Assert.Equal(new[] { true, true, false }, entries.Select(x => x.IsChecked));
+            List<ImportTask> documents = reader.DocumentEntries.Cast<ImportTask>().ToList();
+            Assert.Equal(2, documents.Count);
+            Assert.Same(entries[0], documents[0].Entry);
+            Assert.Same(entries[1], documents[1].Entry);
+            Assert.Equal(ImportStatus.Added, documents[0].Status);
+            Assert.Equal(7, documents[0].BookId);
+            Assert.Equal("file:///books/a.fb2", documents[0].FileName);
+            Assert.Equal(new DateTime(2020, 5, 1, 12, 0, 0), documents[0].FileDate);
+            Assert.Equal(1234, documents[0].FileSize);
+            Assert.Equal(ImportStatus.ParsingError, documents[1].Status);
+            Assert.Equal("bad root", documents[1].ErrorText);
+            Assert.Equal(10, documents[1].FileSize);
+        }
     }
 }

@@ -596,6 +596,7 @@ namespace Fb2Library
 			scannerContext.DontCheckForDuplicate = section.DontCheckForDuplicate;
 			scannerContext.Filter = section.Filter;
 			var context = new ImportRunner(importStrategy, scannerContext);
+			context.Load(logSerializer);
 			var batch = new CompositionBatch();
 			// The runner is composed into the container so its imports are satisfied before the
 			// import view navigates to it.

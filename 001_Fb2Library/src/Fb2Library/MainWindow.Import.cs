@@ -1,0 +1,50 @@
+using System;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.Xml;
+using Fb2Library.Config;
+using Fb2Library.Dialogs;
+using Fb2Library.EventBroker;
+using Fb2Library.Events;
+using Fb2Library.Import;
+
+namespace Fb2Library
+{
+	/// <summary>
+	/// Starting an import from the file system: the folder to import is chosen, and the import
+	/// runner for it opens in the import view, as a reopened import log does.
+	/// </summary>
+	public partial class MainWindow
+	{
+		/// <summary>
+		/// The saved import log starts with the root element of the file system import.
+		/// </summary>
+		private static bool ReadHeader(XmlReader reader)
+		{
+			return reader.MoveToContent() == XmlNodeType.Element && reader.Name == XmlConstants.ElementImportSourceCollection;
+		}
+
+		private void StartImport(IImportStrategy strategy, FileSystemImportSource importSource)
+		{
+			var dialog = new VistaFolderBrowserDialog();
+			if (dialog.ShowDialog(this) != true)
+			{
+				return;
+			}
+			importSource.FileObject = manager.ResolveFile(dialog.SelectedPath);
+			var section = configManager.GetConfigSection<ImportsConfigSection>(ImportsConfigSection.SectionName);
+			importSource.DontCheckForDuplicate = section.DontCheckForDuplicate;
+			importSource.Filter = section.Filter;
+			var context = new ImportRunner(strategy, importSource);
+			var batch = new CompositionBatch();
+			AttributedModelServices.AddPart(batch, context);
+			container.Compose(batch);
+			var navigationService = viewFrame.NavigationService;
+			if (navigationService != null)
+			{
+				var viewSourceUri = new Uri(String.Format("/FB2Library;component/Views/ImportViewDispatcher.xaml"), UriKind.Relative);
+				navigationService.Navigate(new ImportViewNavigationTarget(viewSourceUri));
+			}
+		}
+	}
+}
