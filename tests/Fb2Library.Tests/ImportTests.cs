@@ -241,5 +241,20 @@ namespace Fb2Library.Tests
             Assert.Equal("bad root", documents[1].ErrorText);
             Assert.Equal(10, documents[1].FileSize);
         }
+
+        [Fact]
+        public void TheMimeDatabaseFindsATypeByFileNameExtensionOrName()
+        {
+            IMimeDatabase mimeDatabase = container.GetExportedValue<IMimeDatabase>();
+
+            Assert.Equal(DefaultMimeTypes.Fb2, mimeDatabase.GetFileType(@"C:\Books\Пикник.FB2"));
+            Assert.Equal(DefaultMimeTypes.ApplicationFb, mimeDatabase.GetFileType("picnic.fb2.zip"));
+            Assert.Equal("application/zip", mimeDatabase.GetFileType(".zip").Name);
+            Assert.Equal("application/x-7z-compressed", mimeDatabase.GetFileType("7z").Name);
+            Assert.Null(mimeDatabase.GetFileType("notes.txt"));
+            Assert.Equal(DefaultMimeTypes.Fb2, mimeDatabase.GetMimeType(".fb2"));
+            Assert.Equal(".zip", mimeDatabase.GetMimeType("application/zip").DefaultExtension);
+            Assert.Contains(mimeDatabase.GetMimeType("application/zip").Name, MimeUtils.KnownArchiveFormats);
+        }
     }
 }
