@@ -12,8 +12,6 @@ using System.Windows.Markup;
 using Fb2Library.Commands;
 using Fb2Library.Data;
 using Fb2Library.Dialogs;
-using Fb2Library.Explorer;
-using Fb2Library.Explorer.Catalog;
 using Fb2Library.Services;
 using Path = System.IO.Path;
 
