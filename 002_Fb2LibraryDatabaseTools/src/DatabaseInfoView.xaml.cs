@@ -541,7 +541,7 @@ namespace Fb2Library.DatabaseTools
             dialog.Label = Strings.NamingPattern;
             dialog.Pattern = ViewModel.NamingPattern;
             dialog.Show();
-            if (dialog.Result.StandardButton == TaskDialogButtons.Ok)
+            if (dialog.Result.StandardButton == TaskDialogButtons.OK)
             {
                 ViewModel.NamingPattern = dialog.Pattern;
             }
@@ -551,7 +551,7 @@ namespace Fb2Library.DatabaseTools
         {
             // The status is checked again here because it can change between the last CanExecute
             // query and execution.
-            if (catalogManager.CatalogStatus == CatalogStatus.None)
+            if (catalogManager.CatalogStatus == CatalogStatus.Idle)
             {
                 catalogManager.Reindex();
             }
@@ -562,7 +562,7 @@ namespace Fb2Library.DatabaseTools
             // Before MEF has supplied catalogManager, CanExecute keeps its default of false.
             if (catalogManager != null)
             {
-                e.CanExecute = catalogManager.CatalogStatus == CatalogStatus.None && IsBusy == false;
+                e.CanExecute = catalogManager.CatalogStatus == CatalogStatus.Idle && IsBusy == false;
             }
         }
 

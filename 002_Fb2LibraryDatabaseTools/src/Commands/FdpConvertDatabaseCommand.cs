@@ -29,12 +29,10 @@ using Fb2Library.Data.Migrations;
 using Fb2Library.Dialogs;
 using Fb2Library.Entities;
 using Fb2Library.Providers;
-using Fb2Library.Utils;
 
 using FbDataReader = FirebirdSql.Data.FirebirdClient.FbDataReader;
 using FbConnectionStringBuilder = FirebirdSql.Data.FirebirdClient.FbConnectionStringBuilder;
-using FbBlob = FirebirdSql.Data.FirebirdClient.FbBlob;
-using IFbBlob = FirebirdSql.Data.FirebirdClient.IFbBlob;
+using SQLiteBlob = Fb2Library.Data.SQLiteBlob;
 
 namespace Fb2Library.DatabaseTools.Commands {
 
@@ -282,7 +280,7 @@ namespace Fb2Library.DatabaseTools.Commands {
         /// </summary>
         private Task BatchConvertTask<T>(ITaskToken taskToken, CancellationToken token, DbManager source,
             IConnectionProvider provider, Func<DbManager, IEnumerable<T>> dataset, Action<DbManager, T> action) {
-            var options = configManager.CreateTaskParallelOptions();
+            var options = configManager.CreateTaskParallelOptions(1);
             // All three blocks share the cancellation token, so cancelling faults the pipeline and
             // the returned completion task ends up cancelled.
             BufferBlock<T> buffer = new BufferBlock<T>(new DataflowBlockOptions { CancellationToken = token });
@@ -500,7 +498,7 @@ namespace Fb2Library.DatabaseTools.Commands {
                 // assumption in debug builds.
                 Debug.Assert(item.Author.SourceId != null, "item.Author.SourceId != null");
                 yield return new SQLiteAuthor {
-                    Id = item.Id,
+                    Id = item.Id.GetValueOrDefault(),
                     SourceId = item.Author.SourceId.GetValueOrDefault(),
                     FirstName = ToDbString(item.Author.FirstName),
                     LastName = ToDbString(item.Author.LastName),
@@ -635,7 +633,7 @@ namespace Fb2Library.DatabaseTools.Commands {
                         select new { Sequence = sequence, Id = sm == null ? sequence.SourceId : sm.SequenceId } ;
             foreach (var item in from r in table select r) {
                 yield return new SQLiteSequence {
-                    Id = item.Id,
+                    Id = item.Id.GetValueOrDefault(),
                     SourceId = item.Sequence.SourceId,
                     Name = ToDbString(item.Sequence.Name)
                 };
@@ -658,8 +656,38 @@ namespace Fb2Library.DatabaseTools.Commands {
         /// <summary>
         /// Source-side book view that exposes SOURCEID for the mapping join.
         /// </summary>
+        /// <summary>
+        /// The BOOK columns the conversion copies that the BookInfo entity does not map.
+        /// </summary>
+        private abstract class BookRecord : BookInfo {
+            public bool IsGenreChecked { get; set; }
+            public string Filename { get; set; }
+            public long? Filesize { get; set; }
+            public string Title { get; set; }
+            public string SerName { get; set; }
+            public int? SerNo { get; set; }
+            public string Folder { get; set; }
+            public string Description { get; set; }
+            public int? CodePage { get; set; }
+            public string Deleted { get; set; }
+            public bool? Local { get; set; }
+            public int? LibId { get; set; }
+            public DateTime? ArchiveDate { get; set; }
+            public string ArchiveFileName { get; set; }
+            public int? Grade { get; set; }
+            public string MD5 { get; set; }
+            public string Review { get; set; }
+            public string Annotations { get; set; }
+            public string FirstAuthorLastName { get; set; }
+            public string FirstAuthorFirstName { get; set; }
+            public string FirstAuthorMiddleName { get; set; }
+            public string FirstSequenceName { get; set; }
+            public string KeyWords { get; set; }
+            public int? FileType { get; set; }
+        }
+
         [Table(Name = "BOOK")]
-        private sealed class SQLiteBook : BookInfo {
+        private sealed class SQLiteBook : BookRecord {
             [Column(Name = "SOURCEID", CanBeNull = true)]
             public int? SourceId { get; set; }
         }
@@ -669,7 +697,7 @@ namespace Fb2Library.DatabaseTools.Commands {
         /// table.
         /// </summary>
         [Table(Name = "BOOK")]
-        private sealed class Book : BookInfo {
+        private sealed class Book : BookRecord {
             [MapIgnore]
             public int? SourceId { get; set; }
         }
@@ -884,7 +912,7 @@ namespace Fb2Library.DatabaseTools.Commands {
         }
 
         private IEnumerable<CollectionInfo> GetCollectionInfo(DbManager db) {
-            var schemaVersion = infoProvider.SchemaVersion;
+            var schemaVersion = connectionProvider.SchemaVersion;
             if (schemaVersion.HasCollectionInfoTable) {
                 var table = from info in db.GetTable<CollectionInfo>()
                             select info;
@@ -917,10 +945,10 @@ namespace Fb2Library.DatabaseTools.Commands {
         private struct BookContent {
             private readonly int bookId;
             private readonly string extension;
-            private readonly IFbBlob content;
+            private readonly Stream content;
             private readonly int blobSize;
 
-            public BookContent(int bookId, string extension, IFbBlob content, int blobSize) {
+            public BookContent(int bookId, string extension, Stream content, int blobSize) {
                 this.bookId = bookId;
                 this.extension = extension;
                 this.content = content;
@@ -935,7 +963,7 @@ namespace Fb2Library.DatabaseTools.Commands {
                 get { return extension; }
             }
 
-            public IFbBlob Content {
+            public Stream Content {
                 get { return content; }
             }
 
@@ -961,7 +989,7 @@ namespace Fb2Library.DatabaseTools.Commands {
                             string extension = reader.GetString(3);
 
                             if(blobSize > 0) {
-                                IFbBlob blob = reader.GetBlob(2);
+                                Stream blob = reader.GetStream(2);
                                 yield return new BookContent(bookId, extension, blob, blobSize);
                             }
                         }
@@ -985,8 +1013,7 @@ namespace Fb2Library.DatabaseTools.Commands {
             // nothing stored.
             if (string.IsNullOrEmpty(content.Extension)) return;
             
-            IFbBlob blob = content.Content;
-            blob.Open();
+            Stream blob = content.Content;
             try {
                 object id = db.GetTable<BookStorage>()
                     .InsertWithIdentity(() => new BookStorage {
@@ -1000,9 +1027,10 @@ namespace Fb2Library.DatabaseTools.Commands {
                     // fixed by zeroblob, so the writes must not exceed BlobSize bytes.
                     using (SQLiteBlob sqlBlob = new SQLiteBlob((SQLiteConnection) db.Connection, "BOOK_STORAGE", "TEXT", System.Convert.ToInt64(id),
                         SQLiteBlobAccess.ReadWrite)) {
-                            while (!blob.EOF) {
-                                byte[] data = blob.GetSegment();
-                                sqlBlob.Write(data, 0, data.Length);
+                            byte[] data = new byte[32768];
+                            int count;
+                            while ((count = blob.Read(data, 0, data.Length)) > 0) {
+                                sqlBlob.Write(data, 0, count);
                             }
                         }
                 } catch (DbException) {
@@ -1028,11 +1056,6 @@ namespace Fb2Library.DatabaseTools.Commands {
                             UserId = userInfoProvider.CurrentUserId
                         });
                 }
-            } catch(Exception) {
-                // Any other failure cancels the Firebird blob read and rethrows, which aborts this
-                // step's transaction.
-                blob.Cancel();
-                throw;
             } finally {
                 blob.Close();
             }
@@ -1054,7 +1077,7 @@ namespace Fb2Library.DatabaseTools.Commands {
                             int blobSize = reader.GetInt32(1);
 
                             if(blobSize > 0) {
-                                IFbBlob blob = reader.GetBlob(2);
+                                Stream blob = reader.GetStream(2);
                                 yield return new BookContent(bookId, string.Empty, blob, blobSize);
                             }
                         }
@@ -1065,8 +1088,7 @@ namespace Fb2Library.DatabaseTools.Commands {
 
         [HandleProcessCorruptedStateExceptions, SecurityCritical]
         private void InsertBookCoverpage(DbManager db, BookContent content) {
-            IFbBlob blob = content.Content;
-            blob.Open();
+            Stream blob = content.Content;
 
             try {
                 // Preallocates COVERPAGE to the source length, so the blob write below has space
@@ -1078,9 +1100,10 @@ namespace Fb2Library.DatabaseTools.Commands {
                 try {
                     using(SQLiteBlob sqlBlob = new SQLiteBlob((SQLiteConnection)db.Connection, "BOOK", "COVERPAGE", content.BookId,
                         SQLiteBlobAccess.ReadWrite)) {
-                        while(!blob.EOF) {
-                            byte[] data = blob.GetSegment();
-                            sqlBlob.Write(data, 0, data.Length);
+                        byte[] data = new byte[32768];
+                        int count;
+                        while((count = blob.Read(data, 0, data.Length)) > 0) {
+                            sqlBlob.Write(data, 0, count);
                         }
                     }
                 } catch (DbException) {
@@ -1108,9 +1131,6 @@ namespace Fb2Library.DatabaseTools.Commands {
                         });
                 }
 
-            } catch(Exception) {
-                blob.Cancel();
-                throw;
             } finally {
                 blob.Close();
             }
@@ -1137,6 +1157,19 @@ namespace Fb2Library.DatabaseTools.Commands {
             [Column(Name = "COLLECTIONID")] public int CollectionId { get; set; }
             [Column(Name = "BOOKID")] public int BookId { get; set; }
             [Column(Name = "USERID")] public int UserId { get; set; }
+        }
+
+        /// <summary>
+        /// The id of the collection with this name; one is added after the top-level collections
+        /// when there is none.
+        /// </summary>
+        private static int GetBookCollectionId(DbManager db, string name) {
+            BookCollectionTable collection = db.GetTable<BookCollectionTable>().FirstOrDefault(x => x.Name == name);
+            if (collection != null) return collection.CollectionId;
+
+            int right = db.GetTable<BookCollectionTable>().Max(x => (int?)x.Right).GetValueOrDefault();
+            return System.Convert.ToInt32(db.GetTable<BookCollectionTable>()
+                .InsertWithIdentity(() => new BookCollectionTable { Name = name, Type = 1, Left = right + 1, Right = right + 2 }));
         }
 
         private static string GetDatabaseFileName(IConnectionProvider connectionProvider) {
@@ -1274,7 +1307,8 @@ namespace Fb2Library.DatabaseTools.Commands {
                         BatchConvert(token, "Convert the citation table", GetRecordCount(dict, "CITATE"), GetCitation, InsertCitation);
                         BatchConvert(token, "Convert the note table", GetRecordCount(dict, "NOTES"), GetNote, InsertNote);
                         BatchConvert(token, "Convert the collection info table", GetRecordCount(dict, "COLLECTIONINFO"), GetCollectionInfo, InsertCollectionInfo);
-                        if (infoProvider.WorkMode == DatabaseWorkMode.Full) {
+                        // Work mode 0 keeps the book files in the database (WorkModeToTextConverter).
+                        if (infoProvider.WorkMode == 0) {
                             // Book contents are copied only in full work mode; other modes leave
                             // BOOK_STORAGE empty.
                             Convert(token, "Copy the book content table", GetRecordCount(dict, "BOOK"), GetBookContent, InsertBookContent);

@@ -67,17 +67,17 @@ namespace Fb2Library.DatabaseTools.Commands
         {
             RestoreOptionsViewModel viewModel = new RestoreOptionsViewModel();
 
-            RestoreDatabaseDialog options = new RestoreDatabaseDialog();
+            Dialogs.RestoreDatabaseDialog options = new Dialogs.RestoreDatabaseDialog();
             options.Title = "Fb2Library";
             options.Owner = mainWindow;
             options.ViewModel = viewModel;
-            options.Buttons.Add(new TaskDialogButtonData(TaskDialogButtons.Ok, Strings.DatabaseInfoView_RestoreButtonContent));
+            options.Buttons.Add(new TaskDialogButtonData(TaskDialogButtons.OK, Strings.DatabaseInfoView_RestoreButtonContent));
             options.Buttons.Add(new TaskDialogButtonData(TaskDialogButtons.Cancel));
             options.Show();
 
             // Any result other than Ok, including closing the dialog, leaves the database
             // untouched.
-            if (options.Result.StandardButton == TaskDialogButtons.Ok)
+            if (options.Result.StandardButton == TaskDialogButtons.OK)
             {
                 BackgroundWorker worker = new BackgroundWorker();
                 ITaskToken restoreTask = progressMonitor.BeginModalTask(Strings.DatabaseInfoView_RestoreTaskName, 100, false);
@@ -249,7 +249,7 @@ namespace Fb2Library.DatabaseTools.Commands
                                 Content = args.Error.Message,
                                 Owner = mainWindow,
                                 ExpansionContent = args.Error.ToString(),
-                                Buttons = {new TaskDialogButtonData(TaskDialogButtons.Ok)}
+                                Buttons = {new TaskDialogButtonData(TaskDialogButtons.OK)}
                             }.Show();
                         }
                         else

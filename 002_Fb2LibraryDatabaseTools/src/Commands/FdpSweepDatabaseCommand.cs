@@ -83,7 +83,7 @@ namespace Fb2Library.DatabaseTools.Commands
                             Content = args.Error.Message,
                             Owner = mainWindow,
                             ExpansionContent = args.Error.ToString(),
-                            Buttons = { new TaskDialogButtonData(TaskDialogButtons.Ok) }
+                            Buttons = { new TaskDialogButtonData(TaskDialogButtons.OK) }
                         }.Show();
                     }
                 };

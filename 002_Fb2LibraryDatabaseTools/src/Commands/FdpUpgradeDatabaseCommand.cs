@@ -102,13 +102,14 @@ namespace Fb2Library.DatabaseTools.Commands
                         using (GZipStream decompress = new GZipStream(stream, CompressionMode.Decompress))
                             using (TextReader reader = new StreamReader(decompress, System.Text.Encoding.GetEncoding("Windows-1251")))
                     {
-                        script = new FbScript(reader);
+                        script = new FbScript(reader.ReadToEnd());
                         script.Parse();
                     }
                     using (FbConnection connection = new FbConnection(connectionProvider.ConnectionString))
                     {
                         connection.Open();
-                        FbBatchExecution execution = new FbBatchExecution(connection, script);
+                        FbBatchExecution execution = new FbBatchExecution(connection);
+                        execution.AppendSqlStatements(script);
                         // The script runs in full before the version row is written, so a failure
                         // partway through leaves VERSION unchanged.
                         execution.Execute(true);
@@ -146,7 +147,7 @@ namespace Fb2Library.DatabaseTools.Commands
                                 x.Exception.Flatten().Message,
                                 Owner = mainWindow,
                                 ExpansionContent = x.Exception.Flatten().ToString(),
-                                Buttons = { new TaskDialogButtonData(TaskDialogButtons.Ok) }
+                                Buttons = { new TaskDialogButtonData(TaskDialogButtons.OK) }
                             }.Show();
                     }
                     else if (x.Status == TaskStatus.RanToCompletion)

@@ -24,8 +24,7 @@ namespace Fb2Library.DatabaseTools.Converters
                         return Strings.IndexStatus_Unknown;
                     case IndexStatus.Normal:
                         return Strings.IndexStatus_Normal;
-                    case IndexStatus.Redundant:
-                        // Redundant is shown with the "not exists" text.
+                    case IndexStatus.NotExists:
                         return Strings.IndexStatus_NotExists;
                     case IndexStatus.Obsolete:
                         return Strings.IndexStatus_Obsolete;

@@ -236,13 +236,13 @@ namespace Fb2Library.DatabaseTools.Models
                     connection.Open();
 
 					FbDatabaseInfo info = new FbDatabaseInfo(connection);
-					PageSize = info.PageSize;
-					DatabaseSizeInPages = info.DatabaseSizeInPages;
-					IsReadOnly = info.ReadOnly;
-					ForceWrites = info.ForcedWrites;
-					ServerVersion = info.ServerVersion;
+					PageSize = info.GetPageSize();
+					DatabaseSizeInPages = info.GetDatabaseSizeInPages();
+					IsReadOnly = info.GetReadOnly();
+					ForceWrites = info.GetForcedWrites();
+					ServerVersion = info.GetServerVersion();
 					// Formatted as major.minor, so ODS 11 with minor 2 gives "11.2".
-					ODSVersion = string.Format("{0}.{1}", info.OdsVersion, info.OdsMinorVersion);
+					ODSVersion = string.Format("{0}.{1}", info.GetOdsVersion(), info.GetOdsMinorVersion());
 
 					using (DbManager manager = new DbManager(connectionProvider.DataProvider, connection))
 					{
