@@ -20,6 +20,7 @@ using Fb2Library.EventBroker;
 using Fb2Library.Events;
 using Fb2Library.Services;
 using Fb2Library.Providers;
+using DatabaseInfoViewModel = Fb2Library.ViewModels.DatabaseInfoViewModel;
 
 namespace Fb2Library.DatabaseTools
 {

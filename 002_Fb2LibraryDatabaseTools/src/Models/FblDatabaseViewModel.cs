@@ -11,9 +11,9 @@ namespace Fb2Library.DatabaseTools.Models {
 	/// Exported under the "SQLite" contract. NonShared gives every import a new instance, so facts
 	/// are re-read from the database each time.
 	/// </summary>
-	[Export("SQLite", typeof(DatabaseInfoViewModel))]
+	[Export("SQLite", typeof(Fb2Library.ViewModels.DatabaseInfoViewModel))]
 	[PartCreationPolicy(CreationPolicy.NonShared)]
-	class FblDatabaseViewModel: DatabaseInfoViewModel, IPartImportsSatisfiedNotification {
+	class FblDatabaseViewModel: Fb2Library.ViewModels.DatabaseInfoViewModel, IPartImportsSatisfiedNotification {
         private int databaseSizeInPages;
         private int pageSize;
         private long fileSize;

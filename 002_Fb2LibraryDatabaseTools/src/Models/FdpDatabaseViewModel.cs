@@ -17,9 +17,9 @@ namespace Fb2Library.DatabaseTools.Models
 	/// <summary>
 	/// View model representing Fb2Library database.
 	/// </summary>
-	[Export("Fdp", typeof(DatabaseInfoViewModel))]
+	[Export("Fdp", typeof(Fb2Library.ViewModels.DatabaseInfoViewModel))]
 	[PartCreationPolicy(CreationPolicy.NonShared)]
-	internal class FdpDatabaseViewModel : DatabaseInfoViewModel, IPartImportsSatisfiedNotification
+	internal class FdpDatabaseViewModel : Fb2Library.ViewModels.DatabaseInfoViewModel, IPartImportsSatisfiedNotification
 	{
 		#region Constructor (1)
 
