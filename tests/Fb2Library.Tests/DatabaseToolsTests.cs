@@ -1,0 +1,158 @@
+using System;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.Data;
+using System.Data.SQLite;
+using System.IO;
+using BLToolkit.Data;
+using BLToolkit.Data.DataProvider;
+using Fb2Library.Data;
+using Fb2Library.Data.Migrations;
+using Fb2Library.DatabaseTools.Models;
+using Fb2Library.Import;
+using Fb2Library.Providers;
+using Fb2Library.Services;
+using Xunit;
+using DatabaseInfoViewModel = Fb2Library.ViewModels.DatabaseInfoViewModel;
+using SQLiteBlob = Fb2Library.Data.SQLiteBlob;
+using SQLiteBlobAccess = Fb2Library.Data.SQLiteBlobAccess;
+
+namespace Fb2Library.Tests
+{
+    public class DatabaseToolsTests
+    {
+        // The open library as the program's connection provider hands it to the database page.
+        private sealed class OpenLibrary : IConnectionProvider
+        {
+            private readonly string connectionString;
+            private readonly string dataProviderName;
+            private readonly DataProviderBase dataProvider;
+
+            public OpenLibrary(string connectionString, string dataProviderName, DataProviderBase dataProvider)
+            {
+                this.connectionString = connectionString;
+                this.dataProviderName = dataProviderName;
+                this.dataProvider = dataProvider;
+            }
+
+            public string ConnectionString { get { return connectionString; } }
+            public string DataProviderName { get { return dataProviderName; } }
+            public DataProviderBase DataProvider { get { return dataProvider; } }
+            public bool IsReadOnly { get { return false; } }
+            public bool IsEmbedded { get { return true; } }
+            public bool IsUnicode { get { return true; } }
+            public ISchemaVersion SchemaVersion { get { throw new NotSupportedException(); } }
+            public void Reconnect() { throw new NotSupportedException(); }
+            public void ClearAllPools() { throw new NotSupportedException(); }
+            public AbstractMigrator CreateMigrator() { throw new NotSupportedException(); }
+            public IDatabaseAccessProvider CreateAccessProvider() { throw new NotSupportedException(); }
+            public IStorageService CreateStorage() { throw new NotSupportedException(); }
+            public IImportCommandFactory CreateCommandFactory() { throw new NotSupportedException(); }
+            public DbManager CreateDbManager(string connectionString) { return new DbManager(dataProvider, connectionString); }
+            public DbManager CreateDbManager(IDbConnection connection) { return new DbManager(dataProvider, connection); }
+        }
+
+        private static void Execute(SQLiteConnection connection, string sql)
+        {
+            using (SQLiteCommand command = connection.CreateCommand())
+            {
+                command.CommandText = sql;
+                command.ExecuteNonQuery();
+            }
+        }
+
+        [Fact]
+        public void SQLiteInfoViewModelReportsTheLibrarysHeaderAndSizes()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".fbl");
+            string connectionString = "Data Source=" + file;
+            try
+            {
+                long pageSize, pageCount;
+                using (SQLiteConnection connection = new SQLiteConnection(connectionString))
+                {
+                    connection.Open();
+                    // The header row as the DatabaseInfo entity maps it.
+                    Execute(connection, "CREATE TABLE Database (DatabaseId TEXT, DatabaseName TEXT, Version TEXT, NamingPattern TEXT, MountPoint TEXT, " +
+                                        "WorkMode INTEGER, Description TEXT, \"LIMIT\" INTEGER, ObjectCount INTEGER, Options INTEGER, Deleted INTEGER, Cover INTEGER)");
+                    Execute(connection, "INSERT INTO Database VALUES ('5d1c6f1e-0000-4000-8000-000000000001', 'Books', '1.6.3.0', '%a/%t', '/srv/books', 1, NULL, 0, 0, 0, 0, 0)");
+                    Execute(connection, "CREATE TABLE BOOK (BOOKID INTEGER PRIMARY KEY, TITLE TEXT)");
+                    for (int i = 0; i < 200; i++)
+                        Execute(connection, "INSERT INTO BOOK (TITLE) VALUES ('" + new string('x', 500) + "')");
+                    using (SQLiteCommand command = new SQLiteCommand("PRAGMA page_size", connection))
+                        pageSize = (long)command.ExecuteScalar();
+                    using (SQLiteCommand command = new SQLiteCommand("PRAGMA page_count", connection))
+                        pageCount = (long)command.ExecuteScalar();
+                }
+
+                // The page looks its view model up by the library's data provider name.
+                using (CompositionContainer container = new CompositionContainer(new TypeCatalog(typeof(FblDatabaseViewModel))))
+                {
+                    CompositionBatch batch = new CompositionBatch();
+                    batch.AddExportedValue<IConnectionProvider>(new OpenLibrary(connectionString, "SQLite", new SqliteDataProvider()));
+                    container.Compose(batch);
+
+                    FblDatabaseViewModel viewModel = (FblDatabaseViewModel)container.GetExportedValueOrDefault<DatabaseInfoViewModel>("SQLite");
+
+                    Assert.Equal(Path.GetFileNameWithoutExtension(file), viewModel.DatabaseName);
+                    Assert.Equal(file, viewModel.FileName);
+                    Assert.Equal("5d1c6f1e-0000-4000-8000-000000000001", viewModel.DatabaseId);
+                    Assert.Equal("1.6.3.0", viewModel.SchemaVersion);
+                    Assert.Equal("%a/%t", viewModel.NamingPattern);
+                    Assert.Equal("/srv/books", viewModel.MountPoint);
+                    Assert.Equal(1, viewModel.WorkingMode);
+                    Assert.Equal(pageSize, viewModel.PageSize);
+                    Assert.Equal(pageCount, viewModel.DatabaseSizeInPages);
+                    Assert.Equal(new FileInfo(file).Length, (long)viewModel.DatabaseSizeInPages * viewModel.PageSize);
+                    // The size shown counts 30 pages more than the file holds.
+                    Assert.Equal((pageCount + 30) * pageSize, viewModel.FileSize);
+                    Assert.Equal("UTF-8", viewModel.DatabaseEncoding);
+                    Assert.False(string.IsNullOrEmpty(viewModel.ServerVersion));
+                }
+            }
+            finally
+            {
+                SQLiteConnection.ClearAllPools();
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void SQLiteBlobFillsAZeroblobInTheOrderOfTheWrites()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".fbl");
+            try
+            {
+                byte[] content = new byte[70000];
+                new Random(13).NextBytes(content);
+                using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + file))
+                {
+                    connection.Open();
+                    Execute(connection, "CREATE TABLE BOOK_STORAGE (ID INTEGER PRIMARY KEY, TEXT BLOB)");
+                    Execute(connection, "INSERT INTO BOOK_STORAGE (ID, TEXT) VALUES (7, zeroblob(" + content.Length + "))");
+
+                    // Segments as a Firebird blob stream hands them on: a full buffer, then the rest
+                    // from the start of a second buffer, then a part from the middle of a third.
+                    using (SQLiteBlob blob = new SQLiteBlob(connection, "BOOK_STORAGE", "TEXT", 7, SQLiteBlobAccess.ReadWrite))
+                    {
+                        blob.Write(content, 0, 32768);
+                        byte[] second = new byte[32768];
+                        Buffer.BlockCopy(content, 32768, second, 0, 32768);
+                        blob.Write(second, 0, 32768);
+                        byte[] third = new byte[content.Length];
+                        Buffer.BlockCopy(content, 65536, third, 100, content.Length - 65536);
+                        blob.Write(third, 100, content.Length - 65536);
+                    }
+
+                    using (SQLiteCommand command = new SQLiteCommand("SELECT TEXT FROM BOOK_STORAGE WHERE ID = 7", connection))
+                        Assert.Equal(content, (byte[])command.ExecuteScalar());
+                }
+            }
+            finally
+            {
+                SQLiteConnection.ClearAllPools();
+                File.Delete(file);
+            }
+        }
+    }
+}
