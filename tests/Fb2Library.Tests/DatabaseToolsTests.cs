@@ -4,6 +4,8 @@ using System.ComponentModel.Composition.Hosting;
 using System.Data;
 using System.Data.SQLite;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
 using BLToolkit.Data;
 using BLToolkit.Data.DataProvider;
 using Fb2Library.Data;
@@ -12,6 +14,7 @@ using Fb2Library.DatabaseTools.Models;
 using Fb2Library.Import;
 using Fb2Library.Providers;
 using Fb2Library.Services;
+using FirebirdSql.Data.FirebirdClient;
 using Xunit;
 using DatabaseInfoViewModel = Fb2Library.ViewModels.DatabaseInfoViewModel;
 using SQLiteBlob = Fb2Library.Data.SQLiteBlob;
@@ -114,6 +117,60 @@ namespace Fb2Library.Tests
             {
                 SQLiteConnection.ClearAllPools();
                 File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void FirebirdInfoViewModelReportsTheServersFiguresForTheLibrary()
+        {
+            string file = "/var/lib/firebird/3.0/data/" + Guid.NewGuid().ToString("N") + ".fdb";
+            string connectionString = "DataSource=127.0.0.1;Port=3050;Database=" + file + ";User=SYSDBA;Password=masterkey;Charset=UTF8;Pooling=false";
+            FbConnection.CreateDatabase(connectionString, 8192, true, true);
+            try
+            {
+                using (FbConnection connection = new FbConnection(connectionString))
+                {
+                    connection.Open();
+                    // The header table under the name and the columns the view model reads.
+                    foreach (string sql in new[] {
+                        "CREATE TABLE VERINFO (DatabaseId VARCHAR(40), Version VARCHAR(15), NamingPattern VARCHAR(252), MountPoint VARCHAR(4096), WorkMode INTEGER)",
+                        "INSERT INTO VERINFO VALUES ('5d1c6f1e-0000-4000-8000-000000000002', '1.5.0.0', '%a/%t', '/srv/books', 0)" })
+                    {
+                        using (FbCommand command = new FbCommand(sql, connection))
+                            command.ExecuteNonQuery();
+                    }
+                }
+
+                // Mono has no WPF, and the view model's importing constructor takes the main
+                // window: it is made without it, given the library, and told its imports are in.
+                FdpDatabaseViewModel viewModel = (FdpDatabaseViewModel)FormatterServices.GetUninitializedObject(typeof(FdpDatabaseViewModel));
+                typeof(FdpDatabaseViewModel).GetField("connectionProvider", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .SetValue(viewModel, new OpenLibrary(connectionString, "Fdp", new FdpDataProvider()));
+                viewModel.OnImportsSatisfied();
+
+                int pages;
+                using (FbConnection connection = new FbConnection(connectionString))
+                {
+                    connection.Open();
+                    pages = new FbDatabaseInfo(connection).GetDatabaseSizeInPages();
+                }
+                Assert.Equal(Path.GetFileNameWithoutExtension(file), viewModel.DatabaseName);
+                Assert.Null(viewModel.FileName);
+                Assert.Equal("5d1c6f1e-0000-4000-8000-000000000002", viewModel.DatabaseId);
+                Assert.Equal("%a/%t", viewModel.NamingPattern);
+                Assert.True(viewModel.IsSchemaUpgradeSupported);
+                Assert.Equal(8192, viewModel.PageSize);
+                Assert.Equal(pages, viewModel.DatabaseSizeInPages);
+                Assert.Equal((pages + 30) * 8192L, viewModel.FileSize);
+                Assert.True(viewModel.ForceWrites);
+                Assert.False(viewModel.IsReadOnly);
+                Assert.Equal("12.0", viewModel.ODSVersion);
+                Assert.Contains("Firebird 3.0", viewModel.ServerVersion);
+                Assert.Equal("UTF8", viewModel.DatabaseCharset);
+            }
+            finally
+            {
+                FbConnection.DropDatabase(connectionString);
             }
         }
 
