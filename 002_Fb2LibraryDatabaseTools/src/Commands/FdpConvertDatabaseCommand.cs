@@ -654,9 +654,6 @@ namespace Fb2Library.DatabaseTools.Commands {
         }
 
         /// <summary>
-        /// Source-side book view that exposes SOURCEID for the mapping join.
-        /// </summary>
-        /// <summary>
         /// The BOOK columns the conversion copies that the BookInfo entity does not map.
         /// </summary>
         private abstract class BookRecord : BookInfo {
@@ -686,6 +683,9 @@ namespace Fb2Library.DatabaseTools.Commands {
             public int? FileType { get; set; }
         }
 
+        /// <summary>
+        /// Source-side book view that exposes SOURCEID for the mapping join.
+        /// </summary>
         [Table(Name = "BOOK")]
         private sealed class SQLiteBook : BookRecord {
             [Column(Name = "SOURCEID", CanBeNull = true)]
