@@ -20,6 +20,7 @@ using Fb2Library.EventBroker;
 using Fb2Library.Events;
 using Fb2Library.Services;
 using Fb2Library.Providers;
+using DatabaseInfoViewModel = Fb2Library.ViewModels.DatabaseInfoViewModel;
 
 namespace Fb2Library.DatabaseTools
 {
@@ -541,7 +542,7 @@ namespace Fb2Library.DatabaseTools
             dialog.Label = Strings.NamingPattern;
             dialog.Pattern = ViewModel.NamingPattern;
             dialog.Show();
-            if (dialog.Result.StandardButton == TaskDialogButtons.Ok)
+            if (dialog.Result.StandardButton == TaskDialogButtons.OK)
             {
                 ViewModel.NamingPattern = dialog.Pattern;
             }
@@ -551,7 +552,7 @@ namespace Fb2Library.DatabaseTools
         {
             // The status is checked again here because it can change between the last CanExecute
             // query and execution.
-            if (catalogManager.CatalogStatus == CatalogStatus.None)
+            if (catalogManager.CatalogStatus == CatalogStatus.Idle)
             {
                 catalogManager.Reindex();
             }
@@ -562,7 +563,7 @@ namespace Fb2Library.DatabaseTools
             // Before MEF has supplied catalogManager, CanExecute keeps its default of false.
             if (catalogManager != null)
             {
-                e.CanExecute = catalogManager.CatalogStatus == CatalogStatus.None && IsBusy == false;
+                e.CanExecute = catalogManager.CatalogStatus == CatalogStatus.Idle && IsBusy == false;
             }
         }
 
