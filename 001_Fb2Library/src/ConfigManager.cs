@@ -172,7 +172,7 @@ sealed class ConfigManager: IConfigManager, IPartImportsSatisfiedNotification
     var configExport = GetConfigSection<ExportsConfigSection>(Resources.ExportsSectionName);
     // When no plug-in matches the configured MenuId, the old part is still removed and none
     // replaces it.
-    var currentExport = ExportServices.Where(item => item.Metadata.MenuId == configExport.CurrentExport).FirstOrDefault();
+    var currentExport = ExportServices.Where(item => item.Metadata.ServiceId == configExport.ServiceId).FirstOrDefault();
 
     var batch = new CompositionBatch();
     //  Удаление предыдущего сервиса

@@ -77,7 +77,7 @@ internal sealed partial class LayoutManager: IPartImportsSatisfiedNotification, 
 		if( layoutSubject == null )
 			throw new ArgumentException( string.Empty, "layout" );
 
-		layoutSubject.hnz();
+		layoutSubject.Save();
 
 		configManager.SaveChanges();
 	}
@@ -88,7 +88,7 @@ internal sealed partial class LayoutManager: IPartImportsSatisfiedNotification, 
 		if( layoutSubject == null )
 			throw new ArgumentException( string.Empty, "layout" );
 
-		layoutSubject.hoa();
+		layoutSubject.Apply();
 	}
 
 	private sealed partial class ViewLayout: IViewLayout
@@ -140,6 +140,37 @@ internal sealed partial class LayoutManager: IPartImportsSatisfiedNotification, 
 			}
 			throw new ArgumentException();
 		}
+
+		/// <summary>
+		/// Each registered control's adapter writes the control's state into the element stored
+		/// under the control's name; a control with no element yet gets a new one of its binding's
+		/// element type.
+		/// </summary>
+		public void Save()
+		{
+			foreach( LayoutAdapterBinding binding in bindings ) {
+				LayoutElement element = viewConfig.Layouts[ binding.Name ];
+				if( element == null ) {
+					element = factories[ binding.ElementType ].CreateExport().Value;
+					element.ElementKey = binding.Name;
+					viewConfig.Layouts.Add( element );
+				}
+				binding.Adapter.SaveLayout( binding.Control, element );
+			}
+		}
+
+		/// <summary>
+		/// Each registered control that has a stored element gets its state back; the others keep
+		/// their own.
+		/// </summary>
+		public void Apply()
+		{
+			foreach( LayoutAdapterBinding binding in bindings ) {
+				LayoutElement element = viewConfig.Layouts[ binding.Name ];
+				if( element != null )
+					binding.Adapter.ApplyLayout( binding.Control, binding.Adapter.ConvertLayout( element ) );
+			}
+		}
 	}
 
 	private sealed class LayoutAdapterBinding
@@ -158,6 +189,11 @@ internal sealed partial class LayoutManager: IPartImportsSatisfiedNotification, 
 		public string Name
 		{
 			get { return name; }
+		}
+
+		public ILayoutContolAdapter Adapter
+		{
+			get { return adapter; }
 		}
 
 		public FrameworkElement Control
