@@ -39,6 +39,7 @@ namespace Fb2Library
         private readonly List<KeyValuePair<CompositeCommand, ICommand>> handlers = new List<KeyValuePair<CompositeCommand, ICommand>>();
         private IEnumerable<Lazy<ICommand, ICommandMetadataView>> contextMenuCommands;
         private CompositionContainer container;
+        private bool exportedHandlersAdded;
         private ILookup<int, BookViewModel> books;
         private string sortProperty = "BookTitle";
         private ListSortDirection sortDirection = ListSortDirection.Ascending;
@@ -110,8 +111,11 @@ namespace Fb2Library
         /// </summary>
         public void RegisterCommands()
         {
-            if (container != null && handlers.Count == 9)
+            // The exported commands are looked up once, on the first activation, when the
+            // container holds every part.
+            if (container != null && !exportedHandlersAdded)
             {
+                exportedHandlersAdded = true;
                 foreach (KeyValuePair<CompositeCommand, string> handler in exportedHandlers)
                 {
                     foreach (Lazy<object, object> export in container.GetExports(typeof(object), null, handler.Value))

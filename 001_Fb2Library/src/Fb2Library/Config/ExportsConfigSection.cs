@@ -4,7 +4,7 @@ namespace Fb2Library.Config{using System.Configuration;
 /// left out there falls back to the default given when its property is built in the static
 /// constructor.
 /// </summary>
-public sealed class ExportsConfigSection:ConfigurationSection{private static readonly ConfigurationProperty serviceIdProperty;private static readonly ConfigurationProperty namingPatternProperty;
+public sealed class ExportsConfigSection:ConfigurationSection{public const string SectionName="ExportsConfig";private static readonly ConfigurationProperty serviceIdProperty;private static readonly ConfigurationProperty namingPatternProperty;
 private static readonly ConfigurationProperty appendFilePathProperty;private static readonly ConfigurationProperty alwaysExportBookMetadataProperty;
 /// <summary>
 /// Properties are built once per type and shared by every instance; the names and defaults passed

@@ -9,6 +9,8 @@ namespace Fb2Library.Config
     /// </summary>
     public sealed class GeneralConfigSection : System.Configuration.ConfigurationSection, IGeneralConfigSection
     {
+        public const string SectionName = "General";
+
         private static readonly System.Configuration.ConfigurationProperty colorSchemeProperty;
 
         private static readonly System.Configuration.ConfigurationProperty enableAccessibilityProperty;
