@@ -68,6 +68,17 @@ namespace BLToolkit.Data
 			return new DbManagerParameter { ParameterName = parameterName, Value = value ?? DBNull.Value };
 		}
 
+		public IDbDataParameter Parameter(string parameterName, DbType dbType)
+		{
+			return new DbManagerParameter { ParameterName = parameterName, DbType = dbType, Value = DBNull.Value };
+		}
+
+		/// <summary>The current command's parameter of that name, so its value can be set after SetCommand.</summary>
+		public IDbDataParameter Parameter(string parameterName)
+		{
+			return this.commandParameters.First(p => p.ParameterName == parameterName);
+		}
+
 		/// <summary>One @-named parameter per public property of the object.</summary>
 		public IDbDataParameter[] CreateParameters(object obj)
 		{
