@@ -1,5 +1,4 @@
 namespace Fb2Library.SqlServer.ConnectionProvider {
-    using Fb2Library.Extensibility;
 
     [ExportCommand(
         "Fb2Library.ConnectToDbMenu", 

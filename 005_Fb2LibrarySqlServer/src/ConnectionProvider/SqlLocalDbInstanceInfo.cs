@@ -92,10 +92,10 @@ namespace Fb2Library.SqlServer.ConnectionProvider
             get
             {
                 return new Version(
-                    this.info.Major,
-                    this.info.Minor,
-                    this.info.Build,
-                    this.info.Revision);
+                    (int)this.info.Major,
+                    (int)this.info.Minor,
+                    (int)this.info.Build,
+                    (int)this.info.Revision);
             }
         }
 

@@ -43,7 +43,7 @@ namespace Fb2Library.SqlServer.ConnectionProvider
         {
             get
             {
-                return new Version(this.info.Major, this.info.Minor, this.info.Build, this.info.Revision);
+                return new Version((int)this.info.Major, (int)this.info.Minor, (int)this.info.Build, (int)this.info.Revision);
             }
         }
     }
