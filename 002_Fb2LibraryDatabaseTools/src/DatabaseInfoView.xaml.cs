@@ -19,6 +19,7 @@ using Fb2Library.Entities;
 using Fb2Library.EventBroker;
 using Fb2Library.Events;
 using Fb2Library.Services;
+using Fb2Library.ViewModels;
 using Fb2Library.Providers;
 
 namespace Fb2Library.DatabaseTools

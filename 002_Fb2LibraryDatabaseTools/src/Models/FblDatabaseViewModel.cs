@@ -5,6 +5,7 @@ using System.Linq;
 using BLToolkit.Data;
 using Fb2Library.Entities;
 using Fb2Library.Providers;
+using Fb2Library.ViewModels;
 
 namespace Fb2Library.DatabaseTools.Models {
 	/// <summary>

@@ -9,6 +9,7 @@ using Fb2Library.Config;
 using Fb2Library.DatabaseTools.Commands;
 using Fb2Library.Entities;
 using Fb2Library.Providers;
+using Fb2Library.ViewModels;
 
 using FirebirdSql.Data.FirebirdClient;
 
