@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Security.Cryptography;
 using System.Text;
 using System.Xml.Serialization;
@@ -7,96 +6,61 @@ using System.Xml.Serialization;
 namespace Fb2Library.Data
 {
 	/// <summary>
-	/// Where a library on a database server is and who logs in, as the connection files keep it.
-	/// The password is kept protected for the current Windows user and is written to the file
-	/// only when RememberPassword is set.
+	/// Where a library on a database server is and who connects to it; kept in a .settings file
+	/// through XmlSerializer. Password holds the Base64 of DPAPI-protected UTF-8 bytes, never the
+	/// plain text.
 	/// </summary>
 	[XmlRoot("ConnectionSettings")]
-	[Serializable]
+	[Serializable()]
 	public class ConnectionSettings
 	{
-		private string serverName;
-		private string database;
-		private string username;
-		private string plainTextPassword;
-		private bool rememberPassword;
+		private static readonly byte[] entropy = { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
 
 		[XmlElement]
-		public string ServerName
-		{
-			get { return serverName; }
-			set { serverName = value; }
-		}
+		public string ServerName { get; set; }
 
 		[XmlElement]
-		public string Database
-		{
-			get { return database; }
-			set { database = value; }
-		}
+		public string Database { get; set; }
 
 		[XmlElement]
-		public string Username
-		{
-			get { return username; }
-			set { username = value; }
-		}
-
-		[XmlElement]
-		public bool RememberPassword
-		{
-			get { return rememberPassword; }
-			set { rememberPassword = value; }
-		}
+		public string Username { get; set; }
 
 		/// <summary>
-		/// The protected form, base64; null when there is no password. One that can't be
-		/// unprotected (another user's file) reads as no password.
+		/// Null when no password was stored; the caller then asks the user for one.
 		/// </summary>
 		[XmlElement]
-		public string Password
-		{
-			get
-			{
-				if (plainTextPassword == null)
-					return null;
-				return Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(plainTextPassword), null, DataProtectionScope.CurrentUser));
-			}
-			set
-			{
-				plainTextPassword = null;
-				if (value == null)
-					return;
-				try
-				{
-					plainTextPassword = Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(value), null, DataProtectionScope.CurrentUser));
-				}
-				catch (CryptographicException)
-				{
-				}
-				catch (FormatException)
-				{
-				}
-			}
-		}
-
-		[EditorBrowsable(EditorBrowsableState.Never)]
-		public bool ShouldSerializePassword()
-		{
-			return rememberPassword;
-		}
+		public string Password { get; set; }
 
 		[XmlIgnore]
 		public string PlainTextPassword
 		{
-			get { return plainTextPassword; }
-			set { plainTextPassword = value; }
+			get
+			{
+				if (this.Password == null)
+				{
+					return null;
+				}
+
+				try
+				{
+					return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(this.Password), entropy, DataProtectionScope.CurrentUser));
+				}
+				catch (CryptographicException)
+				{
+					return null;
+				}
+			}
+			set
+			{
+				byte[] utf8Password = string.IsNullOrEmpty(value) ? new byte[0] : Encoding.UTF8.GetBytes(value);
+				this.Password = Convert.ToBase64String(ProtectedData.Protect(utf8Password, entropy, DataProtectionScope.CurrentUser));
+			}
 		}
 
 		[XmlIgnore]
 		public virtual bool HasCredentials
 		{
-			get { return !string.IsNullOrEmpty(username) && plainTextPassword != null; }
+			get { return !string.IsNullOrEmpty(this.Username) && this.Password != null; }
 		}
 	}
 }
