@@ -31,6 +31,17 @@ namespace Fb2Library.Data
 		[XmlElement]
 		public string Password { get; set; }
 
+		/// <summary>
+		/// The password goes into the file only when the user asked to remember it.
+		/// </summary>
+		[XmlElement]
+		public bool RememberPassword { get; set; }
+
+		public bool ShouldSerializePassword()
+		{
+			return this.RememberPassword;
+		}
+
 		[XmlIgnore]
 		public string PlainTextPassword
 		{
