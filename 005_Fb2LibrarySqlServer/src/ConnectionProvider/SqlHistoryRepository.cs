@@ -58,7 +58,7 @@ namespace Fb2Library.SqlServer.ConnectionProvider
 				{
 					return db.GetTable<SchemaInfo>().Where(x => x.Prefix == Prefix).Select(x => (long?)x.Version).FirstOrDefault();
 				}
-				catch (SqlException)
+				catch (DataException)
 				{
 					return null;
 				}
