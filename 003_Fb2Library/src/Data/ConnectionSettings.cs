@@ -32,15 +32,10 @@ namespace Fb2Library.Data
 		public string Password { get; set; }
 
 		/// <summary>
-		/// The password goes into the file only when the user asked to remember it.
+		/// The user's choice to keep the password, as the connection dialogs show it.
 		/// </summary>
 		[XmlElement]
 		public bool RememberPassword { get; set; }
-
-		public bool ShouldSerializePassword()
-		{
-			return this.RememberPassword;
-		}
 
 		[XmlIgnore]
 		public string PlainTextPassword
