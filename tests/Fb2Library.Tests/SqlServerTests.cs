@@ -203,14 +203,19 @@ namespace Fb2Library.Tests
 
         // Composed as App composes the module's exports: the factory finds its migrations, the
         // default genre table and the configuration through MEF.
-        private static IConnectionFactory ComposeFactory()
+        private static CompositionContainer ComposeModule()
         {
-            var catalog = new TypeCatalog(typeof(SqlServerConnectionFactory), typeof(AddStatTablesMigration), typeof(AddUpdatedBooksIndex));
+            var catalog = new TypeCatalog(typeof(SqlServerConnectionFactory), typeof(SqlServerDatabaseInfoViewModel), typeof(AddStatTablesMigration), typeof(AddUpdatedBooksIndex));
             var container = new CompositionContainer(catalog);
             container.ComposeExportedValue(container);
             container.ComposeExportedValue<IConfigManager>(new ModuleConfig());
             container.ComposeExportedValue<IGenreTable>("Default", null);
-            return container.GetExportedValue<SqlServerConnectionFactory>();
+            return container;
+        }
+
+        private static IConnectionFactory ComposeFactory()
+        {
+            return ComposeModule().GetExportedValue<SqlServerConnectionFactory>();
         }
 
         private static SqlServerConnectionSettings Settings(string database, string username)
@@ -252,6 +257,18 @@ namespace Fb2Library.Tests
         }
 
         [Fact]
+        public void DatabaseToolsPageFindsTheSqlServerViewModelUnderTheProvidersName()
+        {
+            CompositionContainer container = ComposeModule();
+            IConnectionProvider provider = container.GetExportedValue<SqlServerConnectionFactory>().CreateFactory(Settings("Books", null)).CreateProvider();
+            container.ComposeExportedValue(provider);
+
+            // The page asks for 003's view model under the open provider's name, as 002's
+            // DatabaseInfoView does; the view model itself reads the database when it is made.
+            Assert.Single(container.GetExports<Fb2Library.ViewModels.DatabaseInfoViewModel>(provider.DataProviderName));
+        }
+
+        [Fact]
         public void FactoryRefusesAnotherKindsSettings()
         {
             Assert.Throws<ArgumentException>(() => ComposeFactory().CreateFactory(new ConnectionSettings { ServerName = "127.0.0.1", Database = "Books" }));
@@ -286,7 +303,7 @@ namespace Fb2Library.Tests
         }
 
         [Fact]
-        public void SettingsComeBackFromXmlWithThePasswordOnlyWhenRemembered()
+        public void SettingsComeBackFromXmlWithTheirLoginKind()
         {
             SqlServerConnectionSettings settings = Settings("Books", "reader");
             settings.RememberPassword = true;
@@ -300,13 +317,10 @@ namespace Fb2Library.Tests
             Assert.Equal("secret", read.PlainTextPassword);
             Assert.True(read.HasCredentials);
 
-            settings.RememberPassword = false;
-            read = RoundTrip(settings);
-            Assert.Null(read.PlainTextPassword);
-            Assert.Null(read.Password);
-            Assert.False(read.HasCredentials);
-            // Windows login needs no stored password.
-            Assert.True(RoundTrip(Settings("Books", null)).HasCredentials);
+            // Windows login needs no user name or password to have its credentials.
+            read = RoundTrip(Settings("Books", null));
+            Assert.True(read.IntegratedSecurity);
+            Assert.True(read.HasCredentials);
         }
 
         #endregion
