@@ -269,6 +269,24 @@ namespace Fb2Library.Tests
         }
 
         [Fact]
+        public void MdfFileWithoutLocalDbOpensThroughAUserInstanceAndIsTheSameFileByFullPath()
+        {
+            IConnectionFactory factory = ComposeFactory();
+            string file = Path.Combine(Path.GetTempPath(), "books.mdf");
+
+            // No LocalDB API is registered here, so the file is attached to a user instance.
+            IConnectionProvider provider = factory.CreateFactory(file).CreateProvider();
+            var builder = new SqlConnectionStringBuilder(provider.ConnectionString);
+            Assert.True(builder.UserInstance);
+            Assert.True(builder.IntegratedSecurity);
+            Assert.Equal(file, builder.AttachDBFilename);
+            Assert.True(provider.IsEmbedded);
+
+            Assert.True(factory.IsSameConnection(provider, Path.Combine(Path.GetTempPath(), ".", "BOOKS.mdf")));
+            Assert.False(factory.IsSameConnection(provider, Path.Combine(Path.GetTempPath(), "other.mdf")));
+        }
+
+        [Fact]
         public void FactoryRefusesAnotherKindsSettings()
         {
             Assert.Throws<ArgumentException>(() => ComposeFactory().CreateFactory(new ConnectionSettings { ServerName = "127.0.0.1", Database = "Books" }));
