@@ -30,15 +30,12 @@ namespace Fb2Library.Data
 		/// </summary>
 		[XmlElement]
 		public string Password { get; set; }
-<<<<<<< HEAD
-=======
 
 		/// <summary>
 		/// The user's choice to keep the password, as the connection dialogs show it.
 		/// </summary>
 		[XmlElement]
 		public bool RememberPassword { get; set; }
->>>>>>> issue14
 
 		[XmlIgnore]
 		public string PlainTextPassword
