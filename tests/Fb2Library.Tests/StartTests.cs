@@ -11,6 +11,7 @@ using Fb2Library.Config;
 using Fb2Library.Credits;
 using Fb2Library.DatabaseTools;
 using Fb2Library.EventBroker;
+using Fb2Library.Httpd;
 using Fb2Library.Modularity;
 using Fb2Library.Services;
 using Xunit;
@@ -78,13 +79,14 @@ namespace Fb2Library.Tests
         [Fact]
         public void StartCompositionHasOneExportPerImportAndRunsTheModules()
         {
-            // As App.LoadModules: catalogs over the core, the program, DatabaseTools and Credits;
+            // As App.LoadModules: catalogs over the core, the program, DatabaseTools, Credits and Httpd;
             // the assemblies built with WPF can't be reflected here, so their exported start types
             // are named instead.
             var catalog = new AggregateCatalog();
             catalog.Catalogs.Add(new TypeCatalog(typeof(EventAggregator), typeof(ModuleTypeLoader)));
             catalog.Catalogs.Add(new TypeCatalog(typeof(ModuleManager), typeof(RecentListProvider)));
             catalog.Catalogs.Add(new TypeCatalog(typeof(DatabaseToolsModule)));
+            catalog.Catalogs.Add(new TypeCatalog(typeof(HttpdModule)));
             catalog.Catalogs.Add(new AssemblyCatalog(typeof(CreditsModule).Assembly));
             var container = new CompositionContainer(catalog);
             container.ComposeExportedValue<IConfigManager>(new FileConfigManager(NewConfigPath()));
@@ -109,6 +111,10 @@ namespace Fb2Library.Tests
 
             Assert.Equal(ModuleState.Initialized, moduleCatalog.Modules.Single(m => m.ModuleName == "DatabaseToolsModule").State);
             Assert.Equal(ModuleState.Initialized, moduleCatalog.Modules.Single(m => m.ModuleName == "CreditsModule").State);
+            Assert.Equal(ModuleState.Initialized, moduleCatalog.Modules.Single(m => m.ModuleName == "HttpdModule").State);
+            // Initialize built the server host from the module's section; it starts only when the
+            // section says RunAtStartup.
+            Assert.False(container.GetExportedValue<IHttpdModule>().IsStarted);
             // DatabaseToolsModule.Initialize takes its strings' culture from the localization manager.
             Assert.Equal("pl-PL", Fb2Library.DatabaseTools.Properties.Strings.Culture.Name);
         }
