@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Annotations.Storage;
 using System.Xml;
@@ -138,6 +139,25 @@ internal sealed partial class LibraryDataStore : ILibraryDataStore, IPartImports
         }
 
         return taskCompletionSource.Task;
+    }
+
+    public Task<IBookReaderInfo> GetReaderInfoAsync(Int32 bookId, TaskScheduler scheduler)
+    {
+        return LoadingTask.ContinueWith(task =>
+            {
+                ReaderInfo readerInfo;
+                return task.Result.TryGetValue(bookId, out readerInfo) ? (IBookReaderInfo)readerInfo : null;
+            }, scheduler);
+    }
+
+    public Task<IBookReaderInfo> GetReaderInfoAsync(Int32 bookId)
+    {
+        return GetReaderInfoAsync(bookId, TaskScheduler.Default);
+    }
+
+    public Task<IDictionary<Int32, IBookReaderInfo>> GetReaderInfosAsync()
+    {
+        return LoadingTask.ContinueWith(task => (IDictionary<Int32, IBookReaderInfo>)task.Result.ToDictionary(x => x.Key, x => (IBookReaderInfo)x.Value));
     }
 
     /// <summary>
@@ -349,6 +369,15 @@ internal sealed partial class LibraryDataStore : ILibraryDataStore, IPartImports
         }
 
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+        private void OnPropertyChanged(String propertyName)
+        {
+            var handler = PropertyChanged;
+            if (handler != null)
+            {
+                handler(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+            }
+        }
 
         /// <summary>
         /// Returns or sets the LastAccessTime property value.

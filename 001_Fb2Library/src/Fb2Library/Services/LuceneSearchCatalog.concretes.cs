@@ -88,20 +88,20 @@ namespace Fb2Library.Services
             }
         }
 
-        private sealed class ContentFieldSelector : FieldSelector
+        private sealed class ContentFieldSelector : DocumentStoredFieldVisitor
         {
             /// <summary>
             /// Only the identifier field "1" is loaded, and reading stops once it is found. This
             /// keeps search hits cheap to resolve into book ids.
             /// </summary>
-            public FieldSelectorResult Accept(string fieldName)
+            public override Status NeedsField(FieldInfo fieldInfo)
             {
-                if (string.Compare(fieldName, "1", StringComparison.Ordinal) == 0)
+                if (string.Compare(fieldInfo.Name, "1", StringComparison.Ordinal) == 0)
                 {
-                    return FieldSelectorResult.LOAD_AND_BREAK;
+                    return Status.YES;
                 }
 
-                return FieldSelectorResult.NO_LOAD;
+                return Document.Fields.Count > 0 ? Status.STOP : Status.NO;
             }
         }
 

@@ -16,8 +16,13 @@ using Fb2Library.Events;
 using Fb2Library.Properties;
 using Fb2Library.Providers;
 using FirebirdSql.Data.FirebirdClient;
+using Lucene.Net.Analysis;
+using Lucene.Net.Analysis.Standard;
 using Lucene.Net.Documents;
 using Lucene.Net.Index;
+using Lucene.Net.QueryParsers.Classic;
+using Lucene.Net.Search;
+using Lucene.Net.Util;
 using Field = Lucene.Net.Documents.Field;
 
 namespace Fb2Library.Services
@@ -118,7 +123,7 @@ namespace Fb2Library.Services
         /// </summary>
         public bool Exists
         {
-            get { return IndexReader.IndexExists(_dataStore.FullTextCatalog); }
+            get { return DirectoryReader.IndexExists(_dataStore.FullTextCatalog); }
         }
 
         /// <summary>
@@ -236,11 +241,11 @@ namespace Fb2Library.Services
             // unparsable timestamp gives RequireUpdate, a bad version or max id gives
             // CorruptedError, and newer database rows give RequireUpdate. Callers must hold
             // _indexSyncRoot because this writes _numberOfItems and _lastModified.
-            if (IndexReader.IndexExists(_dataStore.FullTextCatalog))
+            if (DirectoryReader.IndexExists(_dataStore.FullTextCatalog))
             {
                 Document document = null;
 
-                IndexReader indexReader = IndexReader.Open(_dataStore.FullTextCatalog, true);
+                IndexReader indexReader = DirectoryReader.Open(_dataStore.FullTextCatalog);
                 try
                 {
                     _numberOfItems = indexReader.NumDocs();
@@ -251,37 +256,30 @@ namespace Fb2Library.Services
 
                     // The metadata document is the one whose field "0" holds "0". Only the first
                     // match is read, and an index without one is reported as corrupted below.
-                    TermDocs termDocs = indexReader.TermDocs(new Term("0", "0"));
-                    try
+                    DocsEnum termDocs = MultiFields.GetTermDocsEnum(indexReader, MultiFields.GetLiveDocs(indexReader), "0", new BytesRef("0"));
+                    while (termDocs != null && termDocs.NextDoc() != DocIdSetIterator.NO_MORE_DOCS)
                     {
-                        while (termDocs.Next())
-                        {
-                            document = indexReader.Document(termDocs.Doc());
-                            break;
-                        }
-                    }
-                    finally
-                    {
-                        termDocs.Close();
+                        document = indexReader.Document(termDocs.DocID);
+                        break;
                     }
                 }
                 finally
                 {
-                    indexReader.Close();
+                    indexReader.Dispose();
                 }
 
                 if (document != null)
                 {
                     int version;
-                    Field fieldVersion = document.GetField("201");
-                    Field fieldLastModified = document.GetField("202");
-                    Field fieldMaxId = document.GetField("204");
+                    IIndexableField fieldVersion = document.GetField("201");
+                    IIndexableField fieldLastModified = document.GetField("202");
+                    IIndexableField fieldMaxId = document.GetField("204");
 
                     // The timestamp is written with the sortable "s" pattern, so it must be parsed
                     // with the same pattern under the invariant culture. It is checked before the
                     // version, so a missing timestamp asks for an update rather than reporting
                     // corruption.
-                    if (fieldLastModified == null || !DateTime.TryParseExact(fieldLastModified.StringValue(), "s", CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal, out var timeStamp))
+                    if (fieldLastModified == null || !DateTime.TryParseExact(fieldLastModified.GetStringValue(), "s", CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal, out var timeStamp))
                     {
                         return IndexStatus.RequireUpdate;
                     }
@@ -290,12 +288,12 @@ namespace Fb2Library.Services
 
                     // Versions below 5 are treated as corrupted. The metadata writer always stores
                     // 5 in field "201".
-                    if (fieldVersion == null || !int.TryParse(fieldVersion.StringValue(), out version) || version < 5)
+                    if (fieldVersion == null || !int.TryParse(fieldVersion.GetStringValue(), out version) || version < 5)
                     {
                         return IndexStatus.CorruptedError;
                     }
 
-                    if (fieldMaxId == null || !int.TryParse(fieldMaxId.StringValue(), out var indexMaxId))
+                    if (fieldMaxId == null || !int.TryParse(fieldMaxId.GetStringValue(), out var indexMaxId))
                     {
                         return IndexStatus.CorruptedError;
                     }
@@ -461,25 +459,24 @@ namespace Fb2Library.Services
         /// </summary>
         public void Reindex()
         {
-            IndexReader indexReader = null;
+            IndexWriter indexWriter = null;
             try
             {
                 // Check if search index exists
-                if (IndexReader.IndexExists(_dataStore.FullTextCatalog))
+                if (DirectoryReader.IndexExists(_dataStore.FullTextCatalog))
                 {
-                    // The index is opened writable so that the metadata document can be deleted. A
+                    // The index is opened for writing so that the metadata document can be deleted. A
                     // later status check then cannot treat the old index as current while it is
                     // being rebuilt.
-                    indexReader = IndexReader.Open(_dataStore.FullTextCatalog, false);
-                    Term term = new Term("0");
-                    indexReader.DeleteDocuments(term.CreateTerm("0"));
+                    indexWriter = new IndexWriter(_dataStore.FullTextCatalog, new IndexWriterConfig(LuceneVersion.LUCENE_48, CreateAnalyzer()));
+                    indexWriter.DeleteDocuments(new Term("0", "0"));
                 }
             }
             finally
             {
-                if (indexReader != null)
+                if (indexWriter != null)
                 {
-                    indexReader.Close();
+                    indexWriter.Dispose();
                 }
             }
 
@@ -491,7 +488,7 @@ namespace Fb2Library.Services
         [SuppressMessage("Microsoft.MaintainabilityRules", "SA1119:StatementMustNotUseUnnecessaryParenthesis", Justification = "This rule gets broken due to long expressions")]
         private IEnumerable<Book> GetData(FbConnection fbConnection, DateTime previousTimeStamp, DateTime currentTimeStamp)
         {
-            using (FbCommand fbCommand = new FbCommand($"SELECT B.BOOKID, B.TITLE, B.KEYWORDS, B.FILENAME || '.' || B.EXT AS EXTENSION, B.ANNOTATION, R.VALUE AS ISBN, X.SERNAME AS BOOKNAME, B.AUTORID, L.LANG, B.TRANSLATEID, B.PUBLISHER FROM BOOK B LEFT OUTER JOIN REFERENCES R ON (R.BOOKID = B.BOOKID AND R.REFID = 2) LEFT OUTER JOIN SERGES S ON (S.BOOKID = B.BOOKID) LEFT OUTER JOIN XSERIES X ON (S.SID = X.SID) LEFT OUTER JOIN LANGUAGES L ON (L.LID = B.LANGID) WHERE B.DELETED = {(_databaseInfoProvider.IsCompatibilityMode ? $"'1'" : "B.DELETED")} AND {(previousTimeStamp == DateTime.MinValue ? "B.DATEUPDATED IS NULL" : $"B.DATEINSERTED > @previousTimeStamp AND B.DATEINSERTED <= @currentTimeStamp UNION SELECT B.BOOKID, B.TITLE, B.KEYWORDS, B.FILENAME || '.' || B.EXT AS EXTENSION, B.ANNOTATION, R.VALUE AS ISBN, X.SERNAME AS BOOKNAME, B.AUTORID, L.LANG, B.TRANSLATEID, B.PUBLISHER FROM BOOK B LEFT OUTER JOIN REFERENCES R ON (R.BOOKID = B.BOOKID AND R.REFID = 2) LEFT OUTER JOIN SERGES S ON (S.BOOKID = B.BOOKID) LEFT OUTER JOIN XSERIES X ON (S.SID = X.SID) LEFT OUTER JOIN LANGUAGES L ON (L.LID = B.LANGID) WHERE B.DELETED = {(_databaseInfoProvider.IsCompatibilityMode ? $"'1'" : "B.DELETED")} AND B.DATEUPDATED > @previousTimeStamp AND B.DATEUPDATED <= @currentTimeStamp")}", fbConnection))
+            using (FbCommand fbCommand = new FbCommand($"SELECT B.BOOKID, B.LIBRATE, B.TITLE, B.KEYWORDS, B.FILENAME || '.' || B.EXT AS EXTENSION, B.ANNOTATION, R.VALUE AS ISBN, X.SERNAME AS BOOKNAME, B.AUTORID, L.LANG, B.TRANSLATEID, B.PUBLISHER FROM BOOK B LEFT OUTER JOIN REFERENCES R ON (R.BOOKID = B.BOOKID AND R.REFID = 2) LEFT OUTER JOIN SERGES S ON (S.BOOKID = B.BOOKID) LEFT OUTER JOIN XSERIES X ON (S.SID = X.SID) LEFT OUTER JOIN LANGUAGES L ON (L.LID = B.LANGID) WHERE B.DELETED = {(_databaseInfoProvider.IsCompatibilityMode ? $"'1'" : "B.DELETED")} AND {(previousTimeStamp == DateTime.MinValue ? "B.DATEUPDATED IS NULL" : $"B.DATEINSERTED > @previousTimeStamp AND B.DATEINSERTED <= @currentTimeStamp UNION SELECT B.BOOKID, B.LIBRATE, B.TITLE, B.KEYWORDS, B.FILENAME || '.' || B.EXT AS EXTENSION, B.ANNOTATION, R.VALUE AS ISBN, X.SERNAME AS BOOKNAME, B.AUTORID, L.LANG, B.TRANSLATEID, B.PUBLISHER FROM BOOK B LEFT OUTER JOIN REFERENCES R ON (R.BOOKID = B.BOOKID AND R.REFID = 2) LEFT OUTER JOIN SERGES S ON (S.BOOKID = B.BOOKID) LEFT OUTER JOIN XSERIES X ON (S.SID = X.SID) LEFT OUTER JOIN LANGUAGES L ON (L.LID = B.LANGID) WHERE B.DELETED = {(_databaseInfoProvider.IsCompatibilityMode ? $"'1'" : "B.DELETED")} AND B.DATEUPDATED > @previousTimeStamp AND B.DATEUPDATED <= @currentTimeStamp")}", fbConnection))
             {
                 // Parameters are bound only for incremental loads. The full-load query text has no
                 // placeholders.
@@ -509,12 +506,12 @@ namespace Fb2Library.Services
                     {
                         yield return new Book
                         {
-                            LibraryRate = (int?)fbDataReader["LIBRATE"],
+                            LibraryRate = fbDataReader["LIBRATE"] as int?,
                             BookId = (int)fbDataReader["BOOKID"],
-                            AuthorId = (int?)fbDataReader["AUTORID"],
-                            TranslatorId = (int?)fbDataReader["TRANSLATEID"],
+                            AuthorId = fbDataReader["AUTORID"] as int?,
+                            TranslatorId = fbDataReader["TRANSLATEID"] as int?,
                             BookTitle = (string)fbDataReader["TITLE"],
-                            Lang = (string)fbDataReader["LANG"],
+                            Lang = fbDataReader["LANG"] as string,
                             TimeStamp = currentTimeStamp,
                             Publisher = (string)fbDataReader["PUBLISHER"],
                             Keywords = (string)fbDataReader["KEYWORDS"],
@@ -618,6 +615,102 @@ namespace Fb2Library.Services
                                          };
 
             worker.RunWorkerAsync();
+        }
+
+        private static Analyzer CreateAnalyzer()
+        {
+            return new StandardAnalyzer(LuceneVersion.LUCENE_48);
+        }
+
+        /// <summary>
+        /// Indexes the books changed since <paramref name="timeStamp"/> (all of them for
+        /// DateTime.MinValue) and writes a new metadata document.
+        /// </summary>
+        private void OnIndexerDoWork(BackgroundWorker worker, DoWorkEventArgs e, DateTime timeStamp)
+        {
+            CatalogStatus = timeStamp == DateTime.MinValue ? CatalogStatus.FullCrawl : CatalogStatus.IncrementalCrawl;
+            DateTime currentTimeStamp = DateTime.Now;
+            AuthorCollection authors;
+            TranslatorCollection translators;
+            using (DbManager dbManager = new DbManager(_connectionProvider.DataProvider, _connectionProvider.ConnectionString))
+            {
+                authors = LoadAuthors(dbManager, worker);
+                translators = LoadTranslators(dbManager, worker);
+            }
+
+            IndexWriterConfig config = new IndexWriterConfig(LuceneVersion.LUCENE_48, CreateAnalyzer()) { OpenMode = timeStamp == DateTime.MinValue ? OpenMode.CREATE : OpenMode.CREATE_OR_APPEND };
+            IndexWriterHandle handle = new IndexWriterHandle(new IndexWriter(_dataStore.FullTextCatalog, config));
+            try
+            {
+                int maxId = 0;
+                using (FbConnection fbConnection = new FbConnection(_connectionProvider.ConnectionString))
+                {
+                    fbConnection.Open();
+                    foreach (Book book in GetData(fbConnection, timeStamp, currentTimeStamp))
+                    {
+                        if (worker.CancellationPending)
+                        {
+                            e.Cancel = true;
+                            handle.Writer.Rollback();
+                            return;
+                        }
+
+                        if (book.AuthorId.HasValue && authors.Contains(book.AuthorId.Value))
+                        {
+                            book.Authors.Add(authors[book.AuthorId.Value]);
+                        }
+
+                        if (book.TranslatorId.HasValue && translators.Contains(book.TranslatorId.Value))
+                        {
+                            book.Translators.Add(translators[book.TranslatorId.Value]);
+                        }
+
+                        // A book that is indexed already is replaced, so an update leaves one document.
+                        handle.Writer.UpdateDocument(new Term("1", book.BookId.ToString(CultureInfo.InvariantCulture)), ToDocument(book));
+                        handle.documentCount++;
+                        maxId = Math.Max(maxId, book.BookId);
+                        worker.ReportProgress(0, book.BookTitle);
+                    }
+                }
+
+                handle.Writer.DeleteDocuments(new Term("0", "0"));
+                handle.Writer.AddDocument(ToDocument(currentTimeStamp, maxId));
+                worker.ReportProgress(100);
+            }
+            finally
+            {
+                handle.Writer.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Runs the quick search: the words of <paramref name="searchText"/> against the analyzed
+        /// book fields. Gives the ids of at most <paramref name="maxItems"/> books, best match first.
+        /// </summary>
+        public IList<int> Search(string searchText, int maxItems)
+        {
+            List<int> result = new List<int>();
+            if (!DirectoryReader.IndexExists(_dataStore.FullTextCatalog))
+            {
+                return result;
+            }
+
+            using (IndexReader indexReader = DirectoryReader.Open(_dataStore.FullTextCatalog))
+            {
+                IndexSearcher searcher = new IndexSearcher(indexReader);
+                MultiFieldQueryParser parser = new MultiFieldQueryParser(LuceneVersion.LUCENE_48, new[] { "2", "83", "100", "101", "102", "201", "50" }, CreateAnalyzer());
+
+                // The metadata document shares field "201" with the publisher, so it is kept out.
+                BooleanQuery query = new BooleanQuery { { parser.Parse(QueryParserBase.Escape(searchText)), Occur.MUST }, { new TermQuery(new Term("0", "0")), Occur.MUST_NOT } };
+                foreach (ScoreDoc scoreDoc in searcher.Search(query, maxItems).ScoreDocs)
+                {
+                    ContentFieldSelector selector = new ContentFieldSelector();
+                    searcher.Doc(scoreDoc.Doc, selector);
+                    result.Add(int.Parse(selector.Document.Get("1"), CultureInfo.InvariantCulture));
+                }
+            }
+
+            return result;
         }
     }
 }
