@@ -1,11 +1,14 @@
 using System;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
+using System.Configuration;
 using System.Data;
 using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
 using BLToolkit.Data;
 using BLToolkit.Data.DataProvider;
+using Fb2Library.Config;
 using Fb2Library.Data;
 using Fb2Library.Data.Migrations;
 using Fb2Library.EventBroker;
@@ -19,6 +22,19 @@ using Xunit;
 
 namespace Fb2Library.Tests
 {
+    /// <summary>
+    /// A fact that needs WPF's assemblies: ILibraryDataStore names WPF's AnnotationStore, so under Mono no class
+    /// that implements it loads (and a remoting proxy of it crashes the runtime).
+    /// </summary>
+    public sealed class WpfFactAttribute : FactAttribute
+    {
+        public WpfFactAttribute()
+        {
+            if (Type.GetType("System.Windows.Annotations.Storage.AnnotationStore, PresentationFramework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35") == null)
+                Skip = "ILibraryDataStore names WPF's AnnotationStore: no data store loads without WPF";
+        }
+    }
+
     /// <summary>
     /// The full-text catalog: LuceneSearchCatalog and LibraryDataStore composed through MEF with the exports
     /// MainWindow gives (connection, progress, user) stood in for. No factory or import of the program creates the
@@ -69,7 +85,7 @@ namespace Fb2Library.Tests
                 batch.AddExportedValue<IProgressMonitor>(window);
                 batch.AddExportedValue<IUserInfoProvider>(window);
                 batch.AddExportedValue<IDatabaseInfoProvider>(window);
-                batch.AddExportedValue<Fb2Library.Config.IConfigManager>(new ConfigManager());
+                batch.AddExportedValue<IConfigManager>(window);
                 Container.Compose(batch);
                 Catalog = Container.GetExportedValue<LuceneSearchCatalog>();
                 Container.GetExportedValue<IEventAggregator>().GetEvent<SearchCatalogStatusChangedEvent>().Subscribe(ThreadOption.PublisherThread, true, e =>
@@ -77,6 +93,11 @@ namespace Fb2Library.Tests
                     if (Catalog.CatalogStatus == CatalogStatus.Done)
                         done.Set();
                 });
+            }
+
+            public string CatalogFolder
+            {
+                get { return ((FSDirectory)Container.GetExportedValue<ILibraryDataStore>().FullTextCatalog).Directory.FullName; }
             }
 
             public void Execute(string sql, params object[] values)
@@ -115,8 +136,8 @@ namespace Fb2Library.Tests
             }
         }
 
-        /// <summary>MainWindow's exports for the current library (it can't be built without WPF).</summary>
-        private sealed class WindowExports : IConnectionProvider, IProgressMonitor, IUserInfoProvider, IDatabaseInfoProvider
+        /// <summary>MainWindow's exports for the current library (it can't be built without WPF), and App's config manager (ConfigManager is still out).</summary>
+        private sealed class WindowExports : IConnectionProvider, IProgressMonitor, IUserInfoProvider, IDatabaseInfoProvider, IConfigManager
         {
             private readonly string connectionString;
             public WindowExports(string connectionString) { this.connectionString = connectionString; }
@@ -146,6 +167,12 @@ namespace Fb2Library.Tests
             public bool IsCompatibilityMode { get { return false; } }
             public int WorkMode { get { return 1; } }
             public string MountPoint { get { return null; } }
+            public T GetConfigSection<T>(string sectionName) where T : ConfigurationSection, new() { return new T(); }
+            public bool IsSectionExists<T>(string sectionName) where T : ConfigurationSection { return false; }
+            public void SaveChanges() { }
+            public ParallelOptions CreateTaskParallelOptions(int minThreadCount) { return new ParallelOptions(); }
+            public IDatabaseConfigSection GetDatabaseConfigSection() { throw new NotSupportedException(); }
+            public IGeneralConfigSection GetGeneralConfigSection() { throw new NotSupportedException(); }
         }
 
         private static Library WithThreeBooks()
@@ -159,7 +186,7 @@ namespace Fb2Library.Tests
             return library;
         }
 
-        [Fact]
+        [WpfFact]
         public void BuiltCatalogFindsTitleAndAnnotationWordsRanked()
         {
             using (Library library = WithThreeBooks())
@@ -176,7 +203,7 @@ namespace Fb2Library.Tests
             }
         }
 
-        [Fact]
+        [WpfFact]
         public void RemovedBookIsGoneAfterReindex()
         {
             using (Library library = WithThreeBooks())
@@ -192,14 +219,14 @@ namespace Fb2Library.Tests
             }
         }
 
-        [Fact]
+        [WpfFact]
         public void MissingCatalogFolderIsFoundMissingAndRebuilt()
         {
             using (Library library = WithThreeBooks())
             {
-                var store = library.Container.GetExportedValue<Fb2Library.Services.ILibraryDataStore>();
-                System.IO.Directory.Delete(((FSDirectory)store.FullTextCatalog).Directory.FullName, true);
-                // Opening a library: the data store and the catalog drop what they held for the last one.
+                library.Reindex();
+                System.IO.Directory.Delete(library.CatalogFolder, true);
+                // Opening the library again: the data store and the catalog drop what they held.
                 library.Container.GetExportedValue<IEventAggregator>().GetEvent<ConnectionStringChangedEvent>().Publish(EventArgs.Empty);
 
                 Assert.Equal(IndexStatus.Missing, library.Catalog.IndexStatus);

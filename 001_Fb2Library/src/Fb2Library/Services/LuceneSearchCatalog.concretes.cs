@@ -26,6 +26,10 @@ namespace Fb2Library.Services
 
             private int? _translatorId;
 
+            private int? _libraryRate;
+
+            private DateTime _timeStamp;
+
             public Book()
             {
                 _authors = new AuthorCollection();
@@ -44,6 +48,19 @@ namespace Fb2Library.Services
             {
                 get { return _translatorId; }
                 set { _translatorId = value; }
+            }
+
+            [Column(Name = "LIBRATE")]
+            public int? LibraryRate
+            {
+                get { return _libraryRate; }
+                set { _libraryRate = value; }
+            }
+
+            public DateTime TimeStamp
+            {
+                get { return _timeStamp; }
+                set { _timeStamp = value; }
             }
 
             public AuthorCollection Authors

@@ -248,7 +248,7 @@ namespace Fb2Library.Services
                 IndexReader indexReader = DirectoryReader.Open(_dataStore.FullTextCatalog);
                 try
                 {
-                    _numberOfItems = indexReader.NumDocs();
+                    _numberOfItems = indexReader.NumDocs;
                     // The index holds one metadata document as well as the books, so it is not
                     // counted. For example, 1001 documents report 1000 items, and an empty index
                     // stays at 0.
