@@ -9,6 +9,7 @@ using Fb2Library.Config;
 using Fb2Library.DatabaseTools.Commands;
 using Fb2Library.Entities;
 using Fb2Library.Providers;
+using Fb2Library.ViewModels;
 
 using FirebirdSql.Data.FirebirdClient;
 
@@ -17,9 +18,9 @@ namespace Fb2Library.DatabaseTools.Models
 	/// <summary>
 	/// View model representing Fb2Library database.
 	/// </summary>
-	[Export("Fdp", typeof(DatabaseInfoViewModel))]
+	[Export("Fdp", typeof(Fb2Library.ViewModels.DatabaseInfoViewModel))]
 	[PartCreationPolicy(CreationPolicy.NonShared)]
-	internal class FdpDatabaseViewModel : DatabaseInfoViewModel, IPartImportsSatisfiedNotification
+	internal class FdpDatabaseViewModel : Fb2Library.ViewModels.DatabaseInfoViewModel, IPartImportsSatisfiedNotification
 	{
 		#region Constructor (1)
 
@@ -236,13 +237,13 @@ namespace Fb2Library.DatabaseTools.Models
                     connection.Open();
 
 					FbDatabaseInfo info = new FbDatabaseInfo(connection);
-					PageSize = info.PageSize;
-					DatabaseSizeInPages = info.DatabaseSizeInPages;
-					IsReadOnly = info.ReadOnly;
-					ForceWrites = info.ForcedWrites;
-					ServerVersion = info.ServerVersion;
+					PageSize = info.GetPageSize();
+					DatabaseSizeInPages = info.GetDatabaseSizeInPages();
+					IsReadOnly = info.GetReadOnly();
+					ForceWrites = info.GetForcedWrites();
+					ServerVersion = info.GetServerVersion();
 					// Formatted as major.minor, so ODS 11 with minor 2 gives "11.2".
-					ODSVersion = string.Format("{0}.{1}", info.OdsVersion, info.OdsMinorVersion);
+					ODSVersion = string.Format("{0}.{1}", info.GetOdsVersion(), info.GetOdsMinorVersion());
 
 					using (DbManager manager = new DbManager(connectionProvider.DataProvider, connection))
 					{
