@@ -5,6 +5,6 @@ namespace Fb2Library.Services
 		/// <summary>
 		/// Idle and Paused sit alongside three kinds of work.
 		/// </summary>
-		Idle, Paused, FullCrawl, IncrementalCrawl, ProcessingNotifications, None = Idle, Unknown = Idle, Done = Idle
+		Idle, Paused, FullCrawl, IncrementalCrawl, ProcessingNotifications, Unknown = Idle, Done = Idle
 	}
 }

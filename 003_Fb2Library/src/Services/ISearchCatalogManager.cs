@@ -2,7 +2,7 @@ using System;
 
 namespace Fb2Library.Services
 {
-	public enum IndexStatus { Unknown, Normal, NotExists, Obsolete, Outdated, Empty, Indexed = Normal, UpToDate = Normal, Missing = NotExists, IndexAbsent = NotExists, Redundant = NotExists, Corrupted = Obsolete, CorruptedError = Obsolete, RequireUpdate = Outdated }
+	public enum IndexStatus { Unknown, Normal, NotExists, Obsolete, Outdated, Empty, Indexed = Normal, UpToDate = Normal, Missing = NotExists, IndexAbsent = NotExists, Corrupted = Obsolete, CorruptedError = Obsolete, RequireUpdate = Outdated }
 
 	public interface ISearchCatalogManager
 	{
