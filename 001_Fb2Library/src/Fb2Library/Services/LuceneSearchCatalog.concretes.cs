@@ -26,6 +26,10 @@ namespace Fb2Library.Services
 
             private int? _translatorId;
 
+            private int? _libraryRate;
+
+            private DateTime _timeStamp;
+
             public Book()
             {
                 _authors = new AuthorCollection();
@@ -44,6 +48,19 @@ namespace Fb2Library.Services
             {
                 get { return _translatorId; }
                 set { _translatorId = value; }
+            }
+
+            [Column(Name = "LIBRATE")]
+            public int? LibraryRate
+            {
+                get { return _libraryRate; }
+                set { _libraryRate = value; }
+            }
+
+            public DateTime TimeStamp
+            {
+                get { return _timeStamp; }
+                set { _timeStamp = value; }
             }
 
             public AuthorCollection Authors
@@ -88,20 +105,20 @@ namespace Fb2Library.Services
             }
         }
 
-        private sealed class ContentFieldSelector : FieldSelector
+        private sealed class ContentFieldSelector : DocumentStoredFieldVisitor
         {
             /// <summary>
             /// Only the identifier field "1" is loaded, and reading stops once it is found. This
             /// keeps search hits cheap to resolve into book ids.
             /// </summary>
-            public FieldSelectorResult Accept(string fieldName)
+            public override Status NeedsField(FieldInfo fieldInfo)
             {
-                if (string.Compare(fieldName, "1", StringComparison.Ordinal) == 0)
+                if (string.Compare(fieldInfo.Name, "1", StringComparison.Ordinal) == 0)
                 {
-                    return FieldSelectorResult.LOAD_AND_BREAK;
+                    return Status.YES;
                 }
 
-                return FieldSelectorResult.NO_LOAD;
+                return Document.Fields.Count > 0 ? Status.STOP : Status.NO;
             }
         }
 
