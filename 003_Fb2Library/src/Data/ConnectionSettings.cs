@@ -31,6 +31,12 @@ namespace Fb2Library.Data
 		[XmlElement]
 		public string Password { get; set; }
 
+		/// <summary>
+		/// The user's choice to keep the password, as the connection dialogs show it.
+		/// </summary>
+		[XmlElement]
+		public bool RememberPassword { get; set; }
+
 		[XmlIgnore]
 		public string PlainTextPassword
 		{
