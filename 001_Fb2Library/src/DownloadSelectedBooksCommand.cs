@@ -49,8 +49,8 @@ sealed class DownloadSelectedBooksCommand : LibraryCommand
 
     protected override bool OnCanExecute(object parameter)
     {
-        // Any status other than Connected disables the command, even when books are selected.
-        if (this.networkStatusProvider.NetworkStatus != NetworkStatus.Connected)
+        // Any status other than Online disables the command, even when books are selected.
+        if (this.networkStatusProvider.NetworkStatus != NetworkStatus.Online)
         {
             return false;
         }

@@ -28,7 +28,7 @@ internal sealed class NetworkStatusProvider : INetworkStatusProvider
 		this.configManager = configManager;
 
 		// The starting mode is read from the settings; no change event is published for it.
-		NetworkConfigSection config = configManager.GetConfigSection<NetworkConfigSection>(ConfigurationSection.NetworkSectionName);
+		NetworkConfigSection config = configManager.GetConfigSection<NetworkConfigSection>(NetworkConfigSection.Name);
 		this.networkStatus = config.WorkingMode;
 	}
 
@@ -75,7 +75,7 @@ internal sealed class NetworkStatusProvider : INetworkStatusProvider
 		eventAggregator.GetEvent<NetworkStatusChangedEvent>().Publish(new NetworkStatusChangedEventArgs(networkStatus));
 
 		// Save network offline/online state in the configuration.
-		NetworkConfigSection config = configManager.GetConfigSection<NetworkConfigSection>(ConfigurationSection.NetworkSectionName);
+		NetworkConfigSection config = configManager.GetConfigSection<NetworkConfigSection>(NetworkConfigSection.Name);
 		// The in-memory mode is already switched, so it is written here and persisted by
 		// SaveChanges.
 		config.WorkingMode = networkStatus;

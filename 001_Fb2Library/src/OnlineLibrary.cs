@@ -50,7 +50,7 @@ internal sealed class OnlineLibrary : IOnlineLibrary
 
         // Read on each request so that proxy settings changed in the configuration apply to the
         // next request.
-        NetworkConfigSection section = this._configManager.GetConfigSection<NetworkConfigSection>(NetworkConfigSection.SectionName);
+        NetworkConfigSection section = this._configManager.GetConfigSection<NetworkConfigSection>(NetworkConfigSection.Name);
 
         // Only http and https URIs give an HttpWebRequest; other schemes make this cast throw.
         HttpWebRequest request = (HttpWebRequest)WebRequest.Create(uri);

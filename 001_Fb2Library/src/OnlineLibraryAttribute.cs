@@ -7,6 +7,7 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Windows;
+using Fb2Library;
 using Fb2Library.Config;
 using Fb2Library.EventBroker;
 using Fb2Library.Properties;
@@ -150,9 +151,9 @@ internal class OnlineLibraryBase
         {
             request = (HttpWebRequest)WebRequest.Create(uri);
 
-            if ((mirror == null) || (mirror.Proxy.Mode == WebProxyMode.UseAppConfigFileSettings))
+            if ((mirror == null) || (mirror.Proxy.Mode == ProxyServerSettings.UseDefaultSettings))
             {
-                request.Proxy = networkSettings.CreateAppConfigWebProxy();
+                request.Proxy = networkSettings.CreateProxy();
             }
             else
             {
@@ -180,9 +181,9 @@ internal class OnlineLibraryBase
             // body sends the request.
             request.ContentLength = requestBytes.Length;
 
-            if ((mirror == null) || (mirror.Proxy.Mode == WebProxyMode.UseAppConfigFileSettings))
+            if ((mirror == null) || (mirror.Proxy.Mode == ProxyServerSettings.UseDefaultSettings))
             {
-                request.Proxy = networkSettings.CreateAppConfigWebProxy();
+                request.Proxy = networkSettings.CreateProxy();
             }
             else
             {
@@ -255,7 +256,7 @@ internal class OnlineLibraryBase
                 .OfType<MirrorConfigElement>()
                 .Where(t => t.IsEnabled)
                 .Select(t => _booksReferTemplate.BindByName(
-                    new Uri(t.BaseUri),
+                    new Uri(t.Url),
                     match.BoundVariables))
                 .ToArray();
 

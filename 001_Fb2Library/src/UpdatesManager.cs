@@ -221,9 +221,9 @@ internal sealed class UpdatesManager : IUpdatesManager, IPartImportsSatisfiedNot
 	{
 		Uri uri;
 		SyndicationFeed feed;
-		NetworkConfigSection section = this.configManager.GetConfigSection<NetworkConfigSection>("network");
+		NetworkConfigSection section = this.configManager.GetConfigSection<NetworkConfigSection>(NetworkConfigSection.Name);
 		WebClient client = new WebClient();
-		client.Proxy = section.GetProxy();
+		client.Proxy = section.CreateProxy();
 		try
 		{
 			Uri uri1 = new Uri("http://updates.example/updates");

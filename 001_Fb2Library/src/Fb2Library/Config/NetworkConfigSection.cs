@@ -10,6 +10,8 @@ namespace Fb2Library.Config
 	/// </summary>
 	public sealed class NetworkConfigSection : ConfigurationSection
 	{
+		public const string Name = "NetworkConfig";
+
 		private static readonly ConfigurationPropertyCollection _properties;
 		private static readonly ConfigurationProperty _httpProxy;
 		private static readonly ConfigurationProperty _downloadsPath;
@@ -24,7 +26,7 @@ namespace Fb2Library.Config
 			_downloadsPath = new ConfigurationProperty("DownloadsPath", typeof(PathConfigurationElement), "$(LibraryData)\\Downloads", new PathConfigurationElementConverter(), null, ConfigurationPropertyOptions.None);
 			// Downloads are renamed unless the file sets this to false.
 			_renameDownloads = new ConfigurationProperty("RenameDownloads", typeof(bool), true);
-			_workingMode = new ConfigurationProperty("WorkingMode", typeof(NetworkStatus), NetworkStatus.Normal);
+			_workingMode = new ConfigurationProperty("WorkingMode", typeof(NetworkStatus), NetworkStatus.Online);
 			var properties = new ConfigurationPropertyCollection();
 			properties.Add(_httpProxy);
 			properties.Add(_downloadsPath);
@@ -83,7 +85,7 @@ namespace Fb2Library.Config
 			set { base[_renameDownloads] = value; }
 		}
 
-		[ConfigurationProperty("WorkingMode", DefaultValue = NetworkStatus.Normal)]
+		[ConfigurationProperty("WorkingMode", DefaultValue = NetworkStatus.Online)]
 		public NetworkStatus WorkingMode
 		{
 			get { return (NetworkStatus) base[_workingMode]; }

@@ -2247,5 +2247,11 @@ namespace Fb2Library.Properties {
                 return ResourceManager.GetString(global::StringTable.GetString(2004152942), resourceCulture);
             }
         }
+            
+        internal static string ArgumentInvalidValue {
+            get {
+                return ResourceManager.GetString("ArgumentInvalidValue", resourceCulture);
+            }
+        }
     }
 }
