@@ -29,9 +29,9 @@ internal sealed class ImportEntrySerializer : ImportXmlSerializerBase<FileSystem
             || name == XmlConstants.ElementImportSourceCollection);
     }
 
-    public override IEnumerable<ImportEntry> ReadDocumentEntries(XmlReader reader)
+    public override IEnumerable<ImportEntry> ReadImportEntries(XmlReader reader)
     {
-        IEnumerable<ImportEntry> entries = base.ReadDocumentEntries(reader);
+        IEnumerable<ImportEntry> entries = base.ReadImportEntries(reader);
         // The name map is built only when no source ids were read, so matching by file name is the
         // fallback for documents without ids.
         if (_idToEntryMap.Count == 0)
@@ -65,9 +65,8 @@ internal sealed class ImportEntrySerializer : ImportXmlSerializerBase<FileSystem
                     ret.IncludeSubDirs = true;
                     return true;
                 }
-                // Takes xs:boolean text such as "true", "false", "1" or "0" and moves past the
-                // element; other text throws.
-                ret.IncludeSubDirs = reader.ReadElementContentAsBoolean();
+                // Takes xs:boolean text such as "true", "false", "1" or "0"; other text throws.
+                ret.IncludeSubDirs = XmlConvert.ToBoolean(reader.ReadString());
                 return true;
             default:
                 return false;
@@ -118,7 +117,7 @@ internal sealed class ImportEntrySerializer : ImportXmlSerializerBase<FileSystem
                         ret.OriginalFileName = reader.ReadString();
                         break;
                     case XmlConstants.ElementSourceId:
-                        ret.EntryId = reader.ReadElementContentAsInt();
+                        ret.EntryId = XmlConvert.ToInt32(reader.ReadString());
                         break;
                     case XmlConstants.ElementOverrideMetadata:
                         ret.OverrideMetadata = reader.ReadString();
