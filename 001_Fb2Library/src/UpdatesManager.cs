@@ -58,7 +58,8 @@ internal sealed class UpdatesManager : IUpdatesManager, IPartImportsSatisfiedNot
 	{
 		get
 		{
-			return Assembly.GetEntryAssembly().GetName().Version;
+			// A host that isn't the program (a test runner) has no entry assembly; the program's own stands for it.
+			return (Assembly.GetEntryAssembly() ?? typeof(UpdatesManager).Assembly).GetName().Version;
 		}
 	}
 
@@ -296,7 +297,7 @@ internal sealed class UpdatesManager : IUpdatesManager, IPartImportsSatisfiedNot
 
 	private ApplicationUpdateInfo GetLatestVersionInfo(Version skippedVersion, string channel)
 	{
-		return this.GetUpdateInfos(channel).OrderByDescending<ApplicationUpdateInfo, Version>(new Func<ApplicationUpdateInfo, Version>(UpdatesManager.GetVersion)).FirstOrDefault<ApplicationUpdateInfo>((ApplicationUpdateInfo x) => x.Version > skippedVersion);
+		return this.GetUpdateInfos(channel).OrderByDescending<ApplicationUpdateInfo, Version>(new Func<ApplicationUpdateInfo, Version>(UpdatesManager.GetVersion)).FirstOrDefault<ApplicationUpdateInfo>((ApplicationUpdateInfo x) => x.Version > skippedVersion && x.Version > this.CurrentVersion);
 	}
 
 	private void OnConfigurationChanged(ConfigurationChangedEventArgs eventArgs)

@@ -1,0 +1,185 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.Configuration;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Fb2Library.Config;
+using Fb2Library.EventBroker;
+using Fb2Library.Events;
+using Fb2Library.Providers;
+using Fb2Library.Services;
+using Xunit;
+
+namespace Fb2Library.Tests
+{
+    public class UpdatesTests
+    {
+        // The sections as the program keeps them; ConfigManager itself waits for its resources.
+        [Export(typeof(IConfigManager))]
+        private sealed class SectionsConfigManager : IConfigManager
+        {
+            private readonly Dictionary<string, ConfigurationSection> sections = new Dictionary<string, ConfigurationSection>();
+
+            public T GetConfigSection<T>(string sectionName) where T : ConfigurationSection, new()
+            {
+                lock (sections)
+                {
+                    ConfigurationSection section;
+                    if (!sections.TryGetValue(sectionName, out section))
+                        sections[sectionName] = section = new T();
+                    return (T)section;
+                }
+            }
+
+            public bool IsSectionExists<T>(string sectionName) where T : ConfigurationSection { return sections.ContainsKey(sectionName); }
+            public void SaveChanges() { }
+            public ParallelOptions CreateTaskParallelOptions(int minThreadCount) { return new ParallelOptions(); }
+            public IDatabaseConfigSection GetDatabaseConfigSection() { throw new NotSupportedException(); }
+            public IGeneralConfigSection GetGeneralConfigSection() { throw new NotSupportedException(); }
+        }
+
+        // A small HTTP server (or proxy: it answers whatever request line reaches it) on 127.0.0.1.
+        internal sealed class LocalServer : IDisposable
+        {
+            private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            private readonly Func<string, Tuple<int, byte[]>> answer;
+            public readonly BlockingCollection<string> Requests = new BlockingCollection<string>();
+
+            public LocalServer(Func<string, Tuple<int, byte[]>> answer)
+            {
+                this.answer = answer;
+                listener.Start();
+                new Thread(Serve) { IsBackground = true }.Start();
+            }
+
+            public int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
+
+            private void Serve()
+            {
+                try
+                {
+                    while (true)
+                    {
+                        using (TcpClient client = listener.AcceptTcpClient())
+                        using (NetworkStream stream = client.GetStream())
+                        {
+                            var reader = new StreamReader(stream, Encoding.ASCII);
+                            string requestLine = reader.ReadLine();
+                            int contentLength = 0;
+                            for (string line = reader.ReadLine(); !string.IsNullOrEmpty(line); line = reader.ReadLine())
+                                if (line.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase))
+                                    contentLength = int.Parse(line.Substring(15).Trim());
+                            if (contentLength > 0)
+                                reader.Read(new char[contentLength], 0, contentLength);
+                            Tuple<int, byte[]> response = answer(requestLine);
+                            byte[] head = Encoding.ASCII.GetBytes(string.Format("HTTP/1.1 {0} X\r\nContent-Length: {1}\r\nConnection: close\r\n\r\n", response.Item1, response.Item2.Length));
+                            stream.Write(head, 0, head.Length);
+                            stream.Write(response.Item2, 0, response.Item2.Length);
+                            Requests.Add(requestLine);
+                        }
+                    }
+                }
+                catch (SocketException) { }
+                catch (ObjectDisposedException) { }
+            }
+
+            public void Dispose() { listener.Stop(); }
+        }
+
+        private static Version CurrentVersion { get { return typeof(UpdatesManager).Assembly.GetName().Version; } }
+
+        private static byte[] Feed(Version version)
+        {
+            string platform = Environment.Is64BitProcess ? "x64" : "x86";
+            return Encoding.UTF8.GetBytes(
+                "<rss version=\"2.0\" xmlns:a10=\"http://www.w3.org/2005/Atom\" xmlns:fb=\"http://fb2library.com/rss\"><channel><title>updates</title><link>http://127.0.0.1/</link><description>d</description>" +
+                "<item><title>Fb2Library " + version + "</title><link>http://127.0.0.1/notes</link><description>d</description>" +
+                "<a10:link rel=\"download\" type=\"application/octet-stream\" length=\"10\" href=\"http://127.0.0.1/setup.exe\" fb:version=\"" + version + "\" fb:platform=\"" + platform + "\" />" +
+                "</item></channel></rss>");
+        }
+
+        // The parts App composes for the check: the updates manager, the network status, the events.
+        private static CompositionContainer Compose(int proxyPort, Action<UpdatesConfigSection, NetworkConfigSection> configure)
+        {
+            var configManager = new SectionsConfigManager();
+            NetworkConfigSection network = configManager.GetConfigSection<NetworkConfigSection>(NetworkConfigSection.Name);
+            network.HttpProxy.Mode = ProxyServerSettings.ConnectThrough;
+            network.HttpProxy.ProxyServer = "127.0.0.1";
+            network.HttpProxy.Port = proxyPort;
+            configure(configManager.GetConfigSection<UpdatesConfigSection>("updates"), network);
+            var container = new CompositionContainer(new TypeCatalog(typeof(UpdatesManager), typeof(NetworkStatusProvider), typeof(EventAggregator)));
+            container.ComposeParts(configManager);
+            container.GetExportedValue<IUpdatesManager>();
+            return container;
+        }
+
+        private static BlockingCollection<Version> WatchUpdates(CompositionContainer container)
+        {
+            var versions = new BlockingCollection<Version>();
+            container.GetExportedValue<IEventAggregator>().GetEvent<ApplicationUpdateAvailableEvent>()
+                .Subscribe(ThreadOption.PublisherThread, true, e => versions.Add(e.Version));
+            return versions;
+        }
+
+        [Theory]
+        [InlineData(1, true)]
+        [InlineData(0, false)]
+        public void StartCheckRaisesUpdateAvailableOnlyForNewerVersion(int build, bool raised)
+        {
+            Version offered = new Version(CurrentVersion.Major, CurrentVersion.Minor, CurrentVersion.Build + build, 0);
+            using (var server = new LocalServer(request => Tuple.Create(200, Feed(offered))))
+            using (CompositionContainer container = Compose(server.Port, (updates, network) => { }))
+            {
+                BlockingCollection<Version> versions = WatchUpdates(container);
+                container.GetExportedValue<IEventAggregator>().GetEvent<ApplicationReadyEvent>().Publish(EventArgs.Empty);
+
+                string request;
+                Assert.True(server.Requests.TryTake(out request, 10000));
+                Assert.StartsWith("GET http://updates.example/updates ", request);
+                Version version;
+                Assert.Equal(raised, versions.TryTake(out version, raised ? 10000 : 1000));
+                if (raised)
+                    Assert.Equal(offered, version);
+            }
+        }
+
+        [Fact]
+        public void GoingOfflineStopsTheScheduledCheckAndOnlineResumesIt()
+        {
+            Version offered = new Version(CurrentVersion.Major + 1, 0);
+            using (var server = new LocalServer(request => Tuple.Create(200, Feed(offered))))
+            using (CompositionContainer container = Compose(server.Port, (updates, network) =>
+            {
+                updates.CheckMode = UpdatesCheckMode.Interval;
+                updates.CheckFrequency = 1;
+                // The last check was an hour ago but for two seconds: the next one is due then.
+                updates.LastChecked = DateTime.UtcNow.AddHours(-1).AddSeconds(2);
+            }))
+            {
+                BlockingCollection<Version> versions = WatchUpdates(container);
+                var provider = container.GetExportedValue<INetworkStatusProvider>();
+                var events = container.GetExportedValue<IEventAggregator>();
+                events.GetEvent<ApplicationReadyEvent>().Publish(EventArgs.Empty);
+                Thread.Sleep(500);
+                provider.GoOffline();
+
+                string request;
+                Assert.False(server.Requests.TryTake(out request, 4000));
+
+                provider.GoOnline();
+                Assert.True(server.Requests.TryTake(out request, 10000));
+                Version version;
+                Assert.True(versions.TryTake(out version, 10000));
+                Assert.Equal(offered, version);
+            }
+        }
+    }
+}
