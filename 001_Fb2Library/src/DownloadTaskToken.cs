@@ -20,7 +20,7 @@ internal sealed class DownloadTaskToken : AbstractTaskToken, IDownloadToken
     /// </summary>
     private readonly ObservableCollection<IDownloadQueueItem> _predownloadedItems;
     /// <summary>
-    /// Holds only items whose status is Pendeing; CurrentItem reads its last entry.
+    /// Holds only items whose status is Waiting; CurrentItem reads its last entry.
     /// </summary>
     private readonly ObservableCollection<IDownloadQueueItem> _downloadQueue;
 
@@ -80,7 +80,7 @@ internal sealed class DownloadTaskToken : AbstractTaskToken, IDownloadToken
                     totalsize += item.Size;
                     totalremaining += item.Remaining;
 
-                    if (item.DownloadStatus == DownloadQueueItemStatus.Pendeing)
+                    if (item.DownloadStatus == DownloadQueueItemStatus.Waiting)
                     {
                         _downloadQueue.Add(item);
                     }
@@ -96,7 +96,7 @@ internal sealed class DownloadTaskToken : AbstractTaskToken, IDownloadToken
                     totalremaining -= item.Remaining;
 
                     // An item leaves the pending queue only if it is still pending when removed.
-                    if (item.DownloadStatus == DownloadQueueItemStatus.Pendeing)
+                    if (item.DownloadStatus == DownloadQueueItemStatus.Waiting)
                     {
                         _downloadQueue.Remove(item);
                     }
@@ -147,7 +147,7 @@ internal sealed class DownloadTaskToken : AbstractTaskToken, IDownloadToken
             case "DownloadStatus":
                 // Paired with PropertyChanging: the item leaves the pending queue before the
                 // change and is added again if the new status is still pending.
-                if (item.DownloadStatus == DownloadQueueItemStatus.Pendeing)
+                if (item.DownloadStatus == DownloadQueueItemStatus.Waiting)
                 {
                     _downloadQueue.Add(item);
                 }
@@ -182,7 +182,7 @@ internal sealed class DownloadTaskToken : AbstractTaskToken, IDownloadToken
                 break;
 
             case "DownloadStatus":
-                if (item.DownloadStatus == DownloadQueueItemStatus.Pendeing)
+                if (item.DownloadStatus == DownloadQueueItemStatus.Waiting)
                 {
                     _downloadQueue.Remove(item);
                 }
