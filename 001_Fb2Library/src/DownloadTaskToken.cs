@@ -36,14 +36,15 @@ internal sealed class DownloadTaskToken : AbstractTaskToken, IDownloadToken
     public DownloadTaskToken(DownloadManager owner, BookInfo book)
     {
         _owner = owner;
+        // The pending queue stands before the first Add, whose handler queues the waiting book.
+        _downloadQueue = new ObservableCollection<IDownloadQueueItem>();
+        _downloadQueue.CollectionChanged += downloadQueue_CollectionChanged;
+
         _predownloadedItems = new ObservableCollection<IDownloadQueueItem>();
         // The handler is attached before the first Add, so the initial book's size and remaining
         // bytes reach the totals.
         _predownloadedItems.CollectionChanged += DownloadQueue_CollectionChanged;
         _predownloadedItems.Add(new DownloadItem(book));
-
-        _downloadQueue = new ObservableCollection<IDownloadQueueItem>();
-        _downloadQueue.CollectionChanged += downloadQueue_CollectionChanged;
     }
 
     private void downloadQueue_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)

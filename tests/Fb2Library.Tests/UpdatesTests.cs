@@ -11,11 +11,15 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Fb2Library.BookFormats;
 using Fb2Library.Config;
+using Fb2Library.Entities;
 using Fb2Library.EventBroker;
 using Fb2Library.Events;
 using Fb2Library.Providers;
 using Fb2Library.Services;
+using VirtualFileSystem;
+using VirtualFileSystem.impl;
 using Xunit;
 
 namespace Fb2Library.Tests
@@ -179,6 +183,61 @@ namespace Fb2Library.Tests
                 Version version;
                 Assert.True(versions.TryTake(out version, 10000));
                 Assert.Equal(offered, version);
+            }
+        }
+
+        // What the main window hands the download manager: the paths as they are, and the open library's storage.
+        [Export(typeof(IVariableManager))]
+        [Export(typeof(Fb2Library.Providers.IServiceProvider))]
+        private sealed class LibraryWindowExports : IVariableManager, Fb2Library.Providers.IServiceProvider
+        {
+            public string Substitute(string value) { return value; }
+            public string Substitute(string value, bool ignoreErrors) { return value; }
+            public IStorageService Storage { get; set; }
+        }
+
+        private static CompositionContainer ComposeDownloads(string downloads, LibraryWindowExports window, IFileSystemManager fileSystem)
+        {
+            var configManager = new SectionsConfigManager();
+            configManager.GetConfigSection<NetworkConfigSection>(NetworkConfigSection.Name).DownloadsPath.Path = downloads;
+            var container = new CompositionContainer(new TypeCatalog(typeof(DownloadManager), typeof(OnlineLibrary), typeof(OnlineLibraryBase),
+                typeof(FlibustaOnlineLibrary), typeof(MimeDatabase), typeof(BookFormatFactory), typeof(FictionBookMetadataService)));
+            var batch = new CompositionBatch();
+            batch.AddPart(configManager);
+            batch.AddPart(window);
+            batch.AddExportedValue<IFileSystemManager>(fileSystem);
+            container.Compose(batch);
+            return container;
+        }
+
+        private static IDownloadToken DownloadAndWait(CompositionContainer container, BookInfo book)
+        {
+            IDownloadManager manager = container.GetExportedValue<IDownloadManager>();
+            IDownloadToken token = manager.Download(book);
+            var completed = new ManualResetEventSlim();
+            token.TaskCompleted += (sender, e) => completed.Set();
+            manager.BeginDownload(token);
+            Assert.True(completed.Wait(20000));
+            return token;
+        }
+
+        [Fact]
+        public void DownloadAnsweredWith404MarksTheItemFailed()
+        {
+            string downloads = Path.Combine(Path.GetTempPath(), "downloads-" + Guid.NewGuid().ToString("N"));
+            using (var server = new LocalServer(request => Tuple.Create(404, new byte[0])))
+            using (CompositionContainer container = ComposeDownloads(downloads, new LibraryWindowExports(), new DefaultFileSystemManager()))
+            {
+                var book = new BookInfo { BookId = 7, Extension = ".fb2", FilePath = "http://127.0.0.1:" + server.Port + "/b/7/download" };
+                IDownloadToken token = DownloadAndWait(container, book);
+
+                string request;
+                Assert.True(server.Requests.TryTake(out request, 1000));
+                Assert.Equal("GET /b/7/download HTTP/1.1", request);
+                Assert.True(token.HasError);
+                IDownloadQueueItem item = Assert.Single(token.DownloadQueue);
+                Assert.Equal(DownloadQueueItemStatus.Error, item.DownloadStatus);
+                Assert.Equal(WebExceptionStatus.ProtocolError, item.ErrorCode);
             }
         }
     }
