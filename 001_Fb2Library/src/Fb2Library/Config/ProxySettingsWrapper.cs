@@ -22,6 +22,15 @@ namespace Fb2Library.Config
 				passwordBytes = ProtectedData.Protect(Encoding.UTF8.GetBytes(configSection.PlainTextPassword), null, DataProtectionScope.CurrentUser);
 		}
 
+		/// <summary>
+		/// A copy over the same element; the snapshot sets its password itself.
+		/// </summary>
+		protected ProxySettingsWrapper(ConfigSectionWrapper sectionWrapper)
+			: base(sectionWrapper)
+		{
+			this.configSection = (ProxySettingsElement)sectionWrapper.ConfigSection;
+		}
+
 		public string PlainTextPassword
 		{
 			get
