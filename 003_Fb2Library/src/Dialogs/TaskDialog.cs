@@ -40,6 +40,11 @@ namespace Fb2Library.Dialogs
 
 		public object ExpansionContent { get; set; }
 
+		/// <summary>
+		/// Header of the expander that shows <see cref="ExpansionContent"/>; "Details" when unset.
+		/// </summary>
+		public object ExpansionButtonContent { get; set; }
+
 		public bool ShowVerification { get; set; }
 
 		public object Verification { get; set; }
@@ -186,7 +191,7 @@ namespace Fb2Library.Dialogs
 
 			if (ExpansionContent != null)
 			{
-				layout.Children.Add(new Expander { Header = "Details", Content = ExpansionContent, Margin = new Thickness(0, 8, 0, 0) });
+				layout.Children.Add(new Expander { Header = ExpansionButtonContent ?? "Details", Content = ExpansionContent, Margin = new Thickness(0, 8, 0, 0) });
 			}
 
 			if (ShowVerification)

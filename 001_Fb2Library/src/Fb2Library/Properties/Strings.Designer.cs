@@ -2265,5 +2265,11 @@ namespace Fb2Library.Properties {
                 return ResourceManager.GetString("ArgumentInvalidValue", resourceCulture);
             }
         }
+            
+        internal static string DownloadStatusDialog_CancelButtonContent_OnError {
+            get {
+                return ResourceManager.GetString("DownloadStatusDialog_CancelButtonContent_OnError", resourceCulture);
+            }
+        }
     }
 }
