@@ -156,6 +156,20 @@ namespace Fb2Library.Tests
         }
 
         [Fact]
+        public void StartingInStoredOfflineModeChecksNothing()
+        {
+            using (var server = new LocalServer(request => Tuple.Create(200, Feed(new Version(CurrentVersion.Major + 1, 0)))))
+            using (CompositionContainer container = Compose(server.Port, (updates, network) => network.WorkingMode = NetworkStatus.Offline))
+            {
+                Assert.Equal(NetworkStatus.Offline, container.GetExportedValue<INetworkStatusProvider>().NetworkStatus);
+                container.GetExportedValue<IEventAggregator>().GetEvent<ApplicationReadyEvent>().Publish(EventArgs.Empty);
+
+                string request;
+                Assert.False(server.Requests.TryTake(out request, 2000));
+            }
+        }
+
+        [Fact]
         public void GoingOfflineStopsTheScheduledCheckAndOnlineResumesIt()
         {
             Version offered = new Version(CurrentVersion.Major + 1, 0);
