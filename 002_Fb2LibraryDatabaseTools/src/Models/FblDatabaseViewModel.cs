@@ -5,15 +5,16 @@ using System.Linq;
 using BLToolkit.Data;
 using Fb2Library.Entities;
 using Fb2Library.Providers;
+using Fb2Library.ViewModels;
 
 namespace Fb2Library.DatabaseTools.Models {
 	/// <summary>
 	/// Exported under the "SQLite" contract. NonShared gives every import a new instance, so facts
 	/// are re-read from the database each time.
 	/// </summary>
-	[Export("SQLite", typeof(DatabaseInfoViewModel))]
+	[Export("SQLite", typeof(Fb2Library.ViewModels.DatabaseInfoViewModel))]
 	[PartCreationPolicy(CreationPolicy.NonShared)]
-	class FblDatabaseViewModel: DatabaseInfoViewModel, IPartImportsSatisfiedNotification {
+	class FblDatabaseViewModel: Fb2Library.ViewModels.DatabaseInfoViewModel, IPartImportsSatisfiedNotification {
         private int databaseSizeInPages;
         private int pageSize;
         private long fileSize;

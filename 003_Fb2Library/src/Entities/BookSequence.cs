@@ -13,5 +13,7 @@ namespace Fb2Library.Entities
 	{
 		public virtual int BookId { get; set; }
 		public virtual int SequenceId { get; set; }
+		[ColumnName("SEQNUMBER")]
+		public virtual string SequenceNumber { get; set; }
 	}
 }
