@@ -20,7 +20,7 @@ internal sealed class DownloadTaskToken : AbstractTaskToken, IDownloadToken
     /// </summary>
     private readonly ObservableCollection<IDownloadQueueItem> _predownloadedItems;
     /// <summary>
-    /// Holds only items whose status is Pendeing; CurrentItem reads its last entry.
+    /// Holds only items whose status is Waiting; CurrentItem reads its last entry.
     /// </summary>
     private readonly ObservableCollection<IDownloadQueueItem> _downloadQueue;
 
@@ -36,14 +36,15 @@ internal sealed class DownloadTaskToken : AbstractTaskToken, IDownloadToken
     public DownloadTaskToken(DownloadManager owner, BookInfo book)
     {
         _owner = owner;
+        // The pending queue stands before the first Add, whose handler queues the waiting book.
+        _downloadQueue = new ObservableCollection<IDownloadQueueItem>();
+        _downloadQueue.CollectionChanged += downloadQueue_CollectionChanged;
+
         _predownloadedItems = new ObservableCollection<IDownloadQueueItem>();
         // The handler is attached before the first Add, so the initial book's size and remaining
         // bytes reach the totals.
         _predownloadedItems.CollectionChanged += DownloadQueue_CollectionChanged;
         _predownloadedItems.Add(new DownloadItem(book));
-
-        _downloadQueue = new ObservableCollection<IDownloadQueueItem>();
-        _downloadQueue.CollectionChanged += downloadQueue_CollectionChanged;
     }
 
     private void downloadQueue_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -80,7 +81,7 @@ internal sealed class DownloadTaskToken : AbstractTaskToken, IDownloadToken
                     totalsize += item.Size;
                     totalremaining += item.Remaining;
 
-                    if (item.DownloadStatus == DownloadQueueItemStatus.Pendeing)
+                    if (item.DownloadStatus == DownloadQueueItemStatus.Waiting)
                     {
                         _downloadQueue.Add(item);
                     }
@@ -96,7 +97,7 @@ internal sealed class DownloadTaskToken : AbstractTaskToken, IDownloadToken
                     totalremaining -= item.Remaining;
 
                     // An item leaves the pending queue only if it is still pending when removed.
-                    if (item.DownloadStatus == DownloadQueueItemStatus.Pendeing)
+                    if (item.DownloadStatus == DownloadQueueItemStatus.Waiting)
                     {
                         _downloadQueue.Remove(item);
                     }
@@ -147,7 +148,7 @@ internal sealed class DownloadTaskToken : AbstractTaskToken, IDownloadToken
             case "DownloadStatus":
                 // Paired with PropertyChanging: the item leaves the pending queue before the
                 // change and is added again if the new status is still pending.
-                if (item.DownloadStatus == DownloadQueueItemStatus.Pendeing)
+                if (item.DownloadStatus == DownloadQueueItemStatus.Waiting)
                 {
                     _downloadQueue.Add(item);
                 }
@@ -182,7 +183,7 @@ internal sealed class DownloadTaskToken : AbstractTaskToken, IDownloadToken
                 break;
 
             case "DownloadStatus":
-                if (item.DownloadStatus == DownloadQueueItemStatus.Pendeing)
+                if (item.DownloadStatus == DownloadQueueItemStatus.Waiting)
                 {
                     _downloadQueue.Remove(item);
                 }

@@ -2259,5 +2259,17 @@ namespace Fb2Library.Properties {
                 return ResourceManager.GetString("SOURCE_NAME", resourceCulture);
             }
         }
+        
+        internal static string ArgumentInvalidValue {
+            get {
+                return ResourceManager.GetString("ArgumentInvalidValue", resourceCulture);
+            }
+        }
+            
+        internal static string DownloadStatusDialog_CancelButtonContent_OnError {
+            get {
+                return ResourceManager.GetString("DownloadStatusDialog_CancelButtonContent_OnError", resourceCulture);
+            }
+        }
     }
 }
