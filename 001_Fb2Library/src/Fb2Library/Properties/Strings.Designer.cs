@@ -2265,5 +2265,17 @@ namespace Fb2Library.Properties {
                 return ResourceManager.GetString("LibraryName", resourceCulture);
             }
         }
+        
+        internal static string ArgumentInvalidValue {
+            get {
+                return ResourceManager.GetString("ArgumentInvalidValue", resourceCulture);
+            }
+        }
+            
+        internal static string DownloadStatusDialog_CancelButtonContent_OnError {
+            get {
+                return ResourceManager.GetString("DownloadStatusDialog_CancelButtonContent_OnError", resourceCulture);
+            }
+        }
     }
 }
