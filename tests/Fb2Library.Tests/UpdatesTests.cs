@@ -174,19 +174,17 @@ namespace Fb2Library.Tests
         {
             Version offered = new Version(CurrentVersion.Major + 1, 0);
             using (var server = new LocalServer(request => Tuple.Create(200, Feed(offered))))
-            UpdatesConfigSection section = null;
             using (CompositionContainer container = Compose(server.Port, (updates, network) =>
             {
-                section = updates;
                 updates.CheckMode = UpdatesCheckMode.Interval;
                 updates.CheckFrequency = 1;
+                // The last check was an hour ago but for three seconds: the next one is due then.
+                updates.LastChecked = DateTime.UtcNow.AddHours(-1).AddSeconds(3);
             }))
             {
                 BlockingCollection<Version> versions = WatchUpdates(container);
                 var provider = container.GetExportedValue<INetworkStatusProvider>();
                 var events = container.GetExportedValue<IEventAggregator>();
-                // The last check was an hour ago but for two seconds: the next one is due then.
-                section.LastChecked = DateTime.UtcNow.AddHours(-1).AddSeconds(2);
                 events.GetEvent<ApplicationReadyEvent>().Publish(EventArgs.Empty);
                 Thread.Sleep(500);
                 provider.GoOffline();
