@@ -142,65 +142,6 @@ namespace Fb2Library.Tests
             manager.CloseFileSystem(fs.FileSystem);
         }
 
-        /// <summary> Describes one new item the way ArchiveExporter's callback does.</summary>
-        private sealed class UpdateCallback : IArchiveUpdateCallback, IProgress
-        {
-            private readonly Stream stream;
-            private readonly string name;
-            private readonly DateTime time;
-
-            public UpdateCallback(Stream stream, string name, DateTime time)
-            {
-                this.stream = stream;
-                this.name = name;
-                this.time = time;
-            }
-
-            public void SetTotal(ulong total) { }
-
-            public void SetCompleted(ref ulong completeValue) { }
-
-            public void GetUpdateItemInfo(int index, out int newData, out int newProperties, out uint indexInArchive)
-            {
-                newData = 1;
-                newProperties = 1;
-                indexInArchive = uint.MaxValue;
-            }
-
-            public void GetProperty(int index, ItemPropId propID, ref PropVariant value)
-            {
-                switch (propID)
-                {
-                    case ItemPropId.Path:
-                        value.VarType = VarEnum.VT_BSTR;
-                        value.pointerValue = Marshal.StringToBSTR(name);
-                        break;
-                    case ItemPropId.IsDir:
-                    case ItemPropId.IsAnti:
-                        value.VarType = VarEnum.VT_BOOL;
-                        value.longValue = 0;
-                        break;
-                    case ItemPropId.Size:
-                        value.VarType = VarEnum.VT_UI8;
-                        value.longValue = stream.Length;
-                        break;
-                    case ItemPropId.CTime:
-                    case ItemPropId.ATime:
-                    case ItemPropId.MTime:
-                        value.VarType = VarEnum.VT_FILETIME;
-                        value.longValue = time.ToFileTime();
-                        break;
-                }
-            }
-
-            public void GetStream(int index, out ISequentialInStream inStream)
-            {
-                inStream = new InStreamWrapper(stream);
-            }
-
-            public void SetOperationResult(int operationResult) { }
-        }
-
         [Theory]
         [InlineData(KnownSevenZipFormat.Zip)]
         [InlineData(KnownSevenZipFormat.SevenZip)]
@@ -211,7 +152,7 @@ namespace Fb2Library.Tests
             MemoryStream archiveStream = new MemoryStream();
             using (IOutArchive archive = library.CreateOutArchive(classId))
             {
-                archive.UpdateItems(new OutStreamWrapper(archiveStream), 1, new UpdateCallback(new MemoryStream(Encoding.UTF8.GetBytes(Book)), "Война и мир.fb2", time));
+                archive.UpdateItems(new OutStreamWrapper(archiveStream), 1, new SevenZipUpdateCallback(new MemoryStream(Encoding.UTF8.GetBytes(Book)), "Война и мир.fb2", time));
             }
 
             archiveStream.Seek(0, SeekOrigin.Begin);
@@ -238,7 +179,7 @@ namespace Fb2Library.Tests
             MemoryStream archiveStream = new MemoryStream();
             using (IOutArchive archive = library.CreateOutArchive(SevenZipLibrary.GetClassIdFromKnownFormat(KnownSevenZipFormat.Zip)))
             {
-                archive.UpdateItems(new OutStreamWrapper(archiveStream), 1, new UpdateCallback(new MemoryStream(new byte[] { 1 }), name, DateTime.Now));
+                archive.UpdateItems(new OutStreamWrapper(archiveStream), 1, new SevenZipUpdateCallback(new MemoryStream(new byte[] { 1 }), name, DateTime.Now));
             }
             archiveStream.Seek(0, SeekOrigin.Begin);
             return archiveStream;
