@@ -26,7 +26,7 @@ using Fb2Library.Entities;
         private volatile ConcurrentDictionary<AuthorKey, Author> _nickNameCatalog;
         private volatile ConcurrentDictionary<AuthorKey, Author> _fullNameSynonymCatalog;
         private volatile ConcurrentDictionary<AuthorKey, Author> _partialSynonymCatalog;
-        private volatile ConcurrentDictionary<String, SequenceInfo> _sequencesCatalog;
+        private volatile ConcurrentDictionary<String, Fb2Library.Entities.SequenceInfo> _sequencesCatalog;
         private readonly object _syncRootA = new object();
         private readonly object _syncRootS = new object();
 
@@ -252,23 +252,23 @@ using Fb2Library.Entities;
             DbManager db = new DbManager(ConnectionProvider.DataProvider, ConnectionProvider.ConnectionString);
             try
             {
-				IQueryable<SequenceInfo> sequences;
+				IQueryable<Fb2Library.Entities.SequenceInfo> sequences;
                 // In compatibility mode ParentId is not read, and it keeps the value a new
                 // SequenceInfo starts with.
                 if (DatabaseInfoProvider.IsCompatibilityMode)
                 {
-                    sequences = from _s in db.GetTable<SequenceInfo>()
-                                                    select new SequenceInfo { SequenceId = _s.SequenceId, SequenceName = _s.SequenceName };
+                    sequences = from _s in db.GetTable<Fb2Library.Entities.SequenceInfo>()
+                                                    select new Fb2Library.Entities.SequenceInfo { SequenceId = _s.SequenceId, SequenceName = _s.SequenceName };
                 }
                 else 
                 {
-				    sequences = from _s in db.GetTable<SequenceInfo>()
-                                                    select new SequenceInfo { SequenceId = _s.SequenceId, SequenceName = _s.SequenceName, ParentId = _s.ParentId };
+				    sequences = from _s in db.GetTable<Fb2Library.Entities.SequenceInfo>()
+                                                    select new Fb2Library.Entities.SequenceInfo { SequenceId = _s.SequenceId, SequenceName = _s.SequenceName, ParentId = _s.ParentId };
 				}
                 // Keys are names with diacritics removed, compared case-insensitively, so "Saga"
                 // and "SAGA" collide and the row read last wins.
-                _sequencesCatalog = new ConcurrentDictionary<string, SequenceInfo>(StringComparer.InvariantCultureIgnoreCase);
-                foreach (SequenceInfo sequence in sequences)
+                _sequencesCatalog = new ConcurrentDictionary<string, Fb2Library.Entities.SequenceInfo>(StringComparer.InvariantCultureIgnoreCase);
+                foreach (Fb2Library.Entities.SequenceInfo sequence in sequences)
                     _sequencesCatalog[TextSanitizer.RemoveDiacritics(sequence.SequenceName)] = sequence;
             }
             finally
@@ -377,7 +377,7 @@ using Fb2Library.Entities;
             }
         }
 
-        private ConcurrentDictionary<String, SequenceInfo> SequencesCatalog
+        private ConcurrentDictionary<String, Fb2Library.Entities.SequenceInfo> SequencesCatalog
         {
             get
             {
@@ -441,7 +441,7 @@ using Fb2Library.Entities;
         /// Loads the sequences before inserting for the same reason as OnAuthorAdded. The key is
         /// normalised exactly as in LoadSequences and FindSequence.
         /// </summary>
-        protected override void OnSequenceAdded(SequenceInfo sequence)
+        protected override void OnSequenceAdded(Fb2Library.Entities.SequenceInfo sequence)
         {
             if (_sequencesCatalog == null)
             {
@@ -499,15 +499,15 @@ using Fb2Library.Entities;
             return null;
         }
 
-        protected override SequenceInfo FindSequence(ISequenceInfoNode node, DbManager db)
+        protected override Fb2Library.Entities.SequenceInfo FindSequence(ISequenceInfoNode node, DbManager db)
         {
             String name = TextSanitizer.RemoveDiacritics(node.Name);
-            ConcurrentDictionary<String, SequenceInfo> catalog = SequencesCatalog;
+            ConcurrentDictionary<String, Fb2Library.Entities.SequenceInfo> catalog = SequencesCatalog;
             if (catalog.ContainsKey(name))
             {
                 // Returns a copy carrying the node's number, so the shared cached entry is never
                 // modified by one book's numbering.
-                SequenceInfo sequence = new SequenceInfo(catalog[name]);
+                Fb2Library.Entities.SequenceInfo sequence = new Fb2Library.Entities.SequenceInfo(catalog[name]);
                 sequence.SequenceNumber = node.Number;
                 return sequence;
             }

@@ -199,12 +199,12 @@ internal sealed class AuthorRepository : DataAccessBase {
   /// so the position within the series always comes from the book. Returns null when no series has
   /// that name.
   /// </summary>
-  protected override SequenceInfo FindSequenceInfo(ISequenceInfoNode ssequence, DbManager dbManager) {
+  protected override Fb2Library.Entities.SequenceInfo FindSequenceInfo(ISequenceInfoNode ssequence, DbManager dbManager) {
     object command = Resources.SequenceName;
     dbManager.SetCommand(
       (string)command,
       dbManager.Parameter("SNAME_P", ssequence.Name));
-    SequenceInfo dbSequence = dbManager.ExecuteObject<SequenceInfo>();
+    Fb2Library.Entities.SequenceInfo dbSequence = dbManager.ExecuteObject<Fb2Library.Entities.SequenceInfo>();
     if (dbSequence != null) {
       dbSequence.SequenceNumber = ssequence.Number;
       return dbSequence;

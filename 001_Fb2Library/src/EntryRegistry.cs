@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Windows;
 
@@ -7,4 +8,14 @@ internal sealed partial class EntryRegistry
     /// Static, so all callers share one table; concurrent writes need locking.
     /// </summary>
     private static Dictionary<TypePairKey, LookupValue> entries;
+
+    /// <summary>
+    /// The converter from a column of sourceType to a property of targetType, or null when the
+    /// table has no such pair (the property then keeps its value).
+    /// </summary>
+    internal static LookupValue GetDapperMapper(Type sourceType, Type targetType)
+    {
+        LookupValue value;
+        return entries.TryGetValue(new TypePairKey(sourceType, targetType), out value) ? value : null;
+    }
 }

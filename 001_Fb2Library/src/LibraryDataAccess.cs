@@ -176,7 +176,7 @@ internal sealed class LibraryDataAccess : DataAccessBase
 		}
 	}
 
-	protected override BookInfo CreateBookInfo(IFictionBook book, List<Author> authorList, List<Author> translatorList, List<Author> documentAuthorList, List<SequenceInfo> sequenceInfoList, List<IGenreInfoNode> internalGenreList, List<SettingGroup> genreList)
+	protected override BookInfo CreateBookInfo(IFictionBook book, List<Author> authorList, List<Author> translatorList, List<Author> documentAuthorList, List<Fb2Library.Entities.SequenceInfo> sequenceInfoList, List<IGenreInfoNode> internalGenreList, List<SettingGroup> genreList)
 	{
 		var info = new BookInfo(authorList, translatorList, documentAuthorList, sequenceInfoList, internalGenreList);
 
@@ -206,7 +206,7 @@ internal sealed class LibraryDataAccess : DataAccessBase
 
 		// Only the first sequence is used; the loop exits after one pass. An empty list leaves all
 		// sequence fields unset.
-		foreach (SequenceInfo s in sequenceInfoList)
+		foreach (Fb2Library.Entities.SequenceInfo s in sequenceInfoList)
 		{
 			info.SequenceId = s.SequenceId;
 			// The sequence name is cut to 125 characters before it is stored.
@@ -282,7 +282,7 @@ internal sealed class LibraryDataAccess : DataAccessBase
 		return info;
 	}
 
-	protected override BookInfo BuildUpdatedBookInfo(int bookId, IFictionBook book, UpdateBookFields updateBookFields, List<Author> authorList, List<Author> translatorList, List<Author> documentAuthorList, List<SequenceInfo> sequenceInfoList, List<IGenreInfoNode> internalGenreList, List<SettingGroup> genreList)
+	protected override BookInfo BuildUpdatedBookInfo(int bookId, IFictionBook book, UpdateBookFields updateBookFields, List<Author> authorList, List<Author> translatorList, List<Author> documentAuthorList, List<Fb2Library.Entities.SequenceInfo> sequenceInfoList, List<IGenreInfoNode> internalGenreList, List<SettingGroup> genreList)
 	{
 		var info = new BookInfo(authorList, translatorList, documentAuthorList, sequenceInfoList, internalGenreList);
 		info.BookId = bookId;
@@ -323,7 +323,7 @@ internal sealed class LibraryDataAccess : DataAccessBase
 		info.SrcLang = book.TitleInfo.SourceLang;
 		if ((updateBookFields & UpdateBookFields.Sequences) == UpdateBookFields.Sequences)
 		{
-			foreach (SequenceInfo s in sequenceInfoList)
+			foreach (Fb2Library.Entities.SequenceInfo s in sequenceInfoList)
 			{
 				info.SequenceId = s.SequenceId;
 				info.Sequence = TextSanitizer.Truncate(s.SequenceName, 125);
@@ -844,13 +844,13 @@ internal sealed class LibraryDataAccess : DataAccessBase
 		}
 	}
 
-	protected override SequenceInfo FindSequence(ISequenceInfoNode info, DbManager db)
+	protected override Fb2Library.Entities.SequenceInfo FindSequence(ISequenceInfoNode info, DbManager db)
 	{
 		try
 		{
 			// Sequences are matched by exact name only, and the first match wins.
-			return db.GetTable<SequenceInfo>().Where(i => i.SequenceName == info.Name).Select(i =>
-				new SequenceInfo() { SequenceId = i.SequenceId, SequenceName = i.SequenceName, ParentId = i.ParentId })
+			return db.GetTable<Fb2Library.Entities.SequenceInfo>().Where(i => i.SequenceName == info.Name).Select(i =>
+				new Fb2Library.Entities.SequenceInfo() { SequenceId = i.SequenceId, SequenceName = i.SequenceName, ParentId = i.ParentId })
 				.FirstOrDefault();
 		}
 		catch (DataException de)

@@ -8,7 +8,7 @@ internal sealed partial class MapValueReaders
     /// </summary>
     internal sealed class FloatFromInt64Reader : ValueReader<float>
     {
-        public float Read(IMapDataSource Source, object Exec, int index)
+        public override float Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -25,7 +25,7 @@ internal sealed partial class MapValueReaders
     /// </summary>
     internal sealed class NullableLongToStringConverter : ValueReader<string>
     {
-        public string Read(IMapDataSource Source, object Exec, int index)
+        public override string Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -38,7 +38,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class BoolFromByteReader : ValueReader<bool>
     {
-        public bool Read(IMapDataSource Source, object Exec, int index)
+        public override bool Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -51,7 +51,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class BoolFromFloatReader : ValueReader<bool>
     {
-        public bool Read(IMapDataSource Source, object Exec, int index)
+        public override bool Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -64,7 +64,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class ByteReader : ValueReader<byte>
     {
-        public byte Read(IMapDataSource Source, object Exec, int index)
+        public override byte Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -76,7 +76,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class CharFromFloatReader : ValueReader<char>
     {
-        public char Read(IMapDataSource Source, object Exec, int index)
+        public override char Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -88,7 +88,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class DateTimeFromByteReader : ValueReader<DateTime>
     {
-        public DateTime Read(IMapDataSource Source, object Exec, int index)
+        public override DateTime Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -101,7 +101,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class ByteFromFloatReader : ValueReader<byte>
     {
-        public byte Read(IMapDataSource Source, object Exec, int index)
+        public override byte Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -116,7 +116,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class CharFromByteReader : ValueReader<char>
     {
-        public char Read(IMapDataSource Source, object Exec, int index)
+        public override char Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -128,7 +128,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class DateTimeFromFloatReader : ValueReader<DateTime>
     {
-        public DateTime Read(IMapDataSource Source, object Exec, int index)
+        public override DateTime Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -141,7 +141,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class DecimalFromByteReader : ValueReader<decimal>
     {
-        public decimal Read(IMapDataSource Source, object Exec, int index)
+        public override decimal Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -153,7 +153,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class DecimalFromFloatReader : ValueReader<decimal>
     {
-        public decimal Read(IMapDataSource Source, object Exec, int index)
+        public override decimal Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -167,7 +167,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class DoubleFromByteReader : ValueReader<double>
     {
-        public double Read(IMapDataSource Source, object Exec, int index)
+        public override double Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -182,7 +182,7 @@ internal sealed partial class MapValueReaders
     /// </summary>
     internal sealed class CharToIntConverter : ValueReader<int>
     {
-        public int Read(IMapDataSource Source, object Exec, int index)
+        public override int Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -194,7 +194,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class CharToLongConverter : ValueReader<long>
     {
-        public long Read(IMapDataSource Source, object Exec, int index)
+        public override long Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -209,7 +209,7 @@ internal sealed partial class MapValueReaders
     /// </summary>
     internal sealed class CharToNullableBoolConverter : ValueReader<bool?>
     {
-        public bool? Read(IMapDataSource Source, object Exec, int index)
+        public override bool? Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -221,7 +221,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class CharToNullableCharConverter : ValueReader<char?>
     {
-        public char? Read(IMapDataSource Source, object Exec, int index)
+        public override char? Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -233,7 +233,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class CharToNullableByteConverter : ValueReader<byte?>
     {
-        public byte? Read(IMapDataSource Source, object Exec, int index)
+        public override byte? Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -246,7 +246,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class CharToNullableDateTimeConverter : ValueReader<DateTime?>
     {
-        public DateTime? Read(IMapDataSource Source, object Exec, int index)
+        public override DateTime? Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -258,7 +258,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class CharToNullableDecimalConverter : ValueReader<decimal?>
     {
-        public decimal? Read(IMapDataSource Source, object Exec, int index)
+        public override decimal? Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -271,7 +271,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class NullableDoubleToShortConverter : ValueReader<short>
     {
-        public short Read(IMapDataSource Source, object Exec, int index)
+        public override short Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -285,7 +285,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class ShortFromInt16Reader : ValueReader<short>
     {
-        public short Read(IMapDataSource Source, object Exec, int index)
+        public override short Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -298,7 +298,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class IntFromInt16Reader : ValueReader<int>
     {
-        public int Read(IMapDataSource Source, object Exec, int index)
+        public override int Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -310,7 +310,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class IntFromDoubleReader : ValueReader<int>
     {
-        public int Read(IMapDataSource Source, object Exec, int index)
+        public override int Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -324,7 +324,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class LongFromDoubleReader : ValueReader<long>
     {
-        public long Read(IMapDataSource Source, object Exec, int index)
+        public override long Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -338,7 +338,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class LongFromInt16Reader : ValueReader<long>
     {
-        public long Read(IMapDataSource Source, object Exec, int index)
+        public override long Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -350,7 +350,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class NullableByteFromDoubleReader : ValueReader<byte?>
     {
-        public byte? Read(IMapDataSource Source, object Exec, int index)
+        public override byte? Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -364,7 +364,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class NullableByteFromInt16Reader : ValueReader<byte?>
     {
-        public byte? Read(IMapDataSource Source, object Exec, int index)
+        public override byte? Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -377,7 +377,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class NullableBoolFromInt16Reader : ValueReader<bool?>
     {
-        public bool? Read(IMapDataSource Source, object Exec, int index)
+        public override bool? Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -390,7 +390,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class NullableBoolFromDoubleReader : ValueReader<bool?>
     {
-        public bool? Read(IMapDataSource Source, object Exec, int index)
+        public override bool? Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -403,7 +403,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class NullableCharFromDoubleReader : ValueReader<char?>
     {
-        public char? Read(IMapDataSource Source, object Exec, int index)
+        public override char? Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -415,7 +415,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class NullableCharFromInt16Reader : ValueReader<char?>
     {
-        public char? Read(IMapDataSource Source, object Exec, int index)
+        public override char? Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -428,7 +428,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class NullableDateTimeFromInt16Reader : ValueReader<DateTime?>
     {
-        public DateTime? Read(IMapDataSource Source, object Exec, int index)
+        public override DateTime? Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -440,7 +440,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class NullableDateTimeFromDoubleReader : ValueReader<DateTime?>
     {
-        public DateTime? Read(IMapDataSource Source, object Exec, int index)
+        public override DateTime? Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -452,7 +452,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class NullableByteToShortConverter : ValueReader<short>
     {
-        public short Read(IMapDataSource Source, object Exec, int index)
+        public override short Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {
@@ -465,7 +465,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class DoubleFromFloatReader : ValueReader<double>
     {
-        public double Read(IMapDataSource Source, object Exec, int index)
+        public override double Map(IMapDataSource Source, object Exec, int index)
         {
             if (Source.IsNull(Exec, index))
             {

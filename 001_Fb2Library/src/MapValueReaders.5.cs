@@ -4,7 +4,7 @@ internal sealed partial class MapValueReaders {
     /// the getter is never called for it.
     /// </summary>
     internal sealed class NullableFloatToShortConverter : ValueReader<short> {
-        public short __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override short Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return 0;
             // Convert rounds to the nearest whole number, with ties going to the even one. So 2.5
             // gives 2 and 3.5 gives 4. A value outside the short range throws OverflowException
@@ -17,13 +17,13 @@ internal sealed partial class MapValueReaders {
     /// can happen.
     /// </summary>
     internal sealed class IntFromNullableByte : ValueReader<int> {
-        public int __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override int Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return 0;
             return System.Convert.ToInt32(dataSource.GetNullableByte(obj, index));
         }
     }
     internal sealed class LongFromNullableByte : ValueReader<long> {
-        public long __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override long Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return 0L;
             return System.Convert.ToInt64(dataSource.GetNullableByte(obj, index));
         }
@@ -33,7 +33,7 @@ internal sealed partial class MapValueReaders {
     /// example, -1.5 gives -2, and a value past the int range throws.
     /// </summary>
     internal sealed class IntFromNullableFloat : ValueReader<int> {
-        public int __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override int Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return 0;
             return System.Convert.ToInt32(dataSource.GetNullableFloat(obj, index));
         }
@@ -43,14 +43,14 @@ internal sealed partial class MapValueReaders {
     /// false.
     /// </summary>
     internal sealed class NullableBoolFromNullableFloat : ValueReader<bool?> {
-        public bool? __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override bool? Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return default(bool?);
             // Any nonzero value gives true and only zero gives false. So 0.001 maps to true.
             return new bool?(System.Convert.ToBoolean(dataSource.GetNullableFloat(obj, index)));
         }
     }
     internal sealed class NullableByteFromNullableByte : ValueReader<byte?> {
-        public byte? __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override byte? Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return default(byte?);
             return dataSource.GetNullableByte(obj, index);
         }
@@ -60,7 +60,7 @@ internal sealed partial class MapValueReaders {
     /// the even one.
     /// </summary>
     internal sealed class LongFromNullableFloat : ValueReader<long> {
-        public long __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override long Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return 0L;
             return System.Convert.ToInt64(dataSource.GetNullableFloat(obj, index));
         }
@@ -69,7 +69,7 @@ internal sealed partial class MapValueReaders {
     /// Reads a byte field into a nullable bool. 0 gives false and 1 to 255 give true.
     /// </summary>
     internal sealed class NullableBoolFromNullableByte : ValueReader<bool?> {
-        public bool? __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override bool? Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return default(bool?);
             return new bool?(System.Convert.ToBoolean(dataSource.GetNullableByte(obj, index)));
         }
@@ -79,7 +79,7 @@ internal sealed partial class MapValueReaders {
     /// throws OverflowException, as does any negative value below -0.5.
     /// </summary>
     internal sealed class NullableByteFromNullableFloat : ValueReader<byte?> {
-        public byte? __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override byte? Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return default(byte?);
             return new byte?(System.Convert.ToByte(dataSource.GetNullableFloat(obj, index)));
         }
@@ -89,19 +89,19 @@ internal sealed partial class MapValueReaders {
     /// gives 'A' and the range is limited to 0 to 255.
     /// </summary>
     internal sealed class NullableByteToNullableCharConverter : ValueReader<char?> {
-        public char? __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override char? Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return default(char?);
             return new char?(System.Convert.ToChar(dataSource.GetNullableByte(obj, index)));
         }
     }
     internal sealed class NullableByteToNullableDateTimeConverter : ValueReader<System.DateTime?> {
-        public System.DateTime? __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override System.DateTime? Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return default(System.DateTime?);
             return new System.DateTime?(System.Convert.ToDateTime(dataSource.GetNullableByte(obj, index)));
         }
     }
     internal sealed class NullableCharFromNullableFloat : ValueReader<char?> {
-        public char? __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override char? Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return default(char?);
             return new char?(System.Convert.ToChar(dataSource.GetNullableFloat(obj, index)));
         }
@@ -111,13 +111,13 @@ internal sealed partial class MapValueReaders {
     /// not parsed as a digit, so '7' gives 55.0, not 7.0.
     /// </summary>
     internal sealed class CharToNullableDoubleConverter : ValueReader<double?> {
-        public double? __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override double? Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return default(double?);
             return new double?(System.Convert.ToDouble(dataSource.GetChar(obj, index)));
         }
     }
     internal sealed class CharToNullableShortConverter : ValueReader<short?> {
-        public short? __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override short? Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return default(short?);
             return new short?(System.Convert.ToInt16(dataSource.GetChar(obj, index)));
         }
@@ -126,7 +126,7 @@ internal sealed partial class MapValueReaders {
     /// Reads a char field into an int, as its code unit. For example, 'A' gives 65.
     /// </summary>
     internal sealed class CharToNullableIntConverter : ValueReader<int?> {
-        public int? __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override int? Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return default(int?);
             return new int?(System.Convert.ToInt32(dataSource.GetChar(obj, index)));
         }
@@ -136,13 +136,13 @@ internal sealed partial class MapValueReaders {
     /// in a float.
     /// </summary>
     internal sealed class CharToNullableFloatConverter : ValueReader<float?> {
-        public float? __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override float? Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return default(float?);
             return new float?(System.Convert.ToSingle(dataSource.GetChar(obj, index)));
         }
     }
     internal sealed class CharToNullableLongConverter : ValueReader<long?> {
-        public long? __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override long? Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return default(long?);
             return new long?(System.Convert.ToInt64(dataSource.GetChar(obj, index)));
         }
@@ -152,7 +152,7 @@ internal sealed partial class MapValueReaders {
     /// be told apart from '\0'.
     /// </summary>
     internal sealed class CharToFloatConverter : ValueReader<float> {
-        public float __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override float Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return 0f;
             return System.Convert.ToSingle(dataSource.GetChar(obj, index));
         }
@@ -162,7 +162,7 @@ internal sealed partial class MapValueReaders {
     /// string.
     /// </summary>
     internal sealed class CharToStringConverter : ValueReader<string> {
-        public string __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override string Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return null;
             return System.Convert.ToString(dataSource.GetChar(obj, index));
         }
@@ -173,7 +173,7 @@ internal sealed partial class MapValueReaders {
     /// OverflowException.
     /// </summary>
     internal sealed class NullableDecimalFromNullableDouble : ValueReader<decimal?> {
-        public decimal? __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override decimal? Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return default(decimal?);
             return new decimal?(System.Convert.ToDecimal(dataSource.GetNullableDouble(obj, index)));
         }
@@ -182,7 +182,7 @@ internal sealed partial class MapValueReaders {
     /// Reads a short field into a nullable decimal. Every short value fits exactly.
     /// </summary>
     internal sealed class NullableDecimalFromInt16 : ValueReader<decimal?> {
-        public decimal? __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override decimal? Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return default(decimal?);
             return new decimal?(System.Convert.ToDecimal(dataSource.GetInt16(obj, index)));
         }
@@ -191,19 +191,19 @@ internal sealed partial class MapValueReaders {
     /// Reads a short field into a nullable double. Every short value is exact in a double.
     /// </summary>
     internal sealed class NullableDoubleFromInt16 : ValueReader<double?> {
-        public double? __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override double? Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return default(double?);
             return new double?(System.Convert.ToDouble(dataSource.GetInt16(obj, index)));
         }
     }
     internal sealed class NullableDoubleFromNullableDouble : ValueReader<double?> {
-        public double? __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override double? Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return default(double?);
             return dataSource.GetNullableDouble(obj, index);
         }
     }
     internal sealed class NullableShortFromInt16 : ValueReader<short?> {
-        public short? __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override short? Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return default(short?);
             return new short?(System.Convert.ToInt16(dataSource.GetInt16(obj, index)));
         }
@@ -213,7 +213,7 @@ internal sealed partial class MapValueReaders {
     /// gives 2, and values outside -32768 to 32767 throw.
     /// </summary>
     internal sealed class NullableDoubleToNullableShortConverter : ValueReader<short?> {
-        public short? __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override short? Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return default(short?);
             return new short?(System.Convert.ToInt16(dataSource.GetNullableDouble(obj, index)));
         }
@@ -223,19 +223,19 @@ internal sealed partial class MapValueReaders {
     /// range, including NaN and infinities, throw OverflowException.
     /// </summary>
     internal sealed class NullableDoubleToNullableLongConverter : ValueReader<long?> {
-        public long? __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override long? Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return default(long?);
             return new long?(System.Convert.ToInt64(dataSource.GetNullableDouble(obj, index)));
         }
     }
     internal sealed class NullableLongFromInt16 : ValueReader<long?> {
-        public long? __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override long? Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return default(long?);
             return new long?(System.Convert.ToInt64(dataSource.GetInt16(obj, index)));
         }
     }
     internal sealed class NullableIntFromInt16 : ValueReader<int?> {
-        public int? __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override int? Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return default(int?);
             return new int?(System.Convert.ToInt32(dataSource.GetInt16(obj, index)));
         }
@@ -244,13 +244,13 @@ internal sealed partial class MapValueReaders {
     /// Reads a double field into a nullable int, rounding half to even. For example, -2.5 gives -2.
     /// </summary>
     internal sealed class NullableDoubleToNullableIntConverter : ValueReader<int?> {
-        public int? __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override int? Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return default(int?);
             return new int?(System.Convert.ToInt32(dataSource.GetNullableDouble(obj, index)));
         }
     }
     internal sealed class NullableFloatFromInt16 : ValueReader<float?> {
-        public float? __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override float? Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return default(float?);
             return new float?(System.Convert.ToSingle(dataSource.GetInt16(obj, index)));
         }
@@ -260,7 +260,7 @@ internal sealed partial class MapValueReaders {
     /// magnitudes above the float range become infinity rather than throwing.
     /// </summary>
     internal sealed class NullableDoubleToNullableFloatConverter : ValueReader<float?> {
-        public float? __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override float? Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return default(float?);
             return new float?(System.Convert.ToSingle(dataSource.GetNullableDouble(obj, index)));
         }
@@ -269,7 +269,7 @@ internal sealed partial class MapValueReaders {
     /// Reads a double field into a float, with the same narrowing. A null field gives 0f.
     /// </summary>
     internal sealed class FloatFromNullableDouble : ValueReader<float> {
-        public float __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override float Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return 0f;
             return System.Convert.ToSingle(dataSource.GetNullableDouble(obj, index));
         }
@@ -278,13 +278,13 @@ internal sealed partial class MapValueReaders {
     /// Reads a short field into a float. Every short value is exact in a float.
     /// </summary>
     internal sealed class FloatFromInt16 : ValueReader<float> {
-        public float __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override float Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return 0f;
             return System.Convert.ToSingle(dataSource.GetInt16(obj, index));
         }
     }
     internal sealed class NullableDateTimeFromNullableFloat : ValueReader<System.DateTime?> {
-        public System.DateTime? __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override System.DateTime? Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return default(System.DateTime?);
             return new System.DateTime?(System.Convert.ToDateTime(dataSource.GetNullableFloat(obj, index)));
         }
@@ -293,7 +293,7 @@ internal sealed partial class MapValueReaders {
     /// Reads a byte field into a nullable decimal. Every value from 0 to 255 is exact.
     /// </summary>
     internal sealed class NullableByteToNullableDecimalConverter : ValueReader<decimal?> {
-        public decimal? __n5a9c287b86e82edabcf3bf37(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
+        public override decimal? Map(Fb2Library.Mapping.IMapDataSource dataSource, object obj, int index) {
             if (dataSource.IsNull(obj, index)) return default(decimal?);
             return new decimal?(System.Convert.ToDecimal(dataSource.GetNullableByte(obj, index)));
         }

@@ -8,7 +8,7 @@ internal sealed partial class MapValueReaders {
     /// </summary>
     internal sealed class LongFromNullableCharReader : ValueReader<long> {
         
-        public long Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override long Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             // A null field becomes 0, so a stored null and a stored zero cannot be told apart once
             // mapped onto a non-nullable long.
             if (dataSource.IsNull(record, index))
@@ -24,7 +24,7 @@ internal sealed partial class MapValueReaders {
         /// Convert.ToInt32(float) rounds to the nearest integer and sends exact halves to the even
         /// neighbour: 2.5f gives 2, 3.5f gives 4 and -2.5f gives -2. It does not truncate.
         /// </summary>
-        public int Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override int Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             // A value outside the int range throws OverflowException, and so does NaN. A null
             // field instead gives 0.
             if (dataSource.IsNull(record, index))
@@ -40,7 +40,7 @@ internal sealed partial class MapValueReaders {
     /// </summary>
     internal sealed class NullableByteFromNullableCharReader : ValueReader<System.Nullable<byte>> {
         
-        public System.Nullable<byte> Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override System.Nullable<byte> Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(System.Nullable<byte>);
             else
@@ -54,7 +54,7 @@ internal sealed partial class MapValueReaders {
     /// </summary>
     internal sealed class FloatToNullableBoolConverter : ValueReader<System.Nullable<bool>> {
         
-        public System.Nullable<bool> Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override System.Nullable<bool> Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             // A null field gives a null bool?, not false. This keeps "unknown" apart from a stored
             // 0.0.
             if (dataSource.IsNull(record, index))
@@ -70,7 +70,7 @@ internal sealed partial class MapValueReaders {
         /// Rounding to even applies here as well: 7.5f gives 8 and 6.5f gives 6. Values beyond the
         /// long range throw OverflowException.
         /// </summary>
-        public long Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override long Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(long);
             else
@@ -80,7 +80,7 @@ internal sealed partial class MapValueReaders {
 
     internal sealed class NullableBoolFromNullableCharReader : ValueReader<System.Nullable<bool>> {
         
-        public System.Nullable<bool> Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override System.Nullable<bool> Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(System.Nullable<bool>);
             else
@@ -94,7 +94,7 @@ internal sealed partial class MapValueReaders {
     /// </summary>
     internal sealed class NullableCharFromNullableCharReader : ValueReader<System.Nullable<char>> {
         
-        public System.Nullable<char> Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override System.Nullable<char> Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(System.Nullable<char>);
             else
@@ -109,7 +109,7 @@ internal sealed partial class MapValueReaders {
         /// 255.6f rounds to 256 and throws OverflowException. Negative values below -0.5 also
         /// throw.
         /// </summary>
-        public System.Nullable<byte> Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override System.Nullable<byte> Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(System.Nullable<byte>);
             else
@@ -119,7 +119,7 @@ internal sealed partial class MapValueReaders {
 
     internal sealed class FloatToNullableCharConverter : ValueReader<System.Nullable<char>> {
         
-        public System.Nullable<char> Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override System.Nullable<char> Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(System.Nullable<char>);
             else
@@ -129,7 +129,7 @@ internal sealed partial class MapValueReaders {
 
     internal sealed class NullableCharToNullableDateTimeConverter : ValueReader<System.Nullable<System.DateTime>> {
         
-        public System.Nullable<System.DateTime> Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override System.Nullable<System.DateTime> Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(System.Nullable<System.DateTime>);
             else
@@ -142,7 +142,7 @@ internal sealed partial class MapValueReaders {
         /// <summary>
         /// Unlike the non-nullable readers, a null field here gives a null double? rather than 0.
         /// </summary>
-        public System.Nullable<double> Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override System.Nullable<double> Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(System.Nullable<double>);
             else
@@ -152,7 +152,7 @@ internal sealed partial class MapValueReaders {
 
     internal sealed class DateTimeToNullableShortConverter : ValueReader<System.Nullable<short>> {
         
-        public System.Nullable<short> Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override System.Nullable<short> Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(System.Nullable<short>);
             else
@@ -162,7 +162,7 @@ internal sealed partial class MapValueReaders {
 
     internal sealed class DateTimeToNullableIntConverter : ValueReader<System.Nullable<int>> {
         
-        public System.Nullable<int> Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override System.Nullable<int> Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(System.Nullable<int>);
             else
@@ -172,7 +172,7 @@ internal sealed partial class MapValueReaders {
 
     internal sealed class DateTimeToNullableFloatConverter : ValueReader<System.Nullable<float>> {
         
-        public System.Nullable<float> Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override System.Nullable<float> Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(System.Nullable<float>);
             else
@@ -182,7 +182,7 @@ internal sealed partial class MapValueReaders {
 
     internal sealed class DateTimeToNullableLongConverter : ValueReader<System.Nullable<long>> {
         
-        public System.Nullable<long> Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override System.Nullable<long> Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(System.Nullable<long>);
             else
@@ -192,7 +192,7 @@ internal sealed partial class MapValueReaders {
 
     internal sealed class DateTimeToFloatConverter : ValueReader<float> {
         
-        public float Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override float Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(float);
             else
@@ -207,7 +207,7 @@ internal sealed partial class MapValueReaders {
         /// therefore produce different text on machines with different regional settings. A null
         /// field gives a null string.
         /// </summary>
-        public string Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override string Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(string);
             else
@@ -217,7 +217,7 @@ internal sealed partial class MapValueReaders {
 
     internal sealed class NullableDateTimeFromNullableShortReader : ValueReader<System.Nullable<System.DateTime>> {
         
-        public System.Nullable<System.DateTime> Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override System.Nullable<System.DateTime> Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(System.Nullable<System.DateTime>);
             else
@@ -230,7 +230,7 @@ internal sealed partial class MapValueReaders {
     /// </summary>
     internal sealed class IntToNullableDecimalConverter : ValueReader<System.Nullable<decimal>> {
         
-        public System.Nullable<decimal> Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override System.Nullable<decimal> Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(System.Nullable<decimal>);
             else
@@ -244,7 +244,7 @@ internal sealed partial class MapValueReaders {
     /// </summary>
     internal sealed class IntToNullableDoubleConverter : ValueReader<System.Nullable<double>> {
         
-        public System.Nullable<double> Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override System.Nullable<double> Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(System.Nullable<double>);
             else
@@ -257,7 +257,7 @@ internal sealed partial class MapValueReaders {
     /// </summary>
     internal sealed class NullableDecimalFromNullableShortReader : ValueReader<System.Nullable<decimal>> {
         
-        public System.Nullable<decimal> Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override System.Nullable<decimal> Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(System.Nullable<decimal>);
             else
@@ -270,7 +270,7 @@ internal sealed partial class MapValueReaders {
     /// </summary>
     internal sealed class NullableDoubleFromNullableShortReader : ValueReader<System.Nullable<double>> {
         
-        public System.Nullable<double> Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override System.Nullable<double> Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(System.Nullable<double>);
             else
@@ -284,7 +284,7 @@ internal sealed partial class MapValueReaders {
     /// </summary>
     internal sealed class IntToNullableShortConverter : ValueReader<System.Nullable<short>> {
         
-        public System.Nullable<short> Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override System.Nullable<short> Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(System.Nullable<short>);
             else
@@ -297,7 +297,7 @@ internal sealed partial class MapValueReaders {
     /// </summary>
     internal sealed class NullableIntFromNullableShortReader : ValueReader<System.Nullable<int>> {
         
-        public System.Nullable<int> Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override System.Nullable<int> Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(System.Nullable<int>);
             else
@@ -310,7 +310,7 @@ internal sealed partial class MapValueReaders {
     /// </summary>
     internal sealed class IntToNullableLongConverter : ValueReader<System.Nullable<long>> {
         
-        public System.Nullable<long> Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override System.Nullable<long> Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(System.Nullable<long>);
             else
@@ -324,7 +324,7 @@ internal sealed partial class MapValueReaders {
     /// </summary>
     internal sealed class NullableShortFromNullableShortReader : ValueReader<System.Nullable<short>> {
         
-        public System.Nullable<short> Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override System.Nullable<short> Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(System.Nullable<short>);
             else
@@ -337,7 +337,7 @@ internal sealed partial class MapValueReaders {
     /// </summary>
     internal sealed class IntToNullableIntConverter : ValueReader<System.Nullable<int>> {
         
-        public System.Nullable<int> Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override System.Nullable<int> Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(System.Nullable<int>);
             else
@@ -351,7 +351,7 @@ internal sealed partial class MapValueReaders {
     /// </summary>
     internal sealed class IntToNullableFloatConverter : ValueReader<System.Nullable<float>> {
         
-        public System.Nullable<float> Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override System.Nullable<float> Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(System.Nullable<float>);
             else
@@ -364,7 +364,7 @@ internal sealed partial class MapValueReaders {
     /// </summary>
     internal sealed class NullableLongFromNullableShortReader : ValueReader<System.Nullable<long>> {
         
-        public System.Nullable<long> Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override System.Nullable<long> Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(System.Nullable<long>);
             else
@@ -378,7 +378,7 @@ internal sealed partial class MapValueReaders {
     /// </summary>
     internal sealed class FloatFromIntReader : ValueReader<float> {
         
-        public float Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override float Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(float);
             else
@@ -392,7 +392,7 @@ internal sealed partial class MapValueReaders {
     /// </summary>
     internal sealed class NullableFloatFromNullableShortReader : ValueReader<System.Nullable<float>> {
         
-        public System.Nullable<float> Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override System.Nullable<float> Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(System.Nullable<float>);
             else
@@ -402,7 +402,7 @@ internal sealed partial class MapValueReaders {
 
     internal sealed class NullableCharToNullableDecimalConverter : ValueReader<System.Nullable<decimal>> {
         
-        public System.Nullable<decimal> Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override System.Nullable<decimal> Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(System.Nullable<decimal>);
             else
@@ -412,7 +412,7 @@ internal sealed partial class MapValueReaders {
 
     internal sealed class FloatToNullableDateTimeConverter : ValueReader<System.Nullable<System.DateTime>> {
         
-        public System.Nullable<System.DateTime> Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override System.Nullable<System.DateTime> Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             if (dataSource.IsNull(record, index))
                 return default(System.Nullable<System.DateTime>);
             else
@@ -427,7 +427,7 @@ internal sealed partial class MapValueReaders {
     /// </summary>
     internal sealed class FloatToNullableDecimalConverter : ValueReader<System.Nullable<decimal>> {
         
-        public System.Nullable<decimal> Read(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
+        public override System.Nullable<decimal> Map(Fb2Library.Mapping.IMapDataSource dataSource, object record, int index) {
             // A null field gives a null decimal?, not 0m, so callers can still detect a missing
             // value.
             if (dataSource.IsNull(record, index))

@@ -18,7 +18,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The <see cref="T:System.Nullable&lt;double&gt;"/> value.
         /// </returns>
-        public System.Nullable<double> Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override System.Nullable<double> Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             // IsNull and the getter below are reached through two names, but both refer to the
             // same source object.
@@ -53,7 +53,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The <see cref="T:System.Nullable&lt;short&gt;"/> value.
         /// </returns>
-        public System.Nullable<short> Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override System.Nullable<short> Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 return default (System.Nullable<short>);
@@ -81,7 +81,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The <see cref="T:System.Nullable&lt;double&gt;"/> value.
         /// </returns>
-        public System.Nullable<double> Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override System.Nullable<double> Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 // An empty field gives null, not 0.0, so the nullable result keeps absent and zero
@@ -111,7 +111,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The <see cref="T:System.Nullable&lt;long&gt;"/> value.
         /// </returns>
-        public System.Nullable<long> Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override System.Nullable<long> Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 return default (System.Nullable<long>);
@@ -139,7 +139,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The <see cref="T:System.Nullable&lt;int&gt;"/> value.
         /// </returns>
-        public System.Nullable<int> Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override System.Nullable<int> Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 // An empty field gives null. Only a present value goes through the rounding below.
@@ -171,7 +171,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The <see cref="T:System.Nullable&lt;short&gt;"/> value.
         /// </returns>
-        public System.Nullable<short> Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override System.Nullable<short> Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 return default (System.Nullable<short>);
@@ -201,7 +201,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The <see cref="T:System.Nullable&lt;int&gt;"/> value.
         /// </returns>
-        public System.Nullable<int> Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override System.Nullable<int> Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 return default (System.Nullable<int>);
@@ -231,7 +231,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The <see cref="T:System.Nullable&lt;long&gt;"/> value.
         /// </returns>
-        public System.Nullable<long> Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override System.Nullable<long> Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 return default (System.Nullable<long>);
@@ -261,7 +261,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The <see cref="T:System.Nullable&lt;float&gt;"/> value.
         /// </returns>
-        public System.Nullable<float> Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override System.Nullable<float> Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 return default (System.Nullable<float>);
@@ -289,7 +289,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The <see cref="T:System.Nullable&lt;float&gt;"/> value.
         /// </returns>
-        public System.Nullable<float> Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override System.Nullable<float> Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 return default (System.Nullable<float>);
@@ -319,7 +319,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The float value.
         /// </returns>
-        public float Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override float Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 // A non-nullable result cannot show emptiness, so an empty field reads the same as
@@ -349,7 +349,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The bool value.
         /// </returns>
-        public bool Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override bool Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 // An empty field gives false, the same result as a stored zero.
@@ -380,7 +380,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The byte value.
         /// </returns>
-        public byte Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override byte Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 // An empty field gives 0, the same result as a stored zero.
@@ -411,7 +411,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The char value.
         /// </returns>
-        public char Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override char Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 // '\0' marks an empty field, and it also results from a stored zero.
@@ -440,7 +440,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The decimal value.
         /// </returns>
-        public decimal Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override decimal Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 // An empty field and a stored 0m are indistinguishable to the caller.
@@ -471,7 +471,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The DateTime value.
         /// </returns>
-        public System.DateTime Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override System.DateTime Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 // An empty field gives DateTime.MinValue, which callers must check for themselves,
@@ -501,7 +501,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The double value.
         /// </returns>
-        public double Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override double Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 // An empty field gives 0.0, the same result as a stored zero.
@@ -533,7 +533,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The short value.
         /// </returns>
-        public short Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override short Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 // An empty field gives 0, the same result as a stored zero.
@@ -564,7 +564,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The string value.
         /// </returns>
-        public string Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override string Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 // An empty field maps to null, not "", so callers can tell an absent value from a
@@ -596,7 +596,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The float value.
         /// </returns>
-        public float Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override float Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 return 0.0f;
@@ -626,7 +626,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The bool value.
         /// </returns>
-        public bool Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override bool Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 return false;
@@ -655,7 +655,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The string value.
         /// </returns>
-        public string Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override string Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 // Null, not "", marks an empty field here. See the conversion below for the case
@@ -688,7 +688,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The bool value.
         /// </returns>
-        public bool Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override bool Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 return false;
@@ -719,7 +719,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The byte value.
         /// </returns>
-        public byte Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override byte Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 return 0;
@@ -749,7 +749,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The char value.
         /// </returns>
-        public char Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override char Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 return '\0';
@@ -779,7 +779,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The DateTime value.
         /// </returns>
-        public System.DateTime Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override System.DateTime Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 // An empty field gives DateTime.MinValue, as the other DateTime readers do.
@@ -808,7 +808,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The byte value.
         /// </returns>
-        public byte Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override byte Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 return default (byte);
@@ -838,7 +838,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The char value.
         /// </returns>
-        public char Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override char Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 return default (char);
@@ -868,7 +868,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The DateTime value.
         /// </returns>
-        public System.DateTime Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override System.DateTime Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 // An empty field gives DateTime.MinValue, as the other DateTime readers do.
@@ -897,7 +897,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The decimal value.
         /// </returns>
-        public decimal Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override decimal Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 return new decimal(0);
@@ -926,7 +926,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The decimal value.
         /// </returns>
-        public decimal Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override decimal Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 return new decimal(0);
@@ -956,7 +956,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The double value.
         /// </returns>
-        public double Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override double Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 // An empty field gives 0.0, the same result as a stored zero.
@@ -988,7 +988,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The string value.
         /// </returns>
-        public string Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override string Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 // An empty field gives null. A present value always gives a non-null string.
@@ -1019,7 +1019,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The float value.
         /// </returns>
-        public float Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override float Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 return 0.0f;
@@ -1049,7 +1049,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The bool value.
         /// </returns>
-        public bool Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override bool Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 // An empty field gives false.
@@ -1078,7 +1078,7 @@ internal sealed partial class MapValueReaders {
         /// <returns>
         /// The string value.
         /// </returns>
-        public string Read(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
+        public override string Map(Fb2Library.Mapping.IMapDataSource mapDataSource, object data, int index) {
             Fb2Library.Mapping.IMapDataSource source = mapDataSource;
             if (source.IsNull(data, index)) {
                 // An empty field gives null, while 0f formats as "0", so the two stay distinct.

@@ -5,7 +5,7 @@ internal sealed partial class MapValueReaders
 {
     internal sealed class BoolReader : ValueReader<bool>
     {
-        public bool Read(IMapDataSource dataSource, object item, int index)
+        public override bool Map(IMapDataSource dataSource, object item, int index)
         {
             // A null field maps to false. Non-null text must be "True" or "False", in any case,
             // otherwise Convert throws a FormatException.
@@ -15,7 +15,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class ByteFromDateReader : ValueReader<byte>
     {
-        public byte Read(IMapDataSource dataSource, object item, int index)
+        public override byte Map(IMapDataSource dataSource, object item, int index)
         {
             return dataSource.IsNull(item, index) ? (byte)0 : Convert.ToByte(dataSource.GetNullableDateTime(item, index));
         }
@@ -23,7 +23,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class CharReader : ValueReader<char>
     {
-        public char Read(IMapDataSource dataSource, object item, int index)
+        public override char Map(IMapDataSource dataSource, object item, int index)
         {
             // The string must be exactly one character long, otherwise Convert throws. A null
             // field maps to '\0'.
@@ -33,7 +33,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class DateTimeFromNullableReader : ValueReader<DateTime>
     {
-        public DateTime Read(IMapDataSource dataSource, object item, int index)
+        public override DateTime Map(IMapDataSource dataSource, object item, int index)
         {
             // A null field maps to DateTime.MinValue, not to a nullable value, so callers cannot
             // tell it apart from a stored minimum date.
@@ -43,7 +43,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class CharFromDateReader : ValueReader<char>
     {
-        public char Read(IMapDataSource dataSource, object item, int index)
+        public override char Map(IMapDataSource dataSource, object item, int index)
         {
             return dataSource.IsNull(item, index) ? '\0' : Convert.ToChar(dataSource.GetNullableDateTime(item, index));
         }
@@ -51,7 +51,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class ByteReader2 : ValueReader<byte>
     {
-        public byte Read(IMapDataSource dataSource, object item, int index)
+        public override byte Map(IMapDataSource dataSource, object item, int index)
         {
             // The text must parse as an integer from 0 to 255. For example, "300" throws an
             // OverflowException. A null field maps to 0.
@@ -61,7 +61,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class DecimalFromDateReader : ValueReader<decimal>
     {
-        public decimal Read(IMapDataSource dataSource, object item, int index)
+        public override decimal Map(IMapDataSource dataSource, object item, int index)
         {
             return dataSource.IsNull(item, index) ? 0M : Convert.ToDecimal(dataSource.GetNullableDateTime(item, index));
         }
@@ -69,7 +69,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class DateTimeReader : ValueReader<DateTime>
     {
-        public DateTime Read(IMapDataSource dataSource, object item, int index)
+        public override DateTime Map(IMapDataSource dataSource, object item, int index)
         {
             // The text is parsed with the current culture, so a value like "01/02/2020" depends on
             // the thread's culture. A null field maps to DateTime.MinValue.
@@ -79,7 +79,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class DoubleFromDateReader : ValueReader<double>
     {
-        public double Read(IMapDataSource dataSource, object item, int index)
+        public override double Map(IMapDataSource dataSource, object item, int index)
         {
             return dataSource.IsNull(item, index) ? 0.0 : Convert.ToDouble(dataSource.GetNullableDateTime(item, index));
         }
@@ -87,7 +87,7 @@ internal sealed partial class MapValueReaders
 
     internal sealed class DecimalReader : ValueReader<decimal>
     {
-        public decimal Read(IMapDataSource dataSource, object item, int index)
+        public override decimal Map(IMapDataSource dataSource, object item, int index)
         {
             // The text is parsed with the current culture's decimal separator. A null field maps
             // to 0.

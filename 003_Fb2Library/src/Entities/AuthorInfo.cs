@@ -45,6 +45,13 @@ namespace Fb2Library.Entities
 			return x => x.AuthorId;
 		}
 
+		/// <summary>True once the author has a row (the database gives ids from 1).</summary>
+		[MapIgnore]
+		public virtual bool HasAuthorId
+		{
+			get { return AuthorId > 0; }
+		}
+
         private const string UnknownIdentity = PropertyProcessingContext.UnknownIdentity;
 
         #region IPropertyProcessing members

@@ -11,6 +11,19 @@ namespace Fb2Library.Entities
 	[TableName(Name = "Sequences")]
 	public partial class SequenceInfo : IPropertyProcessing
 	{
+		public SequenceInfo()
+		{
+		}
+
+		/// <summary>A copy of the series' id, name, number and parent.</summary>
+		public SequenceInfo(SequenceInfo other)
+		{
+			SequenceId = other.SequenceId;
+			SequenceName = other.SequenceName;
+			SequenceNumber = other.SequenceNumber;
+			ParentId = other.ParentId;
+		}
+
 		[MapValue(null)]
 		[NonUpdatable]
 		public virtual int SequenceId { get; set; } 
