@@ -22,6 +22,7 @@ using Fb2Library.Entities;
 using Fb2Library.Import;
 using Fb2Library.Providers;
 using Fb2Library.Services;
+using Fb2Library.Storage;
 
 #endregion
 
@@ -426,6 +427,17 @@ sealed partial class ArchiveDatabaseFactory : IConnectionFactory
         {
             public SqliteConnectionProvider Provider;
             public CompositionContainer Container2;
+
+            /// <summary>
+            /// Book files are kept in the library's own database, through this provider.
+            /// </summary>
+            public IStorageService CreateStorage()
+            {
+                var storage = new DatabaseStorage(Provider, Container2.GetExportedValue<IMimeDatabase>(), Container2.GetExportedValue<IBookFormatFactory>(),
+                    Container2.GetExportedValue<IBookMetadataService>(), Container2.GetExportedValue<IBookInfoService>());
+                Container2.SatisfyImportsOnce(storage);
+                return storage;
+            }
 
             internal sealed partial class ProviderScopeState
             {

@@ -22,6 +22,19 @@ using Fb2Library.Providers;
 internal partial class DataAccessBase : IPartImportsSatisfiedNotification
 {
 	/// <summary>
+	/// The parameters and queries the SQL lookups of the embedded Firebird providers take: by all
+	/// four names, by first, middle and last name, by first and last name, and by nickname alone.
+	/// </summary>
+	protected const string PARAM_FIRST_NAME = "AFIRSTNAME_P";
+	protected const string PARAM_MIDDLE_NAME = "AMIDDLENAME_P";
+	protected const string PARAM_LAST_NAME = "ALASTNAME_P";
+	protected const string PARAM_NICK_NAME = "ANICKNAME_P";
+	protected const string SELECT_AUTHOR_BY_AUTHOR_INFO_LOCAL = "SELECT FIRST 1 AuthorId, FirstName, MiddleName, LastName, NickName FROM Authors WHERE FirstName IS NOT DISTINCT FROM @AFIRSTNAME_P AND MiddleName IS NOT DISTINCT FROM @AMIDDLENAME_P AND LastName IS NOT DISTINCT FROM @ALASTNAME_P AND NickName IS NOT DISTINCT FROM @ANICKNAME_P";
+	protected const string SELECT_AUTHOR_LOCAL = "SELECT FIRST 1 AuthorId, FirstName, MiddleName, LastName, NickName FROM Authors WHERE FirstName = @AFIRSTNAME_P AND COALESCE(MiddleName, '') = @AMIDDLENAME_P AND LastName = @ALASTNAME_P";
+	protected const string SELECT_AUTHOR = "SELECT FIRST 1 AuthorId, FirstName, MiddleName, LastName, NickName FROM Authors WHERE FirstName = @AFIRSTNAME_P AND LastName = @ALASTNAME_P AND (MiddleName = @AMIDDLENAME_P OR MiddleName IS NULL)";
+	protected const string SELECT_AUTHOR_BY_NICKNAME = "SELECT FIRST 1 AuthorId, FirstName, MiddleName, LastName, NickName FROM Authors WHERE FirstName IS NULL AND LastName IS NULL AND NickName = @ANICKNAME_P";
+
+	/// <summary>
 	/// The separator of the lists a book row keeps as text (genres, authors, source URLs).
 	/// </summary>
 	protected readonly ListSettings fb2LibConfiguration = new ListSettings();

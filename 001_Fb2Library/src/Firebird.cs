@@ -452,6 +452,11 @@ private readonly Lazy<IStorageService> storageService;
 			get { return this.connectionString; }
 		}
 
+		internal CompositionContainer Container
+		{
+			get { return this.container; }
+		}
+
 		public DataProviderBase DataProvider
 			{
 				get

@@ -11,6 +11,9 @@ using Fb2Library.Properties;
 [ExportPatternElement("*GNE*", "GenreDescriptionElement_EnglishDescription", ResourceType = typeof(Strings))]
 internal sealed class GenreDescriptionElement : FileNamePatternElement
 {
+    private const string TemplateGenreDescriptionRussian = "*GNR*";
+    private const string TemplateGenreDescriptionEnglish = "*GNE*";
+
     #region FileNamePatternElement Members
 
     /// <summary>

@@ -29,7 +29,7 @@ internal sealed class LibraryDataAccess : DataAccessBase
 	CompiledQuery.Compile<DbManager, int, ICustomInfoNode, int>((a, bookid, info) =>
 		Convert.ToInt32(a.SetCommand(
 			"INSERT INTO customdata (bookid,name,type,`value`) VALUES (@bookid,@name,@type,@value);SELECT LAST_INSERT_ID();",
-				a.CreateParameters(new { bookid, name = info.Name, type = info.Type, @value = info.Content })
+				a.CreateParameters(new { bookid, name = info.Type, type = info.Type, @value = info.Value })
 			).ExecuteScalar(), CultureInfo.InvariantCulture)
 	);
 
@@ -128,7 +128,7 @@ internal sealed class LibraryDataAccess : DataAccessBase
 			a.CreateParameters(new
 			{
 				title = info.BookTitle,
-				genrelist = info.Genres,
+				genrelist = info.Genrelist,
 				annotation = info.Annotation,
 				keywords = info.Keywords,
 				docdate = info.DocumentDateValue,
@@ -313,7 +313,7 @@ internal sealed class LibraryDataAccess : DataAccessBase
 		// Keywords, dates, languages, document and publish info are always refreshed on re-import,
 		// whatever the flags.
 		info.Keywords = book.TitleInfo.Keywords;
-		if ((updateBookFields & UpdateBookFields.Title) == UpdateBookFields.Title)
+		if ((updateBookFields & UpdateBookFields.BookTitle) == UpdateBookFields.BookTitle)
 		{
 			info.BookTitle = book.TitleInfo.BookTitle;
 		}
@@ -365,7 +365,7 @@ internal sealed class LibraryDataAccess : DataAccessBase
 
 		// The update time is set only when the flag requests it, matching the conditional binding
 		// in UpdateBookRecord.
-		if ((updateBookFields & UpdateBookFields.DateUpdatedField) == UpdateBookFields.DateUpdatedField)
+		if ((updateBookFields & UpdateBookFields.UpdateDate) == UpdateBookFields.UpdateDate)
 		{
 			info.DateUpdated = DateTime.Now;
 		}
@@ -427,7 +427,7 @@ internal sealed class LibraryDataAccess : DataAccessBase
 			mb.Add(MemberBindingBuilder<BookInfo>.Bind(bookInfo, i => i.AuthorList));
 		}
 		mb.Add(MemberBindingBuilder<BookInfo>.Bind(bookInfo, i => i.Keywords));
-		if ((updateBookFields & UpdateBookFields.Title) == UpdateBookFields.Title)
+		if ((updateBookFields & UpdateBookFields.BookTitle) == UpdateBookFields.BookTitle)
 		{
 			mb.Add(MemberBindingBuilder<BookInfo>.Bind(bookInfo, i => i.BookTitle));
 		}
@@ -459,7 +459,7 @@ internal sealed class LibraryDataAccess : DataAccessBase
 		mb.Add(MemberBindingBuilder<BookInfo>.Bind(bookInfo, i => i.City));
 		mb.Add(MemberBindingBuilder<BookInfo>.Bind(bookInfo, i => i.Year));
 		mb.Add(MemberBindingBuilder<BookInfo>.Bind(bookInfo, i => i.Isbn));
-		if ((updateBookFields & UpdateBookFields.DateUpdatedField) == UpdateBookFields.DateUpdatedField)
+		if ((updateBookFields & UpdateBookFields.UpdateDate) == UpdateBookFields.UpdateDate)
 		{
 			mb.Add(MemberBindingBuilder<BookInfo>.Bind(bookInfo, i => i.DateUpdated));
 		}
@@ -502,6 +502,15 @@ internal sealed class LibraryDataAccess : DataAccessBase
 	{
 		db.SetCommand(UpdateStatisticsCommand);
 		db.ExecuteNonQuery();
+	}
+
+	/// <summary>
+	/// The author's id in the source library, when the document gives a number.
+	/// </summary>
+	static int? ToLibraryId(string id)
+	{
+		int value;
+		return int.TryParse(id, NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : (int?)null;
 	}
 
 	#region LibraryDataAccess members
@@ -630,7 +639,7 @@ internal sealed class LibraryDataAccess : DataAccessBase
 			author.MiddleName = TextSanitizer.NullIfEmpty(authorInfo.MiddleName);
 			author.LastName = TextSanitizer.NullIfEmpty(authorInfo.LastName);
 			author.NickName = TextSanitizer.NullIfEmpty(authorInfo.NickName);
-			author.LibraryId = authorInfo.Id;
+			author.LibraryId = ToLibraryId(authorInfo.Id);
 			if (authorInfo.Email.Count > 0)
 			{
 				author.EMail = TextSanitizer.JoinItems(fb2LibConfiguration.DefaultListDelimiter, authorInfo.Email);
@@ -730,7 +739,7 @@ internal sealed class LibraryDataAccess : DataAccessBase
 			author.MiddleName = TextSanitizer.NullIfEmpty(authorInfo.MiddleName);
 			author.LastName = TextSanitizer.NullIfEmpty(authorInfo.LastName);
 			author.NickName = TextSanitizer.NullIfEmpty(authorInfo.NickName);
-			author.LibraryId = authorInfo.Id;
+			author.LibraryId = ToLibraryId(authorInfo.Id);
 			if (authorInfo.Email.Count > 0)
 			{
 				author.EMail = TextSanitizer.JoinItems(fb2LibConfiguration.DefaultListDelimiter, authorInfo.Email);
@@ -826,7 +835,7 @@ internal sealed class LibraryDataAccess : DataAccessBase
 			translator.MiddleName = TextSanitizer.NullIfEmpty(translatorInfo.MiddleName);
 			translator.LastName = TextSanitizer.NullIfEmpty(translatorInfo.LastName);
 			translator.NickName = TextSanitizer.NullIfEmpty(translatorInfo.NickName);
-			translator.LibraryId = translatorInfo.Id;
+			translator.LibraryId = ToLibraryId(translatorInfo.Id);
 			if (translatorInfo.Email.Count > 0)
 			{
 				translator.EMail = TextSanitizer.JoinItems(fb2LibConfiguration.DefaultListDelimiter, translatorInfo.Email);

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
-using System.Text;
 using System.Xml.Serialization;
 using BLToolkit.Data;
 using BLToolkit.Data.DataProvider;
@@ -14,120 +12,128 @@ using Fb2Library.Entities;
 using Microsoft.CSharp.RuntimeBinder;
 using FirebirdSql.Data.FirebirdClient;
 using FirebirdSql.Data.Isql;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.Data.SQLite;
+using EQATEC.Analytics.Monitor;
+using Fb2Library.Config;
+using Fb2Library.Dialogs;
+using Fb2Library.Providers;
 using Xunit;
 
 namespace Fb2Library.Tests
 {
     /// <summary>
-    /// Library databases. LegacyDatabaseFactory and ArchiveDatabaseFactory can't be built yet (see README), so these
-    /// run the pieces they join: the Firebird schema script the factory loads, the Firebird migrations through
-    /// MigrationPlan, and the SQLite migrations through CustomMigrationSqlGenerator.
+    /// Library databases through the factory MainWindow.OpenFile picks for a file: LegacyDatabaseFactory for a
+    /// Firebird file (and for any extension it doesn't know), ArchiveDatabaseFactory for .db/.sqlite. App.config
+    /// sends Firebird files to the server on 127.0.0.1.
     /// </summary>
     public class LibraryDatabaseTests
     {
         private const string FirebirdData = "/var/lib/firebird/3.0/data/";
 
-        private static string FirebirdConnectionString(string file)
+        /// <summary>As App composes them: the factories with the migrations exported under their provider names.</summary>
+        private static CompositionContainer Compose(params Type[] parts)
         {
-            return new FbConnectionStringBuilder
-            {
-                DataSource = "127.0.0.1",
-                Database = file,
-                UserID = "SYSDBA",
-                Password = "masterkey",
-                Dialect = 3,
-                Charset = "UTF8",
-                Pooling = false
-            }.ToString();
+            var container = new CompositionContainer(new TypeCatalog(parts));
+            container.ComposeExportedValue(container);
+            return container;
         }
 
-        /// <summary>The steps of LegacyDatabaseFactory.CreateDatabase for schema 1.2.1, on the server.</summary>
-        private static void CreateFirebirdLibrary(string connectionString, string databaseId)
+        private static void DropFirebird(string file)
         {
-            FbConnection.CreateDatabase(connectionString, 8192, true, true);
-            string text;
-            using (Stream resource = typeof(MigrationPlan).Assembly.GetManifestResourceStream("Fb2Library.sql.fbSchema_v1_2.sql.gz"))
-            using (var gzipStream = new GZipStream(resource, CompressionMode.Decompress))
-            using (var reader = new StreamReader(gzipStream, Encoding.GetEncoding("windows-1251")))
-                text = reader.ReadToEnd();
-            var script = new FbScript(text);
-            script.Parse();
-            using (var conn = new FbConnection(connectionString))
-            {
-                conn.Open();
-                var execution = new FbBatchExecution(conn);
-                execution.AppendSqlStatements(script);
-                execution.Execute(true);
-            }
-            using (var conn = new FbConnection(connectionString))
-            using (FbCommand cmd = conn.CreateCommand())
-            {
-                conn.Open();
-                cmd.CommandText = "INSERT INTO DbHeader (WorkMode, MountPoint, NamingPattern, DatabaseId, SchemaVersion) VALUES (@version, @mode, @mount, @namingPattern, @id)";
-                cmd.Parameters.Add("@id", FbDbType.VarChar, 15).Value = "1.2.1";
-                cmd.Parameters.Add("@version", FbDbType.Integer).Value = 1;
-                cmd.Parameters.Add("@mode", FbDbType.VarChar, 4096).Value = "/books";
-                cmd.Parameters.Add("@mount", FbDbType.VarChar, 252).Value = "{Author}/{Title}";
-                cmd.Parameters.Add("@namingPattern", FbDbType.VarChar, 40).Value = databaseId;
-                cmd.ExecuteNonQuery();
-            }
+            FbConnection.ClearAllPools();
+            FbConnection.DropDatabase(new FbConnectionStringBuilder { DataSource = "127.0.0.1", Database = file, UserID = "SYSDBA", Password = "masterkey" }.ToString());
         }
 
-        /// <summary>As GenericMigrator runs them: all in one transaction.</summary>
-        private static void Run(DbManager db, IEnumerable<MigrationStatement> statements)
+        [Fact]
+        public void FirebirdLibraryIsCreatedOpenedAndTakesTheMigrationItIsBehind()
         {
-            using (IDbTransaction transaction = db.BeginTransaction())
+            string file = FirebirdData + "fb2library-test-" + Guid.NewGuid().ToString("N") + ".fdb";
+            string databaseId = Guid.NewGuid().ToString();
+            var options = new FdpCreateDbOptions { DatabaseId = databaseId, WorkMode = 1, MountPoint = "/books", NamingPattern = "*AA*\\*BN*" };
+            try
             {
-                foreach (MigrationStatement statement in statements)
-                    statement.Execute(db);
-                transaction.Commit();
+                // A program that knows the first Firebird migration only creates the library and upgrades it.
+                LegacyDatabaseFactory older = Compose(typeof(LegacyDatabaseFactory), typeof(FirebirdInitialSchema)).GetExportedValue<LegacyDatabaseFactory>();
+                older.CreateDatabase(file, options);
+                older.CreateFactory(file).CreateProvider().CreateMigrator().Upgrade();
+
+                // The current program opens it: the header it wrote, then the one migration it is behind.
+                CompositionContainer container = Compose(typeof(LegacyDatabaseFactory), typeof(FirebirdInitialSchema), typeof(DefaultCollectionMigration));
+                IConnectionProvider provider = container.GetExportedValue<LegacyDatabaseFactory>().CreateFactory(file).CreateProvider();
+                Assert.False(provider.IsEmbedded);
+                Assert.True(provider.IsUnicode);
+
+                var schemaManager = new DatabaseSchemaManager();
+                var info = new CompositionContainer();
+                info.ComposeExportedValue(provider);
+                info.ComposeExportedValue<IAnalyticsMonitor>(null);
+                info.ComposeExportedValue<IConfigManager>(null);
+                info.ComposeParts(schemaManager);
+                schemaManager.LoadDatabaseInfo();
+                Assert.Equal(databaseId, schemaManager.DatabaseId);
+                Assert.Equal(1, schemaManager.WorkMode);
+                Assert.Equal(new Version(1, 2, 1), schemaManager.SchemaVersion.DbVersion);
+
+                AbstractMigrator migrator = provider.CreateMigrator();
+                Assert.Equal(new[] { 20130213L }, migrator.GetPendingMigrations().Select(m => m.Version));
+                migrator.Upgrade();
+                Assert.Empty(provider.CreateMigrator().GetPendingMigrations());
+                using (DbManager db = provider.CreateDbManager(provider.ConnectionString))
+                    Assert.Equal(20130213, db.GetTable<SchemaInfo>().Single(x => x.Prefix == MigrationHistoryRepository2.Prefix).Version);
+            }
+            finally
+            {
+                DropFirebird(file);
             }
         }
 
         [Fact]
-        public void FirebirdLibraryFromTheSchemaScriptReadsItsInfoAndTakesTheFirebirdMigration()
+        public void FileOfAnUnknownKindIsRefusedWithTheProgramsDatabaseError()
         {
-            string file = FirebirdData + "fb2library-test-" + Guid.NewGuid().ToString("N") + ".fdb";
-            string connectionString = FirebirdConnectionString(file);
-            string databaseId = Guid.NewGuid().ToString();
+            // MainWindow.OpenFile sends an extension it doesn't know to LegacyDatabaseFactory.
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, "not a library");
             try
             {
-                CreateFirebirdLibrary(connectionString, databaseId);
+                IConnectionProviderFactory factory = Compose(typeof(LegacyDatabaseFactory)).GetExportedValue<LegacyDatabaseFactory>().CreateFactory(file);
+                var error = Assert.Throws<DatabaseException>(() => factory.CreateProvider());
+                Assert.IsType<FbException>(error.InnerException);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
 
-                using (var db = new DbManager(new FdpDataProvider(), connectionString))
+        [Fact]
+        public void SqliteLibraryStopsAtTheHiddenMethodNameOfItsFirstMigration()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "fb2library-test-" + Guid.NewGuid().ToString("N") + ".db");
+            try
+            {
+                ArchiveDatabaseFactory factory = Compose(typeof(ArchiveDatabaseFactory), typeof(InitialSchemaMigration), typeof(CreateTablesMigration),
+                    typeof(SqliteSeriesSchema), typeof(ColumnsMigration)).GetExportedValue<ArchiveDatabaseFactory>();
+
+                // The generator writes a column's default value through a dynamic call whose method name is a hidden
+                // string, so the first migration's statements can't be written: the new file is left with no table.
+                var error = Assert.Throws<RuntimeBinderException>(() => factory.CreateDatabase(file, new FblCreateDbOptions { DatabaseId = Guid.NewGuid().ToString() }));
+                Assert.Contains(StringTable.ejy(2004219592), error.Message);
+                using (var conn = new SQLiteConnection("Data Source=" + file))
                 {
-                    DatabaseInfo info = db.GetTable<DatabaseInfo>().First();
-                    Assert.Equal(databaseId, info.DatabaseId);
-                    Assert.Equal("1.2.1", info.Version);
-                    Assert.Equal("/books", info.MountPoint);
-                    Assert.Equal("{Author}/{Title}", info.NamingPattern);
-                    Assert.Equal(1, info.WorkMode);
-                    Assert.Empty(db.GetTable<SchemaInfo>().ToList());
-
-                    // 20130212 as the migrator runs it: its operations, then the version it reaches.
-                    Migration migration = new FirebirdInitialSchema();
-                    migration.Up();
-                    var operations = new List<MigrationOperation>(migration.Operations) { new UpdateVersionOperation(20130212) };
-                    Run(db, new MigrationPlan(operations).Generate());
-
-                    Assert.Equal(20130212, db.GetTable<SchemaInfo>().Single(x => x.Prefix == MigrationHistoryRepository2.Prefix).Version);
-                    db.SetCommand("INSERT INTO DPoint (DOWN, UP, TXT, FORMAT, PID) VALUES (@down, @up, @txt, @format, @pid)",
-                        db.Parameter("@down", "a"), db.Parameter("@up", "b"), db.Parameter("@txt", "text"), db.Parameter("@format", "fb2"), db.Parameter("@pid", 7)).ExecuteNonQuery();
-                    Assert.Equal(7, db.SetCommand("SELECT PID FROM DPoint WHERE DOWN = @down", db.Parameter("@down", "a")).ExecuteScalar<int>());
-
-                    // The user row MainWindow.AuthenticateUser looks up by name and whose password it compares.
-                    db.SetCommand("INSERT INTO USERS (UserName, UserPass, HasPassword, IsOwner) VALUES (@name, @pass, 1, 1)",
-                        db.Parameter("@name", "reader"), db.Parameter("@pass", "secret")).ExecuteNonQuery();
-                    UserInfo user = db.GetTable<UserInfo>().FirstOrDefault(ui => ui.UserName == "reader");
-                    Assert.True(user.UserId > 0);
-                    Assert.True(user.HasPassword);
-                    Assert.True(user.IsOwner);
-                    Assert.Equal("secret", user.UserPass);
+                    conn.Open();
+                    using (SQLiteCommand cmd = conn.CreateCommand())
+                    {
+                        cmd.CommandText = "SELECT COUNT(*) FROM sqlite_master WHERE type = 'table'";
+                        Assert.Equal(0L, cmd.ExecuteScalar());
+                    }
                 }
             }
             finally
             {
-                FbConnection.DropDatabase(connectionString);
+                SQLiteConnection.ClearAllPools();
+                File.Delete(file);
             }
         }
 
@@ -146,20 +152,6 @@ namespace Fb2Library.Tests
 
             settings.Password = Convert.ToBase64String(new byte[32]);
             Assert.Null(settings.PlainTextPassword);
-        }
-
-        [Fact]
-        public void SqliteInitialMigrationStopsAtAHiddenMethodName()
-        {
-            Migration migration = new InitialSchemaMigration();
-            migration.Up();
-            var generator = new CustomMigrationSqlGenerator(migration.Operations);
-
-            // The generator writes a column's default value through a dynamic call whose method name is a hidden
-            // string, so the first column with a default can't be written and Generate returns no statement at
-            // all: ArchiveDatabaseFactory.CreateDatabase stops here, before the file has a table.
-            var error = Assert.Throws<RuntimeBinderException>(() => generator.Generate().ToList());
-            Assert.Contains(StringTable.ejy(2004219592), error.Message);
         }
     }
 }

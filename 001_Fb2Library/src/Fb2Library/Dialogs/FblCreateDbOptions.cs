@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using Fb2Library.ViewModels;
 
 namespace Fb2Library.Dialogs
 {
@@ -11,6 +12,6 @@ namespace Fb2Library.Dialogs
         /// <summary>
         /// Pairs come out in ascending key order, not dictionary order.
         /// </summary>
-        public override IEnumerable WorkModes { get { return from pair in _WorkModes.AsEnumerable() orderby pair.Key select pair; } }
+        public override IEnumerable WorkModes { get { return from pair in Modes.AsEnumerable() orderby pair.Key select pair; } }
     }
 }

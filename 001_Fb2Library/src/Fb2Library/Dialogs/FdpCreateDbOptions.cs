@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Fb2Library.ViewModels;
 
 namespace Fb2Library.Dialogs
 {
@@ -9,6 +10,23 @@ namespace Fb2Library.Dialogs
         string _SchemaVersion;
         readonly List<int> _PageSizes;
         readonly List<string> _Schemas;
+
+        // The schema versions LegacyDatabaseFactory builds: 0.1, 1.0 and 1.2.1 (the last is Unicode).
+        public const string SchemaVersion30 = "0.1";
+        public const string SchemaVersion40Legacy = "1.0";
+        public const string SchemaVersion40 = "1.2.1";
+        const string SchemaVersion_1_5 = SchemaVersion30;
+        const string SchemaVersion_2_0 = SchemaVersion40;
+
+        public FdpCreateDbOptions()
+        {
+            _PageSizes = new List<int> { 4096, 8192, 16384 };
+            _Schemas = new List<string> { SchemaVersion30, SchemaVersion40Legacy, SchemaVersion40 };
+            _PageSize = 8192;
+            _ForceWrites = _ForceWrites2 = true;
+            _SchemaVersion = SchemaVersion40;
+            _IsUnicode = true;
+        }
 
         public IEnumerable<int> PageSizes { get { return _PageSizes; } }
 
@@ -22,7 +40,7 @@ namespace Fb2Library.Dialogs
                 if (_PageSize != value)
                 {
                     _PageSize = value;
-                    RaisePropertyChanged("PageSize");
+                    OnPropertyChanged("PageSize");
                 }
             }
         }
@@ -38,7 +56,7 @@ namespace Fb2Library.Dialogs
                     // The copy in _ForceWrites2 is the value restored when the collection changes
                     // back to Unicode.
                     _ForceWrites2 = value;
-                    RaisePropertyChanged("ForceWrites");
+                    OnPropertyChanged("ForceWrites");
                 }
             }
         }
@@ -51,7 +69,7 @@ namespace Fb2Library.Dialogs
                 if (_IsUnicode != value)
                 {
                     _IsUnicode = value;
-                    RaisePropertyChanged("IsUnicode");
+                    OnPropertyChanged("IsUnicode");
                 }
             }
         }
@@ -71,14 +89,14 @@ namespace Fb2Library.Dialogs
                         case "1.0":
                         case SchemaVersion_1_5:
                             IsUnicode = false;
-                            Collection = BookCollection.LocalCollection;
+                            Collection = Fb2Library.ViewModels.BookCollection.LocalCollection;
                             break;
 
                         case SchemaVersion_2_0:
                             IsUnicode = true;
                             break;
                     }
-                    RaisePropertyChanged("SchemaVersion");
+                    OnPropertyChanged("SchemaVersion");
                 }
             }
         }
@@ -94,16 +112,16 @@ namespace Fb2Library.Dialogs
             {
                 switch (Collection.CollectionType)
                 {
-                    case BookCollectionType.Unicode:
+                    case Fb2Library.ViewModels.CollectionType.Online:
                         _ForceWrites = _ForceWrites2;
-                        RaisePropertyChanged("ForceWrites");
+                        OnPropertyChanged("ForceWrites");
                         break;
                     
-                    case BookCollectionType.Local:
+                    case Fb2Library.ViewModels.CollectionType.Local:
                         SchemaVersion = SchemaVersion_2_0;
                         _ForceWrites2 = ForceWrites;
                         _ForceWrites = false;
-                        RaisePropertyChanged("ForceWrites");
+                        OnPropertyChanged("ForceWrites");
                         break;
                 }
             }

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Windows.Controls;
+using Fb2Library.ViewModels;
 
 namespace Fb2Library.Dialogs
 {

@@ -33,6 +33,96 @@ namespace Fb2Library.Properties {
             }
         }
         
+        internal static string AuthorFirstLast {
+            get {
+                return ResourceManager.GetString("AuthorFirstLast", resourceCulture);
+            }
+        }
+        
+        internal static string AuthorFirstLastTr {
+            get {
+                return ResourceManager.GetString("AuthorFirstLastTr", resourceCulture);
+            }
+        }
+        
+        internal static string AuthorNames {
+            get {
+                return ResourceManager.GetString("AuthorNames", resourceCulture);
+            }
+        }
+        
+        internal static string AuthorFirstLastAlt {
+            get {
+                return ResourceManager.GetString("AuthorFirstLastAlt", resourceCulture);
+            }
+        }
+        
+        internal static string AuthorFirstLastTrAlt {
+            get {
+                return ResourceManager.GetString("AuthorFirstLastTrAlt", resourceCulture);
+            }
+        }
+        
+        internal static string AuthorNickname {
+            get {
+                return ResourceManager.GetString("AuthorNickname", resourceCulture);
+            }
+        }
+        
+        internal static string AuthorNicknameFirstLast {
+            get {
+                return ResourceManager.GetString("AuthorNicknameFirstLast", resourceCulture);
+            }
+        }
+        
+        internal static string NicknameAuthorFirstLast {
+            get {
+                return ResourceManager.GetString("NicknameAuthorFirstLast", resourceCulture);
+            }
+        }
+        
+        internal static string NicknameAuthorNames {
+            get {
+                return ResourceManager.GetString("NicknameAuthorNames", resourceCulture);
+            }
+        }
+        
+        internal static string NicknameAuthorNickname {
+            get {
+                return ResourceManager.GetString("NicknameAuthorNickname", resourceCulture);
+            }
+        }
+        
+        internal static string AuthorNicknameFirstLastTr {
+            get {
+                return ResourceManager.GetString("AuthorNicknameFirstLastTr", resourceCulture);
+            }
+        }
+        
+        internal static string NicknameAuthorFirstLastTr {
+            get {
+                return ResourceManager.GetString("NicknameAuthorFirstLastTr", resourceCulture);
+            }
+        }
+        
+        internal static string NicknameAuthorNamesTr {
+            get {
+                return ResourceManager.GetString("NicknameAuthorNamesTr", resourceCulture);
+            }
+        }
+        
+        internal static string NicknameAuthorNicknameTr {
+            get {
+                return ResourceManager.GetString("NicknameAuthorNicknameTr", resourceCulture);
+            }
+        }
+        
+        internal static string SequenceName {
+            get {
+                return ResourceManager.GetString("SequenceName", resourceCulture);
+            }
+        }
+        
         internal static string ApplicationName {
             get {
                 return ResourceManager.GetString("ApplicationName", resourceCulture);

@@ -1,0 +1,143 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.Linq;
+using BLToolkit.Data;
+using BLToolkit.Data.Linq;
+using Fb2Library.Entities;
+using Fb2Library.Import;
+using Fb2Library.ObjectModel;
+using Fb2Library.Services;
+
+/// <summary>
+/// Writing a book's metadata: the record built from the document, the authors, series and genre
+/// groups it names, and the author links.
+/// </summary>
+internal partial class DataAccessBase : IDatabaseAccessProvider
+{
+	[Import(typeof(GroupCatalog))]
+	protected GroupCatalog GenreTable { get; set; }
+
+	/// <summary>
+	/// Looks up or creates the people and series the document names, rewrites the fields
+	/// updateFields selects and, with Authors, the book's author links. Authors created on the way
+	/// are announced through OnAuthorAdded once the record is written.
+	/// </summary>
+	public IDataAccessResult UpdateFictionBook(DbManager db, BookInfo book, IFictionBook fictionBook, UpdateBookFields updateFields)
+	{
+		var transaction = new DataAccessTransaction();
+		List<Author> authors = fictionBook.TitleInfo.Authors.Select(a => FindOrCreateAuthor(a, db, transaction)).ToList();
+		List<Author> translators = fictionBook.TitleInfo.Translators.Select(a => FindOrCreateTranslator(a, db, transaction)).ToList();
+		List<Author> documentAuthors = fictionBook.DocumentInfo.Authors.Select(a => FindOrCreateDocumentAuthor(a, db)).ToList();
+		List<Fb2Library.Entities.SequenceInfo> sequences = fictionBook.TitleInfo.Sequences.Select(s => FindOrCreateSequence(s, db)).ToList();
+		List<IGenreInfoNode> internalGenres = fictionBook.TitleInfo.Genres.ToList();
+		List<SettingGroup> genres = internalGenres.Select(g => GenreTable[g.Genre]).Where(g => g != null).Distinct().ToList();
+
+		BookInfo info = BuildUpdatedBookInfo(book.BookId, fictionBook, updateFields, authors, translators, documentAuthors, sequences, internalGenres, genres);
+		UpdateBookRecord(db, updateFields, info, fictionBook);
+		if ((updateFields & UpdateBookFields.Authors) == UpdateBookFields.Authors)
+		{
+			db.GetTable<BookAuthor>().Where(x => x.BookId == info.BookId).Delete();
+			SaveBookAuthors(db, authors, info);
+		}
+		foreach (Author author in transaction.AddedAuthors)
+			OnAuthorAdded(author);
+		return new DataAccessResult(book.FileName, updateFields, info);
+	}
+
+	/// <summary>
+	/// The record of a new book: its people, series and genres, and the title.
+	/// </summary>
+	protected virtual BookInfo CreateBookInfo(IFictionBook book, List<Author> authorList, List<Author> translatorList, List<Author> documentAuthorList, List<Fb2Library.Entities.SequenceInfo> sequenceInfoList, List<IGenreInfoNode> internalGenreList, List<SettingGroup> genreList)
+	{
+		var info = new BookInfo(authorList, translatorList, documentAuthorList, sequenceInfoList, internalGenreList);
+		info.BookTitle = book.TitleInfo.BookTitle;
+		info.Genrelist = TextSanitizer.JoinAll(fb2LibConfiguration.DefaultListDelimiter, genreList);
+		info.Userid = Gblid();
+		return info;
+	}
+
+	/// <summary>
+	/// The fields of an existing book that updateBookFields selects.
+	/// </summary>
+	protected virtual BookInfo BuildUpdatedBookInfo(int bookId, IFictionBook book, UpdateBookFields updateBookFields, List<Author> authorList, List<Author> translatorList, List<Author> documentAuthorList, List<Fb2Library.Entities.SequenceInfo> sequenceInfoList, List<IGenreInfoNode> internalGenreList, List<SettingGroup> genreList)
+	{
+		var info = new BookInfo(authorList, translatorList, documentAuthorList, sequenceInfoList, internalGenreList);
+		info.BookId = bookId;
+		if ((updateBookFields & UpdateBookFields.BookTitle) == UpdateBookFields.BookTitle)
+			info.BookTitle = book.TitleInfo.BookTitle;
+		if ((updateBookFields & UpdateBookFields.Genres) == UpdateBookFields.Genres)
+			info.Genrelist = TextSanitizer.JoinAll(fb2LibConfiguration.DefaultListDelimiter, genreList);
+		if ((updateBookFields & UpdateBookFields.Authors) == UpdateBookFields.Authors)
+			info.AuthorList = TextSanitizer.JoinAll(fb2LibConfiguration.DefaultListDelimiter, authorList);
+		if ((updateBookFields & UpdateBookFields.Annotation) == UpdateBookFields.Annotation && book.TitleInfo.Annotation != null)
+			info.Annotation = book.TitleInfo.Annotation.Annotation;
+		if ((updateBookFields & UpdateBookFields.UpdateDate) == UpdateBookFields.UpdateDate)
+			info.DateUpdated = DateTime.Now;
+		info.Userid = Gblid();
+		return info;
+	}
+
+	/// <summary>
+	/// Writes the selected fields of bookInfo to the book's row; the others keep their values.
+	/// </summary>
+	protected virtual void UpdateBookRecord(DbManager db, UpdateBookFields updateBookFields, BookInfo bookInfo, IFictionBook book)
+	{
+		IQueryable<BookInfo> row = db.GetTable<BookInfo>().Where(b => b.BookId == bookInfo.BookId);
+		if ((updateBookFields & UpdateBookFields.BookTitle) == UpdateBookFields.BookTitle)
+			row.Set(b => b.BookTitle, bookInfo.BookTitle).Update();
+		if ((updateBookFields & UpdateBookFields.Genres) == UpdateBookFields.Genres)
+			row.Set(b => b.Genrelist, bookInfo.Genrelist).Update();
+		if ((updateBookFields & UpdateBookFields.Authors) == UpdateBookFields.Authors)
+			row.Set(b => b.AuthorList, bookInfo.AuthorList).Update();
+		if ((updateBookFields & UpdateBookFields.Annotation) == UpdateBookFields.Annotation)
+			row.Set(b => b.Annotation, bookInfo.Annotation).Update();
+		if ((updateBookFields & UpdateBookFields.UpdateDate) == UpdateBookFields.UpdateDate)
+			row.Set(b => b.DateUpdated, bookInfo.DateUpdated).Update();
+		if ((updateBookFields & UpdateBookFields.Coverpage) == UpdateBookFields.Coverpage)
+			SaveCoverpage(db, bookInfo, book);
+	}
+
+	/// <summary>
+	/// Stores the document's cover image in the book's row.
+	/// </summary>
+	protected virtual void SaveCoverpage(DbManager db, BookInfo bookInfo, IFictionBook book)
+	{
+		db.GetTable<BookInfo>().Where(b => b.BookId == bookInfo.BookId).Set(b => b.Coverpage, book.CoverpageImage).Update();
+	}
+
+	/// <summary>
+	/// Links the authors to the book in the list's order.
+	/// </summary>
+	protected virtual void SaveBookAuthors(DbManager db, List<Author> authorList, BookInfo bookInfo)
+	{
+		foreach (Author author in authorList)
+			db.GetTable<BookAuthor>().Insert(() => new BookAuthor { BookId = bookInfo.BookId, AuthorId = author.Id });
+	}
+
+	private sealed class DataAccessTransaction : IDataAccessTransaction
+	{
+		private readonly List<Author> addedAuthors = new List<Author>();
+
+		public IList<Author> AddedAuthors
+		{
+			get { return this.addedAuthors; }
+		}
+	}
+
+	private sealed class DataAccessResult : IDataAccessResult
+	{
+		public DataAccessResult(string fileName, UpdateBookFields bookProperties, BookInfo bookInfo)
+		{
+			FileName = fileName;
+			BookProperties = bookProperties;
+			BookInfo = bookInfo;
+		}
+
+		public string FileName { get; private set; }
+
+		public UpdateBookFields BookProperties { get; private set; }
+
+		public BookInfo BookInfo { get; private set; }
+	}
+}

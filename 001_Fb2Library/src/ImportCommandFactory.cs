@@ -1,0 +1,15 @@
+using System.ComponentModel.Composition;
+using Fb2Library.Data;
+
+/// <summary>
+/// The import commands a SQLite library is indexed with: the generic ones, as for Firebird.
+/// </summary>
+[Export(typeof(ImportCommandFactory))]
+internal sealed class ImportCommandFactory : GenericCommandFactory
+{
+    [ImportingConstructor]
+    public ImportCommandFactory([Import("Generic")] IImportCommandFactory commands)
+        : base(commands)
+    {
+    }
+}
