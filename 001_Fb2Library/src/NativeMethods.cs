@@ -19,6 +19,21 @@ internal static class NativeMethods
 		public string szTypeName;
 	}
 
+	[Flags]
+	public enum AssocFlags : uint
+	{
+		NoTruncate = 0x20
+	}
+
+	public enum AssocStringType
+	{
+		FriendlyAppName = 4
+	}
+
+	// Returns an HRESULT; with a null buffer it only reports the length the answer needs.
+	[DllImport("shlwapi.dll", CharSet = CharSet.Unicode)]
+	public static extern uint AssocQueryString(AssocFlags flags, AssocStringType str, string pszAssoc, string pszExtra, System.Text.StringBuilder pszOut, ref uint pcchOut);
+
 	[DllImport("shell32.dll", CharSet = CharSet.Unicode)]
 	public static extern IntPtr SHGetFileInfo(string pszPath, uint dwFileAttributes, ref SHFILEINFO psfi, int cbFileInfo, uint uFlags);
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Configuration;
 using System.IO;
+using System.Linq;
 using Fb2Library.Config;
 using Xunit;
 
@@ -37,8 +38,7 @@ namespace Fb2Library.Tests
         [Fact]
         public void OptionPagesSettingsKeepTheirValuesInTheSavedConfigurationFile()
         {
-            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".config");
-            File.WriteAllText(path, "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration />");
+            string path = NewConfigFile();
             try
             {
                 Configuration config = Open(path);
@@ -74,6 +74,97 @@ namespace Fb2Library.Tests
             {
                 File.Delete(path);
             }
+        }
+
+        private static string NewConfigFile()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".config");
+            File.WriteAllText(path, "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration />");
+            return path;
+        }
+
+        [Fact]
+        public void DialogsSettingsKeepTheirValuesInTheSavedConfigurationFile()
+        {
+            string path = NewConfigFile();
+            try
+            {
+                Configuration config = Open(path);
+                // Confirmations: the logout question suppressed, an author's "always no" remembered
+                ConfirmationsConfigSection confirmations = Section<ConfirmationsConfigSection>(config, "Confirmations");
+                confirmations.Logout = ShowConfirmationMode.Suppress;
+                confirmations.AuthorUpdateSourceFiles = ShowConfirmationMode.AlwaysNo;
+                // Connect to server: each connect adds its server, the same server twice among them
+                RecentServerListConfigSection servers = Section<RecentServerListConfigSection>(config, "RecentServers");
+                servers.Items.Add(new RecentServerElement { Server = "127.0.0.1" });
+                servers.Items.Add(new RecentServerElement { Server = "localhost" });
+                servers.Items.Add(new RecentServerElement { Server = "127.0.0.1" });
+                // External tools: the options dialog accepts the shared user menu after the page added an entry
+                var userMenu = new UserMenuConfigSectionWrapper(Section<UserMenuConfigSection>(config, UserMenuConfigSection.SectionName));
+                userMenu.MenuEntries.Add(new UserMenuEntryElementWrapper(new ExportActionElement { Id = "tool-1", Description = "Viewer", Application = "viewer.exe" }));
+                userMenu.AcceptChanges();
+                Assert.True(userMenu.IsModified);
+                config.Save(ConfigurationSaveMode.Modified);
+
+                Configuration saved = Open(path);
+                var savedConfirmations = (ConfirmationsConfigSection)saved.Sections["Confirmations"];
+                Assert.Equal(ShowConfirmationMode.Suppress, savedConfirmations.Logout);
+                Assert.Equal(ShowConfirmationMode.AlwaysNo, savedConfirmations.AuthorUpdateSourceFiles);
+                Assert.Equal(ShowConfirmationMode.Show, savedConfirmations.OfflineMode);
+                var savedServers = (RecentServerListConfigSection)saved.Sections["RecentServers"];
+                Assert.Equal(new[] { "127.0.0.1", "localhost" }, savedServers.Items.Cast<RecentServerElement>().Select(x => x.Server).ToArray());
+                var savedMenu = (UserMenuConfigSection)saved.Sections[UserMenuConfigSection.SectionName];
+                ExportActionElement tool = savedMenu.Items.Cast<ExportActionElement>().Single();
+                Assert.Equal("Viewer", tool.Description);
+                Assert.Equal("viewer.exe", tool.Application);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        // The import page's folder edits reach the section only when the options dialog accepts them.
+        [Fact]
+        public void ImportFolderEditsWaitForAcceptAndRejectRestoresThem()
+        {
+            string path = NewConfigFile();
+            try
+            {
+                Configuration config = Open(path);
+                ImportsConfigSection imports = Section<ImportsConfigSection>(config, "ImportsConfig");
+                string before = imports.SourcesPath.Path;
+                var wrapper = new ImportsConfigSectionWrapper(imports);
+
+                wrapper.SourcesPathValue = "$(LibraryPath)\\Incoming";
+                Assert.Equal(before, imports.SourcesPath.Path);
+                wrapper.RejectChanges();
+                Assert.Equal(before, wrapper.SourcesPathValue);
+
+                wrapper.SourcesPathValue = "$(LibraryPath)\\Incoming";
+                wrapper.AcceptChanges();
+                config.Save(ConfigurationSaveMode.Modified);
+
+                Assert.Equal("$(LibraryPath)\\Incoming", ((ImportsConfigSection)Open(path).Sections["ImportsConfig"]).SourcesPath.Path);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void SettingGroupRejectsAnEmptyKeyOrNullValueAndDescribesItselfByTheFirstSetDescription()
+        {
+            var group = new SettingGroup("sf_history");
+            Assert.Throws<ArgumentException>(() => group.SetValue("", "x"));
+            Assert.Throws<ArgumentNullException>(() => group.SetValue("_summary", null));
+
+            Assert.Equal("sf_history", group.Description);
+            group.SetValue("_summary", "History");
+            Assert.Equal("History", group.Description);
+            group.SetValue("_Description", "Historical fiction");
+            Assert.Equal("Historical fiction", group.Description);
         }
     }
 }

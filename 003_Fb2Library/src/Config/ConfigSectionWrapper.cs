@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Configuration;
@@ -83,6 +84,17 @@ namespace Fb2Library.Config {
 			return new ConfigSectionWrapper(this);
 		}
 
+		/// <summary>
+		/// A descriptor per property of the element, reading and writing through this wrapper,
+		/// so pending edits are seen and set like the dynamic members.
+		/// </summary>
+		public PropertyDescriptorCollection GetProperties() {
+			List<PropertyDescriptor> properties = new List<PropertyDescriptor>();
+			foreach (PropertyInformation property in configSection.ElementInformation.Properties)
+				properties.Add(new WrapperPropertyDescriptor(property));
+			return new PropertyDescriptorCollection(properties.ToArray());
+		}
+
 		public override bool TryGetMember(GetMemberBinder binder, out object result) {
 			result = GetValue(binder.Name);
 			return true;
@@ -107,6 +119,46 @@ namespace Fb2Library.Config {
 			ConfigurationChangedEventHandler handler = ConfigurationChanged;
 			if (handler != null)
 				handler(this, new ConfigurationChangedEventArgs(propertyName));
+		}
+	
+		private sealed class WrapperPropertyDescriptor : PropertyDescriptor {
+			private readonly PropertyInformation property;
+
+			public WrapperPropertyDescriptor(PropertyInformation property) : base(property.Name, null) {
+				this.property = property;
+			}
+
+			public override Type ComponentType {
+				get { return typeof(ConfigSectionWrapper); }
+			}
+
+			public override bool IsReadOnly {
+				get { return false; }
+			}
+
+			public override Type PropertyType {
+				get { return property.Type; }
+			}
+
+			public override bool CanResetValue(object component) {
+				return false;
+			}
+
+			public override void ResetValue(object component) {
+			}
+
+			public override bool ShouldSerializeValue(object component) {
+				return false;
+			}
+
+			public override object GetValue(object component) {
+				return ((ConfigSectionWrapper)component).GetValue(Name);
+			}
+
+			public override void SetValue(object component, object value) {
+				((ConfigSectionWrapper)component).SetValue(Name, value);
+				OnValueChanged(component, EventArgs.Empty);
+			}
 		}
 	}
 }

@@ -5,6 +5,6 @@ namespace Fb2Library.Services
 	/// </summary>
 	public interface IDynamicVariable : IVariable
 	{
-		string Value { get; }
+		new string Value { get; }
 	}
 }

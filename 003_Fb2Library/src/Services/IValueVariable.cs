@@ -5,7 +5,7 @@ namespace Fb2Library.Services
 		/// <summary>
 		/// A setter exists, but IsReadOnly is also exposed alongside it.
 		/// </summary>
-		string Value { get; set; }
+		new string Value { get; set; }
 		bool IsReadOnly { get; }
 	}
 }

@@ -9,5 +9,7 @@ namespace Fb2Library.Services
 		/// </summary>
 		[Localizable(false)]
 		string Name { get; }
+
+		string Value { get; }
 	}
 }

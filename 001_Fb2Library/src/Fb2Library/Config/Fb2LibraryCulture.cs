@@ -5,9 +5,13 @@ namespace Fb2Library.Config
 	/// </summary>
 	public enum Fb2LibraryCulture
 	{
+		[LanguageResource("GeneralOptionsPage_DefaultLanguage", ResourceType = typeof(Properties.Strings))]
 		SystemDefault,
+		[LanguageResource("English")]
 		Invariant,
+		[LanguageResource("Русский")]
 		Russian,
+		[LanguageResource("Polski")]
 		Polish
 	}
 }

@@ -8,6 +8,8 @@ namespace Fb2Library.Config
 	/// </summary>
 	public sealed class UserMenuConfigSection : ConfigurationSection
 	{
+		public const string SectionName = "UserMenuSection";
+
 		#region Static constructor
 		/// <summary>
 		/// Static constructor.

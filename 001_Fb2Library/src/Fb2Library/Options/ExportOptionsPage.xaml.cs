@@ -9,7 +9,6 @@ using Fb2Library.Config;
 using Fb2Library.Dialogs;
 using Fb2Library.Events;
 using Fb2Library.EventBroker;
-using Fb2Library.Extensibility;
 using Fb2Library.Services;
 
 namespace Fb2Library.Options
@@ -27,6 +26,11 @@ namespace Fb2Library.Options
 
 		public static readonly DependencyProperty ExportsConfigProperty = DependencyProperty.Register("ExportsConfig", typeof(ConfigSectionWrapper), typeof(ExportOptionsPage), new UIPropertyMetadata(null));
 		public static readonly RoutedUICommand EditNamingPatternCommand = new RoutedUICommand("EditNamingPattern", "EditNamingPattern", typeof(ExportOptionsPage));
+
+		public ExportOptionsPage()
+		{
+			InitializeComponent();
+		}
 
 		[ImportMany]
 		public IEnumerable<ExportFactory<IExportService, IExportServiceMetadata>> ExportServices
@@ -75,7 +79,7 @@ namespace Fb2Library.Options
 			}
 			entryComboBox.ItemsSource = items;
 
-			ExportsConfigSection config = _manager.GetConfigSection<ExportsConfigSection>("ExportsConfig");
+			ExportsConfigSection config = _manager.GetConfigSection<ExportsConfigSection>(ExportsConfigSection.SectionName);
 			ExportsConfig = new ConfigSectionWrapper(config);
 			// Lets a change of the selected service reach the rest of the application through
 			// ExportsConfig_ConfigurationChanged.

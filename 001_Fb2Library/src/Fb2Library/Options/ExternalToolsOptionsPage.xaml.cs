@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Input;
 using Fb2Library.Config;
 using Fb2Library.Dialogs;
-using Fb2Library.Extensibility;
 using Fb2Library.Properties;
 using Infragistics.Windows.DataPresenter;
 using Infragistics.Windows.DataPresenter.Events;
@@ -26,6 +25,11 @@ namespace Fb2Library.Options
 		public static readonly RoutedUICommand AddUserMenuEntryCommand = new RoutedUICommand("AddUserMenuEntry", "AddUserMenuEntry", typeof(ExternalToolsOptionsPage));
 		public static readonly RoutedUICommand EditUserMenuEntryCommand = new RoutedUICommand("EditUserMenuEntry", "EditUserMenuEntry", typeof(ExternalToolsOptionsPage));
 		public static readonly RoutedUICommand RemoveUserMenuEntryCommand = new RoutedUICommand("RemoveUserMenuEntry", "RemoveUserMenuEntry", typeof(ExternalToolsOptionsPage));
+
+		public ExternalToolsOptionsPage()
+		{
+			InitializeComponent();
+		}
 
 		[Import(typeof(CompositionContainer))]
 		protected CompositionContainer Container

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using Fb2Library.Config;
-using Fb2Library.Extensibility;
 
 namespace Fb2Library.Options
 {

@@ -126,6 +126,7 @@ namespace Fb2Library.Options
 
 		public GeneralOptionsPage()
 		{
+			this.InitializeComponent();
 			// Skin and rendering-mode names are fixed literals, while formatting-mode names come
 			// from localized resources.
 			this.ColorSchemeSet = new Dictionary<SkinId, string>
@@ -167,18 +168,18 @@ namespace Fb2Library.Options
 			{
 				{
 					TextFormattingMode.Display,
-					Res.GeneralOptionsPage_FormattingMode_Display
+					Res.GeneralOptionsPage_TextFormattingModeDisplay
 				},
 				{
 					TextFormattingMode.Ideal,
-					Res.GeneralOptionsPage_FormattingMode_Ideal
+					Res.GeneralOptionsPage_TextFormattingModeIdeal
 				}
 			};
 			this.TextRenderingModeSet = new Dictionary<TextRenderingMode, string>
 			{
 				{
-					TextRenderingMode.SubpixelAntialias,
-					"SubpixelAntialias"
+					TextRenderingMode.Grayscale,
+					"Grayscale"
 				},
 				{
 					TextRenderingMode.Auto,
@@ -205,9 +206,7 @@ namespace Fb2Library.Options
 			// section, so each import pass subscribes its own handler.
 			SatisfiedContext context = new SatisfiedContext();
 			context.page = this;
-			// The section is looked up by the dependency property's registered name,
-			// "GeneralConfig", so renaming that registration changes which section is loaded.
-			context.configSection = this.manager.GetConfigSection<GeneralConfigSection>(GeneralOptionsPage.GeneralConfigProperty.Name);
+			context.configSection = this.manager.GetConfigSection<GeneralConfigSection>(GeneralConfigSection.SectionName);
 			this.GeneralConfig = new GeneralConfigSectionWrapper(context.configSection);
 			this.GeneralConfig.ConfigurationChanged += new ConfigurationChangedEventHandler(context.OnConfigurationChanged);
 		}
@@ -240,6 +239,30 @@ namespace Fb2Library.Options
 			public GeneralConfigSection configSection;
 
 			public GeneralOptionsPage page;
+
+			/// <summary>
+			/// The skin is applied to the main window at once; the text modes and the language
+			/// are passed on under the names their listeners wait for.
+			/// </summary>
+			public void OnConfigurationChanged(object sender, ConfigurationChangedEventArgs e)
+			{
+				if (e.PropertyName == StringTable.ejy(2004208960))
+				{
+					this.page.window.SkinId = this.configSection.ColorScheme;
+				}
+				else if (e.PropertyName == StringTable.ejy(2004209076))
+				{
+					this.page.eventAggregator.GetEvent<ConfigurationChangedEvent>().Publish(new ConfigurationChangedEventArgs("GeneralSection.TextFormattingMode"));
+				}
+				else if (e.PropertyName == StringTable.ejy(2004209037))
+				{
+					this.page.eventAggregator.GetEvent<ConfigurationChangedEvent>().Publish(new ConfigurationChangedEventArgs("GeneralSection.TextRenderingMode"));
+				}
+				else if (e.PropertyName == StringTable.ejy(2004208820))
+				{
+					this.page.eventAggregator.GetEvent<ConfigurationChangedEvent>().Publish(new ConfigurationChangedEventArgs("Language"));
+				}
+			}
 		}
 	}
 }

@@ -39,6 +39,20 @@ namespace Fb2Library.Options
 
 		public event PropertyChangedEventHandler PropertyChanged;
 
+		public ImportExportOptionsPage()
+		{
+			this.InitializeComponent();
+			// The keys are the EditFolderCommand parameters of the page's folder buttons.
+			this._pathAliasMap = new Dictionary<string, ImportExportOptionsPage.FolderOption>
+			{
+				{ "BadPath", new ImportExportOptionsPage.FolderOption { Label = Strings.ImportExportOptionsPage_BadPathLabel, GetValue = c => c.BadPathValue, SetValue = (c, v) => c.BadPathValue = v } },
+				{ "TempPath", new ImportExportOptionsPage.FolderOption { Label = Strings.ImportExportOptionsPage_TempPathLabel, GetValue = c => c.TempPathValue, SetValue = (c, v) => c.TempPathValue = v } },
+				{ "SourcesPath", new ImportExportOptionsPage.FolderOption { Label = Strings.ImportExportOptionsPage_SourcePathLabel, GetValue = c => c.SourcesPathValue, SetValue = (c, v) => c.SourcesPathValue = v } },
+				{ "DupesPath", new ImportExportOptionsPage.FolderOption { Label = Strings.ImportExportOptionsPage_DupesPathLabel, GetValue = c => c.DupesPathValue, SetValue = (c, v) => c.DupesPathValue = v } },
+				{ "OldPath", new ImportExportOptionsPage.FolderOption { Label = Strings.ImportExportOptionsPage_OldPathLabel, GetValue = c => c.OldPathValue, SetValue = (c, v) => c.OldPathValue = v } }
+			};
+		}
+
 		[Import(typeof(IConfigManager))]
 		protected IConfigManager Manager
 		{

@@ -96,6 +96,11 @@ namespace Fb2Library.Options
 		}
 		#endregion
 
+		public NetworkOptionsPage()
+		{
+			InitializeComponent();
+		}
+
 		#region Properties
 		[Import]
 		protected IConfigManager Manager
@@ -155,7 +160,7 @@ namespace Fb2Library.Options
 		{
 			// All wrappers are built here rather than in the constructor because the config
 			// manager is only set once MEF has satisfied the imports.
-			NetworkConfigSection netConfig = manager.GetConfigSection<NetworkConfigSection>("NetworkConfig");
+			NetworkConfigSection netConfig = manager.GetConfigSection<NetworkConfigSection>(NetworkConfigSection.Name);
 
 			HttpProxySettings = new ProxySettingsWrapper(netConfig.HttpProxy);
 			NetworkConfig = new NetworkConfigSectionWrapper(netConfig);

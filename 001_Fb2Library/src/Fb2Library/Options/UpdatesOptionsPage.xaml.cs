@@ -50,6 +50,26 @@ namespace Fb2Library.Options
         ///     The <see cref="EventBroker.IEventAggregator" /> used to acccess events in composite presentation
         ///     event system.
         /// </value>
+        public UpdatesOptionsPage()
+        {
+            this.InitializeComponent();
+            // Hours between checks, and the channel names the update feed's address ends with.
+            this.checkFrequency = new Dictionary<int, string>
+                {
+                    { 1, Strings.UpdatesOptionsPage_CheckFrequency_Hourly },
+                    { 24, Strings.UpdatesOptionsPage_CheckFrequency_Daily },
+                    { 168, Strings.UpdatesOptionsPage_CheckFrequency_Weekly },
+                    { 720, Strings.UpdatesOptionsPage_CheckFrequency_Monthly }
+                };
+            this.channels = new Dictionary<string, string>
+                {
+                    { string.Empty, Strings.UpdatesOptionsPage_DefaultReleaseChannel },
+                    { "beta", Strings.UpdatesOptionsPage_BetaReleaseChannel },
+                    { "eap", Strings.UpdatesOptionsPage_EAPReleaseChannel },
+                    { "milestone", Strings.UpdatesOptionsPage_MilestoneReleasChannel }
+                };
+        }
+
         [Import(typeof(IEventAggregator))]
         protected IEventAggregator EventAggregator { private get; set; }
 
@@ -163,7 +183,7 @@ namespace Fb2Library.Options
             var latestVersionInfo = this.UpdatesManager.GetLatestVersionInfo(UpdatesConfigSection.UpdateChannel);
             if (latestVersionInfo != null)
             {
-                var dialog = new UpdateAvailableDialog();
+                var dialog = new Dialogs.UpdateAvailableDialog();
                 dialog.Title = Strings.TaskDialogTitle;
                 dialog.Owner = Window.GetWindow(this);
                 dialog.MainIcon = TaskDialogIconConverter.ConvertFrom(TaskDialogIcon.SecurityShieldBlue);

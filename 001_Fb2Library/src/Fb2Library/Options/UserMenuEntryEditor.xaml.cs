@@ -64,6 +64,12 @@ namespace Fb2Library.Options
 
     #endregion
 
+    public UserMenuEntryEditor()
+    {
+      InitializeComponent();
+      imageGallery = new ObservableCollection<UserMenuEntryImage>();
+    }
+
     #region Public Properties
 
     /// <summary>

@@ -47,6 +47,23 @@ namespace Fb2Library.Options
                 DependencyProperty.Register("GeneralConfig", typeof(GeneralConfigSectionWrapper), typeof(ViewOptionsPage), new UIPropertyMetadata(null));
         }
 
+        public ViewOptionsPage()
+        {
+            InitializeComponent();
+            // The keys are the values the section stores: no action, or the reader command's id
+            // (the section's default).
+            dblClickMap = new PairKeyIndex
+            {
+                new KeyValuePair<string, string>(string.Empty, Strings.ViewOptionsPage_None),
+                new KeyValuePair<string, string>(StringTable.ejy(2004195428), Strings.ViewOptionsPage_OpenBookInReader)
+            };
+            anchorMap = new Dictionary<ImageHorizonalAnchor, string>
+            {
+                { ImageHorizonalAnchor.PageLeft, Strings.GeneralOptionsPage_ImageHorizonalAnchorLeft },
+                { ImageHorizonalAnchor.PageRight, Strings.GeneralOptionsPage_ImageHorizonalAnchorRight }
+            };
+        }
+
         /// <summary>
         /// This is write-only because it exists only so MEF can inject the manager. The page reads
         /// the field directly.
@@ -132,9 +149,8 @@ namespace Fb2Library.Options
         public void OnImportsSatisfied()
         {
             // MEF calls this only after every import is set, so manager and eventAggregator are
-            // non-null here. The wrapper is built over the stored section, which is read under the
-            // key "generalConfigSection".
-            GeneralConfigSection section = manager.GetConfigSection<GeneralConfigSection>("generalConfigSection");
+            // non-null here. The wrapper is built over the stored section.
+            GeneralConfigSection section = manager.GetConfigSection<GeneralConfigSection>(GeneralConfigSection.SectionName);
             GeneralConfig = new GeneralConfigSectionWrapper(section);
             // Subscribing here relays each edit to the rest of the application as soon as the
             // wrapper reports it, not only when changes are accepted.

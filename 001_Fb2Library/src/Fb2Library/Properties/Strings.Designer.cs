@@ -2277,5 +2277,59 @@ namespace Fb2Library.Properties {
                 return ResourceManager.GetString("DownloadStatusDialog_CancelButtonContent_OnError", resourceCulture);
             }
         }
+        
+        internal static string KEY_RECENT_SERVER_SECTION {
+            get {
+                return ResourceManager.GetString("KEY_RECENT_SERVER_SECTION", resourceCulture);
+            }
+        }
+        
+        internal static string ValidationRules_MirrorUrlValidationRule_ErrorEmpty {
+            get {
+                return ResourceManager.GetString("ValidationRules_MirrorUrlValidationRule_ErrorEmpty", resourceCulture);
+            }
+        }
+        
+        internal static string ValidationRules_MirrorUrlValidationRule_ErrorInvalid {
+            get {
+                return ResourceManager.GetString("ValidationRules_MirrorUrlValidationRule_ErrorInvalid", resourceCulture);
+            }
+        }
+        
+        internal static string TaskDialog_CheckBoxLabel {
+            get {
+                return ResourceManager.GetString("TaskDialog_CheckBoxLabel", resourceCulture);
+            }
+        }
+        
+        internal static string TaskDialogTitle {
+            get {
+                return ResourceManager.GetString("TaskDialogTitle", resourceCulture);
+            }
+        }
+        
+        internal static string UserMenuEntryEditor_DescriptionPropertyMissingError {
+            get {
+                return ResourceManager.GetString("UserMenuEntryEditor_DescriptionPropertyMissingError", resourceCulture);
+            }
+        }
+        
+        internal static string UserMenuEntryEditor_ApplicationPropertyMissingError {
+            get {
+                return ResourceManager.GetString("UserMenuEntryEditor_ApplicationPropertyMissingError", resourceCulture);
+            }
+        }
+        
+        internal static string ConnectToServerDialog_XMLFileFilter {
+            get {
+                return ResourceManager.GetString("ConnectToServerDialog_XMLFileFilter", resourceCulture);
+            }
+        }
+        
+        internal static string DialogBoxTitle {
+            get {
+                return ResourceManager.GetString("DialogBoxTitle", resourceCulture);
+            }
+        }
     }
 }
