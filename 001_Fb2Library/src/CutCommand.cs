@@ -1,7 +1,12 @@
+using System.Windows.Controls;
 using System.Windows.Input;
 
 internal sealed class CutCommand : EditorCommandBase
 {
+  public CutCommand(RichTextBox editor) : base(editor)
+  {
+  }
+
   protected override RoutedCommand Command
   {
     get

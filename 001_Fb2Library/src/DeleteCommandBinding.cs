@@ -1,3 +1,4 @@
+using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 
@@ -6,6 +7,10 @@ using System.Windows.Input;
 /// </summary>
 internal sealed class DeleteCommandBinding : EditorCommandBase
 {
+	public DeleteCommandBinding(RichTextBox editor) : base(editor)
+	{
+	}
+
 	protected override RoutedCommand Command
 	{
 		get { return EditingCommands.Delete; }

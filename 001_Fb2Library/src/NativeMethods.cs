@@ -21,4 +21,15 @@ internal static class NativeMethods
 
 	[DllImport("shell32.dll", CharSet = CharSet.Unicode)]
 	public static extern IntPtr SHGetFileInfo(string pszPath, uint dwFileAttributes, ref SHFILEINFO psfi, int cbFileInfo, uint uFlags);
+
+	[Flags]
+	public enum EXECUTION_STATE : uint
+	{
+		ES_DISPLAY_REQUIRED = 0x00000002,
+		ES_CONTINUOUS = 0x80000000
+	}
+
+	// The reader keeps the display on while a book is open, if the settings ask for it.
+	[DllImport("kernel32.dll")]
+	public static extern EXECUTION_STATE SetThreadExecutionState(EXECUTION_STATE esFlags);
 }

@@ -6,6 +6,7 @@ using BLToolkit.Data.Sql;
 using Fb2Library;
 using Fb2Library.Entities;
 using Fb2Library.Import;
+using Fb2Library.ObjectModel;
 using Fb2Library.ViewModels;
 
 /// <summary>
@@ -231,6 +232,11 @@ internal class FilterHostBase : ViewModelBase
 
 public sealed class CollectionsFolderViewModel : TopLayerFolder
 {
+    public CollectionsFolderViewModel(string key, string title, IEnumerable<AbstractFolderViewModel> folders)
+        : base(key, title, folders)
+    {
+    }
+
     /// <summary>
     /// Only Add and Remove update Parent; Replace, Move and Reset leave parents as they are.
     /// </summary>

@@ -1,3 +1,4 @@
+using System.Windows.Controls;
 using System.Windows.Input;
 
 /// <summary>
@@ -5,6 +6,11 @@ using System.Windows.Input;
 /// </summary>
 internal sealed class PasteCommandHandler : EditorCommandBase
 {
+    public PasteCommandHandler(RichTextBox editor)
+        : base(editor)
+    {
+    }
+
     protected override RoutedCommand Command
     {
         get { return ApplicationCommands.Paste; }

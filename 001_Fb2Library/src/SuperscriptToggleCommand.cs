@@ -22,7 +22,7 @@ internal sealed class SuperscriptToggleCommand : CheckableCommandBase
 	protected override void OnSelectionChanged()
 	{
 		base.OnSelectionChanged();
-		gxk();
+		RaiseCanExecuteChanged();
 	}
 
 	public override bool? IsChecked

@@ -17,10 +17,14 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Input;
+using System.Windows.Markup;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using System.Windows.Navigation;
+using System.Xml;
 using System.Xml.XPath;
 using System.Xml.Xsl;
+using BLToolkit.Data.Linq;
 using Fb2Library.Commands;
 using Fb2Library.Config;
 using Fb2Library.EventBroker;
@@ -103,7 +107,7 @@ namespace Fb2Library
 			set { _cfgManager = value; }
 		}
 
-		private NavigationTarget _target;
+		private BookNavigationTarget2 _target;
 		private int? _lastBookId;
 		private string _lastBookFile;
 
@@ -143,7 +147,7 @@ namespace Fb2Library
 			get { return _target; }
 			set
 			{
-				NavigationTarget target = value as NavigationTarget;
+				BookNavigationTarget2 target = value as BookNavigationTarget2;
 				if (_target != target)
 				{
 					_target = target;
@@ -160,7 +164,7 @@ namespace Fb2Library
 
 		public string BookTitle
 		{
-			get { return (Target != null) && (Target.BookInfo != null) ? Target.BookInfo.BookTitle : null; }
+			get { return (_target != null) && (_target.BookInfo != null) ? _target.BookInfo.BookTitle : null; }
 		}
 
 		public static RoutedUICommand CreateHighlightCommand = new RoutedUICommand("Mark text", "CreateHighlightCommand", typeof(Fb2Reader));
@@ -231,6 +235,11 @@ namespace Fb2Library
 
 		private readonly XslCompiledTransform _xslt;
 
+		/// <summary>
+		/// The namespace Fb2Reader.xsl calls the page's extension functions in.
+		/// </summary>
+		private const string ExtensionNamespace = "urn:fb2library:reader";
+
 		private readonly PropertyInfo _documentPageViewProperty;
 		private readonly PropertyInfo _documentPageViewTextPointerProperty;
 		private readonly PropertyInfo _textPointerCharOffsetProperty;
@@ -267,7 +276,7 @@ namespace Fb2Library
 			SetBinding(CanDecreaseZoomProperty, new Binding("CanDecreaseZoom") { Source = reader, Mode = BindingMode.OneWay });
 			SetBinding(ZoomProperty, new Binding("Zoom") { Source = reader, Mode = BindingMode.TwoWay });
 
-			_zoomInCommand = new ZoomInCommand(this);
+			_zoomInCommand = new IncreaseZoomCommand(this);
 			_zoomOutCommand = new DecreaseZoomCommand(this);
 			_zoomCommand = new ZoomCommand(this);
 			_setOnePageViewingModeCommand = new ViewingModeCommand(reader, FlowDocumentReaderViewingMode.Page);
@@ -586,7 +595,7 @@ namespace Fb2Library
 			}
 		}
 
-		private Stream GetStream(NavigationTarget target)
+		private Stream GetStream(BookNavigationTarget2 target)
 		{
 			if (target.BookInfo != null)
 			{
@@ -608,7 +617,7 @@ namespace Fb2Library
 			return null;
 		}
 
-		private bool TargetHasChanged(NavigationTarget target)
+		private bool TargetHasChanged(BookNavigationTarget2 target)
 		{
 			if (target.BookInfo != null)
 			{
@@ -617,7 +626,7 @@ namespace Fb2Library
 			return (target.BookFile != null) && (target.BookFile != _lastBookFile);
 		}
 
-		private static string GetTitle(NavigationTarget target)
+		private static string GetTitle(BookNavigationTarget2 target)
 		{
 			return (target.BookInfo != null) ? (target.BookInfo.BookTitle ?? Fb2Library.Properties.Strings.Fb2Reader_EmptyBookTitle) : Fb2Library.Properties.Strings.Fb2Reader_EmptyBookTitle;
 		}
@@ -631,6 +640,7 @@ namespace Fb2Library
 				{
 					TitleLoadState state = new TitleLoadState();
 					state.owner = this;
+					state.target = _target;
 					Title = GetTitle(_target);
 					BackgroundWorker worker = new BackgroundWorker();
 					state.workerTitle = null;
@@ -676,7 +686,7 @@ namespace Fb2Library
 				if (String.Compare(e.Uri.Scheme, "fb2", true) == 0)
 				{
 					href = new Uri(href.PathAndQuery + "#" + e.Uri.LocalPath, UriKind.Relative);
-					_service.Navigate(new NavigationTarget(href, _target));
+					_service.Navigate(new BookNavigationTarget2(href, _target));
 				}
 				else if (IsWebUri(e.Uri))
 				{
@@ -694,7 +704,7 @@ namespace Fb2Library
 			else
 			{
 				href = new Uri(href.PathAndQuery + e.Uri.OriginalString, UriKind.Relative);
-				_service.Navigate(new NavigationTarget(href, _target));
+				_service.Navigate(new BookNavigationTarget2(href, _target));
 			}
 
 			e.Handled = true;
@@ -1061,6 +1071,11 @@ namespace Fb2Library
 			{
 				public string text;
 				public XPathTitleExtension owner;
+
+				public void Dispatch()
+				{
+					owner._owner.Title = text;
+				}
 			}
 		}
 
@@ -1106,18 +1121,135 @@ namespace Fb2Library
 			{
 				get { return _mode == _reader.ViewingMode; }
 			}
+
+			private void OnViewingModeChanged(object sender, EventArgs e)
+			{
+				OnViewingModeChanged();
+			}
+
+			private void OnViewingModeChanged()
+			{
+				EventHandler handler = IsCheckedChanged;
+				if (handler != null)
+				{
+					handler(this, EventArgs.Empty);
+				}
+			}
 		}
 
 		private sealed partial class BookFileContext
 		{
 			public IFileObject bookFile;
 			public Fb2Reader reader;
+
+			public void OnStreamClosed(object sender, EventArgs e)
+			{
+				bookFile.Close();
+				reader._manager.CloseFileSystem(bookFile.FileSystem);
+			}
 		}
 
 		private sealed partial class TitleLoadState
 		{
 			public string workerTitle;
 			public Fb2Reader owner;
+			public BookNavigationTarget2 target;
+
+			/// <summary>
+			/// Reads the book from storage on the worker thread and turns it into document markup
+			/// through the reader's stylesheet; the book title found on the way is kept for the page.
+			/// </summary>
+			public void OnDoWork(object sender, DoWorkEventArgs e)
+			{
+				using (Stream stream = owner.GetStream(target))
+				{
+					if (stream == null)
+					{
+						throw new BookNotFoundException();
+					}
+					XsltArgumentList arguments = new XsltArgumentList();
+					arguments.AddExtensionObject(ExtensionNamespace, new XPathTitleExtension(owner));
+					using (StringWriter writer = new StringWriter())
+					{
+						XmlReaderSettings settings = new XmlReaderSettings();
+						settings.DtdProcessing = DtdProcessing.Ignore;
+						using (XmlReader book = XmlReader.Create(stream, settings))
+						{
+							owner._xslt.Transform(book, arguments, writer);
+						}
+						e.Result = writer.ToString();
+					}
+				}
+			}
+
+			/// <summary>
+			/// Back on the page's thread: builds the document, styles it, shows it and brings back the
+			/// reading position and annotations of the current user.
+			/// </summary>
+			public void OnWorkCompleted(object sender, RunWorkerCompletedEventArgs e)
+			{
+				CompletionState completion = new CompletionState();
+				completion.parent = this;
+				completion.succeeded = e.Error == null && e.Result != null && owner._target == target;
+				if (!completion.succeeded)
+				{
+					if (e.Error != null)
+					{
+						owner._viewManager.CloseView(target.Uri);
+						throw new TargetInvocationException(e.Error);
+					}
+					return;
+				}
+				FlowDocument document = (FlowDocument)XamlReader.Parse((string)e.Result);
+				LoadImages(document);
+				owner.ToFlowDocument(document);
+				owner.ResetAnnotations();
+				owner.reader.Document = document;
+				owner._lastBookId = target.BookInfo != null ? target.BookInfo.BookId : (int?)null;
+				owner._lastBookFile = target.BookFile;
+				owner._isAnnotationDisabled = false;
+				if (owner._usrInfoProvider.IsAuthorized)
+				{
+					owner.SetupAnnotations();
+					owner.LoadAnnotations(owner._usrInfoProvider.CurrentUserName);
+				}
+			}
+
+			/// <summary>
+			/// The stylesheet leaves each image's binary, base64, in its Tag.
+			/// </summary>
+			private static void LoadImages(DependencyObject parent)
+			{
+				foreach (object child in LogicalTreeHelper.GetChildren(parent))
+				{
+					Image image = child as Image;
+					if (image != null)
+					{
+						string data = image.Tag as string;
+						if (!String.IsNullOrEmpty(data))
+						{
+							try
+							{
+								BitmapImage bitmap = new BitmapImage();
+								bitmap.BeginInit();
+								bitmap.CacheOption = BitmapCacheOption.OnLoad;
+								bitmap.StreamSource = new MemoryStream(Convert.FromBase64String(data));
+								bitmap.EndInit();
+								image.Source = bitmap;
+							}
+							catch (Exception)
+							{
+								//DoNothing
+							}
+						}
+						image.Tag = null;
+					}
+					else if (child is DependencyObject)
+					{
+						LoadImages((DependencyObject)child);
+					}
+				}
+			}
 
 			internal sealed class CompletionState
 			{

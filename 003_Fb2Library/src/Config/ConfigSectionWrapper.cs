@@ -69,6 +69,28 @@ namespace Fb2Library.Config {
 				NotifyConfigurationChanged(name);
 		}
 
+		/// <summary>
+		/// Whether any value is pending.
+		/// </summary>
+		public bool IsDirty {
+			get { return values.Count > 0; }
+		}
+
+		/// <summary>
+		/// Whether a value is pending for the named property.
+		/// </summary>
+		protected bool IsDirtyMember(string name) {
+			return values.ContainsKey(name);
+		}
+
+		/// <summary>
+		/// Drops the pending values without writing or telling of them, for a wrapper that wrote
+		/// them itself.
+		/// </summary>
+		protected void ResetDirty() {
+			values.Clear();
+		}
+
 		public virtual void RejectChanges() {
 			List<string> names = values.Keys.ToList();
 			values.Clear();

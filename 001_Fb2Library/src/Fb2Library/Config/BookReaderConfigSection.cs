@@ -2,6 +2,11 @@ using System.Configuration;
 
 namespace Fb2Library.Config {
 	public sealed class BookReaderConfigSection: ConfigurationSection {
+		/// <summary>
+		/// The name the reader and its option page keep the section under.
+		/// </summary>
+		public const string DefaultSectionName = "bookReaderSettings";
+
 		private static readonly System.Configuration.ConfigurationProperty c_stylesProp;
 		private static readonly System.Configuration.ConfigurationPropertyCollection c_properties;
 		

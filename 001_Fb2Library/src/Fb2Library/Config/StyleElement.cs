@@ -8,6 +8,8 @@ using System.Windows.Media;
 
 namespace Fb2Library.Config
 {
+    using Block = System.Windows.Documents.Block;
+
     /// <summary>
     /// A text style read from configuration; Flags marks which properties were given, so unset ones
     /// do not override the base style.

@@ -8,6 +8,8 @@ using System.Windows.Media;
 using System.ComponentModel;
 
 namespace Fb2Library.Config {
+	using Block = System.Windows.Documents.Block;
+
 	[SuppressMessage("Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling")]
 	class StyleElementWrapper : ConfigSectionWrapper {
 		private readonly string name;

@@ -135,6 +135,24 @@ namespace Fb2Library.Options
             }
         }
 
+        public Fb2ReaderOptionsPage()
+        {
+            sortTextAlignments = new Dictionary<TextAlignment, string>
+                {
+                    { TextAlignment.Left, Strings.Fb2ReaderOptionsPage_TextAlignmentLeft },
+                    { TextAlignment.Right, Strings.Fb2ReaderOptionsPage_TextAlignmentRight },
+                    { TextAlignment.Center, Strings.Fb2ReaderOptionsPage_TextAlignmentCenter },
+                    { TextAlignment.Justify, Strings.Fb2ReaderOptionsPage_TextAlignmentJustify }
+                };
+            sortLineIndents = new Dictionary<LineIndentMode, string>
+                {
+                    { LineIndentMode.None, Strings.Fb2ReaderOptionsPage_LineIndentNone },
+                    { LineIndentMode.Positive, Strings.Fb2ReaderOptionsPage_LineIndentIndent },
+                    { LineIndentMode.Negative, Strings.Fb2ReaderOptionsPage_LineIndentOutdent }
+                };
+            InitializeComponent();
+        }
+
         /// <summary>
         /// Runs after MEF sets Manager and EventAggregator, so both are usable here. Exceptions are
         /// shown to the user and then rethrown, so a failed load still stops page creation.

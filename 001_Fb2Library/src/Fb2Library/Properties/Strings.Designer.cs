@@ -2277,5 +2277,23 @@ namespace Fb2Library.Properties {
                 return ResourceManager.GetString("DownloadStatusDialog_CancelButtonContent_OnError", resourceCulture);
             }
         }
+        
+        internal static string CollectionFolder_NewCollection {
+            get {
+                return ResourceManager.GetString("CollectionFolder_NewCollection", resourceCulture);
+            }
+        }
+            
+        internal static string CollectionFolder_NewSmartCollection {
+            get {
+                return ResourceManager.GetString("CollectionFolder_NewSmartCollection", resourceCulture);
+            }
+        }
+            
+        internal static string CollectionFolder_NewCollectionFolder {
+            get {
+                return ResourceManager.GetString("CollectionFolder_NewCollectionFolder", resourceCulture);
+            }
+        }
     }
 }
