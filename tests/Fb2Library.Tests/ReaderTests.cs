@@ -1,0 +1,195 @@
+using System;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.Data;
+using System.Data.SQLite;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using System.Xml;
+using System.Xml.Linq;
+using System.Xml.XPath;
+using System.Xml.Xsl;
+using BLToolkit.Data;
+using BLToolkit.Data.DataProvider;
+using Fb2Library.Data;
+using Fb2Library.Data.Migrations;
+using Fb2Library.Entities;
+using Fb2Library.EventBroker;
+using Fb2Library.Import;
+using Fb2Library.Providers;
+using Fb2Library.Services;
+using Fb2Library.Storage;
+using VirtualFileSystem.SevenZip;
+using Xunit;
+
+namespace Fb2Library.Tests
+{
+    /// <summary>
+    /// The reader (issue 17): Fb2Reader asks the library's storage for the book's content and turns it into its
+    /// document through Fb2Reader.xsl. The page itself is WPF and doesn't run here; the storage and the stylesheet
+    /// do. Its reading position and annotations go through ILibraryDataStore, whose GetAnnotationStore names WPF's
+    /// AnnotationStore, so LibraryDataStore can't be loaded under Mono (see README).
+    /// </summary>
+    public class ReaderTests
+    {
+        private const string Book = "<?xml version=\"1.0\" encoding=\"utf-8\"?><FictionBook xmlns=\"http://www.gribuser.ru/xml/fictionbook/2.0\">" +
+                                    "<description><title-info><book-title>Война и мир</book-title></title-info></description>" +
+                                    "<body><section><title><p>Том первый</p></title><p>Текст</p></section></body></FictionBook>";
+
+        // The open library as the program's connection provider hands it to the storage.
+        private sealed class OpenLibrary : IConnectionProvider
+        {
+            private readonly string connectionString;
+
+            public OpenLibrary(string connectionString)
+            {
+                this.connectionString = connectionString;
+            }
+
+            public string ConnectionString { get { return connectionString; } }
+            public string DataProviderName { get { return "SQLite"; } }
+            public DataProviderBase DataProvider { get { return new SqliteDataProvider(); } }
+            public bool IsReadOnly { get { return false; } }
+            public bool IsEmbedded { get { return true; } }
+            public bool IsUnicode { get { return true; } }
+            public ISchemaVersion SchemaVersion { get { throw new NotSupportedException(); } }
+            public void Reconnect() { throw new NotSupportedException(); }
+            public void ClearAllPools() { throw new NotSupportedException(); }
+            public AbstractMigrator CreateMigrator() { throw new NotSupportedException(); }
+            public IDatabaseAccessProvider CreateAccessProvider() { throw new NotSupportedException(); }
+            public IStorageService CreateStorage() { throw new NotSupportedException(); }
+            public IImportCommandFactory CreateCommandFactory() { throw new NotSupportedException(); }
+            public DbManager CreateDbManager(string connectionString) { return new DbManager(new SqliteDataProvider(), connectionString); }
+            public DbManager CreateDbManager(IDbConnection connection) { return new DbManager(new SqliteDataProvider(), connection); }
+        }
+
+        private static byte[] Zip(string name, string text)
+        {
+            using (MemoryStream stream = new MemoryStream())
+            {
+                using (ZipArchive archive = new ZipArchive(stream, ZipArchiveMode.Create, true))
+                using (Stream entry = archive.CreateEntry(name).Open())
+                {
+                    byte[] bytes = Encoding.UTF8.GetBytes(text);
+                    entry.Write(bytes, 0, bytes.Length);
+                }
+                return stream.ToArray();
+            }
+        }
+
+        private static string ReadAll(Stream stream)
+        {
+            using (StreamReader reader = new StreamReader(stream, Encoding.UTF8))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+
+        [Fact]
+        public void BookKeptInTheDatabaseComesBackUnpackedForTheReader()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".fbl");
+            string connectionString = "Data Source=" + file;
+            try
+            {
+                using (SQLiteConnection connection = new SQLiteConnection(connectionString))
+                using (SQLiteCommand command = connection.CreateCommand())
+                {
+                    connection.Open();
+                    // The book row's columns the storage reads: the file as saved (zipped, for an FB2 document) and its name.
+                    command.CommandText = "CREATE TABLE Books (BookId INTEGER PRIMARY KEY, Extension TEXT, FileName TEXT, Text BLOB)";
+                    command.ExecuteNonQuery();
+                    command.CommandText = "INSERT INTO Books (BookId, Extension, FileName, Text) VALUES (@id, @extension, @name, @text)";
+                    command.Parameters.AddWithValue("@id", 7);
+                    command.Parameters.AddWithValue("@extension", "fb2");
+                    command.Parameters.AddWithValue("@name", "Война и мир.fb2");
+                    command.Parameters.AddWithValue("@text", Zip("Война и мир.fb2", Book));
+                    command.ExecuteNonQuery();
+                    command.Parameters.Clear();
+                    command.CommandText = "INSERT INTO Books (BookId, Extension, FileName) VALUES (8, 'fb2', 'removed.fb2')";
+                    command.ExecuteNonQuery();
+                }
+
+                // The storage as the library's connection provider composes it.
+                using (CompositionContainer container = new CompositionContainer(new TypeCatalog(typeof(DatabaseStorage), typeof(MimeDatabase), typeof(EventAggregator))))
+                {
+                    SevenZipLibrary.DefaultCodePage = 866;
+                    CompositionBatch batch = new CompositionBatch();
+                    batch.AddExportedValue<IConnectionProvider>(new OpenLibrary(connectionString));
+                    batch.AddExportedValue(new SevenZipLibrary("7z.dll"));
+                    batch.AddExportedValue<INameCreationService>(null);
+                    batch.AddExportedValue<IBookFormatFactory>(null);
+                    batch.AddExportedValue<IBookMetadataService>(null);
+                    batch.AddExportedValue<IBookInfoService>(null);
+                    container.Compose(batch);
+                    IDatabaseStorage storage = container.GetExportedValue<IDatabaseStorage>();
+
+                    // ReadBookCommand opens the book only when the storage has it, then the reader asks for its content
+                    // by the book's id alone.
+                    Assert.True(storage.IsBookExists(new BookInfo(7)));
+                    Assert.False(storage.IsBookExists(new BookInfo(8)));
+                    var book = new BookInfo(7);
+                    Assert.Equal(Book, ReadAll(storage.GetBookContent(book)));
+                    Assert.Equal("fb2", book.Extension);
+                }
+            }
+            finally
+            {
+                SQLiteConnection.ClearAllPools();
+                File.Delete(file);
+            }
+        }
+
+        // Stands for the page's XPathTitleExtension, which hands the title to the page on its thread.
+        public sealed class TitleSink
+        {
+            public string Title;
+
+            public object BookTitle(XPathNodeIterator nodes)
+            {
+                if (nodes.MoveNext())
+                    Title = nodes.Current.Value;
+                return nodes;
+            }
+        }
+
+        [Fact]
+        public void BookBodyBecomesTheReadersDocumentMarkup()
+        {
+            const string book = "<FictionBook xmlns=\"http://www.gribuser.ru/xml/fictionbook/2.0\" xmlns:l=\"http://www.w3.org/1999/xlink\">" +
+                                "<description><title-info><book-title>Война и мир</book-title></title-info></description>" +
+                                "<body><title><p>Война и мир</p></title>" +
+                                "<section id=\"ch-1\"><title><p>Том первый</p></title><epigraph><p>Эпиграф</p><text-author>Автор</text-author></epigraph>" +
+                                "<p>Текст <emphasis>важный</emphasis> и <strong>жирный</strong><a l:href=\"#n-1\">1</a></p><image l:href=\"#pic\"/></section></body>" +
+                                "<body name=\"notes\"><section id=\"n-1\"><p>Сноска</p></section></body>" +
+                                "<binary id=\"pic\" content-type=\"image/png\">AAEC\nAw==</binary></FictionBook>";
+            // As the page loads its stylesheet and runs it on the book's content.
+            var xslt = new XslCompiledTransform();
+            xslt.Load("Fb2Reader.xsl", new XsltSettings(), new Fb2Library.Xsl.MarkedTextUriResolver());
+            var arguments = new XsltArgumentList();
+            var sink = new TitleSink();
+            arguments.AddExtensionObject("urn:fb2library:reader", sink);
+            var writer = new StringWriter();
+            xslt.Transform(XmlReader.Create(new StringReader(book)), arguments, writer);
+
+            Assert.Equal("Война и мир", sink.Title);
+            XNamespace p = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
+            XElement document = XElement.Parse(writer.ToString());
+            Assert.Equal(p + "FlowDocument", document.Name);
+            Assert.Equal("{DynamicResource HeaderBT}", (string)document.Elements(p + "Paragraph").First().Attribute("Style"));
+            XElement chapter = document.Descendants(p + "Section").Single(x => (string)x.Attribute("Name") == "_ch_1");
+            Assert.Equal("{DynamicResource HeaderT}", (string)chapter.Element(p + "Paragraph").Attribute("Style"));
+            Assert.Equal("{DynamicResource TextAuthor}", (string)chapter.Element(p + "Section").Elements(p + "Paragraph").Last().Attribute("Style"));
+            XElement paragraph = chapter.Elements(p + "Paragraph").Last();
+            Assert.Equal("важный", (string)paragraph.Element(p + "Italic"));
+            Assert.Equal("жирный", (string)paragraph.Element(p + "Bold"));
+            // The note link names the note's section, so the page finds it by the fragment.
+            Assert.Equal("#_n_1", (string)paragraph.Element(p + "Hyperlink").Attribute("NavigateUri"));
+            Assert.Single(document.Descendants(p + "Section"), x => (string)x.Attribute("Name") == "_n_1");
+            // The image carries its binary for the page to decode.
+            Assert.Equal(new byte[] { 0, 1, 2, 3 }, Convert.FromBase64String((string)chapter.Element(p + "BlockUIContainer").Element(p + "Image").Attribute("Tag")));
+        }
+    }
+}
