@@ -38,7 +38,7 @@ sealed class BookFileStorage: BookStorageBase, IStorageService, IPartImportsSati
     string root;
 
     [ImportingConstructor]
-    public BookFileStorage(IConnectionProvider dbProvider, IMimeDatabase mimeTypes, IBookFormatFactory formatFactory, PartContext context)
+    public BookFileStorage(IConnectionProvider dbProvider, IMimeDatabase mimeTypes, IBookFormatFactory formatFactory)
         : base(dbProvider, mimeTypes, formatFactory) {
         this.dbProvider = dbProvider;
     }
@@ -143,7 +143,7 @@ sealed class BookFileStorage: BookStorageBase, IStorageService, IPartImportsSati
         return false;
     }
 
-    protected override bool HasMetadata(DbManager manager, BookInfo book, IMimeType mimeType) {
+    protected override bool IsMetadataExists(DbManager manager, BookInfo book, IMimeType mimeType) {
         if(string.IsNullOrEmpty(this.root)) {
             throw new InvalidOperationException(SR.Storage_UnsetRoot);
         }
@@ -158,7 +158,7 @@ sealed class BookFileStorage: BookStorageBase, IStorageService, IPartImportsSati
         return !string.IsNullOrEmpty(book.FileName) && File.Exists(this.ResolveFile(book.FileName));
     }
 
-    protected override Stream GetMetadataStream(DbManager manager, BookInfo book, IMimeType mimeType) {
+    protected override Stream GetMetadataContent(DbManager manager, BookInfo book, IMimeType mimeType) {
         if(string.IsNullOrEmpty(this.root)) {
             throw new InvalidOperationException(SR.Storage_UnsetRoot);
         }
@@ -177,7 +177,7 @@ sealed class BookFileStorage: BookStorageBase, IStorageService, IPartImportsSati
         return File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
     }
 
-    protected override Stream GetBookStream(DbManager manager, BookInfo book, IMimeType mimeType) {
+    protected override Stream GetBookContent(DbManager manager, BookInfo book, IMimeType mimeType) {
         if(string.IsNullOrEmpty(this.root)) {
             throw new InvalidOperationException(SR.Storage_UnsetRoot);
         }
@@ -214,7 +214,7 @@ sealed class BookFileStorage: BookStorageBase, IStorageService, IPartImportsSati
                 NotifyingStream stream = new(item.Content.InputStream);
                 // The extracted entry is deleted when the caller closes the stream. Callers must
                 // close it, or the extracted copy stays behind.
-                stream.CloseEvent += delegate {
+                stream.Disposed += delegate {
                     item.Delete();
                 };
 
@@ -227,7 +227,7 @@ sealed class BookFileStorage: BookStorageBase, IStorageService, IPartImportsSati
         return File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
     }
 
-    protected override void ReplaceBookFile(DbManager manager, Transaction transaction, BookInfo book, IFictionBook fictionBook, IFileName name, Stream content) {
+    protected override void UpdateBook(DbManager manager, Transaction transaction, BookInfo book, IFictionBook fictionBook, IFileName name, Stream content) {
         if(content == null) {
             throw new ArgumentNullException("content");
         }
@@ -368,7 +368,7 @@ sealed class BookFileStorage: BookStorageBase, IStorageService, IPartImportsSati
     /// Rewrites the content of an existing book. The stored file is relocated if the naming pattern
     /// now gives a different path.
     /// </summary>
-    protected override void UpdateBookFile(DbManager manager, Transaction transaction, BookInfo book, IFictionBook fictionBook, Stream content) {
+    protected override void UpdateMetadata(DbManager manager, Transaction transaction, BookInfo book, IFictionBook fictionBook, Stream content) {
         if(string.IsNullOrEmpty(root)) {
             throw new InvalidOperationException(SR.Storage_UnsetRoot);
         }
@@ -456,7 +456,7 @@ sealed class BookFileStorage: BookStorageBase, IStorageService, IPartImportsSati
         upgradeableResourceManager.Enlist(new PostActionManager(originalFile));
     }
     
-    protected override void DeleteBookFile(DbManager manager, Transaction transaction, BookInfo book) {
+    protected override void DeleteBook(DbManager manager, Transaction transaction, BookInfo book) {
         if(string.IsNullOrEmpty(root)) {
             throw new InvalidOperationException(SR.Storage_UnsetRoot);
         }
@@ -505,7 +505,7 @@ sealed class BookFileStorage: BookStorageBase, IStorageService, IPartImportsSati
         return fileName;
     }
 
-    protected override void WriteBookFile(DbManager manager, Transaction transaction, BookInfo book, IFictionBook fictionBook, Stream content) {
+    protected override void InsertMetadata(DbManager manager, Transaction transaction, BookInfo book, IFictionBook fictionBook, Stream content) {
         if(string.IsNullOrEmpty(root)) {
             throw new InvalidOperationException(SR.Storage_UnsetRoot);
         }
@@ -542,7 +542,7 @@ sealed class BookFileStorage: BookStorageBase, IStorageService, IPartImportsSati
         upgradeableResourceManager.Enlist(new PostActionManager(tempFile));
     }
 
-    protected override void AddBookFile(DbManager manager, Transaction transaction, BookInfo book, IFictionBook fictionBook, IFileName name, Stream content) {
+    protected override void InsertBook(DbManager manager, Transaction transaction, BookInfo book, IFictionBook fictionBook, IFileName name, Stream content) {
         if(string.IsNullOrEmpty(this.root)) {
             throw new InvalidOperationException(SR.Storage_UnsetRoot);
         }
@@ -646,13 +646,13 @@ sealed class BookFileStorage: BookStorageBase, IStorageService, IPartImportsSati
         /// Temp-file cleanup happens only on rollback. After commit the file has already been moved
         /// away.
         /// </summary>
-        public void AfterVote() {
+        public void BeginTransaction() {
         }
 
-        public void AfterCommit() {
+        public void Commit() {
         }
 
-        public void AfterRollback() {
+        public void Rollback() {
             if(File.Exists(this.original)) {
                 File.Delete(this.original);
             }
@@ -669,7 +669,7 @@ sealed class BookFileStorage: BookStorageBase, IStorageService, IPartImportsSati
             this.original = original;
         }
         
-        public void AfterVote() {
+        public void BeginTransaction() {
             // FileMode.CreateNew fails if the file exists, so the placeholder never overwrites
             // real content.
             using(File.Open(this.original, FileMode.CreateNew, FileAccess.Write, FileShare.None)) {
@@ -677,10 +677,10 @@ sealed class BookFileStorage: BookStorageBase, IStorageService, IPartImportsSati
             }
         }
 
-        public void AfterCommit() {
+        public void Commit() {
         }
 
-        public void AfterRollback() {
+        public void Rollback() {
             if(File.Exists(this.original)) {
                 File.Delete(this.original);
             }
@@ -697,19 +697,19 @@ sealed class BookFileStorage: BookStorageBase, IStorageService, IPartImportsSati
             this.original = original;
         }
 
-        public void AfterVote() {
+        public void BeginTransaction() {
         }
 
         /// <summary>
         /// The file is deleted only on commit, so a rollback keeps the original.
         /// </summary>
-        public void AfterCommit() {
+        public void Commit() {
             if(File.Exists(this.original)) {
                 File.Delete(this.original);
             }
         }
 
-        public void AfterRollback() {
+        public void Rollback() {
         }
     }
 
@@ -725,10 +725,10 @@ sealed class BookFileStorage: BookStorageBase, IStorageService, IPartImportsSati
             this.destination = destination;
         }
 
-        public void AfterVote() {
+        public void BeginTransaction() {
         }
 
-        public void AfterCommit() {
+        public void Commit() {
             // File.Move throws when the destination exists, so any existing destination is deleted
             // first. A failure between the two calls leaves neither file at the destination.
             if(File.Exists(this.destination)) {
@@ -737,7 +737,7 @@ sealed class BookFileStorage: BookStorageBase, IStorageService, IPartImportsSati
             File.Move(this.source, this.destination);
         }
 
-        public void AfterRollback() {
+        public void Rollback() {
         }
     }
 }

@@ -38,7 +38,7 @@ internal sealed class FileStorageService : BookStorageBase, IStorageService, IPa
 
 	[ImportingConstructor]
 	public FileStorageService(IConnectionProvider connectionProvider, IMimeDatabase mimeDatabase,
-		IBookFormatFactory bookFormatFactory, PartContext partContext)
+		IBookFormatFactory bookFormatFactory)
 		: base(connectionProvider, mimeDatabase, bookFormatFactory)
 	{
 		this.connectionProvider = connectionProvider;
@@ -96,7 +96,7 @@ internal sealed class FileStorageService : BookStorageBase, IStorageService, IPa
 	/// Only records fileName.URI in the BookInfo row; the stream is not written, so the file must
 	/// already be at that location.
 	/// </summary>
-	protected override void UpdateFileName(DbManager dbManager, Transaction transaction, BookInfo bookInfo, IFictionBook book,
+	protected override void InsertBook(DbManager dbManager, Transaction transaction, BookInfo bookInfo, IFictionBook book,
 	                                       IFileName fileName, Stream stream)
 	{
 		if (fileName == null)
@@ -117,13 +117,13 @@ internal sealed class FileStorageService : BookStorageBase, IStorageService, IPa
 		}
 	}
 
-	protected override void StoreBook(DbManager dbManager, Transaction transaction, BookInfo bookInfo,
+	protected override void UpdateBook(DbManager dbManager, Transaction transaction, BookInfo bookInfo,
 	                                  IFictionBook book, IFileName fileName, Stream stream)
 	{
 		// A null fileName means the book keeps its recorded location and its content is
 		// overwritten there instead.
 		if (fileName != null)
-			UpdateFileName(dbManager, transaction, bookInfo, book, fileName, stream);
+			InsertBook(dbManager, transaction, bookInfo, book, fileName, stream);
 		else
 			StoreBook(dbManager, transaction, bookInfo, stream);
 	}
@@ -389,7 +389,7 @@ internal sealed class FileStorageService : BookStorageBase, IStorageService, IPa
 		return false;
 	}
 
-	protected override Stream StoreBook(DbManager dbManager, BookInfo bookInfo, IMimeType mimeType)
+	protected override Stream GetBookContent(DbManager dbManager, BookInfo bookInfo, IMimeType mimeType)
 	{
 		string resultPath = bookInfo.FileName;
 		if (String.IsNullOrEmpty(resultPath))
@@ -441,9 +441,9 @@ internal sealed class FileStorageService : BookStorageBase, IStorageService, IPa
 	}
 
 	/// <summary>
-	/// Book content is written through StoreBook, so this override intentionally does nothing.
+	/// Book content is written through UpdateBook, so this override intentionally does nothing.
 	/// </summary>
-	protected override void UpdateBook(DbManager dbManager, Transaction transaction, BookInfo bookInfo, IFictionBook book,
+	protected override void InsertMetadata(DbManager dbManager, Transaction transaction, BookInfo bookInfo, IFictionBook book,
 	                                   Stream stream)
 	{
 	}
@@ -485,7 +485,7 @@ internal sealed class FileStorageService : BookStorageBase, IStorageService, IPa
 		}
 	}
 
-	protected override bool MetaDataBookExists(DbManager dbManager, BookInfo bookInfo, IMimeType mimeType)
+	protected override bool IsMetadataExists(DbManager dbManager, BookInfo bookInfo, IMimeType mimeType)
 	{
 		// дополним поле FileName в случае неведения
 		if (String.IsNullOrEmpty(bookInfo.FileName))
@@ -512,7 +512,7 @@ internal sealed class FileStorageService : BookStorageBase, IStorageService, IPa
 		return false;
 	}
 
-	protected override Stream StoreMetaData(DbManager dbManager, BookInfo bookInfo, IMimeType mimeType)
+	protected override Stream GetMetadataContent(DbManager dbManager, BookInfo bookInfo, IMimeType mimeType)
 	{
 		// дополним поле FileName в случае неведения
 		if (String.IsNullOrEmpty(bookInfo.FileName))
@@ -566,7 +566,7 @@ internal sealed class FileStorageService : BookStorageBase, IStorageService, IPa
 			this.file = file;
 		}
 
-		public void Prepare()
+		public void BeginTransaction()
 		{
 		}
 
@@ -592,7 +592,7 @@ internal sealed class FileStorageService : BookStorageBase, IStorageService, IPa
 			this.target = target;
 		}
 
-		public void Prepare()
+		public void BeginTransaction()
 		{
 		}
 
@@ -625,7 +625,7 @@ internal sealed class FileStorageService : BookStorageBase, IStorageService, IPa
 			this.file = file;
 		}
 
-		public void Prepare()
+		public void BeginTransaction()
 		{
 		}
 

@@ -5,7 +5,6 @@ using System.Globalization;
 using System.IO.Compression;
 using System.Linq;
 using System.IO;
-using Vfs;
 
 internal static class PathUtil
 {

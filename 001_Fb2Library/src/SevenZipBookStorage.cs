@@ -105,7 +105,7 @@ internal class SevenZipBookStorage : BookStorageBase, IStorageService, IPartImpo
 		}
 	}
 
-	protected override Boolean SupportsBookStorage(DbManager manager, BookInfo info, IMimeType mime)
+	protected override Boolean IsMetadataExists(DbManager manager, BookInfo info, IMimeType mime)
 	{
 		return false;
 	}
@@ -211,12 +211,23 @@ internal class SevenZipBookStorage : BookStorageBase, IStorageService, IPartImpo
 		}
 	}
 
-	protected override Stream ReadBookContent(DbManager manager, BookInfo info, IMimeType mime)
+	/// <summary>
+	/// The stored file comes out of the book's row and is unpacked when it was zipped on save.
+	/// </summary>
+	protected override Stream GetBookContent(DbManager manager, BookInfo info, IMimeType mime)
+	{
+		var stored = manager.GetTable<BookInfo>()
+			.Where(db => db.BookId == info.BookId)
+			.Select(db => new {db.Text, db.FileName}).First();
+		return OpenArchiveContent(info, new MemoryStream(stored.Text), stored.FileName, mime);
+	}
+
+	protected override Stream GetMetadataContent(DbManager manager, BookInfo info, IMimeType mime)
 	{
 		throw new NotSupportedException();
 	}
 
-	protected override void StoreBookArchive(DbManager manager, Transaction transaction, BookInfo info,
+	protected override void InsertBook(DbManager manager, Transaction transaction, BookInfo info,
 		IFictionBook book, IFileName fileName, Stream stream)
 	{
 		if (stream == null)
@@ -297,13 +308,13 @@ internal class SevenZipBookStorage : BookStorageBase, IStorageService, IPartImpo
 		}
 	}
 
-	protected override void SaveBook(DbManager manager, Transaction transaction, BookInfo info,
+	protected override void UpdateBook(DbManager manager, Transaction transaction, BookInfo info,
 		IFictionBook book, IFileName fileName, Stream stream)
 	{
-		StoreBookArchive(manager, transaction, info, book, fileName, stream);
+		InsertBook(manager, transaction, info, book, fileName, stream);
 	}
 
-	protected override void ClearBookContent(DbManager manager, Transaction transaction, BookInfo info)
+	protected override void DeleteBook(DbManager manager, Transaction transaction, BookInfo info)
 	{
 		try
 		{
@@ -320,12 +331,12 @@ internal class SevenZipBookStorage : BookStorageBase, IStorageService, IPartImpo
 		}
 	}
 
-	protected override void StoreBookMetadata(DbManager manager, Transaction transaction, BookInfo info,
+	protected override void InsertMetadata(DbManager manager, Transaction transaction, BookInfo info,
 		IFictionBook book, Stream stream)
 	{
 	}
 
-	protected override void SaveBookMetadata(DbManager manager, Transaction transaction, BookInfo info,
+	protected override void UpdateMetadata(DbManager manager, Transaction transaction, BookInfo info,
 		IFictionBook book, Stream stream)
 	{
 	}

@@ -24,8 +24,8 @@ namespace Fb2Library.Storage
         private readonly IConnectionProvider connectionProvider;
         private readonly IMimeDatabase mimeDatabase;
         private readonly IBookFormatFactory formatFactory;
-        private readonly IBookMetadataService bookMetadataService;
-        private readonly IBookInfoService bookInfoService;
+        protected IBookMetadataService bookMetadataService;
+        protected IBookInfoService bookInfoService;
 
         protected AbstractStorage(IConnectionProvider connectionProvider, IMimeDatabase mimeDatabase, IBookFormatFactory formatFactory, IBookMetadataService bookMetadataService, IBookInfoService bookInfoService)
         {
