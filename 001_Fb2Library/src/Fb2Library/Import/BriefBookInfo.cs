@@ -11,7 +11,6 @@ using Fb2Library.Services;
 using Fb2Library.ObjectModel;
 using System.Data.SQLite;
 using System.Data;
-using Fb2Library.Configuration;
 using Fb2Library.Import.Helpers;
 
 namespace Fb2Library.Import
@@ -41,11 +40,11 @@ namespace Fb2Library.Import
 			_bookInfo = bookInfo;
 
             // The first ToList pulls the rows from the database. Wrapping them in adapters happens
-            // afterwards, in memory. LibraryId holds the numeric author id as text.
+            // afterwards, in memory. LibraryId holds the numeric author id.
             _bookAuthors = (from a in db.GetTable<Author>()
                            join ba in db.GetTable<BookAuthor>() on a.Id equals ba.AuthorId
                            where ba.BookId == bookInfo.BookId
-                           select new Author { LibraryId = a.Id.ToString(), FirstName = a.FirstName, MiddleName = a.MiddleName, LastName = a.LastName, NickName = a.NickName })
+                           select new Author { LibraryId = a.Id, FirstName = a.FirstName, MiddleName = a.MiddleName, LastName = a.LastName, NickName = a.NickName })
                        .ToList()
                        .Select(a => (IAuthorInfoNode)new AuthorInfoAdapter(a))
                        .ToList();
@@ -56,13 +55,13 @@ namespace Fb2Library.Import
                        where bg.BookId == bookInfo.BookId
                        select new GenreInfo { Name = g.Name, RuDescription = g.RuDescription, EnDescription = g.EnDescription })
                        .ToList()
-                       .Select(g => (IGenreInfoNode)new GenreInfoAdapter(g))
+                       .Select(g => (IGenreInfoNode)new GenreInfoAdapter(g, null))
                        .ToList();
 
             _documentAuthors = (from a in db.GetTable<DocumentAuthor>()
                            join ba in db.GetTable<BookDocAuthor>() on a.AuthorId equals ba.AuthorId
                            where ba.BookId == bookInfo.BookId
-                           select new Author { LibraryId = a.AuthorId.ToString(), FirstName = a.FirstName, MiddleName = a.MiddleName, LastName = a.LastName, NickName = a.NickName })
+                           select new Author { LibraryId = a.AuthorId, FirstName = a.FirstName, MiddleName = a.MiddleName, LastName = a.LastName, NickName = a.NickName })
                        .ToList()
                        .Select(a => (IAuthorInfoNode)new AuthorInfoAdapter(a))
                        .ToList();
@@ -70,7 +69,7 @@ namespace Fb2Library.Import
             _translators = (from a in db.GetTable<Translator>()
                             join ba in db.GetTable<BookTranslator>() on a.AuthorId equals ba.AuthorId
                             where ba.BookId == bookInfo.BookId
-                           select new Author { LibraryId = a.AuthorId.ToString(), FirstName = a.FirstName, MiddleName = a.MiddleName, LastName = a.LastName, NickName = a.NickName })
+                           select new Author { LibraryId = a.AuthorId, FirstName = a.FirstName, MiddleName = a.MiddleName, LastName = a.LastName, NickName = a.NickName })
                        .ToList()
                        .Select(a => (IAuthorInfoNode)new AuthorInfoAdapter(a))
                        .ToList();

@@ -8,11 +8,7 @@ using System.Windows.Media;
 using BLToolkit.Data.Linq;
 using Fb2Library.Config;
 using Fb2Library.Entities;
-using Fb2Library.Input;
-using Fb2Library.Linq;
 using Fb2Library.Providers;
-using Fb2Library.Specifications;
-using Fb2Library.ViewModel;
 
 namespace Fb2Library.ObjectModel
 {

@@ -5,7 +5,6 @@ using System.Diagnostics.CodeAnalysis;
 
 using BLToolkit.Data.Linq;
 using Fb2Library.Entities;
-using Fb2Library.Specifications;
 
 namespace Fb2Library.ObjectModel
 {
