@@ -2329,6 +2329,21 @@ namespace Fb2Library.Properties {
         internal static string DialogBoxTitle {
             get {
                 return ResourceManager.GetString("DialogBoxTitle", resourceCulture);
+        internal static string CollectionFolder_NewCollection {
+            get {
+                return ResourceManager.GetString("CollectionFolder_NewCollection", resourceCulture);
+            }
+        }
+            
+        internal static string CollectionFolder_NewSmartCollection {
+            get {
+                return ResourceManager.GetString("CollectionFolder_NewSmartCollection", resourceCulture);
+            }
+        }
+            
+        internal static string CollectionFolder_NewCollectionFolder {
+            get {
+                return ResourceManager.GetString("CollectionFolder_NewCollectionFolder", resourceCulture);
             }
         }
     }
