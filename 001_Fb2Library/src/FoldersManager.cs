@@ -11,6 +11,7 @@ using Fb2Library.Events;
 using Fb2Library.Properties;
 using Fb2Library.Providers;
 using Fb2Library.Services;
+using MainWindow = Fb2Library.MainWindow;
 
 [Export(typeof(IFoldersManager))]
 internal sealed class FoldersManager
@@ -166,7 +167,7 @@ internal sealed class FoldersManager
     {
         // Import settings are read once; later edits to the path fields still take effect because
         // each path is resolved at access time.
-        m_importSettings = m_configManager.GetConfigSection<ImportsConfigSection>(ImportsConfigSection.Name);
+        m_importSettings = m_configManager.GetConfigSection<ImportsConfigSection>(ConfigFile.ImportsSectionName);
 
         // Subscribe before reading the first values so that a connection change cannot be missed;
         // the event handler then refreshes both fields.

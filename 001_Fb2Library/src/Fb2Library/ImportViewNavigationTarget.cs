@@ -11,6 +11,15 @@ namespace Fb2Library
   {
     private bool isFilterEditorVisible;
 
+    public ImportViewNavigationTarget()
+    {
+    }
+
+    public ImportViewNavigationTarget(System.Uri uri)
+      : base(uri)
+    {
+    }
+
     public bool IsFilterEditorVisible
     {
       get

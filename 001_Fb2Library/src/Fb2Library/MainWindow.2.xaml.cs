@@ -280,7 +280,7 @@ namespace Fb2Library
 				var nestedFrame = new DispatcherFrame(true);
 				var task = Task.Factory.StartNew(() =>
 				{
-					migrator.Migrate();
+					migrator.Upgrade();
 				});
 				
 				
@@ -357,7 +357,7 @@ namespace Fb2Library
 				{
 					// The matching items are copied to a list first, because removing them from
 					// notifications while enumerating the query would throw.
-					var items = notifications.Where(x => x.Kind == NotificationKind.DatabaseLifeTime).ToList();
+					var items = notifications.Where(x => x.Scope == NotificationScope.Collection).ToList();
 					foreach (var item in items)
 					{
 						item.Close();
@@ -382,7 +382,7 @@ namespace Fb2Library
 			{
 				try
 				{
-					var databaseConfigSection = configManager.GetConfigSection<DatabaseConfigSection>(DatabaseConfigSection.SectionName);
+					var databaseConfigSection = configManager.GetConfigSection<DatabaseConfigSection>(Properties.Strings.KEY_DATABASE_SECTION);
 					data = databaseConfigSection.Databases[databaseSchemaManager.DatabaseId];
 					// A database is added to the settings only the first time its id is seen, and
 					// the existing entry keeps its stored file name. A ConfigurationException is
@@ -472,6 +472,41 @@ namespace Fb2Library
 			}
 			
 			return null;
+		}
+
+		public IImportCommandFactory CreateCommandFactory()
+		{
+			if (connectionProvider != null)
+			{
+				return connectionProvider.CreateCommandFactory();
+			}
+
+			return null;
+		}
+
+		public DbManager CreateDbManager(string connectionString)
+		{
+			if (connectionProvider != null)
+			{
+				return connectionProvider.CreateDbManager(connectionString);
+			}
+
+			return null;
+		}
+
+		public DbManager CreateDbManager(System.Data.IDbConnection connection)
+		{
+			if (connectionProvider != null)
+			{
+				return connectionProvider.CreateDbManager(connection);
+			}
+
+			return null;
+		}
+
+		public ISchemaVersion SchemaVersion
+		{
+			get { return connectionProvider != null ? connectionProvider.SchemaVersion : null; }
 		}
 
 		private void OpenFileCommand_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -590,7 +625,7 @@ namespace Fb2Library
 			{
 				scannerContext.DatabaseId = databaseSchemaManager.DatabaseId;
 			}
-			var section = configManager.GetConfigSection<ImportsConfigSection>(ImportsConfigSection.SectionName);
+			var section = configManager.GetConfigSection<ImportsConfigSection>(ConfigFile.ImportsSectionName);
 			// Duplicate checking and the filter always come from the current settings, not from
 			// the log.
 			scannerContext.DontCheckForDuplicate = section.DontCheckForDuplicate;

@@ -353,6 +353,7 @@ namespace Fb2Library
             data.Scope = scope;
             data.Header = header;
             data.Content = content;
+            data.Presenter = new NotificationDispatch { Completion = taskCompletionSource, Notification = data, Owner = this }.ShowNotification2;
 
             try
             {
@@ -914,8 +915,8 @@ namespace Fb2Library
                         operationDescription = operationDescription + "\n\r" + options.FileName;
                     }
                     string reason = "Не удалось открыть файл";
-                    NotificationScope scope = NotificationScope.MainWindow;
-                    NotificationSeverity severity = NotificationSeverity.Critical;
+                    NotificationScope scope = NotificationScope.System;
+                    NotificationSeverity severity = NotificationSeverity.Error;
 
                     TaskDialog dialog = new TaskDialog();
                     // The severity value is cast straight to a dialog icon, so the two enums have

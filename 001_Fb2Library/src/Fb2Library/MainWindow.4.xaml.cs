@@ -302,7 +302,7 @@ namespace Fb2Library
         private void LogoutUserCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             analyticsMonitor.TrackFeature("User/Logout");
-            ConfirmationsConfigSection confirmationsConfig = configManager.GetConfigSection<ConfirmationsConfigSection>(ConfirmationSectionConstants.SectionName);
+            ConfirmationsConfigSection confirmationsConfig = configManager.GetConfigSection<ConfirmationsConfigSection>(ConfigFile.ConfirmationsSectionName);
             if (confirmationsConfig.Logout == ShowConfirmationMode.Show)
             {
                 TaskDialog dialog = new TaskDialog();
@@ -384,7 +384,7 @@ namespace Fb2Library
             analyticsMonitor.TrackFeature("Network/Go offline");
             if (networkStatusProvider.NetworkStatus == Providers.NetworkStatus.Online)
             {
-                ConfirmationsConfigSection confirmationsConfig = configManager.GetConfigSection<ConfirmationsConfigSection>(ConfirmationSectionConstants.SectionName);
+                ConfirmationsConfigSection confirmationsConfig = configManager.GetConfigSection<ConfirmationsConfigSection>(ConfigFile.ConfirmationsSectionName);
                 if (confirmationsConfig.OfflineMode == ShowConfirmationMode.Show)
                 {
                     TaskDialog dialog = new TaskDialog();

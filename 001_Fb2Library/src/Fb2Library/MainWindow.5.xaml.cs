@@ -30,7 +30,7 @@ namespace Fb2Library
 		{
 			TaskDialog dialog = new TaskDialog
 			{
-				Title = Resources.WindowTitle,
+				Title = Properties.Resources.WindowTitle,
 				Header = Strings.MainWindow_DatabaseErrorHeader,
 				Content = Strings.MainWindow_MissedDatabaseIdDescription,
 				MainIcon = TaskDialogIconConverter.ConvertFrom(TaskDialogIcon.Error),
@@ -57,7 +57,7 @@ namespace Fb2Library
 
 		private static bool IsGlobalNotification(NotificationData notification)
 		{
-			return notification.Scope == NotificationScope.Application;
+			return notification.Scope == NotificationScope.System;
 		}
 
 		private static bool IsContentPresenter(DependencyObject element)
@@ -202,7 +202,7 @@ namespace Fb2Library
 			{
 				var dialog = new TaskDialog
 				{
-					Title = Resources.WindowTitle
+					Title = Properties.Resources.WindowTitle
 				};
 				// Opening an existing database file gets a file-specific message. Every other
 				// connection option shares the generic one.
@@ -242,7 +242,7 @@ namespace Fb2Library
 			{
 				ErrorBox dialog = new ErrorBox
 				{
-					Title = Resources.WindowTitle
+					Title = Properties.Resources.WindowTitle
 				};
 				// The header changes with the connection option, and the exception message goes
 				// into the expandable section for detail.
@@ -275,9 +275,9 @@ namespace Fb2Library
 			{
 				var dialog = new TaskDialog
 				{
-					Title = Resources.WindowTitle,
-					Header = Resources.MigrationIsNecessaryMessageTitle,
-					Content = Resources.MigrationIsNecessaryMessageText,
+					Title = Properties.Resources.WindowTitle,
+					Header = Properties.Resources.MigrationIsNecessaryMessageTitle,
+					Content = Properties.Resources.MigrationIsNecessaryMessageText,
 					MaxWidth = 450,
 				};
 				dialog.Buttons.Add(new TaskDialogButtonData(TaskDialogButtons.Yes));
@@ -430,7 +430,7 @@ namespace Fb2Library
 					context.holder = holder;
 					context.handler = this;
 					context.dialog = new TaskDialog();
-					context.dialog.Title = Resources.WindowTitle;
+					context.dialog.Title = Properties.Resources.WindowTitle;
 					// The header is chosen from the catalog manager's current IndexStatus. Missing
 					// and Corrupted share the "create" wording.
 					switch (owner.catalogManager.IndexStatus)

@@ -250,7 +250,7 @@ namespace Fb2Library
 						}
 					case 3:
 						{
-							var config = Owner.configManager.GetConfigSection<UpdatesConfigSection>(StringConstants.Update);
+							var config = Owner.configManager.GetConfigSection<UpdatesConfigSection>("updates");
 
 							// Saved right away so the choice survives a restart.
 							config.SkippedVersion = UpdateInfo.Version;

@@ -32,7 +32,7 @@ namespace Fb2Library
 				return;
 			}
 			importSource.FileObject = manager.ResolveFile(dialog.SelectedPath);
-			var section = configManager.GetConfigSection<ImportsConfigSection>(ImportsConfigSection.SectionName);
+			var section = configManager.GetConfigSection<ImportsConfigSection>(ConfigFile.ImportsSectionName);
 			importSource.DontCheckForDuplicate = section.DontCheckForDuplicate;
 			importSource.Filter = section.Filter;
 			var context = new ImportRunner(strategy, importSource);

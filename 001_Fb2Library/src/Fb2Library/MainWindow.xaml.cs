@@ -223,7 +223,7 @@ namespace Fb2Library
 
 		private IDisposable BlockReentrancy()
 		{
-			monitor.BlockReentrancy();
+			monitor.Enter();
 
 			return monitor;
 		}
@@ -234,7 +234,7 @@ namespace Fb2Library
 		[Localizable(false)]
 		private void NotifyPropertyChanged(string propertyName)
 		{
-			PropertyChangedEventHandler propertyChanged = PropertyChanged;
+			PropertyChangedEventHandler propertyChanged = kid;
 			if (propertyChanged != null)
 			{
 				propertyChanged(this, new PropertyChangedEventArgs(propertyName));
@@ -434,7 +434,7 @@ namespace Fb2Library
 				// also runs on the UI thread.
 				TaskScheduler scheduler = TaskScheduler.FromCurrentSynchronizationContext();
 
-				ShowNotification(NotificationSeverity.Information, NotificationScope.Global, Strings.MainWindow_UpdatesAvailableNotification_Header, Strings.MainWindow_UpdatesAvailableNotification_Content, new TaskDialogButtonData[]
+				ShowNotification(NotificationSeverity.Info, NotificationScope.System, Strings.MainWindow_UpdatesAvailableNotification_Header, Strings.MainWindow_UpdatesAvailableNotification_Content, new TaskDialogButtonData[]
 				{
 					new TaskDialogButtonData(TaskDialogButtons.Close, Strings.MainWindow_UpdatesAvailableNotification_DetailsButton, null)
 				}).ContinueWith(t =>

@@ -18,5 +18,6 @@ namespace Fb2Library.Entities
 		public virtual bool HasPassword { get; set; }
 		public virtual string Name { get; set; }
 		public virtual bool IsOwner { get; set; }
+		public virtual bool CanEdit { get; set; }
 	}
 }

@@ -23,6 +23,14 @@ namespace Fb2Library.Events {
         public Uri ChangesUri {
             get { return updateInfo.ReleaseNotesLink != null ? new Uri(updateInfo.ReleaseNotesLink) : null; }
         }
+
+        public string ReleaseNotesLink {
+            get { return updateInfo.ReleaseNotesLink; }
+        }
+
+        public Uri DownloadUri {
+            get { return updateInfo.DownloadUri; }
+        }
     }
 
     /// <summary>

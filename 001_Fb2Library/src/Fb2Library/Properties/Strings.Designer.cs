@@ -2277,5 +2277,119 @@ namespace Fb2Library.Properties {
                 return ResourceManager.GetString("DownloadStatusDialog_CancelButtonContent_OnError", resourceCulture);
             }
         }
+        
+        internal static string AppTitle {
+            get {
+                return ResourceManager.GetString("AppTitle", resourceCulture);
+            }
+        }
+        
+        internal static string Fb2LibraryTitle {
+            get {
+                return ResourceManager.GetString("Fb2LibraryTitle", resourceCulture);
+            }
+        }
+        
+        internal static string ImportBooksProgressMonitor_CreateDatabase {
+            get {
+                return ResourceManager.GetString("ImportBooksProgressMonitor_CreateDatabase", resourceCulture);
+            }
+        }
+        
+        internal static string ImportCollection_Completed {
+            get {
+                return ResourceManager.GetString("ImportCollection_Completed", resourceCulture);
+            }
+        }
+        
+        internal static string ImportCollection_Success {
+            get {
+                return ResourceManager.GetString("ImportCollection_Success", resourceCulture);
+            }
+        }
+        
+        internal static string MainWindow_DatabaseErrorMissedDatabaseInfo {
+            get {
+                return ResourceManager.GetString("MainWindow_DatabaseErrorMissedDatabaseInfo", resourceCulture);
+            }
+        }
+        
+        internal static string MainWindow_FirebirdIncompatibleServerContent {
+            get {
+                return ResourceManager.GetString("MainWindow_FirebirdIncompatibleServerContent", resourceCulture);
+            }
+        }
+        
+        internal static string MainWindow_FirebirdIncompatibleServerHeader {
+            get {
+                return ResourceManager.GetString("MainWindow_FirebirdIncompatibleServerHeader", resourceCulture);
+            }
+        }
+        
+        internal static string MainWindow_MigrateRequartContent1 {
+            get {
+                return ResourceManager.GetString("MainWindow_MigrateRequartContent1", resourceCulture);
+            }
+        }
+        
+        internal static string MainWindow_MigrateRequartContent2 {
+            get {
+                return ResourceManager.GetString("MainWindow_MigrateRequartContent2", resourceCulture);
+            }
+        }
+        
+        internal static string MainWindow_MigrateRequartHeader {
+            get {
+                return ResourceManager.GetString("MainWindow_MigrateRequartHeader", resourceCulture);
+            }
+        }
+        
+        internal static string MainWindow_MigrationInProgress {
+            get {
+                return ResourceManager.GetString("MainWindow_MigrationInProgress", resourceCulture);
+            }
+        }
+        
+        internal static string Main_OpenCancelledByErrorContent {
+            get {
+                return ResourceManager.GetString("Main_OpenCancelledByErrorContent", resourceCulture);
+            }
+        }
+        
+        internal static string Main_OpenCancelledByErrorHeader {
+            get {
+                return ResourceManager.GetString("Main_OpenCancelledByErrorHeader", resourceCulture);
+            }
+        }
+        
+        internal static string Main_ToolkitExceptionContent {
+            get {
+                return ResourceManager.GetString("Main_ToolkitExceptionContent", resourceCulture);
+            }
+        }
+        
+        internal static string Main_ToolkitExceptionHeader {
+            get {
+                return ResourceManager.GetString("Main_ToolkitExceptionHeader", resourceCulture);
+            }
+        }
+        
+        internal static string ProgressMonitorDialog_Title {
+            get {
+                return ResourceManager.GetString("ProgressMonitorDialog_Title", resourceCulture);
+            }
+        }
+        
+        internal static string UpdateCollectionProgressMonitor_CheckForUpdates {
+            get {
+                return ResourceManager.GetString("UpdateCollectionProgressMonitor_CheckForUpdates", resourceCulture);
+            }
+        }
+        
+        internal static string UpdateCollectionProgressMonitor_DownloadFile {
+            get {
+                return ResourceManager.GetString("UpdateCollectionProgressMonitor_DownloadFile", resourceCulture);
+            }
+        }
     }
 }
