@@ -91,4 +91,27 @@ internal sealed class NavigationJournalTracker {
 			}
 		}
 	}
+
+	/// <summary>
+	/// Drops from the journal every entry whose target path and query equal the given URI, so
+	/// Back and Forward no longer reach a closed view.
+	/// </summary>
+	internal void RemoveEntry(Uri uri)
+	{
+		if (uri == null)
+			throw new ArgumentNullException("uri");
+		if (_forwardStack != null && _navigationTargetHolderType != null && _navigationTargetHolderProperty != null)
+		{
+			_forwardStack.RemoveAll(journalEntry =>
+			{
+				if (journalEntry == null || journalEntry.GetType() != _navigationTargetHolderType)
+					return false;
+				Fb2Library.NavigationTarget navigationTarget = _navigationTargetHolderProperty.GetValue(journalEntry, null) as Fb2Library.NavigationTarget;
+				if (navigationTarget == null)
+					return false;
+				Uri navigationUri = new Uri(Fb2Library.App.BaseUri, navigationTarget.Uri);
+				return string.Compare(navigationUri.PathAndQuery, uri.ToString(), StringComparison.InvariantCultureIgnoreCase) == 0;
+			});
+		}
+	}
 }

@@ -203,6 +203,7 @@ namespace Fb2Library
 			Authenticate(info.DatabaseId, false, provider);
 			CheckDatabaseSchema(provider);
 			storageService = provider.CreateStorage();
+			connectionProviderFactory = factory;
 
 			return provider;
 		}
@@ -273,7 +274,7 @@ namespace Fb2Library
 					
 				
 				// A total of 0 is passed because the migration reports no step count.
-				var progressController = BeginModalTask(Properties.Strings.MainWindow_MigrationInProgress, 0);
+				var progressController = BeginModalTask(Properties.Strings.MainWindow_MigrationInProgress, 0, false);
 				// A nested frame keeps the dispatcher pumping while the migration runs on a pool
 				// thread. This method may be entered on the UI thread, and PushFrame then blocks
 				// here until the continuation sets Continue to false.
@@ -289,7 +290,7 @@ namespace Fb2Library
 				task.ContinueWith(r =>
 				                  	{
 				                  		nestedFrame.Continue = false;
-				                  		progressController.Close();
+				                  		progressController.EndTask();
 				                  	}, scheduler);
 
 				Dispatcher.PushFrame(nestedFrame);
@@ -325,9 +326,8 @@ namespace Fb2Library
 			                               		}
 			                               		return status;
 			                               	});
-			task.ContinueWith(t =>
-			                  	{
-			                  	}, scheduler);
+			// The status is answered on the UI thread: a prompt, or a reindex without one.
+			task.ContinueWith(new CatalogCheckState { uiScheduler = scheduler, owner = this }.OnIndexStatusCompleted, scheduler);
 		}
 
 		private void OpenConnection(IConnectionProvider provider)
@@ -404,13 +404,9 @@ namespace Fb2Library
 			var navigationEvent = eventAggregator.GetEvent<NavigatedEvent>();
 			// The token is kept in a one-element array so the handler can refer to it, because it
 			// is assigned only after Subscribe returns. The handler removes itself on the first
-			// navigation.
-			SubscriptionToken[] subscriptionToken = new SubscriptionToken[1];
-			subscriptionToken[0] = navigationEvent.Subscribe(ThreadOption.UIThread, true,
-			                                                 e =>
-			                                                 	{
-			                                                 		navigationEvent.Unsubscribe(subscriptionToken[0]);
-			                                                 	});
+			// navigation, after which the collection update and the full-text check run.
+			var reconnectState = new ReconnectState { Aggregator = data, NavigatedEventSource = navigationEvent, SubscriptionTokens = new SubscriptionToken[1], Window = this };
+			reconnectState.SubscriptionTokens[0] = navigationEvent.Subscribe(ThreadOption.UIThread, true, reconnectState.OnNavigatedSchema);
 			
 			viewFrame.NavigationService.Navigate(new NavigationTarget(new Uri("/FB2Library;component/Views/HomePageView.xaml", UriKind.Relative)));
 			// The status bar shows a warning while the database is in compatibility mode, and the

@@ -19,7 +19,6 @@ namespace Fb2Library
     using System.Windows.Media;
     using System.Windows.Navigation;
     using System.Windows.Threading;
-    using Fb2Library.Collections;
     using Fb2Library.Config;
     using Fb2Library.Data;
     using Fb2Library.Dialogs;
@@ -28,6 +27,7 @@ namespace Fb2Library
     using Fb2Library.Options;
     using Fb2Library.Providers;
     using Fb2Library.Services;
+    using Fb2Library.ViewModels;
     using Fb2Library.Views;
     using Fluent;
     using IFactory = Data.IFactory;
@@ -173,25 +173,8 @@ namespace Fb2Library
             NavigationService navigationService = this.viewFrame.NavigationService;
 
             // Close view action
-            Action closeView = () =>
-            {
-                // Notify: Closed
-                ViewClosedEventArgs args = new ViewClosedEventArgs(viewUri);
-                this.eventAggregator.GetEvent<ViewClosedEvent>().Publish(args);
-
-                // Remove page and view
-                this.pages.Remove(viewUri);
-                this.activeViews.Remove(viewUri);
-
-                // This removes whichever tab is selected, not the tab bound to viewUri, and then
-                // selects the first tab.
-                TabItem selectedItem = this.tabControl.SelectedItem as TabItem;
-                if (selectedItem != null)
-                {
-                    this.tabControl.Items.Remove(selectedItem);
-                    this.tabControl.SelectedIndex = 0;
-                }
-            };
+            // Publishes ViewClosed, then removes the view's own tab, the view and its journal entries.
+            Action closeView = new ViewCloseContext { Window = this, ViewUri = viewUri }.OnViewClosed;
 
             // Mark view entries in navigation journal
             this.journalAccessor.MarkVisitedEntries(viewUri);
@@ -782,7 +765,7 @@ namespace Fb2Library
             }
 
             // Get collection to index and scheduler
-            ICollection collection = options.Collection;
+            BookCollection collection = options.Collection;
             // The scheduler is captured here on the UI thread so the final continuation can show
             // its dialog on that thread.
             TaskScheduler syncTaskContext = TaskScheduler.FromCurrentSynchronizationContext();
@@ -792,7 +775,7 @@ namespace Fb2Library
             ITaskToken mainTaskToken;
             // Only the remote and file-selection paths get their own progress dialog; a local
             // directory reports through this window.
-            if (collection.CollectionType != BookCollectionType.LocalDirectory)
+            if (collection.CollectionType != ViewModels.CollectionType.Local)
             {
                 monitorDialog = new ProgressMonitorDialog();
                 monitorDialog.Title = "Библиотека ФБ2";
@@ -813,18 +796,18 @@ namespace Fb2Library
 
             switch (collection.CollectionType)
             {
-                case BookCollectionType.LocalDirectory:
+                case ViewModels.CollectionType.Local:
                     getCollectionFileTask = Task.Factory.StartNew<string>(() => collection.Uri.LocalPath);
                     break;
 
-                case BookCollectionType.ZipUri:
+                case ViewModels.CollectionType.Online:
                     // The download gets 30 of the 100 progress units; its own scale is the byte
                     // length, cast to int.
                     ITaskToken downloadTask = mainTaskToken.BeginTask(new DownloadProgessTaskHeader(), (int)collection.Length, 30);
                     getCollectionFileTask = this.DownloadCollectionFile(downloadTask, collection.Uri, collection.Length);
                     break;
 
-                case BookCollectionType.SelectLocalFile:
+                case ViewModels.CollectionType.FromFile:
                     ITaskToken getFileTask = mainTaskToken.BeginTask("Выбор файла...", 100, 30);
                     getCollectionFileTask = this.SelectBookCollectionFile(getFileTask, collection);
                     break;

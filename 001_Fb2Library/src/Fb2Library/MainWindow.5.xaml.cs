@@ -20,6 +20,7 @@ using Fb2Library.Import;
 using Fb2Library.Properties;
 using Fb2Library.Providers;
 using Fb2Library.Services;
+using Fb2Library.ViewModels;
 using Fb2Library.Views;
 
 namespace Fb2Library
@@ -474,6 +475,28 @@ namespace Fb2Library
 				public ConfirmationsHolder holder;
 				public CatalogCheckState handler;
 				public TaskDialog dialog;
+
+				/// <summary>
+				/// Yes rebuilds the index. With "don't show again" ticked the answer is kept: Yes
+				/// as AlwaysYes, No as Suppress.
+				/// </summary>
+				public void OnDialogClosed(Task task)
+				{
+					if (task.Status != TaskStatus.RanToCompletion)
+					{
+						return;
+					}
+					bool yes = dialog.Result.StandardButton == TaskDialogButtons.Yes;
+					if (dialog.Result.IsVerified)
+					{
+						holder.confirmations.CreateFullTextCatalogMessage = yes ? ShowConfirmationMode.AlwaysYes : ShowConfirmationMode.Suppress;
+						handler.owner.configManager.SaveChanges();
+					}
+					if (yes)
+					{
+						handler.owner.catalogManager.Reindex();
+					}
+				}
 			}
 		}
 

@@ -20,6 +20,7 @@ using Fb2Library.EventBroker;
 using Fb2Library.Import;
 using Fb2Library.Providers;
 using Fb2Library.Services;
+using Fb2Library.ViewModels;
 using Fb2Library.Views;
 using Task = System.Threading.Tasks.Task;
 
@@ -128,7 +129,7 @@ namespace Fb2Library
 						// notice.
 						if (schemaHolder.Version2.HasMappingTables == true
 							&& Window.databaseSchemaManager.IsReadOnly == false
-							&& Window.networkStatusProvider.NetworkStatus == NetworkStatus.Online
+							&& Window.networkStatusProvider.NetworkStatus == Providers.NetworkStatus.Online
 							&& Window.IsAuthorized == true
 							&& Window.CanEdit == true)
 						{
@@ -167,7 +168,7 @@ namespace Fb2Library
 					public Queue<CollectionItem> PendingItems;
 				}
 
-				internal sealed class MappingUpdateState
+				internal sealed partial class MappingUpdateState
 				{
 					public PendingHolder PendingHolder;
 					public MappingTableUpdater Context;
@@ -629,7 +630,7 @@ namespace Fb2Library
 				{
 					if (ProgressToken.CancellationPending == false)
 					{
-						if (Collection.CollectionType != CollectionType.Created)
+						if (Collection.CollectionType != ViewModels.CollectionType.Local)
 						{
 							var taskDialog = new TaskDialog();
 							taskDialog.Title = Properties.Strings.ProgressMonitorDialog_Title;

@@ -256,11 +256,8 @@ namespace Fb2Library
     {
       get
       {
-        if (connectionProvider != null)
-        {
-          return connectionProvider.Factory;
-        }
-        return null;
+        // The factory of the open connection, kept when it was opened.
+        return connectionProviderFactory;
       }
     }
 
@@ -491,6 +488,7 @@ namespace Fb2Library
     /// Implementation of connection provider.
     /// </summary>
     private IConnectionProvider connectionProvider;
+    private IConnectionProviderFactory connectionProviderFactory;
     private string currentFilename;
     private ScreenOrientation screenOrientation;
     private bool enableAccessibility;

@@ -30,11 +30,9 @@ using Fb2Library.Config;
 using Fb2Library.Dialogs;
 using Fb2Library.EventBroker;
 using Fb2Library.Events;
-using Fb2Library.Formatting;
 using Fb2Library.Properties;
 using Fb2Library.Providers;
 using Fb2Library.Services;
-using Fb2Library.Tasks;
 using Fb2Library.Utils;
 using Fb2Library.ViewModels;
 using Fb2Library.Views;
@@ -379,13 +377,14 @@ namespace Fb2Library
 				// Ignore and use defaults
 			}
 
-			// Analytics monitoring
-			UserAcceptanceInfo userAcceptance = new UserAcceptanceInfo();
-			// Analytics starts only while the user has neither accepted nor declined.
-			if (userAcceptance.AcceptState == UserAcceptState.Unknown)
-			{
-				analyticsMonitor.Start();
-			}
+			// Analytics monitoring: once the application is ready the user is asked, unless the
+			// answer is stored, and the monitor starts only after acceptance.
+			AnalyticsConsentContext analyticsConsent = new AnalyticsConsentContext();
+			analyticsConsent.acceptanceInfo = new UserAcceptanceInfo();
+			analyticsConsent.applicationReadyEvent = eventAggregator.GetEvent<ApplicationReadyEvent>();
+			analyticsConsent.subscriptionTokens = new SubscriptionToken[1];
+			analyticsConsent.owner = this;
+			analyticsConsent.subscriptionTokens[0] = analyticsConsent.applicationReadyEvent.Subscribe(ThreadOption.UIThread, true, analyticsConsent.HandleAnalyticsConsent);
 
 			eventAggregator.GetEvent<ConfigurationChangedEvent>().Subscribe(ThreadOption.UIThread, e =>
 			{
