@@ -7,7 +7,7 @@ using System.Linq.Expressions;
 [PartCreationPolicy(CreationPolicy.Shared), Export(typeof(MarkAsReadCommand))]
 internal sealed class MarkAsReadCommand : MarkBookCommandBase
 {
-  protected override void __n563b5513ada30aadef796ec1(DbManager dbm, Fb2Library.Entities.BookInfo book, int userId)
+  protected override void MarkAsRecord(DbManager dbm, Fb2Library.Entities.BookInfo book, int userId)
   {
     using (var dbmtran = dbm.BeginTransaction())
     {
@@ -33,9 +33,9 @@ internal sealed class MarkAsReadCommand : MarkBookCommandBase
     }
   }
 
-  protected override BookUpdateEventArgs __n563b5513ada30aadef796ec1(Fb2Library.Models.BookViewModel model)
+  protected override BookUpdateEventArgs CreateBookViewModel(Fb2Library.Models.BookViewModel model)
   {
-    var result = base.__n563b5513ada30aadef796ec1(model);
+    var result = base.CreateBookViewModel(model);
     // The model and the returned event arguments get the same flags so the view and any listeners
     // agree with what was written to the database.
     model.Readed = true;

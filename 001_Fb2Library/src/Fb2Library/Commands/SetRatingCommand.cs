@@ -202,7 +202,7 @@ namespace Fb2Library.Commands
 					                           		// Each worker opens and disposes its own connection;
 					                           		// in the multi-book case one connection serves all
 					                           		// books.
-					                           		using (var db = _connectionProvider.Create())
+					                           		using (var db = _connectionProvider.CreateDbManager(_connectionProvider.ConnectionString))
 					                           			UpdateRating(db, new BookInfo {BookId = book.BookId}, ModeToRating(_mode));
 					                           	};
 					backgroundWorker.RunWorkerAsync();
@@ -218,7 +218,7 @@ namespace Fb2Library.Commands
 					backgroundWorker.DoWork += (sender, args) =>
 					                           	{
 					                           		var done = 0;
-					                           		using (var db = _connectionProvider.Create())
+					                           		using (var db = _connectionProvider.CreateDbManager(_connectionProvider.ConnectionString))
 					                           		{
 					                           			foreach (var book in items)
 					                           			{
