@@ -51,6 +51,14 @@ public sealed class DragDropHelpers : Fb2Library.Controls.DragDrop.IDropTarget
 			list.Insert(num++, current2);
 		}
 	}
+	/// <summary>
+	/// True when the drop comes from a drag this program started (a drag source filled its DragInfo), not from another
+	/// program or the file manager.
+	/// </summary>
+	public static bool IsDragDropSource(Fb2Library.Controls.DragDrop.IDropInfo dropInfo)
+	{
+		return dropInfo != null && dropInfo.DragInfo != null;
+	}
 	public static bool CanAcceptDrop(Fb2Library.Controls.DragDrop.IDropInfo dropInfo)
 	{
 		// Within one collection only a writable IList is needed. Otherwise the source must not be

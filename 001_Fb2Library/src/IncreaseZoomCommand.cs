@@ -1,5 +1,18 @@
-internal sealed class IncreaseZoomCommand : ZoomableViewCommand
+using Fb2Library;
+
+internal sealed class ZoomInCommand : ZoomableViewCommand
 {
+	public ZoomInCommand(IZoomableView view)
+		: base(view)
+	{
+		view.CanIncreaseZoomChanged += OnCanIncreaseZoomChanged;
+	}
+
+	private void OnCanIncreaseZoomChanged(object sender, System.EventArgs e)
+	{
+		RaiseCanExecuteChanged();
+	}
+
 	public override void Execute(object parameter)
 	{
 		View.IncreaseZoom();

@@ -312,7 +312,7 @@ internal sealed class PopupController
     {
         if (this.UsesClosingVisualState)
         {
-            var group = ThemeHelper.GetVisualStateGroup(this.Parent, "PopupStates");
+            var group = VisualStateHelper.FindVisualStateGroup(this.Parent, "PopupStates");
             if (group != null)
             {
                 group.CurrentStateChanged -= Parent_CurrentStateChanged;
@@ -335,7 +335,7 @@ internal sealed class PopupController
         if (this.popup != null)
             this.popup.Closed += Popup_Closed;
 
-        var group = ThemeHelper.GetVisualStateGroup(this.Parent, "PopupStates");
+        var group = VisualStateHelper.FindVisualStateGroup(this.Parent, "PopupStates");
         if (group != null)
         {
             group.CurrentStateChanged += Parent_CurrentStateChanged;

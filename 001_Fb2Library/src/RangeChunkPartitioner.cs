@@ -37,6 +37,21 @@ internal sealed class RangeChunkPartitioner<T> : OrderablePartitioner<T>
 		_partitionCountFunc = partitionCountFunc;
 	}
 
+	/// <summary>Initialize the partitioner with chunks of a fixed size.</summary>
+	public RangeChunkPartitioner(IEnumerable<T> source, int chunkSize)
+		: this(source, CreateGeometricIntegerDoublingFunc(chunkSize, chunkSize))
+	{
+		if (chunkSize <= 0) throw new ArgumentOutOfRangeException("chunkSize");
+	}
+
+	/// <summary>Initialize the partitioner with chunks growing from minChunkSize up to maxChunkSize.</summary>
+	public RangeChunkPartitioner(IEnumerable<T> source, int minChunkSize, int maxChunkSize)
+		: this(source, CreateGeometricIntegerDoublingFunc(minChunkSize, maxChunkSize))
+	{
+		if (minChunkSize <= 0) throw new ArgumentOutOfRangeException("minChunkSize");
+		if (maxChunkSize < minChunkSize) throw new ArgumentOutOfRangeException("maxChunkSize");
+	}
+
 	/// <summary>Creates a function that returns geometrically increasing integer values, doubling until it reaches the specified max.</summary>
 	/// <param name="initialValue">The initial value to return.</param>
 	/// <param name="maxValue">The maximum value to return.</param>

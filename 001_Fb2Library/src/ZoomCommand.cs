@@ -4,6 +4,13 @@ using Fb2Library.Commands;
 
 internal sealed class ZoomCommand : ZoomableViewCommand, IBindable
 {
+    public ZoomCommand(IZoomableView view)
+        : base(view)
+    {
+        view.ZoomChanged += delegate { RaiseValueChanged(); };
+        view.CanZoomChanged += delegate { RaiseCanExecuteChanged(); };
+    }
+
     public event EventHandler BindableValueChanged;
 
     /// <summary>

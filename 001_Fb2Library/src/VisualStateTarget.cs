@@ -1,0 +1,7 @@
+/// <summary>
+/// A control whose visual state InteractionState updates.
+/// </summary>
+internal interface VisualStateTarget
+{
+	void UpdateVisualState(bool useTransitions);
+}
