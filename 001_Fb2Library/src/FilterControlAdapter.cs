@@ -44,6 +44,20 @@ internal sealed partial class FilterControlAdapter : FilterHostBase, INodesFacto
 
 	#endregion
 	
+	#region ctor
+	
+	public FilterControlAdapter()
+	{
+		this.filterColumns = new Fb2Library.FilterColumnCollection();
+		this.groupTypes = new System.Collections.Generic.Dictionary<DevExpress.Data.Filtering.Helpers.GroupType, string>();
+		this.groupTypes.Add(GroupType.And, Fb2Library.Properties.FilterControlResources.And);
+		this.groupTypes.Add(GroupType.Or, Fb2Library.Properties.FilterControlResources.Or);
+		this.groupTypes.Add(GroupType.NotAnd, Fb2Library.Properties.FilterControlResources.NotAnd);
+		this.groupTypes.Add(GroupType.NotOr, Fb2Library.Properties.FilterControlResources.NotOr);
+	}
+	
+	#endregion
+	
 	#region Public properties
 	
 	/// <summary>
@@ -272,6 +286,13 @@ internal sealed partial class FilterControlAdapter : FilterHostBase, INodesFacto
 		/// ColumnsView property storage
 		/// </summary
 		private readonly System.Lazy<System.Windows.Data.ListCollectionView> columnsView;
+		
+		public ColumnClauseNode(FilterControlAdapter owner)
+			: base(owner)
+		{
+			// The view is built on first use, over the adapter's columns.
+			this.columnsView = new System.Lazy<System.Windows.Data.ListCollectionView>(() => new System.Windows.Data.ListCollectionView(owner.FilterColumns));
+		}
 		
 		/// <summary>
 		/// Gets collection view of available FilterColumn

@@ -1351,7 +1351,7 @@ namespace Fb2Library
 		}
 
 		[Table(Name = "SEQUENCES")]
-		private sealed class SequenceRow : SequenceInfo
+		private sealed class SequenceRow : Entities.SequenceInfo
 		{
 			public int BookCount { get; set; }
 		}
@@ -1388,7 +1388,7 @@ namespace Fb2Library
 		/// <summary>
 		/// Модель представления серии.
 		/// </summary>
-		private partial class SequenceViewModel : SequenceInfo, INotifyPropertyChanged, IWeakEventListener
+		private partial class SequenceViewModel : Entities.SequenceInfo, INotifyPropertyChanged, IWeakEventListener
 		{
 			private readonly BooksBySeries view;
 			private int count;

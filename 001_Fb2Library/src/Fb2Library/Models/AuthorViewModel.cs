@@ -6,12 +6,30 @@ using Fb2Library.Entities;
 
 namespace Fb2Library.Models
 {
-	internal class AuthorViewModel : Author, INotifyPropertyChanged, IWeakEventListener
+	public class AuthorViewModel : Author, INotifyPropertyChanged, IWeakEventListener
 	{
 		private readonly BooksByAuthors view;
 		private int count;
 		private bool isAlias;
 		private int onlineCount;
+
+		public AuthorViewModel()
+		{
+		}
+
+		/// <summary>
+		/// A view model of the given author, as an author added to the library comes in.
+		/// </summary>
+		public AuthorViewModel(BooksByAuthors view, Author author)
+			: this(view)
+		{
+			Id = author.Id;
+			FirstName = author.FirstName;
+			MiddleName = author.MiddleName;
+			LastName = author.LastName;
+			NickName = author.NickName;
+			FullName = author.FullName;
+		}
 
 		public AuthorViewModel(BooksByAuthors view)
 		{
