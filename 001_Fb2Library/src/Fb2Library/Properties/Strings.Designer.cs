@@ -2391,5 +2391,23 @@ namespace Fb2Library.Properties {
                 return ResourceManager.GetString("UpdateCollectionProgressMonitor_DownloadFile", resourceCulture);
             }
         }
+        
+        internal static string CollectionFolder_NewCollection {
+            get {
+                return ResourceManager.GetString("CollectionFolder_NewCollection", resourceCulture);
+            }
+        }
+            
+        internal static string CollectionFolder_NewSmartCollection {
+            get {
+                return ResourceManager.GetString("CollectionFolder_NewSmartCollection", resourceCulture);
+            }
+        }
+            
+        internal static string CollectionFolder_NewCollectionFolder {
+            get {
+                return ResourceManager.GetString("CollectionFolder_NewCollectionFolder", resourceCulture);
+            }
+        }
     }
 }
