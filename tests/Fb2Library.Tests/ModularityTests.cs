@@ -88,5 +88,18 @@ namespace Fb2Library.Tests
             Assert.Equal(typeof(LateModule).AssemblyQualifiedName, late.ModuleType);
             Assert.Equal(ModuleState.Initialized, late.State);
         }
+
+        [Fact]
+        public void ExportWrittenInXamlReachesTheImportOfItsContractThroughItsFactory()
+        {
+            // As XamlExportsCollection hands each added XamlExport to XamlProvider.
+            var definition = new XamlExportDefinition("Modularity.XamlGreeting", new Dictionary<string, object>(), x => "<" + x + ">");
+            XamlProvider.AddExport(new XamlExport { ExportDefinition = definition, Content = "hello" });
+            XamlProvider.AddExport(new XamlExport { ExportDefinition = new XamlExportDefinition("Modularity.XamlOther", new Dictionary<string, object>()), Content = "other" });
+            var container = new CompositionContainer(new XamlProvider());
+
+            Assert.Equal("<hello>", container.GetExportedValue<object>("Modularity.XamlGreeting"));
+            Assert.Empty(container.GetExports<object>("Modularity.XamlMissing"));
+        }
     }
 }

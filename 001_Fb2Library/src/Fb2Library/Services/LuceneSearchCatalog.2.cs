@@ -5,6 +5,7 @@ using System.ComponentModel.Composition;
 using System.Data;
 using System.Diagnostics;
 using System.Threading;
+using Fb2Library.Mapping;
 using FirebirdSql.Data.FirebirdClient;
 
 namespace Fb2Library.Services
@@ -13,6 +14,20 @@ namespace Fb2Library.Services
     {
         private sealed partial class BookReader : IEnumerable<Book>, IEnumerator<Book>
         {
+            private int lkt;
+            private readonly int lku;
+            private Book lks;
+
+            // The connection and the half-open window [lkx, lkz) the books are read for.
+            public FbConnection lkv;
+            public DateTime lkx;
+            public DateTime lkz;
+
+            private string llb;
+            private DbCommandWrapper llc;
+            private IObjectReader<Book> lld;
+            private Book lle;
+
             [DebuggerHidden]
             public BookReader(int state)
             {
@@ -96,6 +111,60 @@ namespace Fb2Library.Services
             {
                 [DebuggerHidden]
                 get { return lks; }
+            }
+
+            [DebuggerHidden]
+            IEnumerator<Book> IEnumerable<Book>.GetEnumerator()
+            {
+                // The first enumeration on the creating thread uses this instance; any other gets
+                // its own copy.
+                if (lkt == -2 && lku == Thread.CurrentThread.ManagedThreadId)
+                {
+                    lkt = 0;
+                    return this;
+                }
+                return new BookReader(0) { lkv = lkv, lkx = lkx, lkz = lkz };
+            }
+
+            [DebuggerHidden]
+            IEnumerator IEnumerable.GetEnumerator()
+            {
+                return ((IEnumerable<Book>)this).GetEnumerator();
+            }
+
+            [DebuggerHidden]
+            void IEnumerator.Reset()
+            {
+                throw new NotSupportedException();
+            }
+
+            [DebuggerHidden]
+            void IDisposable.Dispose()
+            {
+                // Stopping in the middle of the reading closes the reader and the command.
+                if (lkt == 1 || lkt == 2)
+                {
+                    llg();
+                }
+            }
+
+            private void llg()
+            {
+                lkt = -1;
+                try
+                {
+                    if (lld != null)
+                    {
+                        lld.Dispose();
+                    }
+                }
+                finally
+                {
+                    if (llc != null)
+                    {
+                        llc.Dispose();
+                    }
+                }
             }
         }
     }
