@@ -19,6 +19,32 @@ internal static class NativeMethods
 		public string szTypeName;
 	}
 
+	[Flags]
+	public enum AssocFlags : uint
+	{
+		NoTruncate = 0x20
+	}
+
+	public enum AssocStringType
+	{
+		FriendlyAppName = 4
+	}
+
+	// Returns an HRESULT; with a null buffer it only reports the length the answer needs.
+	[DllImport("shlwapi.dll", CharSet = CharSet.Unicode)]
+	public static extern uint AssocQueryString(AssocFlags flags, AssocStringType str, string pszAssoc, string pszExtra, System.Text.StringBuilder pszOut, ref uint pcchOut);
+
 	[DllImport("shell32.dll", CharSet = CharSet.Unicode)]
 	public static extern IntPtr SHGetFileInfo(string pszPath, uint dwFileAttributes, ref SHFILEINFO psfi, int cbFileInfo, uint uFlags);
+
+	[Flags]
+	public enum EXECUTION_STATE : uint
+	{
+		ES_DISPLAY_REQUIRED = 0x00000002,
+		ES_CONTINUOUS = 0x80000000
+	}
+
+	// The reader keeps the display on while a book is open, if the settings ask for it.
+	[DllImport("kernel32.dll")]
+	public static extern EXECUTION_STATE SetThreadExecutionState(EXECUTION_STATE esFlags);
 }
