@@ -118,5 +118,25 @@ namespace Fb2Library.Tests
             // DatabaseToolsModule.Initialize takes its strings' culture from the localization manager.
             Assert.Equal("pl-PL", Fb2Library.DatabaseTools.Properties.Strings.Culture.Name);
         }
+
+        [Fact]
+        public void ModulesLoadAfterTheirDependenciesAndACycleOrAMissingModuleFails()
+        {
+            var resolver = new global::ModuleDependencyResolver();
+            resolver.AddModule("HttpdModule");
+            resolver.AddModule("DatabaseToolsModule");
+            resolver.AddModule("CreditsModule");
+            resolver.AddDependency("HttpdModule", "DatabaseToolsModule");
+            resolver.AddDependency("DatabaseToolsModule", "CreditsModule");
+            Assert.Equal(new[] { "CreditsModule", "DatabaseToolsModule", "HttpdModule" }, resolver.GetLoadOrder());
+
+            resolver.AddDependency("CreditsModule", "HttpdModule");
+            Assert.Throws<CyclicDependencyFoundException>(() => resolver.GetLoadOrder());
+
+            var missing = new global::ModuleDependencyResolver();
+            missing.AddModule("HttpdModule");
+            missing.AddDependency("HttpdModule", "SqlServerModule");
+            Assert.Equal("SqlServerModule", Assert.Throws<ModularityException>(() => missing.GetLoadOrder()).ModuleName);
+        }
     }
 }
