@@ -13,6 +13,7 @@ using Fb2Library.Services;
 using VirtualFileSystem;
 using VirtualFileSystem.impl;
 using VirtualFileSystem.Provider.Local;
+using VirtualFileSystem.SevenZip;
 using Xunit;
 
 namespace Fb2Library.Tests
@@ -240,6 +241,66 @@ namespace Fb2Library.Tests
             Assert.Equal(ImportStatus.ParsingError, documents[1].Status);
             Assert.Equal("bad root", documents[1].ErrorText);
             Assert.Equal(10, documents[1].FileSize);
+        }
+
+        /// <summary>A one-book zip, written as the program writes them (SevenZipUpdateCallback).</summary>
+        private static void Zip(SevenZipLibrary library, string bookPath, string zipPath)
+        {
+            using (Stream output = File.Create(zipPath))
+            using (Stream content = File.OpenRead(bookPath))
+            using (IOutArchive archive = library.CreateOutArchive(SevenZipLibrary.GetClassIdFromKnownFormat(KnownSevenZipFormat.Zip)))
+                archive.UpdateItems(new OutStreamWrapper(output), 1, new SevenZipUpdateCallback(content, Path.GetFileName(bookPath), DateTime.Now));
+            File.Delete(bookPath);
+        }
+
+        /// <summary>
+        /// MainWindow's import: the strategy lists the books of the folder, its subfolder and the
+        /// books inside its archives (a .zip and a .fb2.zip), and reads each book's metadata; the
+        /// malformed book fails its read, which the runner logs as ParsingError.
+        /// </summary>
+        [Fact]
+        public void AFolderIsScannedIntoItsBooksAndTheBooksInsideItsArchives()
+        {
+            SevenZipLibrary library = new SevenZipLibrary("7z.dll");
+            manager.addProvider("zip", new SevenZipFileProvider(library));
+            manager.addExtensionMap("zip", "zip");
+            manager.Replicator = new DefaultFileReplicator();
+            string folder = Path.Combine(root, "books");
+            Directory.CreateDirectory(Path.Combine(folder, "sub"));
+            new Book { Title = "Пикник на обочине", Genre = "sf", DocumentId = "doc-1", Sequence = "Мир Полудня", SequenceNumber = 3,
+                Authors = new[] { new Person { First = "Аркадий", Last = "Стругацкий" }, new Person { First = "Борис", Last = "Стругацкий" } } }.Write(Path.Combine(folder, "picnic.fb2"));
+            new Book { Title = "Solaris", Genre = "sf", DocumentId = "doc-2", SrcLang = "pl", Authors = new[] { new Person { First = "Stanisław", Last = "Lem" } },
+                Translators = new[] { new Person { First = "Дмитрий", Last = "Брускин" } } }.Write(Path.Combine(folder, "sub", "solaris.fb2"));
+            File.WriteAllText(Path.Combine(folder, "broken.fb2"), "<" + N(2004106543) + "><" + N(2004106557) + ">");
+            Zip(library, new Book { Title = "Улитка на склоне", Genre = "sf", DocumentId = "doc-3", Cover = new byte[] { 0xFF, 0xD8, 1 } }.Write(Path.Combine(folder, "snail.fb2")), Path.Combine(folder, "snail.zip"));
+            Zip(library, new Book { Title = "Трудно быть богом", Genre = "sf", DocumentId = "doc-4" }.Write(Path.Combine(folder, "god.fb2")), Path.Combine(folder, "god.fb2.zip"));
+            var strategy = new FileSystemImportStrategy(manager, container.GetExportedValue<IMimeDatabase>(), container.GetExportedValue<IBookFormatFactory>());
+            var source = new FileSystemImportSource("library-1") { FileObject = manager.ResolveFile(folder), SelectFoundFiles = true, IncludeSubDirs = true };
+
+            List<ImportEntry> entries = strategy.EnumerateEntries(source, new TaskToken("Import", 0, true)).ToList();
+
+            Assert.All(entries, x => Assert.Equal(ImportStatus.ReadyToProcess, x.Status));
+            Assert.All(entries, x => Assert.True(x.IsChecked));
+            var titles = new Dictionary<string, string>();
+            using (IImportScope scope = strategy.CreateScope(source, entries))
+            {
+                foreach (ImportRecord entry in entries)
+                {
+                    if (entry.NameURI.EndsWith("broken.fb2"))
+                    {
+                        Assert.Throws<XmlException>(() => strategy.GetMetadata(scope, entry));
+                        continue;
+                    }
+                    var book = (IDocumentContainer)strategy.GetMetadata(scope, entry);
+                    titles.Add(Path.GetFileName(entry.NameURI), ((IFictionBook)book).TitleInfo.BookTitle);
+                    Assert.Equal(entry.NameURI, book.FileName);
+                    Assert.True(book.FileSize > 0);
+                    book.FileObject.Close();
+                }
+            }
+            Assert.Equal(5, entries.Count);
+            Assert.Equal(new Dictionary<string, string> { { "picnic.fb2", "Пикник на обочине" }, { "solaris.fb2", "Solaris" }, { "snail.fb2", "Улитка на склоне" }, { "god.fb2", "Трудно быть богом" } }, titles);
+            Assert.Contains(entries.Cast<ImportRecord>(), x => x.NameURI.StartsWith("zip:") && x.NameURI.EndsWith("snail.zip!/snail.fb2"));
         }
 
         [Fact]
