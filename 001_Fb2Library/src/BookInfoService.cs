@@ -172,6 +172,15 @@ internal sealed class BookInfoService : IBookInfoService, IPartImportsSatisfiedN
     }
 
     /// <summary>
+    /// Metadata for a book whose format the program can't read: made from what the library
+    /// database holds on the book.
+    /// </summary>
+    public IFictionBook GetBookMetadata(BookInfo book, IMimeType mimeType)
+    {
+        return new BookInfoAdapter(book, this.connectionProvider, mimeType);
+    }
+
+    /// <summary>
     /// Updates the book metadata.
     /// </summary>
     /// <param name="dbManager">The database manager.</param>

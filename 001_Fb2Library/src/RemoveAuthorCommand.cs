@@ -220,5 +220,13 @@ sealed partial class RemoveAuthorCommand : LibraryCommand
     {
         public ITaskToken taskToken;
         public RemoveAuthorCommand owner;
+
+        /// <summary>
+        /// Runs on the UI thread once the delete has ended, whether it succeeded or failed.
+        /// </summary>
+        public void OnDeleteCompleted( System.Threading.Tasks.Task task )
+        {
+            taskToken.EndTask();
+        }
     }
 }

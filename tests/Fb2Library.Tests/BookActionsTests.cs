@@ -1,0 +1,159 @@
+using System;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.Data;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using BLToolkit.Data;
+using BLToolkit.Data.DataProvider;
+using Fb2Library.Data;
+using Fb2Library.Data.Migrations;
+using Fb2Library.Entities;
+using Fb2Library.Import;
+using Fb2Library.Providers;
+using Fb2Library.Services;
+using Xunit;
+using IServiceProvider = Fb2Library.Providers.IServiceProvider;
+
+namespace Fb2Library.Tests
+{
+    /// <summary>
+    /// The book, author and export actions whose logic runs beneath WPF. The commands themselves derive from WPF's
+    /// RoutedCommand, which Mono can't load, so they are followed through the code only (see README).
+    /// </summary>
+    public class BookActionsTests : IDisposable
+    {
+        private readonly string root = Path.Combine(Path.GetTempPath(), "book-actions-" + Guid.NewGuid().ToString("N"));
+        private readonly string connectionString;
+
+        public BookActionsTests()
+        {
+            Directory.CreateDirectory(root);
+            connectionString = "Data Source=" + Path.Combine(root, "library.db");
+            Execute("CREATE TABLE Authors (AuthorId INTEGER PRIMARY KEY, LastName TEXT, MiddleName TEXT, FirstName TEXT, NickName TEXT, FullName TEXT, " +
+                    "FullNameFl TEXT, FullNameRu TEXT, DisplayName TEXT, EMail TEXT, Homepage TEXT, Info TEXT, LibraryId INTEGER, Visible INTEGER)",
+                    "CREATE TABLE BOOK_AUTOR (BookId INTEGER, AuthorId INTEGER)",
+                    "CREATE TABLE AUTOR_SYNONIMS (Id INTEGER PRIMARY KEY, AuthorId INTEGER, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT, Visible INTEGER)",
+                    "INSERT INTO Authors (AuthorId, LastName, FirstName, Visible) VALUES (1, 'Tolstoy', 'Leo', 1), (2, 'Tolstoi', 'Lev', 1), (3, 'Chekhov', 'Anton', 1)",
+                    "INSERT INTO BOOK_AUTOR VALUES (10, 1), (11, 2), (12, 2), (12, 1), (13, 3)",
+                    "INSERT INTO AUTOR_SYNONIMS (AuthorId, LastName, FirstName, Visible) VALUES (2, 'Tolstoj', 'Lev', 1)");
+        }
+
+        public void Dispose()
+        {
+            SQLiteConnection.ClearAllPools();
+            Directory.Delete(root, true);
+        }
+
+        private void Execute(params string[] statements)
+        {
+            using (var connection = new SQLiteConnection(connectionString))
+            {
+                connection.Open();
+                foreach (string sql in statements)
+                    using (SQLiteCommand command = new SQLiteCommand(sql, connection))
+                        command.ExecuteNonQuery();
+            }
+        }
+
+        private sealed class OpenLibrary : IConnectionProvider
+        {
+            private readonly string connectionString;
+
+            public OpenLibrary(string connectionString)
+            {
+                this.connectionString = connectionString;
+            }
+
+            public string ConnectionString { get { return connectionString; } }
+            public string DataProviderName { get { return "SQLite"; } }
+            public DataProviderBase DataProvider { get { return new SqliteDataProvider(); } }
+            public bool IsReadOnly { get { return false; } }
+            public bool IsEmbedded { get { return true; } }
+            public bool IsUnicode { get { return true; } }
+            public ISchemaVersion SchemaVersion { get { throw new NotSupportedException(); } }
+            public void Reconnect() { throw new NotSupportedException(); }
+            public void ClearAllPools() { throw new NotSupportedException(); }
+            public AbstractMigrator CreateMigrator() { throw new NotSupportedException(); }
+            public IDatabaseAccessProvider CreateAccessProvider() { throw new NotSupportedException(); }
+            public IStorageService CreateStorage() { throw new NotSupportedException(); }
+            public IImportCommandFactory CreateCommandFactory() { throw new NotSupportedException(); }
+            public DbManager CreateDbManager(string connection) { return new DbManager(DataProvider, connection); }
+            public DbManager CreateDbManager(IDbConnection connection) { return new DbManager(DataProvider, connection); }
+        }
+
+        private sealed class NoStorage : IServiceProvider
+        {
+            public IStorageService Storage { get { return null; } }
+        }
+
+        private T Compose<T>(params Type[] parts)
+        {
+            var container = new CompositionContainer(new TypeCatalog(parts));
+            var batch = new CompositionBatch();
+            batch.AddExportedValue<IConnectionProvider>(new OpenLibrary(connectionString));
+            batch.AddExportedValue<IServiceProvider>(new NoStorage());
+            container.Compose(batch);
+            return container.GetExportedValue<T>();
+        }
+
+        private int[] BooksOf(DbManager db, int authorId)
+        {
+            return db.GetTable<BookAuthor>().Where(ba => ba.AuthorId == authorId).Select(ba => ba.BookId).OrderBy(id => id).ToArray();
+        }
+
+        [Fact]
+        public void MergingAuthorsMovesTheBooksAndRecordsTheSynonym()
+        {
+            var service = Compose<IAuthorInfoService>(typeof(AuthorInfoService));
+            var token = new TaskToken("Merge", 100, false);
+
+            service.MergeAuthors(token, 2, 1, false, true).Wait();
+
+            using (var db = new DbManager(new SqliteDataProvider(), connectionString))
+            {
+                // Book 12 had both authors and keeps one link.
+                Assert.Equal(new[] { 10, 11, 12 }, BooksOf(db, 1));
+                Assert.Empty(BooksOf(db, 2));
+                Assert.False(db.GetTable<Author>().Any(a => a.AuthorId == 2));
+                Assert.Equal(new[] { "Tolstoi", "Tolstoj" }, db.GetTable<AuthorSynonym>().Where(s => s.AuthorId == 1).Select(s => s.LastName).OrderBy(n => n).ToArray());
+            }
+        }
+
+        [Fact]
+        public void MergingAnAuthorIntoItselfFails()
+        {
+            var service = Compose<IAuthorInfoService>(typeof(AuthorInfoService));
+
+            var error = Assert.Throws<AggregateException>(() => service.MergeAuthors(new TaskToken("Merge", 100, false), 1, 1, false, false).Wait());
+            Assert.IsType<MergeAuthorsException>(error.InnerException);
+        }
+
+        [Fact]
+        public void SimilarAuthorsAreThoseAFewLettersApart()
+        {
+            var service = Compose<IAuthorInfoService>(typeof(AuthorInfoService));
+            var tolstoy = new AuthorRecord { AuthorId = 1, Id = "1", LastName = "Tolstoy", FirstName = "Leo" };
+
+            Assert.Equal(new[] { 2 }, service.FindSimularAuthors(tolstoy).Select(a => a.AuthorId).ToArray());
+            Assert.Equal(2, service.CalculateDistance(tolstoy, new AuthorRecord { LastName = "Tolstoi", FirstName = "Lev" }));
+        }
+
+        [Fact]
+        public void DeletingAnAuthorRemovesItsLinksAndSynonyms()
+        {
+            var service = Compose<IAuthorInfoService>(typeof(AuthorInfoService));
+
+            service.DeleteAuthor(new TaskToken("Delete", 100, false), 2, false, false).Wait();
+
+            using (var db = new DbManager(new SqliteDataProvider(), connectionString))
+            {
+                Assert.Equal(new[] { 1, 3 }, db.GetTable<Author>().Select(a => a.AuthorId).OrderBy(id => id).ToArray());
+                Assert.Empty(BooksOf(db, 2));
+                Assert.Equal(new[] { 10, 12 }, BooksOf(db, 1));
+                Assert.Empty(db.GetTable<AuthorSynonym>().ToList());
+            }
+        }
+    }
+}
