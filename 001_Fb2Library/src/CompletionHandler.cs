@@ -1,14 +1,20 @@
+using System;
 using System.Diagnostics;
 
 /// <summary>
-/// Times a background job: started when the job is started, stopped when its completion has been handled.
+/// Times a background job: started when the job is started, stopped (or disposed) when its completion has been handled.
 /// </summary>
-internal sealed class CompletionHandler
+internal sealed class CompletionHandler : IDisposable
 {
 	private readonly Stopwatch stopwatch = Stopwatch.StartNew();
 
 	public void Stop()
 	{
 		stopwatch.Stop();
+	}
+
+	public void Dispose()
+	{
+		Stop();
 	}
 }

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Reactive;
 using System.Reactive.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using System.Windows;
@@ -109,12 +110,54 @@ namespace Fb2Library
         {
             public TaskScheduler scheduler;
             public BooksByAuthors owner;
+
+            /// <summary>
+            /// Going online needs the full counts, going offline the counts of the books at hand; each kind is loaded
+            /// once per author list (loadFlags), and the filter is applied again once the counts are in.
+            /// </summary>
+            public void Run()
+            {
+                owner.hideUnavailableItems = owner.IsHidingUnavailableItems();
+                if (owner.authors == null)
+                {
+                    return;
+                }
+                using (owner.mainDataView.DeferRefresh())
+                {
+                    owner.OnPropertyChanged("HideUnavailableItems");
+                }
+                Task task = null;
+                if (owner.networkStatusProvider.NetworkStatus == NetworkStatus.Online)
+                {
+                    if ((owner.loadFlags & LoadFlags.TotalCounts) == 0)
+                    {
+                        task = owner.OnListBookRefreshed();
+                    }
+                }
+                else if ((owner.loadFlags & LoadFlags.AvailableCounts) == 0)
+                {
+                    task = owner.OnLoadCounts();
+                }
+                if (task != null)
+                {
+                    task.ContinueWith(t => owner.UpdateFilter(), scheduler);
+                }
+                else
+                {
+                    owner.UpdateFilter();
+                }
+            }
         }
 
         private sealed partial class RecordActivation
         {
             public EventPattern<RecordActivatedEventArgs> eventPattern;
             public BooksByAuthors owner;
+
+            public void Apply()
+            {
+                owner.OnActiveRecordChanged(eventPattern.Sender, eventPattern.EventArgs);
+            }
         }
 
         private sealed partial class AuthorBooksLoadState
@@ -123,6 +166,42 @@ namespace Fb2Library
             public BookBuffer<BookViewModel> books;
             public CompletionHandler scope;
             public BooksByAuthors owner;
+
+            /// <summary>
+            /// The selected author's books with the current user's marks; none without an author or a database.
+            /// </summary>
+            public void LoadBooks(object sender, DoWorkEventArgs e)
+            {
+                var connectionProvider = owner.connectionProvider;
+                if (selectedAuthor2 == null || string.IsNullOrEmpty(connectionProvider.ConnectionString))
+                {
+                    return;
+                }
+                int authorId = selectedAuthor2.Id;
+                using (var db = new DbManager(connectionProvider.DataProvider, connectionProvider.ConnectionString))
+                {
+                    var query = VirtualFolderViewModel.GetBaseQuery(db, owner.userInfoProvider.CurrentUserId)
+                        .Where(b => db.GetTable<BookAuthorLink>().Any(l => l.BookId == b.BookId && l.AuthorId == authorId));
+                    books = new BookBuffer<BookViewModel>(query.ToList());
+                }
+            }
+
+            /// <summary>
+            /// Shows the books only while their author is still the selected one; a later selection shows its own.
+            /// </summary>
+            public void OnBooksLoaded(object sender, RunWorkerCompletedEventArgs e)
+            {
+                scope.Stop();
+                owner.busyIndicator.IsBusy = false;
+                if (e.Error != null)
+                {
+                    throw new TargetInvocationException(e.Error);
+                }
+                if (ReferenceEquals(owner.SelectedAuthor, selectedAuthor2))
+                {
+                    owner.bookList.DataSource = books ?? BookViewModel.Empty;
+                }
+            }
         }
 
         private sealed partial class AuthorSelectionState
@@ -130,6 +209,30 @@ namespace Fb2Library
             public CompletionHandler scope;
             public BooksByAuthors owner;
             public AuthorViewModel author;
+
+            /// <summary>
+            /// Puts the loaded authors in the grid behind the page's filter, then selects the author that was selected
+            /// before the reload (matched by id), or the one the navigation target names.
+            /// </summary>
+            public void OnAuthorsLoaded(Task<BookBuffer<AuthorViewModel>> task)
+            {
+                scope.Stop();
+                owner.busyIndicator.IsBusy = false;
+                owner.authors = task.Result;
+                owner.authorsDictionary = new AuthorLookup(owner.authors);
+                owner.mainDataView = new ListCollectionView(owner.authors);
+                owner.UpdateFilter();
+                owner.dataGrid.DataSource = owner.mainDataView;
+                AuthorViewModel selection;
+                if (author != null && owner.authorsDictionary.TryGetValue(author.Id, out selection))
+                {
+                    owner.dataGrid.ActiveRecord = owner.dataGrid.GetRecordFromDataItem(selection, false);
+                }
+                else
+                {
+                    owner.SelectTargetAuthor();
+                }
+            }
         }
 
         [DllImport("kernel32.dll", EntryPoint = "OutputDebugString")]
@@ -181,6 +284,7 @@ namespace Fb2Library
             set { window = value; }
         }
 
+        public const string SourcePath = "/BooksByAuthors.xaml";
         static readonly Uri pageUri = new Uri(SourcePath, UriKind.Relative);
         public static readonly DependencyProperty SelectedAuthorProperty =
             DependencyProperty.Register("SelectedAuthor", typeof (AuthorViewModel), typeof (BooksByAuthors),
@@ -359,7 +463,7 @@ namespace Fb2Library
         {
             if (configManager != null && networkStatusProvider != null)
             {
-                var c = configManager.GetConfigSection<GeneralConfigSection>(ConfigNames.GeneralSection);
+                var c = configManager.GetConfigSection<GeneralConfigSection>(GeneralConfigSection.SectionName);
                 if (c.HideUnavailableItems && (networkStatusProvider.NetworkStatus == NetworkStatus.Offline))
                 {
                     return true;
@@ -498,7 +602,7 @@ namespace Fb2Library
 
         private void LoadTextFormattingMode()
         {
-            var config = configManager.GetConfigSection<GeneralConfigSection>(ConfigNames.GeneralSection);
+            var config = configManager.GetConfigSection<GeneralConfigSection>(GeneralConfigSection.SectionName);
             if (config != null)
             {
                 TextOptions.SetTextFormattingMode(this, config.TextFormattingMode);
@@ -584,19 +688,19 @@ namespace Fb2Library
         }
 
         [ExpressionSource]
-        private static Expression<Func<Author, string>> FullNameExpression()
+        private static System.Linq.Expressions.Expression<Func<Author, string>> FullNameExpression()
         {
             var a = System.Linq.Expressions.Expression.Parameter(typeof (Author), "author");
             var f = System.Linq.Expressions.Expression.Property(a, typeof(Author).GetMethod("get_FullName"));
-            return Expression.Lambda<Func<Author, string>>(f, a);
+            return System.Linq.Expressions.Expression.Lambda<Func<Author, string>>(f, a);
         }
 
         [ExpressionSource]
-        private static Expression<Func<Author, string>> DisplayNameExpression()
+        private static System.Linq.Expressions.Expression<Func<Author, string>> DisplayNameExpression()
         {
             var a = System.Linq.Expressions.Expression.Parameter(typeof(Author), "author");
             var f = System.Linq.Expressions.Expression.Constant(default(string), typeof(string));
-            return Expression.Lambda<Func<Author, string>>(f, a);
+            return System.Linq.Expressions.Expression.Lambda<Func<Author, string>>(f, a);
         }
 
         #region Refresh
@@ -828,7 +932,7 @@ namespace Fb2Library
 
         Predicate<object> GetHideEmptyItemsPredicate()
         {
-            var c = configManager.GetConfigSection<GeneralConfigSection>(ConfigNames.GeneralSection);
+            var c = configManager.GetConfigSection<GeneralConfigSection>(GeneralConfigSection.SectionName);
             if (c.HideEmptyAuthors)
             {
                 return a => ((AuthorViewModel) a).Count > 0;
@@ -1179,7 +1283,7 @@ namespace Fb2Library
 
         private void AddMenuItems(ItemCollection menuItems, IEnumerable<Lazy<ICommand, ICommandMetadataView>> commands)
         {
-            foreach (var lazyCommand in CommandCollectionHelper.OrderBySortOrder(commands))
+            foreach (var lazyCommand in CommandCollectionHelper.Sort(commands))
             {
                 var c = lazyCommand.Value;
                 var menuItem = new MenuItem

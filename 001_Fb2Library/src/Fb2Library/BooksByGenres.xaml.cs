@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.Data.Linq.Mapping;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -349,6 +350,55 @@ namespace Fb2Library
 
 			worker.RunWorkerCompleted += (s, e) => OnLibraryCompleted(books, loader, e);
 			worker.RunWorkerAsync();
+		}
+
+		/// <summary>
+		/// The books of the selected genres, each once, with the current user's marks; none without a selection or a
+		/// database.
+		/// </summary>
+		private BookBuffer<BookViewModel> LoadLibrary(IList<GenreViewModel> selectedGenres)
+		{
+			if (selectedGenres.Count == 0 || string.IsNullOrEmpty(connectionProvider.ConnectionString))
+				return new BookBuffer<BookViewModel>();
+
+			List<string> genreIds = selectedGenres.Select(g => g.GenreId).ToList();
+			using (var db = new DbManager(connectionProvider.DataProvider, connectionProvider.ConnectionString))
+			{
+				var books = VirtualFolderViewModel.GetBaseQuery(db, userInfoProvider.CurrentUserId)
+					.Where(b => db.GetTable<BookGenreRecord>().Any(g => g.BookId == b.BookId && genreIds.Contains(g.GenreId)));
+				return new BookBuffer<BookViewModel>(books.ToList());
+			}
+		}
+
+		private void OnLibraryCompleted(BookBuffer<BookViewModel> books, CompletionHandler loader, RunWorkerCompletedEventArgs e)
+		{
+			loader.Stop();
+			busyIndicator.IsBusy = false;
+			if (e.Error != null)
+				throw new TargetInvocationException(e.Error);
+
+			bookList.DataSource = books ?? BookViewModel.Empty;
+		}
+
+		/// <summary>
+		/// Shows the tree the worker built, then runs what was queued while it was missing (the filter).
+		/// </summary>
+		private void OnGenreTreeCompleted(CompletionHandler loader, RunWorkerCompletedEventArgs e)
+		{
+			loader.Stop();
+			busyIndicator.IsBusy = false;
+			if (e.Error != null)
+				throw new TargetInvocationException(e.Error);
+
+			genreGrid.DataSource = viewSource;
+			Action[] queued;
+			lock (lockObj)
+			{
+				queued = actions.ToArray();
+				actions.Clear();
+			}
+			foreach (Action action in queued)
+				action();
 		}
 
 		#endregion

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -371,7 +372,7 @@ namespace Fb2Library {
     }
 
     private void OnConfigurationChanged() {
-      var generalConfig = _configManager.GetConfigSection<GeneralConfigSection>(GeneralConfigSection.Name);
+      var generalConfig = _configManager.GetConfigSection<GeneralConfigSection>(GeneralConfigSection.SectionName);
       if (generalConfig != null) {
         TextOptions.SetTextFormattingMode(this, generalConfig.TextFormattingMode);
         TextOptions.SetTextRenderingMode(this, generalConfig.TextRenderingMode);
@@ -611,6 +612,35 @@ namespace Fb2Library {
       public BookBuffer<BookViewModel> Books;
       public CompletionHandler Progress;
       public LibraryBrowser Owner;
+
+      /// <summary>
+      /// Runs the selected virtual folder's query for the current user on the worker thread. Without a virtual
+      /// folder or a database no query runs and Books stays null.
+      /// </summary>
+      public void OnDoWork(object sender, DoWorkEventArgs e) {
+        var connectionProvider = Owner._connectionProvider;
+        if (Folder == null || String.IsNullOrEmpty(connectionProvider.ConnectionString)) {
+          return;
+        }
+        using (var db = new DbManager(connectionProvider.DataProvider, connectionProvider.ConnectionString)) {
+          Books = new BookBuffer<BookViewModel>(Folder.GetQuery(db, Owner._userInfoProvider.CurrentUserId).ToList());
+        }
+      }
+
+      /// <summary>
+      /// Shows the loaded books unless another folder was selected meanwhile (its own reload shows its books); an
+      /// empty list stands for no books.
+      /// </summary>
+      public void OnWorkCompleted(object sender, RunWorkerCompletedEventArgs e) {
+        Progress.Stop();
+        Owner.busyIndicator.IsBusy = false;
+        if (e.Error != null) {
+          throw new TargetInvocationException(e.Error);
+        }
+        if (ReferenceEquals(Owner.SelectedFolder as VirtualFolderViewModel, Folder)) {
+          Owner.bookList.DataSource = Books ?? BookViewModel.Empty;
+        }
+      }
     }
   }
 }

@@ -31,7 +31,7 @@ namespace Fb2Library
 		/// Every book with the given user's marks: read and favourite from History, to read from
 		/// the user's ToRead rows not yet read, the rating from Grade. Subclasses narrow it.
 		/// </summary>
-		protected IQueryable<BookViewModel> GetBaseQuery(DbManager db, Int32 userid)
+		internal static IQueryable<BookViewModel> GetBaseQuery(DbManager db, Int32 userid)
 		{
 			return from b in db.GetTable<BookInfo>()
 				   from h in db.GetTable<History>().Where(h => h.BookId == b.BookId && h.UserId == userid).DefaultIfEmpty()

@@ -2391,5 +2391,71 @@ namespace Fb2Library.Properties {
                 return ResourceManager.GetString("UpdateCollectionProgressMonitor_DownloadFile", resourceCulture);
             }
         }
+        
+        internal static string Library_Root {
+            get {
+                return ResourceManager.GetString("Library_Root", resourceCulture);
+            }
+        }
+        
+        internal static string Library_Views {
+            get {
+                return ResourceManager.GetString("Library_Views", resourceCulture);
+            }
+        }
+        
+        internal static string Library_Title {
+            get {
+                return ResourceManager.GetString("Library_Title", resourceCulture);
+            }
+        }
+        
+        internal static string Library_Authors {
+            get {
+                return ResourceManager.GetString("Library_Authors", resourceCulture);
+            }
+        }
+        
+        internal static string Library_Genres {
+            get {
+                return ResourceManager.GetString("Library_Genres", resourceCulture);
+            }
+        }
+        
+        internal static string Library_BuiltIn {
+            get {
+                return ResourceManager.GetString("Library_BuiltIn", resourceCulture);
+            }
+        }
+        
+        internal static string Library_AllBooks {
+            get {
+                return ResourceManager.GetString("Library_AllBooks", resourceCulture);
+            }
+        }
+        
+        internal static string Library_RecentlyAdded {
+            get {
+                return ResourceManager.GetString("Library_RecentlyAdded", resourceCulture);
+            }
+        }
+        
+        internal static string Library_RecentlyRead {
+            get {
+                return ResourceManager.GetString("Library_RecentlyRead", resourceCulture);
+            }
+        }
+        
+        internal static string Library_Search {
+            get {
+                return ResourceManager.GetString("Library_Search", resourceCulture);
+            }
+        }
+        
+        internal static string Library_LastImport {
+            get {
+                return ResourceManager.GetString("Library_LastImport", resourceCulture);
+            }
+        }
     }
 }
