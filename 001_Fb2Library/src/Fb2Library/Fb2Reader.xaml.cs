@@ -276,7 +276,7 @@ namespace Fb2Library
 			SetBinding(CanDecreaseZoomProperty, new Binding("CanDecreaseZoom") { Source = reader, Mode = BindingMode.OneWay });
 			SetBinding(ZoomProperty, new Binding("Zoom") { Source = reader, Mode = BindingMode.TwoWay });
 
-			_zoomInCommand = new IncreaseZoomCommand(this);
+			_zoomInCommand = new ZoomInCommand(this);
 			_zoomOutCommand = new DecreaseZoomCommand(this);
 			_zoomCommand = new ZoomCommand(this);
 			_setOnePageViewingModeCommand = new ViewingModeCommand(reader, FlowDocumentReaderViewingMode.Page);
