@@ -17,10 +17,15 @@ using Fb2Library.Data;
 using Fb2Library.Data.Migrations;
 using Fb2Library.Entities;
 using Fb2Library.EventBroker;
+using Fb2Library.Events;
 using Fb2Library.Import;
 using Fb2Library.Providers;
 using Fb2Library.Services;
 using Fb2Library.Storage;
+using VirtualFileSystem;
+using VirtualFileSystem.impl;
+using VirtualFileSystem.Provider;
+using VirtualFileSystem.Provider.Local;
 using VirtualFileSystem.SevenZip;
 using Xunit;
 
@@ -139,6 +144,96 @@ namespace Fb2Library.Tests
             {
                 SQLiteConnection.ClearAllPools();
                 File.Delete(file);
+            }
+        }
+
+        private sealed class MountedLibrary : IDatabaseInfoProvider
+        {
+            private readonly string mountPoint;
+
+            public MountedLibrary(string mountPoint)
+            {
+                this.mountPoint = mountPoint;
+            }
+
+            public string DatabaseId { get { return "reader-tests"; } }
+            public bool IsReadOnly { get { return false; } }
+            public bool IsCompatibilityMode { get { return false; } }
+            public bool IsEmbedded { get { return true; } }
+            public bool IsUnicode { get { return true; } }
+            public int WorkMode { get { return 1; } }
+            public string MountPoint { get { return mountPoint; } }
+        }
+
+        [Fact]
+        public void BookKeptAsAFileOrInAnArchiveComesBackForTheReader()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "reader-tests-" + Guid.NewGuid().ToString("N"));
+            string file = Path.Combine(root, "library.fbl");
+            string connectionString = "Data Source=" + file;
+            Directory.CreateDirectory(Path.Combine(root, "Толстой"));
+            File.WriteAllText(Path.Combine(root, "Толстой", "Война и мир.fb2"), Book, new UTF8Encoding(false));
+            File.WriteAllBytes(Path.Combine(root, "Толстой", "Анна Каренина.fb2.zip"), Zip("Анна Каренина.fb2", Book.Replace("Война и мир", "Анна Каренина")));
+            // The file system manager as MainWindow sets it up.
+            SevenZipLibrary.DefaultCodePage = 866;
+            var library = new SevenZipLibrary("7z.dll");
+            var manager = new DefaultFileSystemManager();
+            manager.setCacheStrategy(CacheStrategy.ON_RESOLVE);
+            manager.init();
+            var sevenZipFileProvider = new SevenZipFileProvider(library);
+            manager.addProvider("file", new DefaultLocalFileProvider());
+            manager.addProvider("zip", sevenZipFileProvider);
+            manager.addExtensionMap("zip", "zip");
+            manager.addMimeTypeMap("application/zip", "zip");
+            manager.Replicator = new DefaultFileReplicator();
+            try
+            {
+                using (SQLiteConnection connection = new SQLiteConnection(connectionString))
+                using (SQLiteCommand command = connection.CreateCommand())
+                {
+                    connection.Open();
+                    // The book rows' file names, under the library's mount point.
+                    command.CommandText = "CREATE TABLE Books (BookId INTEGER PRIMARY KEY, Extension TEXT, FileName TEXT)";
+                    command.ExecuteNonQuery();
+                    command.CommandText = "INSERT INTO Books (BookId, Extension, FileName) VALUES (@id, 'fb2', @name)";
+                    command.Parameters.AddWithValue("@id", 1);
+                    command.Parameters.AddWithValue("@name", Path.Combine("Толстой", "Война и мир.fb2"));
+                    command.ExecuteNonQuery();
+                    command.Parameters["@id"].Value = 2;
+                    command.Parameters["@name"].Value = Path.Combine("Толстой", "Анна Каренина.fb2.zip");
+                    command.ExecuteNonQuery();
+                    command.Parameters["@id"].Value = 3;
+                    command.Parameters["@name"].Value = Path.Combine("Толстой", "Воскресение.fb2");
+                    command.ExecuteNonQuery();
+                }
+
+                using (CompositionContainer container = new CompositionContainer(new TypeCatalog(typeof(BookFileStorage), typeof(MimeDatabase), typeof(EventAggregator))))
+                {
+                    CompositionBatch batch = new CompositionBatch();
+                    batch.AddExportedValue<IConnectionProvider>(new OpenLibrary(connectionString));
+                    batch.AddExportedValue<IDatabaseInfoProvider>(new MountedLibrary(root));
+                    batch.AddExportedValue<IFileSystemManager>(manager);
+                    batch.AddExportedValue(library);
+                    batch.AddExportedValue<INameCreationService>(null);
+                    batch.AddExportedValue<IBookFormatFactory>(null);
+                    container.Compose(batch);
+                    BookFileStorage storage = container.GetExportedValue<BookFileStorage>();
+                    // The storage takes its root from the library's mount point when that setting changes.
+                    container.GetExportedValue<IEventAggregator>().GetEvent<ConfigurationChangedEvent>().Publish(new ConfigurationChangedEventArgs("MountPoint"));
+
+                    Assert.True(storage.IsBookExists(new BookInfo(1)));
+                    Assert.False(storage.IsBookExists(new BookInfo(3)));
+                    Assert.Equal(Book, ReadAll(storage.GetBookContent(new BookInfo(1))));
+                    // A book kept packed comes back as the document inside the archive.
+                    Assert.Equal(Book.Replace("Война и мир", "Анна Каренина"), ReadAll(storage.GetBookContent(new BookInfo(2))));
+                    Assert.Throws<BookNotFoundException>(() => storage.GetBookContent(new BookInfo(3)));
+                }
+            }
+            finally
+            {
+                manager.close();
+                SQLiteConnection.ClearAllPools();
+                Directory.Delete(root, true);
             }
         }
 
