@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Input;
 using Fb2Library.Commands;
 using Fb2Library.Controls.DragDrop;
 using Fb2Library.Utils;
@@ -134,6 +135,40 @@ namespace Fb2Library.Tests
         {
             Assert.Throws<ArgumentOutOfRangeException>(() => ChunkPartitioner.Create(new int[0], 0));
             Assert.Throws<ArgumentOutOfRangeException>(() => ChunkPartitioner.Create(new int[0], 4, 2));
+        }
+
+        private static Lazy<ICommand, ICommandMetadataView> MenuCommand(string name, string after = null, string before = null)
+        {
+            var metadata = new Dictionary<string, object>
+            {
+                { "Name", new[] { name } }, { "LabelTitle", new string[0] }, { "LabelDescription", new string[0] },
+                { "ResourceType", new Type[0] }, { "LabelTemplate", new object[0] }, { "SmallImageSource", new string[0] },
+                { "LargeImageSource", new string[0] }, { "BeginGroup", new bool[0] },
+                { "AfterCommand", after == null ? new string[0] : new[] { after } },
+                { "BeforeCommand", before == null ? new string[0] : new[] { before } },
+                { "CommandParameter", new string[0] }, { "KeyTipKey", new string[0] }, { "IsCheckable", new bool[0] },
+            };
+            return new Lazy<ICommand, ICommandMetadataView>(() => null, new CommandMetadataView(metadata));
+        }
+
+        [Fact]
+        public void ContextMenuCommandsFollowTheNeighboursTheirMetadataNames()
+        {
+            // As the authors, genres and series pages build their context menus from the exported commands.
+            var imported = new[]
+            {
+                MenuCommand("Copy", after: "Open"),
+                MenuCommand("Delete", after: "Rename"),
+                MenuCommand("Open"),
+                MenuCommand("Properties", before: "Open"),
+                MenuCommand("Paste", after: "Open"),
+                MenuCommand("Export", after: "Missing"),
+                MenuCommand("Rename"),
+            };
+
+            var order = CommandCollectionHelper.Sort(imported).Select(c => c.Metadata.Name[0]).ToArray();
+
+            Assert.Equal(new[] { "Properties", "Open", "Copy", "Paste", "Rename", "Delete", "Export" }, order);
         }
     }
 }
