@@ -8,6 +8,7 @@ using Fb2Library;
 using Fb2Library.Data;
 using Fb2Library.Elements;
 using Fb2Library.Import;
+using Fb2Library.ObjectModel;
 
 internal partial class FictionBookImporter
 {
@@ -345,7 +346,7 @@ internal partial class FictionBookImporter
         if (this.baseUri != null)
         {
             command.Md5 = reader.GetAttribute(FB2Tag.MD5);
-            Uri uri = this.template.BindByName(this.baseUri, command);
+            Uri uri = this.template.BindByName(this.baseUri, typeof(T).GetProperties().Where(p => p.GetIndexParameters().Length == 0).ToDictionary(p => p.Name, p => Convert.ToString(p.GetValue(command, null), CultureInfo.InvariantCulture)));
             // With no query variables, only scheme, host, port and path are kept. Any query text
             // or fragment from the bound URI is dropped.
             if (this.template.QueryValueVariableNames.Count == 0)
