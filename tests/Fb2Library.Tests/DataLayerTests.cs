@@ -51,5 +51,46 @@ namespace Fb2Library.Tests
                 File.Delete(file);
             }
         }
+
+        [Fact]
+        public void CommandWrapperReadsAnotherLibrarysBooksThroughTheConvertersOfTheirColumnTypes()
+        {
+            // As LibraryImportStrategy reads a MyHomeLib database: the count, then Book2 entries streamed by column
+            // name. SQLite hands integers out as Int64, so each value goes through the (Int64, target) converter.
+            using (var connection = new SQLiteConnection("Data Source=:memory:"))
+            {
+                connection.Open();
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText = "CREATE TABLE Books (BookId INTEGER, BookTitle TEXT, Read INTEGER, Extra TEXT); " +
+                                          "INSERT INTO Books VALUES (7, 'First', 1, 'x'); INSERT INTO Books VALUES (9, NULL, 0, 'y')";
+                    command.ExecuteNonQuery();
+                }
+
+                using (var count = new DbCommandWrapper(connection.CreateCommand()))
+                {
+                    count.CommandText = "SELECT COUNT(*) FROM Books";
+                    Assert.Equal(2, count.ReadFirstValue<int>());
+                }
+
+                using (var wrapper = new DbCommandWrapper(connection.CreateCommand()))
+                {
+                    wrapper.CommandText = "SELECT BookId, BookTitle, Read, Extra FROM Books ORDER BY BookId";
+                    using (IObjectReader<Fb2Library.Import.Book2> reader = wrapper.OpenReader<Fb2Library.Import.Book2>())
+                    {
+                        Fb2Library.Import.Book2 first = reader.Read();
+                        Fb2Library.Import.Book2 second = reader.Read();
+                        Assert.Null(reader.Read());
+
+                        Assert.Equal(7, first.BookId);
+                        Assert.Equal("First", first.BookTitle);
+                        Assert.True(first.Read);
+                        Assert.Equal(9, second.BookId);
+                        Assert.Null(second.BookTitle);
+                        Assert.False(second.Read);
+                    }
+                }
+            }
+        }
     }
 }
