@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.SQLite;
 using System.IO;
@@ -90,6 +91,74 @@ namespace Fb2Library.Tests
                         Assert.False(second.Read);
                     }
                 }
+            }
+        }
+
+        private sealed class AuthorNode : Fb2Library.ObjectModel.IAuthorInfoNode
+        {
+            public AuthorNode(string firstName, string middleName, string lastName)
+            {
+                FirstName = firstName;
+                MiddleName = middleName;
+                LastName = lastName;
+                Homepage = new List<string>();
+                Email = new List<string>();
+            }
+
+            public string Id { get; set; }
+            public string FirstName { get; private set; }
+            public string MiddleName { get; private set; }
+            public string LastName { get; private set; }
+            public string NickName { get { return null; } }
+            public string DisplayName { get { return null; } }
+            public IList<string> Homepage { get; private set; }
+            public IList<string> Email { get; private set; }
+            public string AuthorInfo { get { return null; } }
+        }
+
+        private sealed class BookWrite : Fb2Library.Import.IDataAccessTransaction
+        {
+            private readonly List<Fb2Library.Entities.Author> authors = new List<Fb2Library.Entities.Author>();
+
+            public IList<Fb2Library.Entities.Author> AddedAuthors { get { return authors; } }
+        }
+
+        [Fact]
+        public void AccessProviderFindsAnAuthorByNamesOrSynonymAndCreatesOnlyAnUnknownOne()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".db");
+            try
+            {
+                using (var connection = new SQLiteConnection("Data Source=" + file))
+                using (var command = connection.CreateCommand())
+                {
+                    connection.Open();
+                    command.CommandText = "CREATE TABLE Authors (AuthorId INTEGER PRIMARY KEY, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT, EMail TEXT, Homepage TEXT, Info TEXT); " +
+                                          "CREATE TABLE AUTOR_SYNONIMS (Id INTEGER PRIMARY KEY, AuthorId INTEGER, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT); " +
+                                          "INSERT INTO Authors (AuthorId, FirstName, LastName) VALUES (1, 'Lev', 'Tolstoy'); " +
+                                          "INSERT INTO AUTOR_SYNONIMS (AuthorId, FirstName, LastName) VALUES (1, 'Leo', 'Tolstoy')";
+                    command.ExecuteNonQuery();
+                }
+
+                var access = new DataAccessBase();
+                var transaction = new BookWrite();
+                using (var db = new BLToolkit.Data.DbManager(new SqliteDataProvider(), "Data Source=" + file))
+                {
+                    // A middle name the row lacks still matches; a synonym leads to its author.
+                    Assert.Equal(1, access.FindOrCreateAuthor(new AuthorNode("Lev", "Nikolayevich", "Tolstoy"), db, transaction).Id);
+                    Assert.Equal(1, access.FindOrCreateAuthor(new AuthorNode("Leo", null, "Tolstoy"), db, transaction).Id);
+                    Assert.Empty(transaction.AddedAuthors);
+
+                    Fb2Library.Entities.Author created = access.FindOrCreateAuthor(new AuthorNode("Anna", null, "Akhmatova"), db, transaction);
+                    Assert.Equal(2, created.Id);
+                    Assert.Same(created, transaction.AddedAuthors.Single());
+                    Assert.Equal(2, access.FindOrCreateAuthor(new AuthorNode("Anna", "", "Akhmatova"), db, transaction).Id);
+                }
+            }
+            finally
+            {
+                SQLiteConnection.ClearAllPools();
+                File.Delete(file);
             }
         }
     }
