@@ -2331,7 +2331,6 @@ namespace Fb2Library.Properties {
                 return ResourceManager.GetString("DialogBoxTitle", resourceCulture);
             }
         }
-        
         internal static string AppTitle {
             get {
                 return ResourceManager.GetString("AppTitle", resourceCulture);
