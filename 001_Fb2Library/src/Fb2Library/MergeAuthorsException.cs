@@ -3,14 +3,10 @@ using System;
 namespace Fb2Library
 {
 	/// <summary>
-	/// A merge of two authors that the library refused; the authors page shows its message.
+	/// A merge of two authors that the library refused: one of them is gone, or both are the same author.
 	/// </summary>
 	[Serializable]
 	public class MergeAuthorsException : Exception
 	{
-		public MergeAuthorsException(string message)
-			: base(message)
-		{
-		}
 	}
 }
