@@ -107,6 +107,18 @@ namespace Fb2Library.Tests
                 Assert.Equal(new Version(1, 2, 1), schemaManager.SchemaVersion.DbVersion);
                 Assert.True(schemaManager.IsUnicode);
 
+                // The user row MainWindow.AuthenticateUser looks up by name before it compares the password (the
+                // comparison itself is in the WPF window, not run here).
+                IConnectionProvider provider = FirebirdProvider(container, file);
+                using (DbManager db = provider.CreateDbManager(provider.ConnectionString))
+                {
+                    db.SetCommand("INSERT INTO USERS (UserName, UserPass, HasPassword, IsOwner) VALUES (@name, @pass, 1, 1)",
+                        db.Parameter("@name", "reader"), db.Parameter("@pass", "secret")).ExecuteNonQuery();
+                    UserInfo user = db.GetTable<UserInfo>().FirstOrDefault(ui => ui.UserName == "reader");
+                    Assert.True(user.HasPassword);
+                    Assert.Equal("secret", user.UserPass);
+                }
+
                 // The charset query CreateProvider sends has no FROM clause, which Firebird 3 rejects: the
                 // program's open ends in its DatabaseException.
                 var error = Assert.Throws<DatabaseException>(() => factory.CreateFactory(file).CreateProvider());
