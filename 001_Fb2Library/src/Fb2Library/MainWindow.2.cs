@@ -313,6 +313,31 @@ namespace Fb2Library
       return false;
     }
 
+    /// <summary>
+    /// The user to log on without asking: the one remembered for this library, with the password
+    /// remembered for it (HasPassword tells whether one was), or else the library's owner, who
+    /// logs on with an empty password when the owner has none.
+    /// </summary>
+    private UserInfo GuessUserInfo(RecentUserCredentialsElement recentCredentials, IConnectionProvider connectionProvider)
+    {
+      if (recentCredentials != null)
+        return new UserInfo { UserName = recentCredentials.UserName, UserPass = recentCredentials.Password, HasPassword = recentCredentials.RememberPassword };
+
+      using (DbManager db = new DbManager(connectionProvider.DataProvider, connectionProvider.ConnectionString))
+      {
+        UserInfo owner = db.GetTable<UserInfo>().FirstOrDefault(ui => ui.IsOwner);
+        if (owner != null)
+        {
+          // HasPassword now tells whether a password to try is known: the empty one of an owner
+          // who has none; an owner with a password is asked for it.
+          bool passwordless = !owner.HasPassword;
+          owner.UserPass = passwordless ? string.Empty : null;
+          owner.HasPassword = passwordless;
+        }
+        return owner;
+      }
+    }
+
     private void Authenticate(string databaseId, bool force, IConnectionProvider connectionProvider)
     {
       if (string.IsNullOrEmpty(databaseId))
