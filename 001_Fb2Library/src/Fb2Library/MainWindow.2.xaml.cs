@@ -644,7 +644,7 @@ namespace Fb2Library
 				subscriptionToken[0] = navigationEvent.Subscribe(ThreadOption.UIThread, true,
 				                                                 e =>
 				                                                 	{
-				                                                 		if (e.NavigatedObject == context)
+				                                                 		if (e.Page == context)
 				                                                 		{
 				                                                 			navigationEvent.Unsubscribe(subscriptionToken[0]);
 				                                                 		}

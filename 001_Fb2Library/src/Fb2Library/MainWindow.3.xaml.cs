@@ -856,13 +856,9 @@ namespace Fb2Library
                     return;
                 }
 
-                // The setup step is closed on whichever monitor owns it, the dialog or this
-                // window.
+                // Dispose ends the setup step, a sub-task of the main token whichever monitor
+                // shows it.
                 setupTask.Dispose();
-                if (monitorDialog != null)
-                    monitorDialog.EndTask(setupTask);
-                else
-                    this.EndTask(setupTask);
 
                 // Index book collection
                 if (collection is BookCollection)

@@ -230,7 +230,7 @@ namespace Fb2Library
 							Uri uri = UpdateInfo.DownloadUri;
 
 							if (uri == null)
-								uri = new Uri(StringConstants.HomePageUrl);
+								uri = new Uri(Constants.ApplicationWebsite);
 
 							OpenLinkInBrowser(uri.ToString());
 							return;
@@ -355,64 +355,6 @@ namespace Fb2Library
 			}
 		}
 
-		private sealed partial class ImportLogNavigationState
-		{
-			public ImportLogState Settings2;
-			public NavigatedEvent NavigatedEventSource;
-			public SubscriptionToken[] SubscriptionTokens;
-
-			/// <summary>
-			/// Sets up the view before the worker starts. Entries are collected off the UI thread;
-			/// the completed handler runs back on the thread that started the worker.
-			/// </summary>
-			public void OnImportViewNavigated(NavigatedEventArgs eventArgs)
-			{
-				try
-				{
-					var viewState = new ImportViewState();
-					viewState.Owner = this;
-					viewState.Settings3 = Settings2;
-					viewState.View = eventArgs.Page as ImportView;
-
-					if (viewState.View != null)
-					{
-						var workerState = new ImportWorkerState();
-						workerState.ViewState = viewState;
-						workerState.Owner = this;
-						workerState.Settings4 = Settings2;
-						workerState.Tools = new CompletionHandler();
-
-						viewState.View.ImportTools = Settings2.Item;
-						viewState.View.AllowAddFiles = Settings2.Owner.AllowAddFiles;
-
-						var worker = new BackgroundWorker();
-						worker.DoWork += new DoWorkEventHandler(viewState.CollectEntries);
-						worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(workerState.OnEntriesLoaded);
-						worker.RunWorkerAsync();
-					}
-				}
-				finally
-				{
-					((EventBase)NavigatedEventSource).Unsubscribe(SubscriptionTokens[0]);
-				}
-			}
-
-			internal sealed partial class ImportViewState
-			{
-				public ImportLogNavigationState Owner;
-				public ImportLogState Settings3;
-				public ImportView View;
-			}
-
-			internal sealed partial class ImportWorkerState
-			{
-				public ImportViewState ViewState;
-				public ImportLogNavigationState Owner;
-				public ImportLogState Settings4;
-				public CompletionHandler Tools;
-			}
-		}
-
 		private sealed class ViewCloseContext
 		{
 			public MainWindow Window;
@@ -435,64 +377,6 @@ namespace Fb2Library
 
 				Window.activeViews.Remove(ViewUri);
 				Window.journalAccessor.RemoveEntry(ViewUri);
-			}
-		}
-
-		private sealed partial class ImportNavigationHandler
-		{
-			public DbCommandState Coordinator;
-			public NavigatedEvent NavigatedEventSource;
-			public IEnumerable<ImportEntry> Entries;
-			public BackgroundWorker Worker;
-			public SubscriptionToken[] SubscriptionTokens;
-
-			public void LoadEntries(object sender, DoWorkEventArgs e)
-			{
-				Entries = Coordinator.Primary.GetImportEntries();
-			}
-
-			public void OnImportNavigated(NavigatedEventArgs eventArgs)
-			{
-				try
-				{
-					var viewHolder = new ImportViewHolder();
-					viewHolder.View = eventArgs.Page as ImportView;
-
-					if (viewHolder.View != null)
-					{
-						var context = new ImportWorkerContext();
-						context.ViewHolder = viewHolder;
-						context.Parent = this;
-						context.Coordinator = Coordinator;
-						context.Tools = new CompletionHandler();
-
-						// Set before the worker starts so the view shows it is busy while entries
-						// load.
-						viewHolder.View.IsRunning = true;
-
-						// Attached here, once per handler, because the finally unsubscribes after
-						// this first navigation.
-						Worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(context.OnEntriesLoaded);
-						Worker.RunWorkerAsync();
-					}
-				}
-				finally
-				{
-					((EventBase)NavigatedEventSource).Unsubscribe(SubscriptionTokens[0]);
-				}
-			}
-
-			internal sealed class ImportViewHolder
-			{
-				public ImportView View;
-			}
-
-			internal sealed partial class ImportWorkerContext
-			{
-				public ImportViewHolder ViewHolder;
-				public ImportNavigationHandler Parent;
-				public DbCommandState Coordinator;
-				public CompletionHandler Tools;
 			}
 		}
 

@@ -80,6 +80,15 @@ namespace Fb2Library.Config {
 		/// attributes below are not what the runtime reads. Each attribute's name and default must
 		/// match its static property.
 		/// </summary>
+		/// <summary>
+		/// Every confirmation back to its default, so each message is shown again.
+		/// </summary>
+		public void Reset() {
+			foreach (System.Configuration.ConfigurationProperty property in Properties) {
+				this[property] = property.DefaultValue;
+			}
+		}
+
 		protected override System.Configuration.ConfigurationPropertyCollection Properties {
 			get {
 				return c_properties;
