@@ -1,0 +1,33 @@
+using Infragistics.Windows.DataPresenter;
+
+namespace Fb2Library.Import
+{
+    /// <summary>
+    /// The process log as its context-menu commands see it: the selected rows, the entry in focus
+    /// with its source book and the library book it matched, and the progress of the book being
+    /// worked on.
+    /// </summary>
+    internal interface IImportView
+    {
+        SelectedRecordCollection SelectedItems { get; }
+
+        Fb2DocumentEntry SelectedDocumentEntry { get; }
+
+        BriefBookInfo SourceBookInfo { get; }
+
+        BriefBookInfo LibraryBookInfo { get; }
+
+        ProcessingState BookProcessingState { get; set; }
+
+        int CurrentItemProgress { get; set; }
+    }
+
+    /// <summary>
+    /// What the process log is busy with.
+    /// </summary>
+    internal enum ProcessingState
+    {
+        Default,
+        Processing
+    }
+}
