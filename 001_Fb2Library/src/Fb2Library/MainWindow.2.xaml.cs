@@ -203,6 +203,7 @@ namespace Fb2Library
 			Authenticate(info.DatabaseId, false, provider);
 			CheckDatabaseSchema(provider);
 			storageService = provider.CreateStorage();
+			connectionProviderFactory = factory;
 
 			return provider;
 		}
@@ -273,14 +274,14 @@ namespace Fb2Library
 					
 				
 				// A total of 0 is passed because the migration reports no step count.
-				var progressController = BeginModalTask(Properties.Strings.MainWindow_MigrationInProgress, 0);
+				var progressController = BeginModalTask(Properties.Strings.MainWindow_MigrationInProgress, 0, false);
 				// A nested frame keeps the dispatcher pumping while the migration runs on a pool
 				// thread. This method may be entered on the UI thread, and PushFrame then blocks
 				// here until the continuation sets Continue to false.
 				var nestedFrame = new DispatcherFrame(true);
 				var task = Task.Factory.StartNew(() =>
 				{
-					migrator.Migrate();
+					migrator.Upgrade();
 				});
 				
 				
@@ -289,7 +290,7 @@ namespace Fb2Library
 				task.ContinueWith(r =>
 				                  	{
 				                  		nestedFrame.Continue = false;
-				                  		progressController.Close();
+				                  		progressController.EndTask();
 				                  	}, scheduler);
 
 				Dispatcher.PushFrame(nestedFrame);
@@ -325,9 +326,8 @@ namespace Fb2Library
 			                               		}
 			                               		return status;
 			                               	});
-			task.ContinueWith(t =>
-			                  	{
-			                  	}, scheduler);
+			// The status is answered on the UI thread: a prompt, or a reindex without one.
+			task.ContinueWith(new CatalogCheckState { uiScheduler = scheduler, owner = this }.OnIndexStatusCompleted, scheduler);
 		}
 
 		private void OpenConnection(IConnectionProvider provider)
@@ -357,7 +357,7 @@ namespace Fb2Library
 				{
 					// The matching items are copied to a list first, because removing them from
 					// notifications while enumerating the query would throw.
-					var items = notifications.Where(x => x.Kind == NotificationKind.DatabaseLifeTime).ToList();
+					var items = notifications.Where(x => x.Scope == NotificationScope.Collection).ToList();
 					foreach (var item in items)
 					{
 						item.Close();
@@ -382,7 +382,7 @@ namespace Fb2Library
 			{
 				try
 				{
-					var databaseConfigSection = configManager.GetConfigSection<DatabaseConfigSection>(DatabaseConfigSection.SectionName);
+					var databaseConfigSection = configManager.GetConfigSection<DatabaseConfigSection>(Properties.Strings.KEY_DATABASE_SECTION);
 					data = databaseConfigSection.Databases[databaseSchemaManager.DatabaseId];
 					// A database is added to the settings only the first time its id is seen, and
 					// the existing entry keeps its stored file name. A ConfigurationException is
@@ -404,13 +404,9 @@ namespace Fb2Library
 			var navigationEvent = eventAggregator.GetEvent<NavigatedEvent>();
 			// The token is kept in a one-element array so the handler can refer to it, because it
 			// is assigned only after Subscribe returns. The handler removes itself on the first
-			// navigation.
-			SubscriptionToken[] subscriptionToken = new SubscriptionToken[1];
-			subscriptionToken[0] = navigationEvent.Subscribe(ThreadOption.UIThread, true,
-			                                                 e =>
-			                                                 	{
-			                                                 		navigationEvent.Unsubscribe(subscriptionToken[0]);
-			                                                 	});
+			// navigation, after which the collection update and the full-text check run.
+			var reconnectState = new ReconnectState { Aggregator = data, NavigatedEventSource = navigationEvent, SubscriptionTokens = new SubscriptionToken[1], Window = this };
+			reconnectState.SubscriptionTokens[0] = navigationEvent.Subscribe(ThreadOption.UIThread, true, reconnectState.OnNavigatedSchema);
 			
 			viewFrame.NavigationService.Navigate(new NavigationTarget(new Uri("/FB2Library;component/Views/HomePageView.xaml", UriKind.Relative)));
 			// The status bar shows a warning while the database is in compatibility mode, and the
@@ -472,6 +468,41 @@ namespace Fb2Library
 			}
 			
 			return null;
+		}
+
+		public IImportCommandFactory CreateCommandFactory()
+		{
+			if (connectionProvider != null)
+			{
+				return connectionProvider.CreateCommandFactory();
+			}
+
+			return null;
+		}
+
+		public DbManager CreateDbManager(string connectionString)
+		{
+			if (connectionProvider != null)
+			{
+				return connectionProvider.CreateDbManager(connectionString);
+			}
+
+			return null;
+		}
+
+		public DbManager CreateDbManager(System.Data.IDbConnection connection)
+		{
+			if (connectionProvider != null)
+			{
+				return connectionProvider.CreateDbManager(connection);
+			}
+
+			return null;
+		}
+
+		public ISchemaVersion SchemaVersion
+		{
+			get { return connectionProvider != null ? connectionProvider.SchemaVersion : null; }
 		}
 
 		private void OpenFileCommand_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -590,7 +621,7 @@ namespace Fb2Library
 			{
 				scannerContext.DatabaseId = databaseSchemaManager.DatabaseId;
 			}
-			var section = configManager.GetConfigSection<ImportsConfigSection>(ImportsConfigSection.SectionName);
+			var section = configManager.GetConfigSection<ImportsConfigSection>(ConfigFile.ImportsSectionName);
 			// Duplicate checking and the filter always come from the current settings, not from
 			// the log.
 			scannerContext.DontCheckForDuplicate = section.DontCheckForDuplicate;

@@ -30,11 +30,9 @@ using Fb2Library.Config;
 using Fb2Library.Dialogs;
 using Fb2Library.EventBroker;
 using Fb2Library.Events;
-using Fb2Library.Formatting;
 using Fb2Library.Properties;
 using Fb2Library.Providers;
 using Fb2Library.Services;
-using Fb2Library.Tasks;
 using Fb2Library.Utils;
 using Fb2Library.ViewModels;
 using Fb2Library.Views;
@@ -223,7 +221,7 @@ namespace Fb2Library
 
 		private IDisposable BlockReentrancy()
 		{
-			monitor.BlockReentrancy();
+			monitor.Enter();
 
 			return monitor;
 		}
@@ -234,7 +232,7 @@ namespace Fb2Library
 		[Localizable(false)]
 		private void NotifyPropertyChanged(string propertyName)
 		{
-			PropertyChangedEventHandler propertyChanged = PropertyChanged;
+			PropertyChangedEventHandler propertyChanged = kid;
 			if (propertyChanged != null)
 			{
 				propertyChanged(this, new PropertyChangedEventArgs(propertyName));
@@ -379,13 +377,14 @@ namespace Fb2Library
 				// Ignore and use defaults
 			}
 
-			// Analytics monitoring
-			UserAcceptanceInfo userAcceptance = new UserAcceptanceInfo();
-			// Analytics starts only while the user has neither accepted nor declined.
-			if (userAcceptance.AcceptState == UserAcceptState.Unknown)
-			{
-				analyticsMonitor.Start();
-			}
+			// Analytics monitoring: once the application is ready the user is asked, unless the
+			// answer is stored, and the monitor starts only after acceptance.
+			AnalyticsConsentContext analyticsConsent = new AnalyticsConsentContext();
+			analyticsConsent.acceptanceInfo = new UserAcceptanceInfo();
+			analyticsConsent.applicationReadyEvent = eventAggregator.GetEvent<ApplicationReadyEvent>();
+			analyticsConsent.subscriptionTokens = new SubscriptionToken[1];
+			analyticsConsent.owner = this;
+			analyticsConsent.subscriptionTokens[0] = analyticsConsent.applicationReadyEvent.Subscribe(ThreadOption.UIThread, true, analyticsConsent.HandleAnalyticsConsent);
 
 			eventAggregator.GetEvent<ConfigurationChangedEvent>().Subscribe(ThreadOption.UIThread, e =>
 			{
@@ -434,7 +433,7 @@ namespace Fb2Library
 				// also runs on the UI thread.
 				TaskScheduler scheduler = TaskScheduler.FromCurrentSynchronizationContext();
 
-				ShowNotification(NotificationSeverity.Information, NotificationScope.Global, Strings.MainWindow_UpdatesAvailableNotification_Header, Strings.MainWindow_UpdatesAvailableNotification_Content, new TaskDialogButtonData[]
+				ShowNotification(NotificationSeverity.Info, NotificationScope.System, Strings.MainWindow_UpdatesAvailableNotification_Header, Strings.MainWindow_UpdatesAvailableNotification_Content, new TaskDialogButtonData[]
 				{
 					new TaskDialogButtonData(TaskDialogButtons.Close, Strings.MainWindow_UpdatesAvailableNotification_DetailsButton, null)
 				}).ContinueWith(t =>

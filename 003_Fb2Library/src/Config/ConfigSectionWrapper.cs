@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Configuration;
@@ -69,6 +70,28 @@ namespace Fb2Library.Config {
 				NotifyConfigurationChanged(name);
 		}
 
+		/// <summary>
+		/// Whether any value is pending.
+		/// </summary>
+		public bool IsDirty {
+			get { return values.Count > 0; }
+		}
+
+		/// <summary>
+		/// Whether a value is pending for the named property.
+		/// </summary>
+		protected bool IsDirtyMember(string name) {
+			return values.ContainsKey(name);
+		}
+
+		/// <summary>
+		/// Drops the pending values without writing or telling of them, for a wrapper that wrote
+		/// them itself.
+		/// </summary>
+		protected void ResetDirty() {
+			values.Clear();
+		}
+
 		public virtual void RejectChanges() {
 			List<string> names = values.Keys.ToList();
 			values.Clear();
@@ -81,6 +104,17 @@ namespace Fb2Library.Config {
 		/// </summary>
 		public virtual ConfigSectionWrapper CreateSnapshot() {
 			return new ConfigSectionWrapper(this);
+		}
+
+		/// <summary>
+		/// A descriptor per property of the element, reading and writing through this wrapper,
+		/// so pending edits are seen and set like the dynamic members.
+		/// </summary>
+		public PropertyDescriptorCollection GetProperties() {
+			List<PropertyDescriptor> properties = new List<PropertyDescriptor>();
+			foreach (PropertyInformation property in configSection.ElementInformation.Properties)
+				properties.Add(new WrapperPropertyDescriptor(property));
+			return new PropertyDescriptorCollection(properties.ToArray());
 		}
 
 		public override bool TryGetMember(GetMemberBinder binder, out object result) {
@@ -107,6 +141,46 @@ namespace Fb2Library.Config {
 			ConfigurationChangedEventHandler handler = ConfigurationChanged;
 			if (handler != null)
 				handler(this, new ConfigurationChangedEventArgs(propertyName));
+		}
+	
+		private sealed class WrapperPropertyDescriptor : PropertyDescriptor {
+			private readonly PropertyInformation property;
+
+			public WrapperPropertyDescriptor(PropertyInformation property) : base(property.Name, null) {
+				this.property = property;
+			}
+
+			public override Type ComponentType {
+				get { return typeof(ConfigSectionWrapper); }
+			}
+
+			public override bool IsReadOnly {
+				get { return false; }
+			}
+
+			public override Type PropertyType {
+				get { return property.Type; }
+			}
+
+			public override bool CanResetValue(object component) {
+				return false;
+			}
+
+			public override void ResetValue(object component) {
+			}
+
+			public override bool ShouldSerializeValue(object component) {
+				return false;
+			}
+
+			public override object GetValue(object component) {
+				return ((ConfigSectionWrapper)component).GetValue(Name);
+			}
+
+			public override void SetValue(object component, object value) {
+				((ConfigSectionWrapper)component).SetValue(Name, value);
+				OnValueChanged(component, EventArgs.Empty);
+			}
 		}
 	}
 }
