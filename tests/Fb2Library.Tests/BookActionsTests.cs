@@ -5,6 +5,7 @@ using System.Data;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
+using System.Text;
 using BLToolkit.Data;
 using BLToolkit.Data.DataProvider;
 using Fb2Library.Data;
@@ -13,6 +14,7 @@ using Fb2Library.Entities;
 using Fb2Library.Import;
 using Fb2Library.Providers;
 using Fb2Library.Services;
+using VirtualFileSystem.SevenZip;
 using Xunit;
 using IServiceProvider = Fb2Library.Providers.IServiceProvider;
 
@@ -153,6 +155,42 @@ namespace Fb2Library.Tests
                 Assert.Empty(BooksOf(db, 2));
                 Assert.Equal(new[] { 10, 12 }, BooksOf(db, 1));
                 Assert.Empty(db.GetTable<AuthorSynonym>().ToList());
+            }
+        }
+
+        [Fact]
+        public void ExportWritesTheBookAsTheOnlyEntryOfAZipAndASevenZipArchive()
+        {
+            var container = new CompositionContainer(new TypeCatalog(typeof(ZipFb2Exporter), typeof(SevenZipExportService)));
+            var batch = new CompositionBatch();
+            batch.AddExportedValue(new SevenZipLibrary("7z.dll"));
+            container.Compose(batch);
+            byte[] book = Encoding.UTF8.GetBytes("<FictionBook>War and Peace</FictionBook>");
+
+            // The options pages and the user tools find the exporters by their metadata.
+            var exporters = container.GetExports<IExportService, IExportServiceMetadata>().ToDictionary(e => e.Metadata.ServiceId, e => e.Value);
+            Assert.Equal(new[] { "SevenZippedFb2ExportService", "ZippedFb2ExportService" }, exporters.Keys.OrderBy(k => k).ToArray());
+
+            foreach (var exporter in exporters)
+            {
+                string path = exporter.Value.Export(new MemoryStream(book), DefaultMimeTypes.Fb2, Path.Combine(root, "out"), "Tolstoy - War", false, 0);
+
+                // The archive's extension follows the book's own; its suffix is a hidden string.
+                string suffix = exporter.Key == "ZippedFb2ExportService" ? StringTable.ejy(2004105694) : StringTable.Get(2004105253);
+                Assert.Equal(Path.Combine(root, "out", "Tolstoy - War.fb2" + suffix), path);
+                using (SharpCompress.Archives.IArchive archive = SharpCompress.Archives.ArchiveFactory.Open(path))
+                {
+                    SharpCompress.Archives.IArchiveEntry entry = archive.Entries.Single();
+                    Assert.Equal(Path.GetFileNameWithoutExtension(path), entry.Key);
+                    var content = new MemoryStream();
+                    using (Stream stream = entry.OpenEntryStream())
+                        stream.CopyTo(content);
+                    Assert.Equal(book, content.ToArray());
+                }
+
+                // Without overwrite a second export of the same name gets a numbered file.
+                string second = exporter.Value.Export(new MemoryStream(book), DefaultMimeTypes.Fb2, Path.Combine(root, "out"), "Tolstoy - War", false, 0);
+                Assert.Equal(Path.Combine(root, "out", "Tolstoy - War1.fb2" + suffix), second);
             }
         }
     }

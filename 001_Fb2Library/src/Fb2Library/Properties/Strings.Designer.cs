@@ -2329,6 +2329,9 @@ namespace Fb2Library.Properties {
         internal static string DialogBoxTitle {
             get {
                 return ResourceManager.GetString("DialogBoxTitle", resourceCulture);
+            }
+        }
+        
         internal static string AppTitle {
             get {
                 return ResourceManager.GetString("AppTitle", resourceCulture);
@@ -2458,6 +2461,12 @@ namespace Fb2Library.Properties {
         internal static string CollectionFolder_NewCollectionFolder {
             get {
                 return ResourceManager.GetString("CollectionFolder_NewCollectionFolder", resourceCulture);
+            }
+        }
+            
+        internal static string SaveToDiskCommand_AllFilesFilter {
+            get {
+                return ResourceManager.GetString("SaveToDiskCommand_AllFilesFilter", resourceCulture);
             }
         }
     }
