@@ -80,8 +80,8 @@ public sealed class MimeTypeElement : ConfigurationElement
       result.Action = MimeTypeOpenAction.OpenInInternalViewer;
     }
       //  Проверка на папку
-    else if (string.Compare(mimeInfo.Name, Fb2Library.Services.Resources.MimeType_Folder, StringComparison.Ordinal) == 0 ||
-             string.Compare(mimeInfo.SubClass, Fb2Library.Services.Resources.MimeType_Folder, StringComparison.Ordinal) == 0)
+    else if (string.Compare(mimeInfo.Name, Fb2Library.Config.Resources.MimeType_Folder, StringComparison.Ordinal) == 0 ||
+             string.Compare(mimeInfo.SubClass, Fb2Library.Config.Resources.MimeType_Folder, StringComparison.Ordinal) == 0)
     {
       result.Action = MimeTypeOpenAction.None;
     }

@@ -37,6 +37,10 @@ internal static class NativeMethods
 	[DllImport("shell32.dll", CharSet = CharSet.Unicode)]
 	public static extern IntPtr SHGetFileInfo(string pszPath, uint dwFileAttributes, ref SHFILEINFO psfi, int cbFileInfo, uint uFlags);
 
+	[DllImport("user32.dll")]
+	[return: MarshalAs(UnmanagedType.Bool)]
+	public static extern bool DestroyIcon(IntPtr hIcon);
+
 	[Flags]
 	public enum EXECUTION_STATE : uint
 	{

@@ -104,6 +104,9 @@ namespace Fb2Library.Tests
                 userMenu.MenuEntries.Add(new UserMenuEntryElementWrapper(new ExportActionElement { Id = "tool-1", Description = "Viewer", Application = "viewer.exe" }));
                 userMenu.AcceptChanges();
                 Assert.True(userMenu.IsModified);
+                // Content types: the page writes each changed row as an element of its section
+                MimeTypesConfigSection mimeTypes = Section<MimeTypesConfigSection>(config, FB2LibraryConfigSections.MimeTypes);
+                mimeTypes.ContentTypes.Add(new MimeTypeElement { MimeType = "application/zip", Action = MimeTypeOpenAction.OpenUsingUserCommand, CommandId = "tool-1" });
                 config.Save(ConfigurationSaveMode.Modified);
 
                 Configuration saved = Open(path);
@@ -117,6 +120,9 @@ namespace Fb2Library.Tests
                 ExportActionElement tool = savedMenu.Items.Cast<ExportActionElement>().Single();
                 Assert.Equal("Viewer", tool.Description);
                 Assert.Equal("viewer.exe", tool.Application);
+                MimeTypeElement zip = ((MimeTypesConfigSection)saved.Sections[FB2LibraryConfigSections.MimeTypes]).ContentTypes["application/zip"];
+                Assert.Equal(MimeTypeOpenAction.OpenUsingUserCommand, zip.Action);
+                Assert.Equal("tool-1", zip.CommandId);
             }
             finally
             {
@@ -151,6 +157,15 @@ namespace Fb2Library.Tests
             {
                 File.Delete(path);
             }
+        }
+
+        // A content type with no stored choice starts from its default: FB2 in the reader, folders not at all.
+        [Fact]
+        public void ContentTypeDefaultsOpenBooksInTheReaderAndFoldersNotAtAll()
+        {
+            Assert.Equal(MimeTypeOpenAction.OpenInInternalViewer, MimeTypeElement.CreateFromMimeType(Fb2Library.Services.DefaultMimeTypes.Fb2).Action);
+            Assert.Equal(MimeTypeOpenAction.None, MimeTypeElement.CreateFromMimeType(new Fb2Library.Services.MimeType("Folder", null, null)).Action);
+            Assert.Equal(MimeTypeOpenAction.None, MimeTypeElement.CreateFromMimeType(new Fb2Library.Services.MimeType("inode/directory", null, "Folder")).Action);
         }
 
         [Fact]

@@ -5,6 +5,8 @@ using Fb2Library.Dialogs;
 
 namespace Fb2Library.Config {
     public class WindowGeometryConfigSection : ConfigurationSection {
+        public const string SectionName = "WindowGeometry";
+
         private static readonly ConfigurationProperty left;
         private static readonly ConfigurationProperty top;
         private static readonly ConfigurationProperty width;

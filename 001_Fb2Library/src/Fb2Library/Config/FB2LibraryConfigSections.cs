@@ -6,5 +6,7 @@ namespace Fb2Library.Config
 	public static class FB2LibraryConfigSections
 	{
 		public const string Network = NetworkConfigSection.Name;
+
+		public const string MimeTypes = "MimeTypesSection";
 	}
 }

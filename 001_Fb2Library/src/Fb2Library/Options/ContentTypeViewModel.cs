@@ -159,6 +159,27 @@ namespace Fb2Library.Options
 			{
 				return true;
 			}
+
+			private void Parent_PropertyChanged(object sender, PropertyChangedEventArgs e)
+			{
+				switch (e.PropertyName)
+				{
+				case "Action":
+				case "Verb":
+				case "CommandId":
+					OnIsCheckedChanged();
+					break;
+				}
+			}
+
+			private void OnIsCheckedChanged()
+			{
+				EventHandler handler = mIsCheckedChanged;
+				if (handler != null)
+				{
+					handler(this, EventArgs.Empty);
+				}
+			}
 		}
 
 		#endregion
@@ -182,7 +203,7 @@ namespace Fb2Library.Options
 
 		#region Constructors
 
-		public ContentTypeViewModel(ContentTypeItem mimeType)
+		public ContentTypeViewModel(IMimeType mimeType)
 		{
 			mName = mimeType.Name;
 			mExtension = String.Join(@"/", mimeType.Extensions);

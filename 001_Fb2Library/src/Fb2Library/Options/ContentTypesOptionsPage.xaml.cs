@@ -7,7 +7,9 @@ using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
+using System.Linq;
 using System.Runtime.InteropServices;
+using System.Text;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Threading;
@@ -15,6 +17,10 @@ using DevExpress.Data.Filtering;
 using DevExpress.Data.Filtering.Helpers;
 using Fb2Library.Config;
 using Fb2Library.Properties;
+using Fb2Library.Services;
+using Fb2Library.Win32;
+using Microsoft.Win32;
+using CfgSections = Fb2Library.Config.FB2LibraryConfigSections;
 using HwndSource = System.Windows.Interop.HwndSource;
 using IComponentConnector = System.Windows.Markup.IComponentConnector;
 using Page = System.Windows.Controls.Page;
@@ -199,6 +205,90 @@ namespace Fb2Library.Options
 			};
 
 			worker.RunWorkerAsync();
+		}
+
+		/// <summary>
+		/// The content types the shell knows (its MIME database), less the excluded ones, are read
+		/// at once; their rows are built as the result is enumerated, so on the thread that takes
+		/// them. Each row offers the internal viewer (books the library reads), the shell's open and
+		/// edit verbs where an application is registered for them, doing nothing, and the user
+		/// menu's tools, and starts from the stored choice or the default for its type.
+		/// </summary>
+		private static IEnumerable<ContentTypeViewModel> LoadMimes(MimeTypesConfigSection configMimeTypes, IEnumerable<UserMenuEntryElementWrapper> externalTools)
+		{
+			var mimeTypes = new List<IMimeType>();
+			using (RegistryKey contentTypes = Registry.ClassesRoot.OpenSubKey(@"MIME\Database\Content Type"))
+			{
+				if (contentTypes != null)
+				{
+					foreach (string name in contentTypes.GetSubKeyNames())
+					{
+						if (ExcludedExactNames.Contains(name) || ExcludedSuffices.Any(suffix => name.EndsWith(suffix, StringComparison.InvariantCultureIgnoreCase)))
+						{
+							continue;
+						}
+						using (RegistryKey contentType = contentTypes.OpenSubKey(name))
+						{
+							var extension = contentType == null ? null : contentType.GetValue("Extension") as string;
+							if (!String.IsNullOrEmpty(extension))
+							{
+								mimeTypes.Add(new MimeType(name, null, null, extension));
+							}
+						}
+					}
+				}
+			}
+			var tools = externalTools == null ? new List<UserMenuEntryElementWrapper>() : externalTools.Where(tool => !String.IsNullOrEmpty(tool.Id)).ToList();
+
+			return mimeTypes.Select(mimeType =>
+			{
+				var mime = new ContentTypeViewModel(mimeType);
+				if (MimeUtils.KnownBookTypes.Contains(mimeType.Name))
+				{
+					mime.AddOpenAction(Strings.ContentTypeOptionPage_OpenWithInternalViewer, MimeTypeOpenAction.OpenInInternalViewer);
+				}
+				var openWith = GetVerbApplication(mimeType.DefaultExtension, AssocVerb.AssocverbOpen);
+				if (openWith != null)
+				{
+					mime.AddEntry(String.Format(Strings.ContentTypeOptionPage_OpenWith, openWith), false, MimeTypeOpenAction.OpenUsingShellExecute, AssocVerb.AssocverbOpen, null);
+				}
+				var editWith = GetVerbApplication(mimeType.DefaultExtension, AssocVerb.AssocverbEdit);
+				if (editWith != null)
+				{
+					mime.AddEntry(String.Format(Strings.ContentTypeOptionPage_EditWith, editWith), false, MimeTypeOpenAction.OpenUsingShellExecute, AssocVerb.AssocverbEdit, null);
+				}
+				mime.AddGroupedOpenAction(Strings.ContentTypeOptionPage_DoNothing, true, MimeTypeOpenAction.None);
+				foreach (var tool in tools)
+				{
+					mime.AddUserCommand(tool.DescriptionValue, tool.Id);
+				}
+
+				var element = configMimeTypes.ContentTypes[mimeType.Name] ?? MimeTypeElement.CreateFromMimeType(mimeType);
+				mime.Action = element.Action;
+				mime.Verb = element.Verb;
+				mime.CommandId = element.CommandId;
+				mime.AcceptChanges();
+				return mime;
+			});
+		}
+
+		/// <summary>
+		/// The friendly name of the application the shell runs a verb of an extension with, or
+		/// null when there is none.
+		/// </summary>
+		private static string GetVerbApplication(string extension, string verb)
+		{
+			uint length = 0;
+			if (NativeMethods.AssocQueryString(NativeMethods.AssocFlags.NoTruncate, NativeMethods.AssocStringType.FriendlyAppName, extension, verb, null, ref length) != 1 || length == 0)
+			{
+				return null;
+			}
+			var name = new StringBuilder((int)length);
+			if (NativeMethods.AssocQueryString(NativeMethods.AssocFlags.NoTruncate, NativeMethods.AssocStringType.FriendlyAppName, extension, verb, name, ref length) != 0)
+			{
+				return null;
+			}
+			return name.ToString();
 		}
 
 		private static void OnExternalToolsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -2329,6 +2329,9 @@ namespace Fb2Library.Properties {
         internal static string DialogBoxTitle {
             get {
                 return ResourceManager.GetString("DialogBoxTitle", resourceCulture);
+            }
+        }
+        
         internal static string AppTitle {
             get {
                 return ResourceManager.GetString("AppTitle", resourceCulture);

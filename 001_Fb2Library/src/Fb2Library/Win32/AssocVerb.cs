@@ -6,5 +6,7 @@ namespace Fb2Library.Win32
 	public static class AssocVerb
 	{
 		public const string AssocverbOpen = "open";
+
+		public const string AssocverbEdit = "edit";
 	}
 }
