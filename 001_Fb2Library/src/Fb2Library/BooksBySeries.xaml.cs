@@ -20,6 +20,7 @@ using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.Data.Linq.Mapping;
 using System.Linq;
+using System.Reflection;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using System.Windows;
@@ -414,7 +415,7 @@ namespace Fb2Library
 					{
 						// Replacing the item with itself raises a collection change, so the view
 						// re-evaluates the filter for this one entry without a full refresh.
-						viewModelsSource.ReplaceAt(pos, item);
+						viewModelsSource.ReplaceItemAt(pos, item);
 					}
 				}
 			}
@@ -611,7 +612,7 @@ namespace Fb2Library
 						SequenceViewModel sequenceViewModel = new SequenceViewModel(this, e.Sequence);
 						// Uses the same key rule as SequenceLookup (missing id becomes 0), so a
 						// second series without an id is never added.
-						int sequenceId = sequenceViewModel.SequenceId ?? 0;
+						int sequenceId = sequenceViewModel.SequenceId;
 						if (!viewModelsSource.Contains(sequenceId))
 						{
 							viewModelsSource.Add(sequenceViewModel);
@@ -656,13 +657,13 @@ namespace Fb2Library
 					{
 						if (e.Sequences != null)
 						{
-							foreach (SequenceInfo sequenceInfo in e.Sequences)
+							foreach (Entities.SequenceInfo sequenceInfo in e.Sequences)
 							{
 								// A missing id becomes -1 so the lookup misses, and series without
 								// an id are skipped.
-								if (viewModelsSource.Contains(sequenceInfo.SequenceId ?? -1))
+								if (viewModelsSource.Contains(sequenceInfo.SequenceId))
 								{
-									SequenceViewModel sequenceViewModel = viewModelsSource[sequenceInfo.SequenceId ?? -1];
+									SequenceViewModel sequenceViewModel = viewModelsSource[sequenceInfo.SequenceId];
 									UpdateViewModel(sequenceViewModel, ma =>
 									{
 										ma.Count++;
@@ -849,6 +850,158 @@ namespace Fb2Library
 			}
 			worker.RunWorkerCompleted += (sender, e) => OnBooksLoaded(selectedSequence, bookQuery, gate, e);
 			worker.RunWorkerAsync();
+		}
+
+		/// <summary>
+		/// Loads the series with their book counts (all books online, the books at hand offline) and links each under
+		/// its parent; every series also stays in the top-level list.
+		/// </summary>
+		private void LoadSequencesWork(object sender, DoWorkEventArgs e)
+		{
+			SequenceLookup sequences = new SequenceLookup();
+			if (!string.IsNullOrEmpty(ConnectionProvider.ConnectionString))
+			{
+				using (DbManager db = new DbManager(ConnectionProvider.DataProvider, ConnectionProvider.ConnectionString))
+				{
+					IQueryable<BookSequence> links = db.GetTable<BookSequence>();
+					if (NetworkStatusProvider.NetworkStatus != NetworkStatus.Online)
+					{
+						links = from bookSequence in links
+								join book in db.GetTable<BookInfo>() on bookSequence.BookId equals book.BookId
+								where book.FileName != null || Entities.Linq.IsBookExists(db, book)
+								select bookSequence;
+					}
+					var counts = (from bookSequence in links
+								  group bookSequence by bookSequence.SequenceId into sequenceGroup
+								  select new { SequenceId = sequenceGroup.Key, BookCount = sequenceGroup.Count() })
+						.ToDictionary(c => c.SequenceId, c => c.BookCount);
+					foreach (Entities.SequenceInfo sequence in db.GetTable<Entities.SequenceInfo>().ToList())
+					{
+						SequenceViewModel viewModel = new SequenceViewModel(this, sequence);
+						int count;
+						counts.TryGetValue(sequence.SequenceId, out count);
+						viewModel.Count = count;
+						if (!sequences.Contains(viewModel.SequenceId))
+						{
+							sequences.Add(viewModel);
+						}
+					}
+					loadFlags = NetworkStatusProvider.NetworkStatus == NetworkStatus.Online ? LoadFlags.AllBooksCounted : LoadFlags.LocalBooksCounted;
+				}
+			}
+			foreach (SequenceViewModel sequence in sequences)
+			{
+				if (sequence.ParentId.HasValue && sequence.ParentId.Value != sequence.SequenceId && sequences.Contains(sequence.ParentId.Value))
+				{
+					sequences[sequence.ParentId.Value].Children.Add(sequence);
+				}
+			}
+			e.Result = sequences;
+		}
+
+		/// <summary>
+		/// Shows the loaded series, then runs what was queued while they were missing (the filter, the navigation target).
+		/// </summary>
+		private void OnSequencesLoaded(CompletionHandler gate, RunWorkerCompletedEventArgs e)
+		{
+			gate.Stop();
+			busyIndicator.IsBusy = false;
+			if (e.Error != null)
+			{
+				throw new TargetInvocationException(e.Error);
+			}
+			Action[] actions;
+			lock (sequencesLock)
+			{
+				viewModelsSource = (SequenceLookup)e.Result;
+				InitializeSequencesView();
+				dataGrid.DataSource = viewModels;
+				ApplyFilter();
+				lock (pendingActionsLock)
+				{
+					actions = pendingActions.ToArray();
+					pendingActions.Clear();
+				}
+			}
+			foreach (Action action in actions)
+			{
+				action();
+			}
+		}
+
+		/// <summary>
+		/// The books of the series with the current user's marks; none without a series or a database.
+		/// </summary>
+		private void LoadBooks(SequenceViewModel sequence, ref BookBuffer<BookViewModel> books, DoWorkEventArgs e)
+		{
+			if (sequence == null || string.IsNullOrEmpty(ConnectionProvider.ConnectionString))
+			{
+				return;
+			}
+			int sequenceId = sequence.SequenceId;
+			using (DbManager db = new DbManager(ConnectionProvider.DataProvider, ConnectionProvider.ConnectionString))
+			{
+				var query = VirtualFolderViewModel.GetBaseQuery(db, UserInfoProvider.CurrentUserId)
+					.Where(b => db.GetTable<BookSequence>().Any(l => l.BookId == b.BookId && l.SequenceId == sequenceId));
+				books = new BookBuffer<BookViewModel>(query.ToList());
+			}
+		}
+
+		/// <summary>
+		/// Shows the books only while their series is still the selected one.
+		/// </summary>
+		private void OnBooksLoaded(SequenceViewModel sequence, BookBuffer<BookViewModel> books, CompletionHandler gate, RunWorkerCompletedEventArgs e)
+		{
+			gate.Stop();
+			busyIndicator.IsBusy = false;
+			if (e.Error != null)
+			{
+				throw new TargetInvocationException(e.Error);
+			}
+			if (ReferenceEquals(SelectedSequence, sequence))
+			{
+				bookList.DataSource = books ?? BookViewModel.Empty;
+			}
+		}
+
+		/// <summary>
+		/// Going online needs the full counts, going offline the counts of the books at hand; each kind is loaded once
+		/// per series list (loadFlags), and the filter is applied again once the counts are in.
+		/// </summary>
+		private void RefreshOnlineCounts(TaskScheduler scheduler)
+		{
+			hideUnavailableSequences = IsBookCountOutdated();
+			lock (sequencesLock)
+			{
+				if (viewModels == null)
+				{
+					return;
+				}
+				using (viewModels.DeferRefresh())
+				{
+					NotifyPropertyChanged("SequencesView");
+				}
+			}
+			Task task = null;
+			if (NetworkStatusProvider.NetworkStatus == NetworkStatus.Online)
+			{
+				if ((loadFlags & LoadFlags.AllBooksCounted) == 0)
+				{
+					task = CountAllBooksAsync();
+				}
+			}
+			else if ((loadFlags & LoadFlags.LocalBooksCounted) == 0)
+			{
+				task = CountLocalBooksAsync();
+			}
+			if (task != null)
+			{
+				task.ContinueWith(t => UpdateFilter(), scheduler);
+			}
+			else
+			{
+				UpdateFilter();
+			}
 		}
 
 		private Task CountAllBooksAsync()
@@ -1046,6 +1199,24 @@ namespace Fb2Library
 			return sequence.Count > 0 || sequence.ChildrenView.Count > 0;
 		}
 
+		private static bool MatchesAvailability(Predicate<object> availability, object item)
+		{
+			return availability == null || availability(item);
+		}
+
+		private static bool MatchesChildCriteria(Predicate<object> availability, ExpressionEvaluator evaluator, object item)
+		{
+			return MatchesAvailability(availability, item) && evaluator.Fit(item);
+		}
+
+		/// <summary>
+		/// A top-level series shows when it matches itself, or when some of its children do.
+		/// </summary>
+		private static bool MatchesParentCriteria(Predicate<object> availability, ExpressionEvaluator evaluator, object item)
+		{
+			return MatchesChildCriteria(availability, evaluator, item) || ((SequenceViewModel)item).ChildrenView.Count > 0;
+		}
+
 		/// <summary>
 		/// Обновляет фильтр серий.
 		/// </summary>
@@ -1140,7 +1311,7 @@ namespace Fb2Library
 					{
 						foreach (SequenceViewModel n in viewModels)
 						{
-							if (n.SequenceId.HasValue && n.SequenceId.Value == targetId)
+							if (n.SequenceId == targetId)
 							{
 								// Selection is cleared first so the target ends up as the only
 								// active record.
@@ -1362,7 +1533,7 @@ namespace Fb2Library
 			{
 				// Series without an id are keyed as 0, so at most one of them can be in the
 				// lookup.
-				return item.SequenceId ?? 0;
+				return item.SequenceId;
 			}
 		}
 
@@ -1405,6 +1576,17 @@ namespace Fb2Library
 				// This is a weak listener, so the page does not keep each view model alive through
 				// its PropertyChanged event.
 				PropertyChangedEventManager.AddListener(view, this, "SequencesView");
+			}
+
+			/// <summary>
+			/// A view model of a series added to the library.
+			/// </summary>
+			public SequenceViewModel(BooksBySeries view, Entities.SequenceInfo sequence)
+				: this(view)
+			{
+				SequenceId = sequence.SequenceId;
+				SequenceName = sequence.SequenceName;
+				ParentId = sequence.ParentId;
 			}
 
 			public event PropertyChangedEventHandler PropertyChanged;

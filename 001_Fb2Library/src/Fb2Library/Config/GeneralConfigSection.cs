@@ -11,6 +11,14 @@ namespace Fb2Library.Config
     {
         public const string SectionName = "General";
 
+        public const string TextFormattingModePropertyName = "TextFormattingMode";
+
+        public const string TextRenderingModePropertyName = "TextRenderingMode";
+
+        public const string AutoUpdateBookCounterPropertyName = "AutoUpdateBookCounter";
+
+        public const string HideUnavailableItemsPropertyName = "HideUnavailableItems";
+
         private static readonly System.Configuration.ConfigurationProperty colorSchemeProperty;
 
         private static readonly System.Configuration.ConfigurationProperty enableAccessibilityProperty;
