@@ -2278,6 +2278,59 @@ namespace Fb2Library.Properties {
             }
         }
         
+        internal static string KEY_RECENT_SERVER_SECTION {
+            get {
+                return ResourceManager.GetString("KEY_RECENT_SERVER_SECTION", resourceCulture);
+            }
+        }
+        
+        internal static string ValidationRules_MirrorUrlValidationRule_ErrorEmpty {
+            get {
+                return ResourceManager.GetString("ValidationRules_MirrorUrlValidationRule_ErrorEmpty", resourceCulture);
+            }
+        }
+        
+        internal static string ValidationRules_MirrorUrlValidationRule_ErrorInvalid {
+            get {
+                return ResourceManager.GetString("ValidationRules_MirrorUrlValidationRule_ErrorInvalid", resourceCulture);
+            }
+        }
+        
+        internal static string TaskDialog_CheckBoxLabel {
+            get {
+                return ResourceManager.GetString("TaskDialog_CheckBoxLabel", resourceCulture);
+            }
+        }
+        
+        internal static string TaskDialogTitle {
+            get {
+                return ResourceManager.GetString("TaskDialogTitle", resourceCulture);
+            }
+        }
+        
+        internal static string UserMenuEntryEditor_DescriptionPropertyMissingError {
+            get {
+                return ResourceManager.GetString("UserMenuEntryEditor_DescriptionPropertyMissingError", resourceCulture);
+            }
+        }
+        
+        internal static string UserMenuEntryEditor_ApplicationPropertyMissingError {
+            get {
+                return ResourceManager.GetString("UserMenuEntryEditor_ApplicationPropertyMissingError", resourceCulture);
+            }
+        }
+        
+        internal static string ConnectToServerDialog_XMLFileFilter {
+            get {
+                return ResourceManager.GetString("ConnectToServerDialog_XMLFileFilter", resourceCulture);
+            }
+        }
+        
+        internal static string DialogBoxTitle {
+            get {
+                return ResourceManager.GetString("DialogBoxTitle", resourceCulture);
+            }
+        }
         internal static string AppTitle {
             get {
                 return ResourceManager.GetString("AppTitle", resourceCulture);
@@ -2389,6 +2442,24 @@ namespace Fb2Library.Properties {
         internal static string UpdateCollectionProgressMonitor_DownloadFile {
             get {
                 return ResourceManager.GetString("UpdateCollectionProgressMonitor_DownloadFile", resourceCulture);
+            }
+        }
+        
+        internal static string CollectionFolder_NewCollection {
+            get {
+                return ResourceManager.GetString("CollectionFolder_NewCollection", resourceCulture);
+            }
+        }
+        
+        internal static string CollectionFolder_NewSmartCollection {
+            get {
+                return ResourceManager.GetString("CollectionFolder_NewSmartCollection", resourceCulture);
+            }
+        }
+        
+        internal static string CollectionFolder_NewCollectionFolder {
+            get {
+                return ResourceManager.GetString("CollectionFolder_NewCollectionFolder", resourceCulture);
             }
         }
         
