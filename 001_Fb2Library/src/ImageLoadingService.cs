@@ -55,7 +55,7 @@ sealed class ImageLoadingService : IImageLoadingService, IPartImportsSatisfiedNo
 
 	#region IImageLoadingService Members
 
-	public Task <byte[]> GetBookCoverpage(int bookId) {
+	public Task <byte[]> GetBookCoverpage(LoadingPriority priority, int bookId) {
 		return Task <byte[]>.Factory.StartNew(
 				() => {
 					// The check and the lookup are not atomic. The null-target check below also
@@ -69,8 +69,8 @@ sealed class ImageLoadingService : IImageLoadingService, IPartImportsSatisfiedNo
 						}
 					}
 					byte[] binary;
-						using(IDbConnection connection = _connectionProvider.CreateDbConnection()) {
-						binary = DbManager.DefaultManager.GetBookCoverpage(bookId, connection);
+						using(BLToolkit.Data.DbManager db = _connectionProvider.CreateDbManager(_connectionProvider.ConnectionString)) {
+						binary = DbManager.DefaultManager.GetBookCoverpage(bookId, db.Connection);
 					}
 					WeakReference weakRef = new WeakReference(binary);
 					// TryAdd leaves an existing entry, including one with a dead target, in place;

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
+using System.Configuration;
 using System.ComponentModel.Composition.Hosting;
 using System.Data;
 using System.Data.SQLite;
@@ -7,12 +8,15 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using System.Xml.Xsl;
 using BLToolkit.Data;
 using BLToolkit.Data.DataProvider;
+using Fb2Library.Config;
 using Fb2Library.Data;
 using Fb2Library.Data.Migrations;
 using Fb2Library.Entities;
@@ -234,6 +238,76 @@ namespace Fb2Library.Tests
                 manager.close();
                 SQLiteConnection.ClearAllPools();
                 Directory.Delete(root, true);
+            }
+        }
+
+        private sealed class Settings : IConfigManager
+        {
+            public T GetConfigSection<T>(string sectionName) where T : ConfigurationSection, new() { throw new NotSupportedException(); }
+            public bool IsSectionExists<T>(string sectionName) where T : ConfigurationSection { throw new NotSupportedException(); }
+            public void SaveChanges() { throw new NotSupportedException(); }
+            public ParallelOptions CreateTaskParallelOptions(int minThreadCount) { return new ParallelOptions { MaxDegreeOfParallelism = minThreadCount }; }
+            public IDatabaseConfigSection GetDatabaseConfigSection() { throw new NotSupportedException(); }
+            public IGeneralConfigSection GetGeneralConfigSection() { throw new NotSupportedException(); }
+        }
+
+        [Fact]
+        public void BookCoverComesFromItsRowAndIsReadAgainOnceTheBookIsUpdated()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".fbl");
+            string connectionString = "Data Source=" + file;
+            try
+            {
+                using (SQLiteConnection connection = new SQLiteConnection(connectionString))
+                using (SQLiteCommand command = connection.CreateCommand())
+                {
+                    connection.Open();
+                    command.CommandText = "CREATE TABLE Books (BookId INTEGER PRIMARY KEY, Coverpage BLOB)";
+                    command.ExecuteNonQuery();
+                    command.CommandText = "INSERT INTO Books (BookId, Coverpage) VALUES (5, X'89504E47'), (6, NULL)";
+                    command.ExecuteNonQuery();
+                }
+
+                using (CompositionContainer container = new CompositionContainer(new TypeCatalog(typeof(ImageLoadingService), typeof(EventAggregator))))
+                {
+                    CompositionBatch batch = new CompositionBatch();
+                    batch.AddExportedValue<IConnectionProvider>(new OpenLibrary(connectionString));
+                    batch.AddExportedValue<IConfigManager>(new Settings());
+                    container.Compose(batch);
+                    // Composed off any UI context, so the aggregator calls the service's handlers on the publisher's thread.
+                    SynchronizationContext context = SynchronizationContext.Current;
+                    SynchronizationContext.SetSynchronizationContext(null);
+                    IImageLoadingService covers;
+                    try
+                    {
+                        covers = container.GetExportedValue<IImageLoadingService>();
+                    }
+                    finally
+                    {
+                        SynchronizationContext.SetSynchronizationContext(context);
+                    }
+
+                    byte[] cover = covers.GetBookCoverpage(LoadingPriority.IndividualBook, 5).Result;
+                    Assert.Equal(new byte[] { 0x89, 0x50, 0x4E, 0x47 }, cover);
+                    Assert.Null(covers.GetBookCoverpage(LoadingPriority.Low, 6).Result);
+
+                    using (SQLiteConnection connection = new SQLiteConnection(connectionString))
+                    using (SQLiteCommand command = new SQLiteCommand("UPDATE Books SET Coverpage = X'FFD8' WHERE BookId = 5", connection))
+                    {
+                        connection.Open();
+                        command.ExecuteNonQuery();
+                    }
+                    // Until the book is told updated the cover is served from the cache; then it is read again.
+                    Assert.Same(cover, covers.GetBookCoverpage(LoadingPriority.High, 5).Result);
+                    container.GetExportedValue<IEventAggregator>().GetEvent<BookUpdatedEvent>()
+                             .Publish(new BookUpdatedEventArgs(new BookInfo(5), new int[0], new int[0], new int[0], new int[0]));
+                    Assert.Equal(new byte[] { 0xFF, 0xD8 }, covers.GetBookCoverpage(LoadingPriority.High, 5).Result);
+                }
+            }
+            finally
+            {
+                SQLiteConnection.ClearAllPools();
+                File.Delete(file);
             }
         }
 
