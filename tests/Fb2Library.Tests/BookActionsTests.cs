@@ -178,7 +178,7 @@ namespace Fb2Library.Tests
                 // The archive's extension follows the book's own; its suffix is a hidden string.
                 string suffix = exporter.Key == "ZippedFb2ExportService" ? StringTable.ejy(2004105694) : StringTable.Get(2004105253);
                 Assert.Equal(Path.Combine(root, "out", "Tolstoy - War.fb2" + suffix), path);
-                using (SharpCompress.Archives.IArchive archive = SharpCompress.Archives.ArchiveFactory.Open(path))
+                using (SharpCompress.Archives.IArchive archive = SharpCompress.Archives.ArchiveFactory.OpenArchive(path))
                 {
                     SharpCompress.Archives.IArchiveEntry entry = archive.Entries.Single();
                     Assert.Equal(Path.GetFileNameWithoutExtension(path), entry.Key);
