@@ -835,7 +835,7 @@ namespace Fb2Library
                 }
 
                 // Set: file name
-                options.CollectionFileName = filePath;
+                options.CollectionFile = filePath;
 
                 // Create database and schema, initialize connection settings for new database
                 IFactory factory = this.container.GetExportedValue<T>();
@@ -921,6 +921,23 @@ namespace Fb2Library
             if (monitorDialog != null) monitorDialog.Show();
         }
   
+        /// <summary>
+        /// Asks for the collection file on the UI thread. The task ends with the chosen file, or
+        /// cancelled when the dialog is dismissed or the progress is cancelled.
+        /// </summary>
+        private Task<string> SelectBookCollectionFile(ITaskToken getFileTask, BookCollection collection)
+        {
+            FileDialogContext context = new FileDialogContext();
+            context.cancellationSource = new CancellationTokenSource();
+            context.cancellationToken = context.cancellationSource.Token;
+            context.owner = this;
+            context.taskToken = getFileTask;
+            context.books = collection;
+            getFileTask.TaskCanceled += context.OnCancelClicked;
+
+            return Task.Factory.StartNew<string>(context.ShowOpenFileDialog, context.cancellationToken, TaskCreationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
+        }
+
         /// <summary>
         /// Downloads the collection file.
         /// </summary>
