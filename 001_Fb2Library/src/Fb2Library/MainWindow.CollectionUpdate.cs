@@ -3,11 +3,17 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel.Syndication;
 using System.Threading;
+using System.IO;
 using System.Threading.Tasks;
+using System.Threading.Tasks.Dataflow;
 using System.Xml;
 using BLToolkit.Data;
 using Fb2Library.Dialogs;
 using Fb2Library.Entities;
+using Fb2Library.Import;
+using Fb2Library.Providers;
+using Fb2Library.ViewModels;
+using SharpCompress.Archives;
 
 namespace Fb2Library
 {
@@ -22,6 +28,44 @@ namespace Fb2Library
 		{
 			SyndicationElementExtension extension = item.ElementExtensions.FirstOrDefault(IsVersionExtension);
 			return extension != null ? extension.GetObject<string>() : null;
+		}
+
+		/// <summary>
+		/// Indexes a collection file (a zip holding the collection's XML) into the library behind
+		/// provider: FictionBookImporter turns the XML into import commands, which run in batches,
+		/// each batch in one transaction. Without options the open library's id is used.
+		/// </summary>
+		private void ImportBookCollection(ITaskToken progress, IConnectionProvider provider, CreateDbOptions options, string fileName)
+		{
+			string databaseId = options != null ? options.DatabaseId : databaseSchemaManager.DatabaseId;
+			using (IArchive archive = ArchiveFactory.OpenArchive(fileName))
+			using (Stream stream = archive.Entries.First(entry => !entry.IsDirectory).OpenEntryStream())
+			using (XmlTextReader reader = new XmlTextReader(stream))
+			{
+				var importer = new FictionBookImporter(reader, provider.CreateCommandFactory(), databaseId);
+				var context = new ImportContext();
+				context.cancellationSource = new CancellationTokenSource();
+				context.taskMonitor = progress;
+				context.connectionProvider2 = provider;
+				context.importContext = importer.Context;
+				progress.TaskCanceled += context.OnCancelRequested;
+				context.actionBlock = new ActionBlock<AbstractImportCommand[]>(new Action<AbstractImportCommand[]>(context.ExecuteImportBatch));
+				context.batchBlock = new BatchBlock<AbstractImportCommand>(1000);
+				context.batchBlock.LinkTo(context.actionBlock);
+				context.batchBlock.Completion.ContinueWith(context.CompleteActionBlock);
+
+				foreach (AbstractImportCommand command in importer.EnumerateCommands())
+				{
+					if (context.cancellationSource.IsCancellationRequested)
+					{
+						break;
+					}
+					context.batchBlock.Post(command);
+				}
+
+				context.batchBlock.Complete();
+				context.actionBlock.Completion.Wait();
+			}
 		}
 
 		private sealed partial class ReconnectState
@@ -123,7 +167,7 @@ namespace Fb2Library
 				public void OnDownloaded(Task<string> task)
 				{
 					ITaskToken indexTask = Progress.BeginTask(Properties.Strings.UpdateCollectionProgressMonitor_CheckForUpdates, 100, 50);
-					Owner.Host.IndexBookCollection(indexTask, null, task.Result, Owner.Host.databaseSchemaManager.DatabaseId);
+					Owner.Host.ImportBookCollection(indexTask, Owner.Host.connectionProvider, null, task.Result);
 				}
 
 				/// <summary>
