@@ -28,6 +28,7 @@ namespace Fb2Library
     using Fb2Library.Providers;
     using Fb2Library.Services;
     using Fb2Library.ViewModels;
+    using BookCollection = Fb2Library.ViewModels.BookCollection;
     using Fb2Library.Views;
     using Fluent;
     using IFactory = Data.IFactory;

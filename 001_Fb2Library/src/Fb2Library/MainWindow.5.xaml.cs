@@ -21,6 +21,7 @@ using Fb2Library.Properties;
 using Fb2Library.Providers;
 using Fb2Library.Services;
 using Fb2Library.ViewModels;
+using BookCollection = Fb2Library.ViewModels.BookCollection;
 using Fb2Library.Views;
 
 namespace Fb2Library
