@@ -2331,6 +2331,7 @@ namespace Fb2Library.Properties {
                 return ResourceManager.GetString("DialogBoxTitle", resourceCulture);
             }
         }
+        
         internal static string AppTitle {
             get {
                 return ResourceManager.GetString("AppTitle", resourceCulture);
@@ -2450,16 +2451,22 @@ namespace Fb2Library.Properties {
                 return ResourceManager.GetString("CollectionFolder_NewCollection", resourceCulture);
             }
         }
-        
+            
         internal static string CollectionFolder_NewSmartCollection {
             get {
                 return ResourceManager.GetString("CollectionFolder_NewSmartCollection", resourceCulture);
             }
         }
-        
+            
         internal static string CollectionFolder_NewCollectionFolder {
             get {
                 return ResourceManager.GetString("CollectionFolder_NewCollectionFolder", resourceCulture);
+            }
+        }
+            
+        internal static string SaveToDiskCommand_AllFilesFilter {
+            get {
+                return ResourceManager.GetString("SaveToDiskCommand_AllFilesFilter", resourceCulture);
             }
         }
         
