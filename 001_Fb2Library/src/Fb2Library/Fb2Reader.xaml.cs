@@ -1190,7 +1190,7 @@ namespace Fb2Library
 			{
 				CompletionState completion = new CompletionState();
 				completion.parent = this;
-				completion.succeeded = e.Error == null && e.Result != null && owner._target == target;
+				completion.succeeded = e.Error == null && e.Result != null;
 				if (!completion.succeeded)
 				{
 					if (e.Error != null)
