@@ -2278,6 +2278,59 @@ namespace Fb2Library.Properties {
             }
         }
         
+        internal static string KEY_RECENT_SERVER_SECTION {
+            get {
+                return ResourceManager.GetString("KEY_RECENT_SERVER_SECTION", resourceCulture);
+            }
+        }
+        
+        internal static string ValidationRules_MirrorUrlValidationRule_ErrorEmpty {
+            get {
+                return ResourceManager.GetString("ValidationRules_MirrorUrlValidationRule_ErrorEmpty", resourceCulture);
+            }
+        }
+        
+        internal static string ValidationRules_MirrorUrlValidationRule_ErrorInvalid {
+            get {
+                return ResourceManager.GetString("ValidationRules_MirrorUrlValidationRule_ErrorInvalid", resourceCulture);
+            }
+        }
+        
+        internal static string TaskDialog_CheckBoxLabel {
+            get {
+                return ResourceManager.GetString("TaskDialog_CheckBoxLabel", resourceCulture);
+            }
+        }
+        
+        internal static string TaskDialogTitle {
+            get {
+                return ResourceManager.GetString("TaskDialogTitle", resourceCulture);
+            }
+        }
+        
+        internal static string UserMenuEntryEditor_DescriptionPropertyMissingError {
+            get {
+                return ResourceManager.GetString("UserMenuEntryEditor_DescriptionPropertyMissingError", resourceCulture);
+            }
+        }
+        
+        internal static string UserMenuEntryEditor_ApplicationPropertyMissingError {
+            get {
+                return ResourceManager.GetString("UserMenuEntryEditor_ApplicationPropertyMissingError", resourceCulture);
+            }
+        }
+        
+        internal static string ConnectToServerDialog_XMLFileFilter {
+            get {
+                return ResourceManager.GetString("ConnectToServerDialog_XMLFileFilter", resourceCulture);
+            }
+        }
+        
+        internal static string DialogBoxTitle {
+            get {
+                return ResourceManager.GetString("DialogBoxTitle", resourceCulture);
+            }
+        }
         internal static string AppTitle {
             get {
                 return ResourceManager.GetString("AppTitle", resourceCulture);
@@ -2407,6 +2460,72 @@ namespace Fb2Library.Properties {
         internal static string CollectionFolder_NewCollectionFolder {
             get {
                 return ResourceManager.GetString("CollectionFolder_NewCollectionFolder", resourceCulture);
+            }
+        }
+        
+        internal static string Library_Root {
+            get {
+                return ResourceManager.GetString("Library_Root", resourceCulture);
+            }
+        }
+        
+        internal static string Library_Views {
+            get {
+                return ResourceManager.GetString("Library_Views", resourceCulture);
+            }
+        }
+        
+        internal static string Library_Title {
+            get {
+                return ResourceManager.GetString("Library_Title", resourceCulture);
+            }
+        }
+        
+        internal static string Library_Authors {
+            get {
+                return ResourceManager.GetString("Library_Authors", resourceCulture);
+            }
+        }
+        
+        internal static string Library_Genres {
+            get {
+                return ResourceManager.GetString("Library_Genres", resourceCulture);
+            }
+        }
+        
+        internal static string Library_BuiltIn {
+            get {
+                return ResourceManager.GetString("Library_BuiltIn", resourceCulture);
+            }
+        }
+        
+        internal static string Library_AllBooks {
+            get {
+                return ResourceManager.GetString("Library_AllBooks", resourceCulture);
+            }
+        }
+        
+        internal static string Library_RecentlyAdded {
+            get {
+                return ResourceManager.GetString("Library_RecentlyAdded", resourceCulture);
+            }
+        }
+        
+        internal static string Library_RecentlyRead {
+            get {
+                return ResourceManager.GetString("Library_RecentlyRead", resourceCulture);
+            }
+        }
+        
+        internal static string Library_Search {
+            get {
+                return ResourceManager.GetString("Library_Search", resourceCulture);
+            }
+        }
+        
+        internal static string Library_LastImport {
+            get {
+                return ResourceManager.GetString("Library_LastImport", resourceCulture);
             }
         }
     }
