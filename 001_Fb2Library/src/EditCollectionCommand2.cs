@@ -39,8 +39,8 @@ internal sealed class EditCollectionCommand2 : CollectionCommandBase
 		FilterControlAdapter criteria = (FilterControlAdapter)dialog.DataContext;
 		dialog.Title = StringTable.ejy(2004158489);
 		dialog.Owner = mainWindow;
-		((ObservableCollection<object>)dialog.Buttons).Add(new TaskDialogButtonData(TaskDialogButtons.OK));
-		((ObservableCollection<object>)dialog.Buttons).Add(new TaskDialogButtonData(TaskDialogButtons.Cancel));
+		dialog.Buttons.Add(new TaskDialogButtonData(TaskDialogButtons.OK));
+		dialog.Buttons.Add(new TaskDialogButtonData(TaskDialogButtons.Cancel));
 		criteria.Name = folder.Title;
 		criteria.Limit = folder.Limit;
 		criteria.MaxCount = folder.MaxCount;
@@ -86,8 +86,8 @@ internal sealed class EditCollectionCommand2 : CollectionCommandBase
 		dialog.DataContext = manualViewModel;
 		dialog.Title = StringTable.ejy(2004158489);
 		dialog.Owner = mainWindow;
-		((ObservableCollection<object>)dialog.Buttons).Add(new TaskDialogButtonData(TaskDialogButtons.OK));
-		((ObservableCollection<object>)dialog.Buttons).Add(new TaskDialogButtonData(TaskDialogButtons.Cancel));
+		dialog.Buttons.Add(new TaskDialogButtonData(TaskDialogButtons.OK));
+		dialog.Buttons.Add(new TaskDialogButtonData(TaskDialogButtons.Cancel));
 		manualViewModel.Name = folder.Title;
 		dialog.Show();
 		if (dialog.Result.StandardButton == TaskDialogButtons.OK)

@@ -96,7 +96,7 @@ internal class TemplatePatternElementBase : FileNamePatternElement {
   private ExportFactory<OptionPatternElement> optionElementCreator;
 
   public TemplatePatternElementBase() {
-    re = new Regex(@"(%(\()|%(\[)|%(\{))");
+    re = new Regex(@"(?<pattern>\*\w+\*)|\[(?<group>[^\]]*)\]|\{(?<option>[^}]*)\}");
     key = new List<FileNamePatternElement>();
   }
 

@@ -178,7 +178,7 @@ namespace Fb2Library.Tests
                 // The archive's extension follows the book's own; its suffix is a hidden string.
                 string suffix = exporter.Key == "ZippedFb2ExportService" ? StringTable.ejy(2004105694) : StringTable.Get(2004105253);
                 Assert.Equal(Path.Combine(root, "out", "Tolstoy - War.fb2" + suffix), path);
-                using (SharpCompress.Archives.IArchive archive = SharpCompress.Archives.ArchiveFactory.Open(path))
+                using (SharpCompress.Archives.IArchive archive = SharpCompress.Archives.ArchiveFactory.OpenArchive(path))
                 {
                     SharpCompress.Archives.IArchiveEntry entry = archive.Entries.Single();
                     Assert.Equal(Path.GetFileNameWithoutExtension(path), entry.Key);
@@ -192,6 +192,43 @@ namespace Fb2Library.Tests
                 string second = exporter.Value.Export(new MemoryStream(book), DefaultMimeTypes.Fb2, Path.Combine(root, "out"), "Tolstoy - War", false, 0);
                 Assert.Equal(Path.Combine(root, "out", "Tolstoy - War1.fb2" + suffix), second);
             }
+        }
+
+        [Fact]
+        public void SavedBooksGetTheFolderAndNameTheNamingPatternGivesFromTheLibrary()
+        {
+            Execute("CREATE TABLE Books (BookId INTEGER PRIMARY KEY, BookTitle TEXT, Lang TEXT, SrcLang TEXT, Keywords TEXT, DateValue TEXT, DateText TEXT)",
+                    "CREATE TABLE Sequences (SequenceId INTEGER PRIMARY KEY, SequenceName TEXT, SequenceNumber INTEGER, ParentId INTEGER)",
+                    "CREATE TABLE BOOK_SEQUENCE (BookId INTEGER, SequenceId INTEGER, SequenceNumber TEXT)",
+                    "CREATE TABLE BOOK_GENRE (BookId INTEGER, GenreId TEXT)",
+                    "INSERT INTO Books (BookId, BookTitle, Lang) VALUES (10, 'War and Peace', 'ru'), (13, 'The Seagull', 'ru')",
+                    "INSERT INTO Sequences (SequenceId, SequenceName) VALUES (1, 'Epics')",
+                    "INSERT INTO BOOK_SEQUENCE VALUES (10, 1, '1')",
+                    "INSERT INTO BOOK_GENRE VALUES (10, 'prose_classic')");
+            var container = new CompositionContainer(new TypeCatalog(typeof(FileNameCreationService), typeof(Fb2Library.Services.GroupPatternElement),
+                typeof(Fb2Library.Services.OptionPatternElement), typeof(AuthorLastNamePatternElement), typeof(AuthorFirstNamePatternElement),
+                typeof(SequenceNumberElement), typeof(BookTitlePatternElement), typeof(ZipFb2Exporter)));
+            var batch = new CompositionBatch();
+            batch.AddExportedValue(container);
+            batch.AddExportedValue(new SevenZipLibrary("7z.dll"));
+            container.Compose(batch);
+            var names = container.GetExportedValue<INameCreationService>();
+            var exporter = container.GetExportedValue<IExportService>("ZippedFb2ExportService");
+            var library = new OpenLibrary(connectionString);
+
+            // Author, then the series number and title; a group whose elements have no value drops out.
+            char separator = Path.DirectorySeparatorChar;
+            IFileNamePattern pattern = names.Parse("*NL*[ *NF*]" + separator + "[*SII* ]*BN*");
+            foreach (int bookId in new[] { 10, 13 })
+            {
+                string name = names.CreateFileName(pattern, new BookInfoAdapter(new BookInfo(bookId), library));
+                exporter.Export(new MemoryStream(Encoding.UTF8.GetBytes("book " + bookId)), DefaultMimeTypes.Fb2,
+                    Path.Combine(root, Path.GetDirectoryName(name)), Path.GetFileName(name), false, 0);
+            }
+
+            string suffix = ".fb2" + StringTable.ejy(2004105694);
+            Assert.True(File.Exists(Path.Combine(root, "Tolstoy Leo", "01 War and Peace" + suffix)));
+            Assert.True(File.Exists(Path.Combine(root, "Chekhov Anton", "The Seagull" + suffix)));
         }
     }
 }

@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Windows;
+using System.Windows.Data;
 
 namespace Fb2Library.Dialogs
 {
@@ -20,7 +21,7 @@ namespace Fb2Library.Dialogs
                 if (bindingGroup != null)
                 {
                     bool isValid = bindingGroup.ValidateWithoutUpdate();
-                    foreach (var bindingExpression in bindingGroup.BindingExpressions)
+                    foreach (BindingExpression bindingExpression in bindingGroup.BindingExpressions)
                     {
                         var binding = bindingExpression.ParentBinding;
                         if (binding.ValidationRules.Count > 0 || binding.ValidatesOnDataErrors)

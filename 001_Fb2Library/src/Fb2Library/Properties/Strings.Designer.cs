@@ -2535,5 +2535,11 @@ namespace Fb2Library.Properties {
                 return ResourceManager.GetString("Library_LastImport", resourceCulture);
             }
         }
+        
+        internal static string NewBookCollection_Title {
+            get {
+                return ResourceManager.GetString("NewBookCollection_Title", resourceCulture);
+            }
+        }
     }
 }
