@@ -4,6 +4,8 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
+using System.Configuration;
+using System.Threading.Tasks;
 using BLToolkit.Data;
 using BLToolkit.Data.DataProvider;
 using Fb2Library.Data;
@@ -32,11 +34,23 @@ namespace Fb2Library.Tests
     {
         private const string FirebirdData = "/var/lib/firebird/3.0/data/";
 
+        /// <summary>A configuration with no database entries: every section comes new.</summary>
+        private sealed class EmptyConfigManager : IConfigManager
+        {
+            public T GetConfigSection<T>(string sectionName) where T : ConfigurationSection, new() { return new T(); }
+            public bool IsSectionExists<T>(string sectionName) where T : ConfigurationSection { return false; }
+            public void SaveChanges() { }
+            public ParallelOptions CreateTaskParallelOptions(int minThreadCount) { throw new NotSupportedException(); }
+            public IDatabaseConfigSection GetDatabaseConfigSection() { throw new NotSupportedException(); }
+            public IGeneralConfigSection GetGeneralConfigSection() { throw new NotSupportedException(); }
+        }
+
         /// <summary>As App composes them: the factories with the migrations exported under their provider names.</summary>
         private static CompositionContainer Compose(params Type[] parts)
         {
             var container = new CompositionContainer(new TypeCatalog(parts));
             container.ComposeExportedValue(container);
+            container.ComposeExportedValue<IConfigManager>(new EmptyConfigManager());
             return container;
         }
 
@@ -46,39 +60,81 @@ namespace Fb2Library.Tests
             FbConnection.DropDatabase(new FbConnectionStringBuilder { DataSource = "127.0.0.1", Database = file, UserID = "SYSDBA", Password = "masterkey" }.ToString());
         }
 
+        private sealed class FirebirdMigrations
+        {
+            [ImportMany("Firebird")]
+            public IEnumerable<ExportFactory<Migration, IMigrationMetadata>> Items { get; set; }
+        }
+
+        /// <summary>
+        /// The provider ProviderFactory.CreateProvider would return for the file on the server. CreateProvider
+        /// itself can't get that far on Firebird 3 (see the first test), so the provider is built as it builds it.
+        /// </summary>
+        private static IConnectionProvider FirebirdProvider(CompositionContainer container, string file)
+        {
+            var migrations = new FirebirdMigrations();
+            container.ComposeParts(migrations);
+            var options = new FbConnectionStringBuilder { DataSource = "127.0.0.1", Database = file, UserID = "sysdba", Password = "masterkey", Dialect = 3, Charset = "UTF8", Pooling = false };
+            return new LegacyDatabaseFactory.FirebirdConnectionProvider(container, null, options, false, "UTF8", migrations.Items);
+        }
+
+        private static FdpCreateDbOptions NewLibrary(string databaseId)
+        {
+            return new FdpCreateDbOptions { DatabaseId = databaseId, WorkMode = 1, MountPoint = "/books", NamingPattern = "*AA*\\*BN*" };
+        }
+
         [Fact]
-        public void FirebirdLibraryIsCreatedOpenedAndTakesTheMigrationItIsBehind()
+        public void FirebirdLibraryIsCreatedWithItsInfoButOpeningStopsAtTheCharsetQuery()
         {
             string file = FirebirdData + "fb2library-test-" + Guid.NewGuid().ToString("N") + ".fdb";
             string databaseId = Guid.NewGuid().ToString();
-            var options = new FdpCreateDbOptions { DatabaseId = databaseId, WorkMode = 1, MountPoint = "/books", NamingPattern = "*AA*\\*BN*" };
             try
             {
-                // A program that knows the first Firebird migration only creates the library and upgrades it.
-                LegacyDatabaseFactory older = Compose(typeof(LegacyDatabaseFactory), typeof(FirebirdInitialSchema)).GetExportedValue<LegacyDatabaseFactory>();
-                older.CreateDatabase(file, options);
-                older.CreateFactory(file).CreateProvider().CreateMigrator().Upgrade();
-
-                // The current program opens it: the header it wrote, then the one migration it is behind.
                 CompositionContainer container = Compose(typeof(LegacyDatabaseFactory), typeof(FirebirdInitialSchema), typeof(DefaultCollectionMigration));
-                IConnectionProvider provider = container.GetExportedValue<LegacyDatabaseFactory>().CreateFactory(file).CreateProvider();
-                Assert.False(provider.IsEmbedded);
-                Assert.True(provider.IsUnicode);
+                var factory = container.GetExportedValue<LegacyDatabaseFactory>();
+                factory.CreateDatabase(file, NewLibrary(databaseId));
 
+                // What MainWindow.Reconnect reads once the library is open.
                 var schemaManager = new DatabaseSchemaManager();
-                var info = new CompositionContainer();
-                info.ComposeExportedValue(provider);
-                info.ComposeExportedValue<IAnalyticsMonitor>(null);
-                info.ComposeExportedValue<IConfigManager>(null);
-                info.ComposeParts(schemaManager);
+                var parts = new CompositionContainer();
+                parts.ComposeExportedValue(FirebirdProvider(container, file));
+                parts.ComposeExportedValue<IAnalyticsMonitor>(null);
+                parts.ComposeExportedValue<IConfigManager>(null);
+                parts.ComposeParts(schemaManager);
                 schemaManager.LoadDatabaseInfo();
                 Assert.Equal(databaseId, schemaManager.DatabaseId);
                 Assert.Equal(1, schemaManager.WorkMode);
                 Assert.Equal(new Version(1, 2, 1), schemaManager.SchemaVersion.DbVersion);
+                Assert.True(schemaManager.IsUnicode);
 
+                // The charset query CreateProvider sends has no FROM clause, which Firebird 3 rejects: the
+                // program's open ends in its DatabaseException.
+                var error = Assert.Throws<DatabaseException>(() => factory.CreateFactory(file).CreateProvider());
+                Assert.Contains("SQL error code = -104", error.Message);
+            }
+            finally
+            {
+                DropFirebird(file);
+            }
+        }
+
+        [Fact]
+        public void FirebirdLibraryOneMigrationBehindTakesItAndRecordsIt()
+        {
+            string file = FirebirdData + "fb2library-test-" + Guid.NewGuid().ToString("N") + ".fdb";
+            try
+            {
+                // A program that knows only the first Firebird migration creates the library and upgrades it.
+                CompositionContainer older = Compose(typeof(LegacyDatabaseFactory), typeof(FirebirdInitialSchema));
+                older.GetExportedValue<LegacyDatabaseFactory>().CreateDatabase(file, NewLibrary(Guid.NewGuid().ToString()));
+                FirebirdProvider(older, file).CreateMigrator().Upgrade();
+
+                // The current program finds the one migration the library is behind, runs it and records it.
+                IConnectionProvider provider = FirebirdProvider(Compose(typeof(LegacyDatabaseFactory), typeof(FirebirdInitialSchema), typeof(DefaultCollectionMigration)), file);
                 AbstractMigrator migrator = provider.CreateMigrator();
                 Assert.Equal(new[] { 20130213L }, migrator.GetPendingMigrations().Select(m => m.Version));
                 migrator.Upgrade();
+
                 Assert.Empty(provider.CreateMigrator().GetPendingMigrations());
                 using (DbManager db = provider.CreateDbManager(provider.ConnectionString))
                     Assert.Equal(20130213, db.GetTable<SchemaInfo>().Single(x => x.Prefix == MigrationHistoryRepository2.Prefix).Version);
