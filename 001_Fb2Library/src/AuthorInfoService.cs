@@ -92,7 +92,10 @@ internal sealed class AuthorInfoService : IAuthorInfoService
                             return;
                         }
                         int bookId = books[i];
-                        BookInfo book = db.GetTable<BookInfo>().First(b => b.BookId == bookId);
+                        BookInfo book = db.GetTable<BookInfo>()
+                            .Where(b => b.BookId == bookId)
+                            .Select(b => new BookInfo { BookId = b.BookId, FileName = b.FileName, FilePath = b.FilePath, Extension = b.Extension })
+                            .First();
                         serviceProvider.Storage.DeleteBook(db, book);
                         if (deleteExternalFiles && serviceProvider.Storage.IsExternal && book.FilePath != null && System.IO.File.Exists(book.FilePath))
                         {

@@ -11,7 +11,7 @@ public sealed class NavigationEntity : NavigationTarget
 {
     private readonly Author author;
     private readonly GenreInfo genre;
-    private readonly SequenceInfo sequence;
+    private readonly Fb2Library.Entities.SequenceInfo sequence;
 
     /// <summary>
     /// Both uri and the entity are required; the entity must not be null.
@@ -34,7 +34,7 @@ public sealed class NavigationEntity : NavigationTarget
         this.genre = genre;
     }
 
-    public NavigationEntity(Uri uri, SequenceInfo sequence)
+    public NavigationEntity(Uri uri, Fb2Library.Entities.SequenceInfo sequence)
         : base(uri)
     {
         if (sequence == null)
@@ -53,7 +53,7 @@ public sealed class NavigationEntity : NavigationTarget
         get { return genre; }
     }
 
-    public SequenceInfo BookSerie
+    public Fb2Library.Entities.SequenceInfo BookSerie
     {
         get { return sequence; }
     }
