@@ -199,7 +199,7 @@ namespace Fb2Library.Tests
         {
             Execute("CREATE TABLE Books (BookId INTEGER PRIMARY KEY, BookTitle TEXT, Lang TEXT, SrcLang TEXT, Keywords TEXT, DateValue TEXT, DateText TEXT)",
                     "CREATE TABLE Sequences (SequenceId INTEGER PRIMARY KEY, SequenceName TEXT, SequenceNumber INTEGER, ParentId INTEGER)",
-                    "CREATE TABLE BOOK_SEQUENCE (BookId INTEGER, SequenceId INTEGER, SequenceNumber TEXT)",
+                    "CREATE TABLE BOOK_SEQUENCE (BookId INTEGER, SequenceId INTEGER, SEQNUMBER TEXT)",
                     "CREATE TABLE BOOK_GENRE (BookId INTEGER, GenreId TEXT)",
                     "INSERT INTO Books (BookId, BookTitle, Lang) VALUES (10, 'War and Peace', 'ru'), (13, 'The Seagull', 'ru')",
                     "INSERT INTO Sequences (SequenceId, SequenceName) VALUES (1, 'Epics')",
