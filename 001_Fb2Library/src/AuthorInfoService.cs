@@ -125,7 +125,7 @@ internal sealed class AuthorInfoService : IAuthorInfoService
             Author source = db.GetTable<Author>().FirstOrDefault(a => a.AuthorId == sourceAuthorId);
             if (source == null || sourceAuthorId == targetAuthorId || !db.GetTable<Author>().Any(a => a.AuthorId == targetAuthorId))
             {
-                throw new MergeAuthorsException("Both authors must exist and differ.");
+                throw new MergeAuthorsException();
             }
 
             // A book the target already has keeps one link; the source's other books pass to it.
