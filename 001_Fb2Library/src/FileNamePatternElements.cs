@@ -96,7 +96,7 @@ internal class TemplatePatternElementBase : FileNamePatternElement {
   private ExportFactory<OptionPatternElement> optionElementCreator;
 
   public TemplatePatternElementBase() {
-    re = new Regex(@"(?<pattern>\*\w+\*)|\[(?<group>[^\]]*)\]|\{(?<option>[^}]*)\}");
+    re = new Regex(@"(?<pattern>\*\w+\*)|\[(?<group>[^\]]*)\]");
     key = new List<FileNamePatternElement>();
   }
 
