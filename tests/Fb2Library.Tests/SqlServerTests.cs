@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
+using System.ComponentModel.Composition.Primitives;
 using System.Configuration;
 using System.Data.SqlClient;
 using System.IO;
@@ -201,15 +202,17 @@ namespace Fb2Library.Tests
             }
         }
 
-        // Composed as App composes the module's exports: the factory finds its migrations, the
-        // default genre table and the configuration through MEF.
+        // Composed as App composes the module's exports once its assembly is in App's catalog: the
+        // module's parts beside the program's parts that export what they import (the factory's
+        // migrations, the default genre table, the configuration).
         private static CompositionContainer ComposeModule()
         {
-            var catalog = new TypeCatalog(typeof(SqlServerConnectionFactory), typeof(SqlServerDatabaseInfoViewModel), typeof(AddStatTablesMigration), typeof(AddUpdatedBooksIndex));
+            var catalog = new AggregateCatalog(
+                new TypeCatalog(typeof(SqlServerConnectionFactory), typeof(SqlServerDatabaseInfoViewModel), typeof(AddStatTablesMigration), typeof(AddUpdatedBooksIndex)),
+                new TypeCatalog(typeof(DefaultGenreTable)));
             var container = new CompositionContainer(catalog);
             container.ComposeExportedValue(container);
             container.ComposeExportedValue<IConfigManager>(new ModuleConfig());
-            container.ComposeExportedValue<IGenreTable>("Default", null);
             return container;
         }
 
@@ -266,6 +269,24 @@ namespace Fb2Library.Tests
             // The page asks for 003's view model under the open provider's name, as 002's
             // DatabaseInfoView does; the view model itself reads the database when it is made.
             Assert.Single(container.GetExports<Fb2Library.ViewModels.DatabaseInfoViewModel>(provider.DataProviderName));
+        }
+
+        [Fact]
+        public void ModulesImportsAreMetByTheProgramsExports()
+        {
+            CompositionContainer container = ComposeModule();
+            IConnectionProvider provider = container.GetExportedValue<SqlServerConnectionFactory>().CreateFactory(Settings("Books", null)).CreateProvider();
+            // The open library, as MainWindow exports it.
+            container.ComposeExportedValue(provider);
+
+            foreach (ComposablePartDefinition part in container.Catalog.Parts)
+            {
+                foreach (ImportDefinition import in part.ImportDefinitions)
+                {
+                    int count = container.GetExports(import).Count();
+                    Assert.True(import.Cardinality == ImportCardinality.ZeroOrMore || count == 1, part + " imports " + import.ContractName + ": " + count + " exports");
+                }
+            }
         }
 
         [Fact]
