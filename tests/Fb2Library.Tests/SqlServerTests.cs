@@ -274,12 +274,21 @@ namespace Fb2Library.Tests
         [Fact]
         public void ModulesImportsAreMetByTheProgramsExports()
         {
-            CompositionContainer container = ComposeModule();
+            // The module's book store beside the program's parts it imports; the program's window
+            // exports the open library, the service provider and the 7-Zip library (WPF, so given here).
+            var catalog = new AggregateCatalog(
+                new TypeCatalog(typeof(SqlServerConnectionFactory), typeof(SqlServerDatabaseStorage), typeof(SqlServerDatabaseInfoViewModel), typeof(AddStatTablesMigration), typeof(AddUpdatedBooksIndex)),
+                new TypeCatalog(typeof(DefaultGenreTable), typeof(MimeDatabase), typeof(Fb2Library.BookFormats.BookFormatFactory), typeof(Fb2Library.BookFormats.FictionBookMetadataService),
+                    typeof(BookInfoService), typeof(FileNameCreationService), typeof(Fb2Library.EventBroker.EventAggregator)));
+            var container = new CompositionContainer(catalog);
+            container.ComposeExportedValue(container);
+            container.ComposeExportedValue<IConfigManager>(new ModuleConfig());
             IConnectionProvider provider = container.GetExportedValue<SqlServerConnectionFactory>().CreateFactory(Settings("Books", null)).CreateProvider();
-            // The open library, as MainWindow exports it.
             container.ComposeExportedValue(provider);
+            container.ComposeExportedValue<Fb2Library.Providers.IServiceProvider>(null);
+            container.ComposeExportedValue<VirtualFileSystem.SevenZip.SevenZipLibrary>(null);
 
-            foreach (ComposablePartDefinition part in container.Catalog.Parts)
+            foreach (ComposablePartDefinition part in catalog.Catalogs.First().Parts)
             {
                 foreach (ImportDefinition import in part.ImportDefinitions)
                 {
