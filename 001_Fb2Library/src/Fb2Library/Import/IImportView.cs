@@ -20,6 +20,11 @@ namespace Fb2Library.Import
         ProcessingState BookProcessingState { get; set; }
 
         int CurrentItemProgress { get; set; }
+
+        /// <summary>
+        /// The import the log belongs to.
+        /// </summary>
+        ImportRunner ViewModel { get; }
     }
 
     /// <summary>

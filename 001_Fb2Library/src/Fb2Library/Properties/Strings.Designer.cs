@@ -2528,5 +2528,89 @@ namespace Fb2Library.Properties {
                 return ResourceManager.GetString("Library_LastImport", resourceCulture);
             }
         }
+        
+        internal static string ImportDialog_OpenFileDialogFilter {
+            get {
+                return ResourceManager.GetString("ImportDialog_OpenFileDialogFilter", resourceCulture);
+            }
+        }
+        
+        internal static string LegendItem_ArchiveError_Tooltip {
+            get {
+                return ResourceManager.GetString("LegendItem_ArchiveError_Tooltip", resourceCulture);
+            }
+        }
+        
+        internal static string LegendItem_DatabaseError_Tooltip {
+            get {
+                return ResourceManager.GetString("LegendItem_DatabaseError_Tooltip", resourceCulture);
+            }
+        }
+        
+        internal static string LegendItem_DuplicateIDDiffer_Tooltip {
+            get {
+                return ResourceManager.GetString("LegendItem_DuplicateIDDiffer_Tooltip", resourceCulture);
+            }
+        }
+        
+        internal static string LegendItem_DuplicateNewer_Tooltip {
+            get {
+                return ResourceManager.GetString("LegendItem_DuplicateNewer_Tooltip", resourceCulture);
+            }
+        }
+        
+        internal static string LegendItem_DuplicateOlder_Tooltip {
+            get {
+                return ResourceManager.GetString("LegendItem_DuplicateOlder_Tooltip", resourceCulture);
+            }
+        }
+        
+        internal static string LegendItem_DuplicateTitleDiffer_Tooltip {
+            get {
+                return ResourceManager.GetString("LegendItem_DuplicateTitleDiffer_Tooltip", resourceCulture);
+            }
+        }
+        
+        internal static string LegendItem_Duplicate_Tooltip {
+            get {
+                return ResourceManager.GetString("LegendItem_Duplicate_Tooltip", resourceCulture);
+            }
+        }
+        
+        internal static string LegendItem_FilteredOut_Tooltip {
+            get {
+                return ResourceManager.GetString("LegendItem_FilteredOut_Tooltip", resourceCulture);
+            }
+        }
+        
+        internal static string LegendItem_NeedDescription_Tooltip {
+            get {
+                return ResourceManager.GetString("LegendItem_NeedDescription_Tooltip", resourceCulture);
+            }
+        }
+        
+        internal static string LegendItem_New_Tooltip {
+            get {
+                return ResourceManager.GetString("LegendItem_New_Tooltip", resourceCulture);
+            }
+        }
+        
+        internal static string LegendItem_ParsingError_Tooltip {
+            get {
+                return ResourceManager.GetString("LegendItem_ParsingError_Tooltip", resourceCulture);
+            }
+        }
+        
+        internal static string LegendItem_Ready_Tooltip {
+            get {
+                return ResourceManager.GetString("LegendItem_Ready_Tooltip", resourceCulture);
+            }
+        }
+        
+        internal static string LegendItem_Updated_Tooltip {
+            get {
+                return ResourceManager.GetString("LegendItem_Updated_Tooltip", resourceCulture);
+            }
+        }
     }
 }
