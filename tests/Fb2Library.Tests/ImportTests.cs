@@ -411,6 +411,47 @@ namespace Fb2Library.Tests
             Assert.False(File.Exists(path));
         }
 
+        /// <summary>
+        /// The runner logs what became of each entry: a malformed book as ParsingError, a file that
+        /// went away after the scan as ArchiveError; the saved log reopens with the same entries,
+        /// and a cleared log is empty.
+        /// </summary>
+        [Fact]
+        public void TheRunnerLogsFailedEntriesAndItsLogReopens()
+        {
+            string connectionString = "Data Source=" + Path.Combine(root, "library.fbl");
+            string folder = Path.Combine(root, "books");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "broken.fb2"), "<" + N(2004106543) + "><" + N(2004106557) + ">");
+            string gone = new Book { Title = "Solaris", Genre = "sf", DocumentId = "doc-2" }.Write(Path.Combine(folder, "solaris.fb2"));
+            var strategy = new FileSystemImportStrategy(manager, container.GetExportedValue<IMimeDatabase>(), container.GetExportedValue<IBookFormatFactory>());
+            var source = new FileSystemImportSource("library-1") { FileObject = manager.ResolveFile(folder), SelectFoundFiles = true };
+            var runner = new ImportRunner(strategy, source) { ConnectionProvider = new OpenLibrary(connectionString), FileSystemManager = manager };
+            runner.Scan(new TaskToken("Import", 0, true));
+            File.Delete(gone);
+
+            runner.Process(new TaskToken("Import", 2, true));
+
+            Dictionary<string, ImportStatus> statuses = runner.Documents.ToDictionary(x => Path.GetFileName(x.FileName), x => x.Status);
+            Assert.Equal(ImportStatus.ParsingError, statuses["broken.fb2"]);
+            Assert.Equal(ImportStatus.ArchiveError, statuses["solaris.fb2"]);
+            Assert.All(runner.Documents, x => Assert.False(string.IsNullOrEmpty(x.ErrorText)));
+
+            string log = Path.Combine(root, "import.log");
+            runner.SaveLog(log);
+            runner.ClearLog();
+            Assert.Empty(runner.Documents);
+            Assert.Empty(runner.Entries);
+
+            ImportLogSerializer serializer = strategy.CreateOptions();
+            using (var xml = new XmlTextReader(log))
+                serializer.ReadFrom(xml);
+            var reopened = new ImportRunner(strategy, source);
+            reopened.Load(serializer);
+            Assert.Equal(statuses, reopened.Documents.ToDictionary(x => Path.GetFileName(x.FileName), x => x.Status));
+            Assert.Equal(2, reopened.Entries.Count);
+        }
+
         [Fact]
         public void TheMimeDatabaseFindsATypeByFileNameExtensionOrName()
         {
