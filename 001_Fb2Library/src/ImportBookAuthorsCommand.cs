@@ -3,7 +3,6 @@ using Fb2Library.Converters;
 using BLToolkit.Data;
 using BLToolkit.DataAccess;
 using Fb2Library.Entities;
-using Fb2Library.FictionBook;
 using Fb2Library.Import;
 
 internal sealed class ImportBookAuthorsCommand : ImportBookAuthorCommandBase
