@@ -1,5 +1,7 @@
 using System;
 using BLToolkit.Data;
+using Fb2Library.Entities;
+using BLToolkit.Data.Linq;
 using Fb2Library.Import;
 
 internal sealed class BatchImportCommand : ImportSequenceCommandBase
@@ -10,5 +12,6 @@ internal sealed class BatchImportCommand : ImportSequenceCommandBase
 		query(db, this);
 	}
 
-	private static readonly Func<DbManager, BatchImportCommand, int> query;
+	private static readonly Func<DbManager, BatchImportCommand, int> query =
+		(db, command) => db.GetTable<Fb2Library.Entities.SequenceInfo>().Insert(() => new Fb2Library.Entities.SequenceInfo { SequenceId = command.Id, SequenceName = command.Name });
 }

@@ -1,5 +1,6 @@
 using System;
 using BLToolkit.Data;
+using BLToolkit.Data.Linq;
 using Fb2Library.Data;
 using Fb2Library.Entities;
 using Fb2Library.Import;
@@ -8,7 +9,8 @@ using Fb2Library.Import;
 /// Command for importing book genre.
 /// </summary>
 internal sealed class BookGenreImportCommand : ImportBookGenreCommandBase {
-	private static readonly Func<DbManager, BookGenreImportCommand, int> addBookGenre;
+	private static readonly Func<DbManager, BookGenreImportCommand, int> addBookGenre =
+		(db, command) => db.GetTable<BookGenre>().Insert(() => new BookGenre { BookId = command.BookId, GenreId = command.GenreId });
 
 	/// <summary>
 	/// Executes the command.

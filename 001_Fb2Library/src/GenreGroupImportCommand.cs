@@ -1,10 +1,13 @@
 using System;
 using BLToolkit.Data;
+using Fb2Library.Entities;
+using BLToolkit.Data.Linq;
 using Fb2Library.Import;
 
 internal sealed class GenreGroupImportCommand : ImportGenreGroupCommandBase
 {
-    private static readonly Func<DbManager, GenreGroupImportCommand, int> executeQuery;
+    private static readonly Func<DbManager, GenreGroupImportCommand, int> executeQuery =
+        (db, command) => db.GetTable<GenreGroup>().Insert(() => new GenreGroup { Id = command.Code, RuName = command.RuDescription, EnName = command.EnDescription });
 
     /// <summary>
     /// Both group names are cut to 30 characters before they reach the query.
