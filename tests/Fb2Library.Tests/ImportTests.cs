@@ -3,9 +3,19 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
+using System.ComponentModel.Composition;
+using System.Data;
+using System.Data.SQLite;
 using System.Text;
+using System.Transactions;
 using System.Xml;
+using BLToolkit.Data;
+using BLToolkit.Data.DataProvider;
 using Fb2Library.BookFormats;
+using Fb2Library.Data;
+using Fb2Library.Data.Migrations;
+using Fb2Library.Entities;
+using Fb2Library.EventBroker;
 using Fb2Library.Import;
 using Fb2Library.ObjectModel;
 using Fb2Library.Providers;
@@ -301,6 +311,145 @@ namespace Fb2Library.Tests
             Assert.Equal(5, entries.Count);
             Assert.Equal(new Dictionary<string, string> { { "picnic.fb2", "Пикник на обочине" }, { "solaris.fb2", "Solaris" }, { "snail.fb2", "Улитка на склоне" }, { "god.fb2", "Трудно быть богом" } }, titles);
             Assert.Contains(entries.Cast<ImportRecord>(), x => x.NameURI.StartsWith("zip:") && x.NameURI.EndsWith("snail.zip!/snail.fb2"));
+        }
+
+        // The open library as the program's connection provider hands it to the storage.
+        private sealed class OpenLibrary : IConnectionProvider, IDatabaseInfoProvider
+        {
+            private readonly string connectionString;
+
+            public OpenLibrary(string connectionString)
+            {
+                this.connectionString = connectionString;
+            }
+
+            public string ConnectionString { get { return connectionString; } }
+            public string DataProviderName { get { return "SQLite"; } }
+            public DataProviderBase DataProvider { get { return new SqliteDataProvider(); } }
+            public bool IsReadOnly { get { return false; } }
+            public bool IsEmbedded { get { return true; } }
+            public bool IsUnicode { get { return true; } }
+            public ISchemaVersion SchemaVersion { get { throw new NotSupportedException(); } }
+            public void Reconnect() { throw new NotSupportedException(); }
+            public void ClearAllPools() { throw new NotSupportedException(); }
+            public AbstractMigrator CreateMigrator() { throw new NotSupportedException(); }
+            public IDatabaseAccessProvider CreateAccessProvider() { throw new NotSupportedException(); }
+            public IStorageService CreateStorage() { throw new NotSupportedException(); }
+            public IImportCommandFactory CreateCommandFactory() { throw new NotSupportedException(); }
+            public DbManager CreateDbManager(string connection) { return new DbManager(new SqliteDataProvider(), connection); }
+            public DbManager CreateDbManager(IDbConnection connection) { return new DbManager(new SqliteDataProvider(), connection); }
+            public string DatabaseId { get { return "library-1"; } }
+            public bool IsCompatibilityMode { get { return false; } }
+            public int WorkMode { get { return 0; } }
+            public string MountPoint { get { return null; } }
+        }
+
+        private static void Execute(string connectionString, params string[] statements)
+        {
+            using (var connection = new SQLiteConnection(connectionString))
+            {
+                connection.Open();
+                foreach (string sql in statements)
+                    using (SQLiteCommand command = connection.CreateCommand())
+                    {
+                        command.CommandText = sql;
+                        command.ExecuteNonQuery();
+                    }
+            }
+        }
+
+        /// <summary>
+        /// A book imported by reference: the external store records where the file lies, reads it
+        /// back from there, and deletes it only when the transaction that asked for it commits.
+        /// </summary>
+        [Fact]
+        public void TheExternalStoreKeepsTheBookWhereItLiesAndDeletesItOnlyOnCommit()
+        {
+            string connectionString = "Data Source=" + Path.Combine(root, "library.fbl");
+            Execute(connectionString, "CREATE TABLE Books (BookId INTEGER PRIMARY KEY, Extension TEXT, FileName TEXT)",
+                "INSERT INTO Books (BookId, Extension) VALUES (1, 'fb2')");
+            string path = new Book { Title = "Пикник на обочине", Genre = "sf", DocumentId = "doc-1" }.Write(Path.Combine(root, "picnic.fb2"));
+            var library = new OpenLibrary(connectionString);
+            var storeParts = new CompositionContainer(new TypeCatalog(typeof(FileStorageService), typeof(EventAggregator)), container);
+            var batch = new CompositionBatch();
+            batch.AddExportedValue<IConnectionProvider>(library);
+            batch.AddExportedValue<IDatabaseInfoProvider>(library);
+            batch.AddExportedValue<IFileSystemManager>(manager);
+            batch.AddExportedValue(new SevenZipLibrary("7z.dll"));
+            storeParts.Compose(batch);
+            IStorageService storage = storeParts.GetExportedValue<FileStorageService>();
+            IFileObject file = manager.ResolveFile(path);
+
+            // In the caller's transaction, as the import stores a book (a scope of the store's own
+            // reads uncommitted, which SQLite refuses).
+            using (var scope = new TransactionScope())
+            {
+                storage.InsertBook(new BookInfo { BookId = 1 }, ReadThroughFactory(path), file.Name, null);
+                scope.Complete();
+            }
+
+            using (var db = new DbManager(new SqliteDataProvider(), connectionString))
+                Assert.Equal(file.Name.URI, db.GetTable<BookInfo>().Where(x => x.BookId == 1).Select(x => x.FileName).Single());
+            Assert.True(storage.IsBookExists(new BookInfo { BookId = 1 }));
+            using (Stream content = storage.GetBookContent(new BookInfo { BookId = 1 }))
+            using (var copy = new MemoryStream())
+            {
+                content.CopyTo(copy);
+                Assert.Equal(File.ReadAllBytes(path), copy.ToArray());
+            }
+
+            using (new TransactionScope())
+                storage.DeleteBook(new BookInfo { BookId = 1 });
+            Assert.True(File.Exists(path));
+
+            using (var scope = new TransactionScope())
+            {
+                storage.DeleteBook(new BookInfo { BookId = 1 });
+                Assert.True(File.Exists(path));
+                scope.Complete();
+            }
+            Assert.False(File.Exists(path));
+        }
+
+        /// <summary>
+        /// The runner logs what became of each entry: a malformed book as ParsingError, a file that
+        /// went away after the scan as ArchiveError; the saved log reopens with the same entries,
+        /// and a cleared log is empty.
+        /// </summary>
+        [Fact]
+        public void TheRunnerLogsFailedEntriesAndItsLogReopens()
+        {
+            string connectionString = "Data Source=" + Path.Combine(root, "library.fbl");
+            string folder = Path.Combine(root, "books");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "broken.fb2"), "<" + N(2004106543) + "><" + N(2004106557) + ">");
+            string gone = new Book { Title = "Solaris", Genre = "sf", DocumentId = "doc-2" }.Write(Path.Combine(folder, "solaris.fb2"));
+            var strategy = new FileSystemImportStrategy(manager, container.GetExportedValue<IMimeDatabase>(), container.GetExportedValue<IBookFormatFactory>());
+            var source = new FileSystemImportSource("library-1") { FileObject = manager.ResolveFile(folder), SelectFoundFiles = true };
+            var runner = new ImportRunner(strategy, source) { ConnectionProvider = new OpenLibrary(connectionString), FileSystemManager = manager };
+            runner.Scan(new TaskToken("Import", 0, true));
+            File.Delete(gone);
+
+            runner.Process(new TaskToken("Import", 2, true));
+
+            Dictionary<string, ImportStatus> statuses = runner.Documents.ToDictionary(x => Path.GetFileName(x.FileName), x => x.Status);
+            Assert.Equal(ImportStatus.ParsingError, statuses["broken.fb2"]);
+            Assert.Equal(ImportStatus.ArchiveError, statuses["solaris.fb2"]);
+            Assert.All(runner.Documents, x => Assert.False(string.IsNullOrEmpty(x.ErrorText)));
+
+            string log = Path.Combine(root, "import.log");
+            runner.SaveLog(log);
+            runner.ClearLog();
+            Assert.Empty(runner.Documents);
+            Assert.Empty(runner.Entries);
+
+            ImportLogSerializer serializer = strategy.CreateOptions();
+            using (var xml = new XmlTextReader(log))
+                serializer.ReadFrom(xml);
+            var reopened = new ImportRunner(strategy, source);
+            reopened.Load(serializer);
+            Assert.Equal(statuses, reopened.Documents.ToDictionary(x => Path.GetFileName(x.FileName), x => x.Status));
+            Assert.Equal(2, reopened.Entries.Count);
         }
 
         [Fact]
