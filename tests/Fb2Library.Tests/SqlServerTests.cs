@@ -272,13 +272,13 @@ namespace Fb2Library.Tests
         }
 
         [Fact]
-        public void ModulesImportsAreMetByTheProgramsExports()
+        public void ModulesImportsAreMetByTheProgramsExportsAndItsLibraryImportsThroughTheGenericCommands()
         {
             // The module's book store beside the program's parts it imports; the program's window
             // exports the open library, the service provider and the 7-Zip library (WPF, so given here).
             var catalog = new AggregateCatalog(
-                new TypeCatalog(typeof(SqlServerConnectionFactory), typeof(SqlServerDatabaseStorage), typeof(SqlServerDatabaseInfoViewModel), typeof(AddStatTablesMigration), typeof(AddUpdatedBooksIndex)),
-                new TypeCatalog(typeof(DefaultGenreTable), typeof(MimeDatabase), typeof(Fb2Library.BookFormats.BookFormatFactory), typeof(Fb2Library.BookFormats.FictionBookMetadataService),
+                new TypeCatalog(typeof(SqlServerConnectionFactory), typeof(SqlServerCommandFactory), typeof(SqlServerDatabaseStorage), typeof(SqlServerDatabaseInfoViewModel), typeof(AddStatTablesMigration), typeof(AddUpdatedBooksIndex)),
+                new TypeCatalog(typeof(DefaultGenreTable), typeof(GenericImportCommandFactory), typeof(MimeDatabase), typeof(Fb2Library.BookFormats.BookFormatFactory), typeof(Fb2Library.BookFormats.FictionBookMetadataService),
                     typeof(BookInfoService), typeof(FileNameCreationService), typeof(Fb2Library.EventBroker.EventAggregator)));
             var container = new CompositionContainer(catalog);
             container.ComposeExportedValue(container);
@@ -296,6 +296,12 @@ namespace Fb2Library.Tests
                     Assert.True(import.Cardinality == ImportCardinality.ZeroOrMore || count == 1, part + " imports " + import.ContractName + ": " + count + " exports");
                 }
             }
+
+            // A SQL Server library's import runs the program's generic commands.
+            IImportCommandFactory commands = provider.CreateCommandFactory();
+            Assert.IsType<BookInfoImportCommand>(commands.CreateImportBookCommand());
+            Assert.IsType<AuthorImportCommand>(commands.CreateAddAuthorCommand());
+            Assert.Equal(3, commands.CreateReportProgressCommand(10, 3).Progress);
         }
 
         [Fact]
