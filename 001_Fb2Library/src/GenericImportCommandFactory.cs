@@ -6,8 +6,8 @@ using Fb2Library.Import;
 /// <summary>
 /// The program's generic import commands, exported under the contract "Generic" that the Firebird,
 /// SQLite and SQL Server command factories hand on to. The program has no generic command for
-/// altering the sequences, reading the mapping tables, the series links, or updating and deleting
-/// single rows: those throw NotSupportedException.
+/// altering the sequences, reading the mapping tables, or updating and deleting single rows: those
+/// throw NotSupportedException.
 /// </summary>
 [Export("Generic", typeof(IImportCommandFactory))]
 internal sealed class GenericImportCommandFactory : IImportCommandFactory
@@ -69,7 +69,7 @@ internal sealed class GenericImportCommandFactory : IImportCommandFactory
 
 	public ImportBookSequenceCommandBase CreateImportBookSequenceCommand()
 	{
-		throw new NotSupportedException();
+		return new BookSequenceImportCommand();
 	}
 
 	public UpdateStatisticsCommandBase CreateUpdateStatisticsCommand()
@@ -145,7 +145,7 @@ internal sealed class GenericImportCommandFactory : IImportCommandFactory
 
 	public ImportBookSequenceCommandBase CreateAddBookSequenceCommand()
 	{
-		throw new NotSupportedException();
+		return new BookSequenceImportCommand();
 	}
 
 	public ImportBookSequenceCommandBase CreateDeleteBookSequenceCommand()

@@ -466,5 +466,38 @@ namespace Fb2Library.Tests
             Assert.Equal(".zip", mimeDatabase.GetMimeType("application/zip").DefaultExtension);
             Assert.Contains(mimeDatabase.GetMimeType("application/zip").Name, MimeUtils.KnownArchiveFormats);
         }
+        [Fact]
+        public void CollectionFilesBookInASeriesIsWrittenByTheProgramsGenericCommands()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".fbl");
+            string connectionString = "Data Source=" + file;
+            try
+            {
+                using (var db = new DbManager(new SqliteDataProvider(), connectionString))
+                {
+                    db.SetCommand("CREATE TABLE BOOK_SEQUENCE (BookId INTEGER, SequenceId INTEGER, SEQNUMBER TEXT)").ExecuteNonQuery();
+
+                    // As a library imports a collection file: the importer reads it into the commands the
+                    // "Generic" factory hands out, and each runs on the library.
+                    var container = new CompositionContainer(new TypeCatalog(typeof(GenericImportCommandFactory)));
+                    var factory = container.GetExportedValue<IImportCommandFactory>("Generic");
+                    var reader = new XmlTextReader(new StringReader("<FictionBook version=\"1\"><book-sequence sequence-id=\"3\" book-id=\"7\" part-number=\"2\" /></FictionBook>"));
+                    reader.MoveToContent();
+                    // The importer reads the item the reader stands on.
+                    reader.Read();
+                    foreach (AbstractImportCommand command in new FictionBookImporter(reader, factory, "db").EnumerateCommands())
+                        command.Execute(db, new DefaultImportContext());
+
+                    BookSequence row = db.GetTable<BookSequence>().Single();
+                    Assert.Equal(7, row.BookId);
+                    Assert.Equal(3, row.SequenceId);
+                    Assert.Equal("2", row.SequenceNumber);
+                }
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
     }
 }
