@@ -28,6 +28,7 @@ namespace Fb2Library
     using Fb2Library.Providers;
     using Fb2Library.Services;
     using Fb2Library.ViewModels;
+    using BookCollection = Fb2Library.ViewModels.BookCollection;
     using Fb2Library.Views;
     using Fluent;
     using IFactory = Data.IFactory;
@@ -835,7 +836,7 @@ namespace Fb2Library
                 }
 
                 // Set: file name
-                options.CollectionFileName = filePath;
+                options.CollectionFile = filePath;
 
                 // Create database and schema, initialize connection settings for new database
                 IFactory factory = this.container.GetExportedValue<T>();
@@ -856,13 +857,9 @@ namespace Fb2Library
                     return;
                 }
 
-                // The setup step is closed on whichever monitor owns it, the dialog or this
-                // window.
+                // Dispose ends the setup step, a sub-task of the main token whichever monitor
+                // shows it.
                 setupTask.Dispose();
-                if (monitorDialog != null)
-                    monitorDialog.EndTask(setupTask);
-                else
-                    this.EndTask(setupTask);
 
                 // Index book collection
                 if (collection is BookCollection)
@@ -925,6 +922,23 @@ namespace Fb2Library
             if (monitorDialog != null) monitorDialog.Show();
         }
   
+        /// <summary>
+        /// Asks for the collection file on the UI thread. The task ends with the chosen file, or
+        /// cancelled when the dialog is dismissed or the progress is cancelled.
+        /// </summary>
+        private Task<string> SelectBookCollectionFile(ITaskToken getFileTask, BookCollection collection)
+        {
+            FileDialogContext context = new FileDialogContext();
+            context.cancellationSource = new CancellationTokenSource();
+            context.cancellationToken = context.cancellationSource.Token;
+            context.owner = this;
+            context.taskToken = getFileTask;
+            context.books = collection;
+            getFileTask.TaskCanceled += context.OnCancelClicked;
+
+            return Task.Factory.StartNew<string>(context.ShowOpenFileDialog, context.cancellationToken, TaskCreationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
+        }
+
         /// <summary>
         /// Downloads the collection file.
         /// </summary>

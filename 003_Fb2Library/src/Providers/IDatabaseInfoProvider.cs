@@ -13,5 +13,10 @@ namespace Fb2Library.Providers
 		bool IsUnicode { get; }
 		int WorkMode { get; }
 		string MountPoint { get; }
+
+		/// <summary>
+		/// The open library's schema: its version and the features that version has.
+		/// </summary>
+		SchemaVersion SchemaVersion { get; }
 	}
 }
