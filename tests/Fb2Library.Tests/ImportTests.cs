@@ -330,6 +330,7 @@ namespace Fb2Library.Tests
             public bool IsEmbedded { get { return true; } }
             public bool IsUnicode { get { return true; } }
             public ISchemaVersion SchemaVersion { get { throw new NotSupportedException(); } }
+            SchemaVersion IDatabaseInfoProvider.SchemaVersion { get { throw new NotSupportedException(); } }
             public void Reconnect() { throw new NotSupportedException(); }
             public void ClearAllPools() { throw new NotSupportedException(); }
             public AbstractMigrator CreateMigrator() { throw new NotSupportedException(); }
@@ -411,6 +412,47 @@ namespace Fb2Library.Tests
             Assert.False(File.Exists(path));
         }
 
+        /// <summary>
+        /// The runner logs what became of each entry: a malformed book as ParsingError, a file that
+        /// went away after the scan as ArchiveError; the saved log reopens with the same entries,
+        /// and a cleared log is empty.
+        /// </summary>
+        [Fact]
+        public void TheRunnerLogsFailedEntriesAndItsLogReopens()
+        {
+            string connectionString = "Data Source=" + Path.Combine(root, "library.fbl");
+            string folder = Path.Combine(root, "books");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "broken.fb2"), "<" + N(2004106543) + "><" + N(2004106557) + ">");
+            string gone = new Book { Title = "Solaris", Genre = "sf", DocumentId = "doc-2" }.Write(Path.Combine(folder, "solaris.fb2"));
+            var strategy = new FileSystemImportStrategy(manager, container.GetExportedValue<IMimeDatabase>(), container.GetExportedValue<IBookFormatFactory>());
+            var source = new FileSystemImportSource("library-1") { FileObject = manager.ResolveFile(folder), SelectFoundFiles = true };
+            var runner = new ImportRunner(strategy, source) { ConnectionProvider = new OpenLibrary(connectionString), FileSystemManager = manager };
+            runner.Scan(new TaskToken("Import", 0, true));
+            File.Delete(gone);
+
+            runner.Process(new TaskToken("Import", 2, true));
+
+            Dictionary<string, ImportStatus> statuses = runner.Documents.ToDictionary(x => Path.GetFileName(x.FileName), x => x.Status);
+            Assert.Equal(ImportStatus.ParsingError, statuses["broken.fb2"]);
+            Assert.Equal(ImportStatus.ArchiveError, statuses["solaris.fb2"]);
+            Assert.All(runner.Documents, x => Assert.False(string.IsNullOrEmpty(x.ErrorText)));
+
+            string log = Path.Combine(root, "import.log");
+            runner.SaveLog(log);
+            runner.ClearLog();
+            Assert.Empty(runner.Documents);
+            Assert.Empty(runner.Entries);
+
+            ImportLogSerializer serializer = strategy.CreateOptions();
+            using (var xml = new XmlTextReader(log))
+                serializer.ReadFrom(xml);
+            var reopened = new ImportRunner(strategy, source);
+            reopened.Load(serializer);
+            Assert.Equal(statuses, reopened.Documents.ToDictionary(x => Path.GetFileName(x.FileName), x => x.Status));
+            Assert.Equal(2, reopened.Entries.Count);
+        }
+
         [Fact]
         public void TheMimeDatabaseFindsATypeByFileNameExtensionOrName()
         {
@@ -424,6 +466,39 @@ namespace Fb2Library.Tests
             Assert.Equal(DefaultMimeTypes.Fb2, mimeDatabase.GetMimeType(".fb2"));
             Assert.Equal(".zip", mimeDatabase.GetMimeType("application/zip").DefaultExtension);
             Assert.Contains(mimeDatabase.GetMimeType("application/zip").Name, MimeUtils.KnownArchiveFormats);
+        }
+        [Fact]
+        public void CollectionFilesBookInASeriesIsWrittenByTheProgramsGenericCommands()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".fbl");
+            string connectionString = "Data Source=" + file;
+            try
+            {
+                using (var db = new DbManager(new SqliteDataProvider(), connectionString))
+                {
+                    db.SetCommand("CREATE TABLE BOOK_SEQUENCE (BookId INTEGER, SequenceId INTEGER, SEQNUMBER TEXT)").ExecuteNonQuery();
+
+                    // As a library imports a collection file: the importer reads it into the commands the
+                    // "Generic" factory hands out, and each runs on the library.
+                    var container = new CompositionContainer(new TypeCatalog(typeof(GenericImportCommandFactory)));
+                    var factory = container.GetExportedValue<IImportCommandFactory>("Generic");
+                    var reader = new XmlTextReader(new StringReader("<FictionBook version=\"1\"><book-sequence sequence-id=\"3\" book-id=\"7\" part-number=\"2\" /></FictionBook>"));
+                    reader.MoveToContent();
+                    // The importer reads the item the reader stands on.
+                    reader.Read();
+                    foreach (AbstractImportCommand command in new FictionBookImporter(reader, factory, "db").EnumerateCommands())
+                        command.Execute(db, new DefaultImportContext());
+
+                    BookSequence row = db.GetTable<BookSequence>().Single();
+                    Assert.Equal(7, row.BookId);
+                    Assert.Equal(3, row.SequenceId);
+                    Assert.Equal("2", row.SequenceNumber);
+                }
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
     }
 }
