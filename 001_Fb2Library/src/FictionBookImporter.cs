@@ -446,10 +446,10 @@ internal partial class FictionBookImporter
     private IEnumerable<AbstractImportCommand> ReadAll(XmlTextReader reader)
     {
 
-        // The node the reader is on is examined before any Read. The loop goes on only while the
-        // reader is deeper than the depth recorded here. Elements with an unknown name are skipped
-        // silently. This is an iterator, so nothing is read until it is enumerated. A second
-        // enumeration resumes from wherever the reader was left.
+        // The node the reader is on is examined before any Read. The loop goes on through the
+        // nodes deeper than the depth recorded here and stops at its end element. Elements with an
+        // unknown name are skipped silently. This is an iterator, so nothing is read until it is
+        // enumerated. A second enumeration resumes from wherever the reader was left.
         int elementDepth = reader.Depth;
         do
         {
@@ -484,7 +484,7 @@ internal partial class FictionBookImporter
                         break;
                 }
             }
-        } while (reader.Depth > elementDepth && reader.Read());
+        } while (reader.Read() && reader.Depth > elementDepth);
     }
 
     protected virtual string ReadVersionAttribute()

@@ -452,6 +452,74 @@ namespace Fb2Library.Tests
             Assert.Equal(2, reopened.Entries.Count);
         }
 
+        /// <summary>
+        /// A collection file indexed as the program does it: FictionBookImporter turns its items
+        /// into the SQLite library's import commands, and the batch runs them in one transaction.
+        /// </summary>
+        [Fact]
+        public void ACollectionFileIsIndexedIntoTheLibrary()
+        {
+            string connectionString = "Data Source=" + Path.Combine(root, "library.fbl");
+            Execute(connectionString, "CREATE TABLE GRGENRE (Id TEXT PRIMARY KEY, RuName TEXT, EnName TEXT)",
+                "CREATE TABLE Genres (GenreId INTEGER PRIMARY KEY, GenreCode TEXT, ParentCode TEXT, RuDescription TEXT, EnDescription TEXT)",
+                "CREATE TABLE Authors (AuthorId INTEGER PRIMARY KEY, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT, FullName TEXT)",
+                "CREATE TABLE Sequences (SequenceId INTEGER PRIMARY KEY, SequenceName TEXT)",
+                "CREATE TABLE Books (BookId INTEGER PRIMARY KEY, BookTitle TEXT, Genrelist TEXT, AuthorList TEXT, Lang TEXT, SrcLang TEXT, Version TEXT, " +
+                "SequenceId INTEGER, Sequence TEXT, SequenceNumber TEXT, Extension TEXT, FileSize INTEGER, FilePath TEXT, DateInserted DATETIME)",
+                "CREATE TABLE BOOK_AUTOR (BookId INTEGER, AuthorId INTEGER)",
+                "CREATE TABLE BOOK_GENRE (BookId INTEGER, GenreId TEXT)");
+            string path = Path.Combine(root, "collection.xml");
+            File.WriteAllText(path,
+                "<FictionBook version='20240101'>" +
+                "<genre-group id='1' name='Фантастика' en-name='Science fiction' code='sf_all'/>" +
+                "<genre id='10' group-id='1' code='sf' desc='Научная фантастика' en-desc='Science fiction'/>" +
+                "<author id='5' first-name='Аркадий' last-name='Стругацкий' full-name='Стругацкий Аркадий'/>" +
+                "<author id='6' first-name='Борис' middle-name='Натанович' last-name='Стругацкий'/>" +
+                "<sequence id='7' name='Мир Полудня'/>" +
+                "<book id='100' title='Пикник на обочине' lang='ru' version='1.5' file-type='fb2' file-size='1234' sequence-id='7' sequence-name='Мир Полудня' part-number='3'/>" +
+                "<book-author author-id='5' book-id='100'/><book-author author-id='6' book-id='100'/>" +
+                "<book-genre book-id='100' genre-id='sf'/>" +
+                "</FictionBook>");
+            IImportCommandFactory factory = new CompositionContainer(new TypeCatalog(typeof(GenericImportCommandFactory), typeof(ImportCommandFactory)))
+                .GetExportedValue<ImportCommandFactory>();
+
+            List<AbstractImportCommand> commands;
+            FictionBookImporter importer;
+            using (var reader = new XmlTextReader(path))
+            {
+                reader.MoveToContent();
+                importer = new FictionBookImporter(reader, factory, "library-1");
+                commands = importer.EnumerateCommands().ToList();
+            }
+            using (var db = new DbManager(new SqliteDataProvider(), connectionString))
+            using (IDbTransaction transaction = db.BeginTransaction())
+            {
+                foreach (AbstractImportCommand command in commands)
+                    command.Execute(db, importer.Context);
+                transaction.Commit();
+            }
+
+            Assert.Equal("20240101", importer.Version);
+            Assert.Equal(6, importer.MaxAuthorId);
+            Assert.Equal(100, importer.MaxBookId);
+            Assert.Equal(7, importer.MaxSequenceId);
+            using (var db = new DbManager(new SqliteDataProvider(), connectionString))
+            {
+                Assert.Equal("Фантастика", db.GetTable<GenreGroup>().Single(x => x.Id == "sf_all").RuName);
+                Assert.Equal("sf_all", db.GetTable<GenreInfo>().Where(x => x.GenreCode == "sf").Select(x => x.ParentCode).Single());
+                Assert.Equal(new[] { "Аркадий", "Борис" }, db.GetTable<Author>().OrderBy(x => x.AuthorId).Select(x => x.FirstName).ToArray());
+                Assert.Equal("Мир Полудня", db.GetTable<Fb2Library.Entities.SequenceInfo>().Where(x => x.SequenceId == 7).Select(x => x.SequenceName).Single());
+                var book = db.GetTable<BookInfo>().Where(x => x.BookId == 100).Select(x => new { x.BookTitle, x.SequenceId, x.SequenceNumber, x.Extension, x.FileSize }).Single();
+                Assert.Equal("Пикник на обочине", book.BookTitle);
+                Assert.Equal(7, book.SequenceId);
+                Assert.Equal("03", book.SequenceNumber);
+                Assert.Equal("fb2", book.Extension);
+                Assert.Equal(1234, book.FileSize);
+                Assert.Equal(new[] { 5, 6 }, db.GetTable<BookAuthor>().Where(x => x.BookId == 100).Select(x => x.AuthorId).OrderBy(x => x).ToArray());
+                Assert.Equal("sf", db.GetTable<BookGenre>().Where(x => x.BookId == 100).Select(x => x.GenreId).Single());
+            }
+        }
+
         [Fact]
         public void TheMimeDatabaseFindsATypeByFileNameExtensionOrName()
         {
