@@ -343,6 +343,11 @@ internal sealed class HumanNameParser : AuthorNameParser
         {
             words = value.Split();
         }
+
+        public override bool Matches(string text)
+        {
+            return words.Contains(text, StringComparer.OrdinalIgnoreCase);
+        }
     }
 
     private sealed class NicknameMap : ScoredMatcher
@@ -381,6 +386,11 @@ internal sealed class HumanNameParser : AuthorNameParser
             { StringTable.ejy(2004299948), StringTable.ejy(2004299957) },
             { StringTable.ejy(2004299957), StringTable.ejy(2004299962) }
         };
+
+        public override bool Matches(string text)
+        {
+            return Nicknames.ContainsKey(text);
+        }
     }
     #endregion
 }
