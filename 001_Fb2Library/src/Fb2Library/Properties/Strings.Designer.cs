@@ -2612,5 +2612,11 @@ namespace Fb2Library.Properties {
                 return ResourceManager.GetString("LegendItem_Updated_Tooltip", resourceCulture);
             }
         }
+        
+        internal static string MyHomeLibImportDialog_OpenFileDialogFilter {
+            get {
+                return ResourceManager.GetString("MyHomeLibImportDialog_OpenFileDialogFilter", resourceCulture);
+            }
+        }
     }
 }
