@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel.Composition;
 using Fb2Library;
 using Fb2Library.Commands;
-using Fb2Library.Configuration;
 using Fb2Library.Extensibility;
 using Fb2Library.Import;
 using VirtualFileSystem;
