@@ -159,6 +159,46 @@ namespace Fb2Library.Tests
             }
         }
 
+        // The network page: mirrors are numbered in list order, an edit made in the editor's snapshot
+        // reaches the listed mirror only when accepted, and the page's accept stores the list in order.
+        [Fact]
+        public void NetworkPageMirrorsKeepTheirOrderAndSnapshotEditsWaitForAccept()
+        {
+            string path = NewConfigFile();
+            try
+            {
+                Configuration config = Open(path);
+                var library = new OnlineLibraryConfigWrapper(Section<OnlineLibraryConfigSection>(config, Fb2Library.Logic.FlibustaDownloader.SectionName));
+                var first = new DownloadMirrorElementWrapper(new MirrorConfigElement());
+                first.Url = "http://127.0.0.1:8081/";
+                var second = new DownloadMirrorElementWrapper(new MirrorConfigElement());
+                second.Url = "http://127.0.0.1:8082/";
+                library.Mirrors.Add(first);
+                library.Mirrors.Add(second);
+                Assert.Equal(new int?[] { 1, 2 }, library.Mirrors.Select(x => x.Index).ToArray());
+
+                var edited = (DownloadMirrorElementWrapper)second.CreateSnapshot();
+                edited.IsEnabled = false;
+                Assert.True(second.IsEnabled);
+                edited.AcceptChanges();
+                Assert.False(second.IsEnabled);
+
+                library.Mirrors.Remove(first);
+                Assert.Equal(1, second.Index);
+                library.AcceptChanges();
+                config.Save(ConfigurationSaveMode.Modified);
+
+                var saved = (OnlineLibraryConfigSection)Open(path).Sections[Fb2Library.Logic.FlibustaDownloader.SectionName];
+                MirrorConfigElement mirror = saved.Mirrors.Cast<MirrorConfigElement>().Single();
+                Assert.Equal("http://127.0.0.1:8082/", mirror.Url);
+                Assert.False(mirror.IsEnabled);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
         // A content type with no stored choice starts from its default: FB2 in the reader, folders not at all.
         [Fact]
         public void ContentTypeDefaultsOpenBooksInTheReaderAndFoldersNotAtAll()
