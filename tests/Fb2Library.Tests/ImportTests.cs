@@ -330,6 +330,7 @@ namespace Fb2Library.Tests
             public bool IsEmbedded { get { return true; } }
             public bool IsUnicode { get { return true; } }
             public ISchemaVersion SchemaVersion { get { throw new NotSupportedException(); } }
+            SchemaVersion IDatabaseInfoProvider.SchemaVersion { get { throw new NotSupportedException(); } }
             public void Reconnect() { throw new NotSupportedException(); }
             public void ClearAllPools() { throw new NotSupportedException(); }
             public AbstractMigrator CreateMigrator() { throw new NotSupportedException(); }
