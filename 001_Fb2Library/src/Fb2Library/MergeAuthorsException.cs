@@ -8,5 +8,9 @@ namespace Fb2Library
 	[Serializable]
 	public class MergeAuthorsException : Exception
 	{
+		public MergeAuthorsException(string message)
+			: base(message)
+		{
+		}
 	}
 }
