@@ -11,7 +11,7 @@ internal sealed partial class EntryRegistry
 	{
 		public override void Map(IMapDataSource source, object sourceObject, int sourceIndex, IMapDataDestination dest, object destObject, int destIndex)
 		{
-			dest.SetBoolean(destObject, destIndex, source.GetBoolean(sourceObject, sourceIndex));
+			dest.SetBoolean(destObject, destIndex, source.IsNull(sourceObject, sourceIndex) ? default(bool) : source.GetBoolean(sourceObject, sourceIndex));
 		}
 	}
 
@@ -187,7 +187,7 @@ internal sealed partial class EntryRegistry
 	{
 		public override void Map(IMapDataSource source, object sourceObject, int sourceIndex, IMapDataDestination dest, object destObject, int destIndex)
 		{
-			dest.SetByte(destObject, destIndex, source.GetByte(sourceObject, sourceIndex));
+			dest.SetByte(destObject, destIndex, source.IsNull(sourceObject, sourceIndex) ? default(byte) : source.GetByte(sourceObject, sourceIndex));
 		}
 	}
 
@@ -363,7 +363,7 @@ internal sealed partial class EntryRegistry
 	{
 		public override void Map(IMapDataSource source, object sourceObject, int sourceIndex, IMapDataDestination dest, object destObject, int destIndex)
 		{
-			dest.SetChar(destObject, destIndex, source.GetChar(sourceObject, sourceIndex));
+			dest.SetChar(destObject, destIndex, source.IsNull(sourceObject, sourceIndex) ? default(char) : source.GetChar(sourceObject, sourceIndex));
 		}
 	}
 
@@ -539,7 +539,7 @@ internal sealed partial class EntryRegistry
 	{
 		public override void Map(IMapDataSource source, object sourceObject, int sourceIndex, IMapDataDestination dest, object destObject, int destIndex)
 		{
-			dest.SetDateTime(destObject, destIndex, source.GetDateTime(sourceObject, sourceIndex));
+			dest.SetDateTime(destObject, destIndex, source.IsNull(sourceObject, sourceIndex) ? default(DateTime) : source.GetDateTime(sourceObject, sourceIndex));
 		}
 	}
 
@@ -715,7 +715,7 @@ internal sealed partial class EntryRegistry
 	{
 		public override void Map(IMapDataSource source, object sourceObject, int sourceIndex, IMapDataDestination dest, object destObject, int destIndex)
 		{
-			dest.SetDecimal(destObject, destIndex, source.GetDecimal(sourceObject, sourceIndex));
+			dest.SetDecimal(destObject, destIndex, source.IsNull(sourceObject, sourceIndex) ? default(decimal) : source.GetDecimal(sourceObject, sourceIndex));
 		}
 	}
 
@@ -891,7 +891,7 @@ internal sealed partial class EntryRegistry
 	{
 		public override void Map(IMapDataSource source, object sourceObject, int sourceIndex, IMapDataDestination dest, object destObject, int destIndex)
 		{
-			dest.SetDouble(destObject, destIndex, source.GetDouble(sourceObject, sourceIndex));
+			dest.SetDouble(destObject, destIndex, source.IsNull(sourceObject, sourceIndex) ? default(double) : source.GetDouble(sourceObject, sourceIndex));
 		}
 	}
 
@@ -1227,7 +1227,7 @@ internal sealed partial class EntryRegistry
 	{
 		public override void Map(IMapDataSource source, object sourceObject, int sourceIndex, IMapDataDestination dest, object destObject, int destIndex)
 		{
-			dest.SetInt16(destObject, destIndex, source.GetInt16(sourceObject, sourceIndex));
+			dest.SetInt16(destObject, destIndex, source.IsNull(sourceObject, sourceIndex) ? default(short) : source.GetInt16(sourceObject, sourceIndex));
 		}
 	}
 
@@ -1403,7 +1403,7 @@ internal sealed partial class EntryRegistry
 	{
 		public override void Map(IMapDataSource source, object sourceObject, int sourceIndex, IMapDataDestination dest, object destObject, int destIndex)
 		{
-			dest.SetInt32(destObject, destIndex, source.GetInt32(sourceObject, sourceIndex));
+			dest.SetInt32(destObject, destIndex, source.IsNull(sourceObject, sourceIndex) ? default(int) : source.GetInt32(sourceObject, sourceIndex));
 		}
 	}
 
@@ -1563,7 +1563,7 @@ internal sealed partial class EntryRegistry
 	{
 		public override void Map(IMapDataSource source, object sourceObject, int sourceIndex, IMapDataDestination dest, object destObject, int destIndex)
 		{
-			dest.SetInt64(destObject, destIndex, source.GetInt64(sourceObject, sourceIndex));
+			dest.SetInt64(destObject, destIndex, source.IsNull(sourceObject, sourceIndex) ? default(long) : source.GetInt64(sourceObject, sourceIndex));
 		}
 	}
 
@@ -1699,7 +1699,7 @@ internal sealed partial class EntryRegistry
 	{
 		public override void Map(IMapDataSource source, object sourceObject, int sourceIndex, IMapDataDestination dest, object destObject, int destIndex)
 		{
-			dest.SetString(destObject, destIndex, source.GetString(sourceObject, sourceIndex));
+			dest.SetString(destObject, destIndex, source.IsNull(sourceObject, sourceIndex) ? null : source.GetString(sourceObject, sourceIndex));
 		}
 	}
 
@@ -3395,7 +3395,7 @@ internal sealed partial class EntryRegistry
 	{
 		public override void Map(IMapDataSource source, object sourceObject, int sourceIndex, IMapDataDestination dest, object destObject, int destIndex)
 		{
-			dest.SetGuid(destObject, destIndex, source.GetGuid(sourceObject, sourceIndex));
+			dest.SetGuid(destObject, destIndex, source.IsNull(sourceObject, sourceIndex) ? default(Guid) : source.GetGuid(sourceObject, sourceIndex));
 		}
 	}
 

@@ -1,8 +1,10 @@
+using Fb2Library.Import;
+
 internal sealed class DatabaseSettingsBuilder : Builder<DatabaseSettings> {
 	public string FileName { get; set; }
 	public string LibraryFolder { get; set; }
 
-	protected override DatabaseSettings Build() {
+	protected override DatabaseSettings CreateTarget() {
 		var result = new DatabaseSettings(DatabaseId, FileName, LibraryFolder);
 		return result;
 	}

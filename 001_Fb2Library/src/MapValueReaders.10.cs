@@ -11,7 +11,7 @@ internal sealed partial class MapValueReaders
 	{
 		public override bool Map(IMapDataSource source, object obj, int index)
 		{
-			return source.GetBoolean(obj, index);
+			return source.IsNull(obj, index) ? default(bool) : source.GetBoolean(obj, index);
 		}
 	}
 
@@ -139,7 +139,7 @@ internal sealed partial class MapValueReaders
 	{
 		public override char Map(IMapDataSource source, object obj, int index)
 		{
-			return source.GetChar(obj, index);
+			return source.IsNull(obj, index) ? default(char) : source.GetChar(obj, index);
 		}
 	}
 
@@ -203,7 +203,7 @@ internal sealed partial class MapValueReaders
 	{
 		public override DateTime Map(IMapDataSource source, object obj, int index)
 		{
-			return source.GetDateTime(obj, index);
+			return source.IsNull(obj, index) ? default(DateTime) : source.GetDateTime(obj, index);
 		}
 	}
 
@@ -267,7 +267,7 @@ internal sealed partial class MapValueReaders
 	{
 		public override double Map(IMapDataSource source, object obj, int index)
 		{
-			return source.GetDouble(obj, index);
+			return source.IsNull(obj, index) ? default(double) : source.GetDouble(obj, index);
 		}
 	}
 
@@ -491,7 +491,7 @@ internal sealed partial class MapValueReaders
 	{
 		public override long Map(IMapDataSource source, object obj, int index)
 		{
-			return source.GetInt64(obj, index);
+			return source.IsNull(obj, index) ? default(long) : source.GetInt64(obj, index);
 		}
 	}
 
@@ -1475,7 +1475,7 @@ internal sealed partial class MapValueReaders
 	{
 		public override Guid Map(IMapDataSource source, object obj, int index)
 		{
-			return source.GetGuid(obj, index);
+			return source.IsNull(obj, index) ? default(Guid) : source.GetGuid(obj, index);
 		}
 	}
 

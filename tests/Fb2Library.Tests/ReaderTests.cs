@@ -163,6 +163,7 @@ namespace Fb2Library.Tests
             public bool IsUnicode { get { return true; } }
             public int WorkMode { get { return 1; } }
             public string MountPoint { get { return mountPoint; } }
+            public Fb2Library.Providers.SchemaVersion SchemaVersion { get { return null; } }
         }
 
         [Fact]
