@@ -8,9 +8,5 @@ namespace Fb2Library
 	[Serializable]
 	public class MergeAuthorsException : Exception
 	{
-		public MergeAuthorsException(string message)
-			: base(message)
-		{
-		}
 	}
 }
