@@ -33,6 +33,11 @@ internal partial class DataAccessBase : IDatabaseAccessProvider
 		List<IGenreInfoNode> internalGenres = fictionBook.TitleInfo.Genres.ToList();
 		List<SettingGroup> genres = internalGenres.Select(g => GenreTable[g.Genre]).Where(g => g != null).Distinct().ToList();
 
+		if (book.BookId == 0)
+		{
+			BookInfo created = CreateBookInfo(fictionBook, authors, translators, documentAuthors, sequences, internalGenres, genres);
+			created.BookId = book.BookId = Convert.ToInt32(db.GetTable<BookInfo>().InsertWithIdentity(() => new BookInfo { BookTitle = created.BookTitle, Genrelist = created.Genrelist, Userid = created.Userid }));
+		}
 		BookInfo info = BuildUpdatedBookInfo(book.BookId, fictionBook, updateFields, authors, translators, documentAuthors, sequences, internalGenres, genres);
 		UpdateBookRecord(db, updateFields, info, fictionBook);
 		if ((updateFields & UpdateBookFields.Authors) == UpdateBookFields.Authors)

@@ -521,6 +521,55 @@ namespace Fb2Library.Tests
             }
         }
 
+        private sealed class LibraryUser : IUserInfoProvider
+        {
+            public int CurrentUserId { get { return 3; } }
+            public string CurrentUserName { get { return "reader"; } }
+            public bool IsAuthorized { get { return true; } }
+            public bool IsOwner { get { return true; } }
+            public bool CanEdit { get { return true; } }
+        }
+
+        /// <summary>
+        /// The import writes a new book (BookId 0) through the library's access provider: it gets a
+        /// Books row with its title and user, its id is handed back on the book, and its author is
+        /// created and linked.
+        /// </summary>
+        [Fact]
+        public void ANewBookIsInsertedWithItsAuthorLinks()
+        {
+            string connectionString = "Data Source=" + Path.Combine(root, "library.fbl");
+            Execute(connectionString, "CREATE TABLE Authors (AuthorId INTEGER PRIMARY KEY, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT, EMail TEXT, Homepage TEXT, Info TEXT)",
+                "CREATE TABLE AUTOR_SYNONIMS (Id INTEGER PRIMARY KEY, AuthorId INTEGER, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT)",
+                "CREATE TABLE Books (BookId INTEGER PRIMARY KEY, BookTitle TEXT, Genrelist TEXT, AuthorList TEXT, Annotation TEXT, DateUpdated DATETIME, Coverpage BLOB, Userid INTEGER)",
+                "INSERT INTO Books (BookId, BookTitle) VALUES (4, 'Пикник на обочине')",
+                "CREATE TABLE BOOK_AUTOR (BookId INTEGER, AuthorId INTEGER)");
+            string path = new Book { Title = "Solaris", Genre = "sf", DocumentId = "doc-2", Authors = new[] { new Person { First = "Stanisław", Last = "Lem" } } }.Write(Path.Combine(root, "solaris.fb2"));
+            var library = new OpenLibrary(connectionString);
+            var parts = new CompositionContainer(new TypeCatalog(typeof(DataAccessBase), typeof(GroupCatalog), typeof(EventAggregator)));
+            var batch = new CompositionBatch();
+            batch.AddExportedValue<IConnectionProvider>(library);
+            batch.AddExportedValue<IDatabaseInfoProvider>(library);
+            batch.AddExportedValue<IUserInfoProvider>(new LibraryUser());
+            parts.Compose(batch);
+            var book = new BookInfo();
+
+            IDataAccessResult result;
+            using (var db = new DbManager(new SqliteDataProvider(), connectionString))
+                result = parts.GetExportedValue<DataAccessBase>().UpdateFictionBook(db, book, ReadThroughFactory(path), UpdateBookFields.All);
+
+            Assert.Equal(5, book.BookId);
+            Assert.Equal(5, result.BookInfo.BookId);
+            using (var db = new DbManager(new SqliteDataProvider(), connectionString))
+            {
+                var row = db.GetTable<BookInfo>().Where(x => x.BookId == 5).Select(x => new { x.BookTitle, x.Userid }).Single();
+                Assert.Equal("Solaris", row.BookTitle);
+                Assert.Equal(3, row.Userid);
+                int lem = db.GetTable<Author>().Where(x => x.LastName == "Lem").Select(x => x.Id).Single();
+                Assert.Equal(new[] { lem }, db.GetTable<BookAuthor>().Where(x => x.BookId == 5).Select(x => x.AuthorId).ToArray());
+            }
+        }
+
         [Fact]
         public void TheMimeDatabaseFindsATypeByFileNameExtensionOrName()
         {
