@@ -36,7 +36,7 @@ internal partial class DataAccessBase : IDatabaseAccessProvider
 		if (book.BookId == 0)
 		{
 			BookInfo created = CreateBookInfo(fictionBook, authors, translators, documentAuthors, sequences, internalGenres, genres);
-			created.BookId = book.BookId = Convert.ToInt32(db.GetTable<BookInfo>().InsertWithIdentity(() => new BookInfo { BookTitle = created.BookTitle, Genrelist = created.Genrelist, Userid = created.Userid }));
+			created.BookId = book.BookId = Convert.ToInt32(db.GetTable<BookInfo>().InsertWithIdentity(() => new BookInfo { BookTitle = created.BookTitle, Genrelist = created.Genrelist, Userid = created.Userid, Id = created.Id, FilePath = created.FilePath, FileDate = created.FileDate, DateInserted = created.DateInserted }));
 		}
 		BookInfo info = BuildUpdatedBookInfo(book.BookId, fictionBook, updateFields, authors, translators, documentAuthors, sequences, internalGenres, genres);
 		UpdateBookRecord(db, updateFields, info, fictionBook);

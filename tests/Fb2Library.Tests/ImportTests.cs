@@ -541,7 +541,8 @@ namespace Fb2Library.Tests
             string connectionString = "Data Source=" + Path.Combine(root, "library.fbl");
             Execute(connectionString, "CREATE TABLE Authors (AuthorId INTEGER PRIMARY KEY, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT, EMail TEXT, Homepage TEXT, Info TEXT)",
                 "CREATE TABLE AUTOR_SYNONIMS (Id INTEGER PRIMARY KEY, AuthorId INTEGER, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT)",
-                "CREATE TABLE Books (BookId INTEGER PRIMARY KEY, BookTitle TEXT, Genrelist TEXT, AuthorList TEXT, Annotation TEXT, DateUpdated DATETIME, Coverpage BLOB, Userid INTEGER)",
+                "CREATE TABLE Books (BookId INTEGER PRIMARY KEY, BookTitle TEXT, Genrelist TEXT, AuthorList TEXT, Annotation TEXT, DateUpdated DATETIME, Coverpage BLOB, Userid INTEGER, " +
+                "Id TEXT, FilePath TEXT, FileDate DATETIME, DateInserted DATETIME)",
                 "INSERT INTO Books (BookId, BookTitle) VALUES (4, 'Пикник на обочине')",
                 "CREATE TABLE BOOK_AUTOR (BookId INTEGER, AuthorId INTEGER)");
             string path = new Book { Title = "Solaris", Genre = "sf", DocumentId = "doc-2", Authors = new[] { new Person { First = "Stanisław", Last = "Lem" } } }.Write(Path.Combine(root, "solaris.fb2"));
