@@ -5,6 +5,7 @@ using System.Data;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
+using System.Text;
 using BLToolkit.Data;
 using BLToolkit.Data.DataProvider;
 using Fb2Library.Data;
@@ -13,6 +14,7 @@ using Fb2Library.Entities;
 using Fb2Library.Import;
 using Fb2Library.Providers;
 using Fb2Library.Services;
+using VirtualFileSystem.SevenZip;
 using Xunit;
 using IServiceProvider = Fb2Library.Providers.IServiceProvider;
 
@@ -154,6 +156,79 @@ namespace Fb2Library.Tests
                 Assert.Equal(new[] { 10, 12 }, BooksOf(db, 1));
                 Assert.Empty(db.GetTable<AuthorSynonym>().ToList());
             }
+        }
+
+        [Fact]
+        public void ExportWritesTheBookAsTheOnlyEntryOfAZipAndASevenZipArchive()
+        {
+            var container = new CompositionContainer(new TypeCatalog(typeof(ZipFb2Exporter), typeof(SevenZipExportService)));
+            var batch = new CompositionBatch();
+            batch.AddExportedValue(new SevenZipLibrary("7z.dll"));
+            container.Compose(batch);
+            byte[] book = Encoding.UTF8.GetBytes("<FictionBook>War and Peace</FictionBook>");
+
+            // The options pages and the user tools find the exporters by their metadata.
+            var exporters = container.GetExports<IExportService, IExportServiceMetadata>().ToDictionary(e => e.Metadata.ServiceId, e => e.Value);
+            Assert.Equal(new[] { "SevenZippedFb2ExportService", "ZippedFb2ExportService" }, exporters.Keys.OrderBy(k => k).ToArray());
+
+            foreach (var exporter in exporters)
+            {
+                string path = exporter.Value.Export(new MemoryStream(book), DefaultMimeTypes.Fb2, Path.Combine(root, "out"), "Tolstoy - War", false, 0);
+
+                // The archive's extension follows the book's own; its suffix is a hidden string.
+                string suffix = exporter.Key == "ZippedFb2ExportService" ? StringTable.ejy(2004105694) : StringTable.Get(2004105253);
+                Assert.Equal(Path.Combine(root, "out", "Tolstoy - War.fb2" + suffix), path);
+                using (SharpCompress.Archives.IArchive archive = SharpCompress.Archives.ArchiveFactory.OpenArchive(path))
+                {
+                    SharpCompress.Archives.IArchiveEntry entry = archive.Entries.Single();
+                    Assert.Equal(Path.GetFileNameWithoutExtension(path), entry.Key);
+                    var content = new MemoryStream();
+                    using (Stream stream = entry.OpenEntryStream())
+                        stream.CopyTo(content);
+                    Assert.Equal(book, content.ToArray());
+                }
+
+                // Without overwrite a second export of the same name gets a numbered file.
+                string second = exporter.Value.Export(new MemoryStream(book), DefaultMimeTypes.Fb2, Path.Combine(root, "out"), "Tolstoy - War", false, 0);
+                Assert.Equal(Path.Combine(root, "out", "Tolstoy - War1.fb2" + suffix), second);
+            }
+        }
+
+        [Fact]
+        public void SavedBooksGetTheFolderAndNameTheNamingPatternGivesFromTheLibrary()
+        {
+            Execute("CREATE TABLE Books (BookId INTEGER PRIMARY KEY, BookTitle TEXT, Lang TEXT, SrcLang TEXT, Keywords TEXT, DateValue TEXT, DateText TEXT)",
+                    "CREATE TABLE Sequences (SequenceId INTEGER PRIMARY KEY, SequenceName TEXT, SequenceNumber INTEGER, ParentId INTEGER)",
+                    "CREATE TABLE BOOK_SEQUENCE (BookId INTEGER, SequenceId INTEGER, SEQNUMBER TEXT)",
+                    "CREATE TABLE BOOK_GENRE (BookId INTEGER, GenreId TEXT)",
+                    "INSERT INTO Books (BookId, BookTitle, Lang) VALUES (10, 'War and Peace', 'ru'), (13, 'The Seagull', 'ru')",
+                    "INSERT INTO Sequences (SequenceId, SequenceName) VALUES (1, 'Epics')",
+                    "INSERT INTO BOOK_SEQUENCE VALUES (10, 1, '1')",
+                    "INSERT INTO BOOK_GENRE VALUES (10, 'prose_classic')");
+            var container = new CompositionContainer(new TypeCatalog(typeof(FileNameCreationService), typeof(Fb2Library.Services.GroupPatternElement),
+                typeof(Fb2Library.Services.OptionPatternElement), typeof(AuthorLastNamePatternElement), typeof(AuthorFirstNamePatternElement),
+                typeof(SequenceNumberElement), typeof(BookTitlePatternElement), typeof(ZipFb2Exporter)));
+            var batch = new CompositionBatch();
+            batch.AddExportedValue(container);
+            batch.AddExportedValue(new SevenZipLibrary("7z.dll"));
+            container.Compose(batch);
+            var names = container.GetExportedValue<INameCreationService>();
+            var exporter = container.GetExportedValue<IExportService>("ZippedFb2ExportService");
+            var library = new OpenLibrary(connectionString);
+
+            // Author, then the series number and title; a group whose elements have no value drops out.
+            char separator = Path.DirectorySeparatorChar;
+            IFileNamePattern pattern = names.Parse("*NL*[ *NF*]" + separator + "[*SII* ]*BN*");
+            foreach (int bookId in new[] { 10, 13 })
+            {
+                string name = names.CreateFileName(pattern, new BookInfoAdapter(new BookInfo(bookId), library));
+                exporter.Export(new MemoryStream(Encoding.UTF8.GetBytes("book " + bookId)), DefaultMimeTypes.Fb2,
+                    Path.Combine(root, Path.GetDirectoryName(name)), Path.GetFileName(name), false, 0);
+            }
+
+            string suffix = ".fb2" + StringTable.ejy(2004105694);
+            Assert.True(File.Exists(Path.Combine(root, "Tolstoy Leo", "01 War and Peace" + suffix)));
+            Assert.True(File.Exists(Path.Combine(root, "Chekhov Anton", "The Seagull" + suffix)));
         }
     }
 }
