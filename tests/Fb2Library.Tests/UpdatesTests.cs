@@ -178,8 +178,8 @@ namespace Fb2Library.Tests
             {
                 updates.CheckMode = UpdatesCheckMode.Interval;
                 updates.CheckFrequency = 1;
-                // The last check was an hour ago but for three seconds: the next one is due then.
-                updates.LastChecked = DateTime.UtcNow.AddHours(-1).AddSeconds(3);
+                // The last check was an hour ago but for five seconds: the next one is due then.
+                updates.LastChecked = DateTime.UtcNow.AddHours(-1).AddSeconds(5);
             }))
             {
                 BlockingCollection<Version> versions = WatchUpdates(container);
@@ -190,7 +190,7 @@ namespace Fb2Library.Tests
                 provider.GoOffline();
 
                 string request;
-                Assert.False(server.Requests.TryTake(out request, 4000));
+                Assert.False(server.Requests.TryTake(out request, 7000));
 
                 provider.GoOnline();
                 Assert.True(server.Requests.TryTake(out request, 10000));
