@@ -57,4 +57,175 @@ CREATE TABLE Collections (
     LastBookId    INTEGER
 );
 
+/* The books and their people, series and reading marks: the tables DataAccessBase, DatabaseStorage, ImportRunner
+   and the folder views' base query name through their entities (whole Books rows are read, so every mapped
+   BookInfo column stands here; Date and Year are reserved words, so they are quoted). The ids come from generators,
+   as USERS does. */
+CREATE GENERATOR GEN_BOOKS_ID;
+
+CREATE TABLE Books (
+    BookId               INTEGER NOT NULL,
+    File                 VARCHAR(252),
+    Path                 VARCHAR(1024),
+    Size                 BIGINT DEFAULT 0 NOT NULL,
+    Extension            VARCHAR(40),
+    KnownAuthors         INTEGER DEFAULT 0 NOT NULL,
+    UnknownAuthors       INTEGER DEFAULT 0 NOT NULL,
+    KnownTranslators     INTEGER DEFAULT 0 NOT NULL,
+    UnknownTranslators   INTEGER DEFAULT 0 NOT NULL,
+    Annotation           BLOB SUB_TYPE TEXT,
+    LE                   INTEGER DEFAULT 0 NOT NULL,
+    KnownSequences       INTEGER DEFAULT 0 NOT NULL,
+    UnknownSequences     INTEGER DEFAULT 0 NOT NULL,
+    "Date"               INTEGER DEFAULT 0 NOT NULL,
+    Demographics         BIGINT DEFAULT 0 NOT NULL,
+    Cover                BIGINT DEFAULT 0 NOT NULL,
+    Zip                  BIGINT DEFAULT 0 NOT NULL,
+    ZipFile              BIGINT DEFAULT 0 NOT NULL,
+    BookTitle            VARCHAR(252),
+    FileName             VARCHAR(252),
+    FilePath             VARCHAR(1024),
+    FileSize             BIGINT,
+    FileDate             TIMESTAMP,
+    Genrelist            VARCHAR(1024),
+    AuthorList           BLOB SUB_TYPE TEXT,
+    Keywords             BLOB SUB_TYPE TEXT,
+    Lang                 VARCHAR(40),
+    SrcLang              VARCHAR(40),
+    DateValue            TIMESTAMP,
+    DateText             VARCHAR(252),
+    SequenceId           INTEGER,
+    Sequence             VARCHAR(252),
+    SequenceNumber       VARCHAR(40),
+    ProgrammUsed         VARCHAR(252),
+    DocumentDateValue    TIMESTAMP,
+    DocumentDateText     VARCHAR(252),
+    SrcUrl               BLOB SUB_TYPE TEXT,
+    SrcOcr               VARCHAR(252),
+    Id                   VARCHAR(252),
+    Version              VARCHAR(40),
+    History              BLOB SUB_TYPE TEXT,
+    BookName             VARCHAR(252),
+    Publisher            VARCHAR(252),
+    City                 VARCHAR(252),
+    "Year"               VARCHAR(40),
+    Isbn                 VARCHAR(252),
+    DateInserted         TIMESTAMP,
+    DateUpdated          TIMESTAMP,
+    Coverpage            BLOB,
+    Text                 BLOB,
+    Userid               INTEGER DEFAULT 0 NOT NULL,
+    Username             VARCHAR(64),
+    SurrogateId          VARCHAR(252),
+    AuthorsList          BLOB SUB_TYPE TEXT,
+    TranslatorsList      BLOB SUB_TYPE TEXT,
+    GenresList           BLOB SUB_TYPE TEXT,
+    SequencesList        BLOB SUB_TYPE TEXT,
+    CollectionName       VARCHAR(252),
+    CONSTRAINT PK_BOOKS PRIMARY KEY (BookId)
+);
+
+CREATE GENERATOR GEN_AUTHORS_ID;
+
+CREATE TABLE Authors (
+    AuthorId    INTEGER NOT NULL,
+    FirstName   VARCHAR(252),
+    MiddleName  VARCHAR(252),
+    LastName    VARCHAR(252),
+    NickName    VARCHAR(252),
+    EMail       VARCHAR(1024),
+    Homepage    VARCHAR(1024),
+    Info        BLOB SUB_TYPE TEXT,
+    CONSTRAINT PK_AUTHORS PRIMARY KEY (AuthorId)
+);
+
+CREATE TABLE AUTOR_SYNONIMS (
+    Id          INTEGER NOT NULL,
+    AuthorId    INTEGER NOT NULL,
+    FirstName   VARCHAR(252),
+    MiddleName  VARCHAR(252),
+    LastName    VARCHAR(252),
+    NickName    VARCHAR(252),
+    CONSTRAINT PK_AUTOR_SYNONIMS PRIMARY KEY (Id)
+);
+
+CREATE GENERATOR GEN_TRANSLATE_ID;
+
+CREATE TABLE TRANSLATE (
+    AuthorId    INTEGER NOT NULL,
+    FirstName   VARCHAR(252),
+    MiddleName  VARCHAR(252),
+    LastName    VARCHAR(252),
+    NickName    VARCHAR(252),
+    EMail       VARCHAR(1024),
+    Homepage    VARCHAR(1024),
+    CONSTRAINT PK_TRANSLATE PRIMARY KEY (AuthorId)
+);
+
+CREATE GENERATOR GEN_DOCAUTHOR_ID;
+
+CREATE TABLE DOCAUTHOR (
+    AuthorId    INTEGER NOT NULL,
+    FirstName   VARCHAR(252),
+    MiddleName  VARCHAR(252),
+    LastName    VARCHAR(252),
+    NickName    VARCHAR(252),
+    CONSTRAINT PK_DOCAUTHOR PRIMARY KEY (AuthorId)
+);
+
+CREATE GENERATOR GEN_SEQUENCES_ID;
+
+CREATE TABLE Sequences (
+    SequenceId    INTEGER NOT NULL,
+    SequenceName  VARCHAR(1024),
+    CONSTRAINT PK_SEQUENCES PRIMARY KEY (SequenceId)
+);
+
+CREATE TABLE BOOK_AUTOR (
+    BookId    INTEGER NOT NULL,
+    AuthorId  INTEGER NOT NULL
+);
+
+CREATE TABLE HISTORY (
+    BookId    INTEGER NOT NULL,
+    UserId    INTEGER NOT NULL,
+    Read      SMALLINT DEFAULT 0 NOT NULL,
+    Favorite  SMALLINT DEFAULT 0 NOT NULL
+);
+
+CREATE TABLE TOREAD (
+    BookId  INTEGER NOT NULL,
+    UserId  INTEGER NOT NULL,
+    Read    SMALLINT DEFAULT 0 NOT NULL
+);
+
+CREATE TABLE GRADE (
+    BookId  INTEGER NOT NULL,
+    UserId  INTEGER NOT NULL,
+    Score   INTEGER DEFAULT 0 NOT NULL
+);
+
+SET TERM ^ ;
+CREATE TRIGGER BOOKS_BI FOR Books ACTIVE BEFORE INSERT POSITION 0 AS
+BEGIN
+  IF (NEW.BookId IS NULL) THEN NEW.BookId = GEN_ID(GEN_BOOKS_ID, 1);
+END^
+CREATE TRIGGER AUTHORS_BI FOR Authors ACTIVE BEFORE INSERT POSITION 0 AS
+BEGIN
+  IF (NEW.AuthorId IS NULL) THEN NEW.AuthorId = GEN_ID(GEN_AUTHORS_ID, 1);
+END^
+CREATE TRIGGER TRANSLATE_BI FOR TRANSLATE ACTIVE BEFORE INSERT POSITION 0 AS
+BEGIN
+  IF (NEW.AuthorId IS NULL) THEN NEW.AuthorId = GEN_ID(GEN_TRANSLATE_ID, 1);
+END^
+CREATE TRIGGER DOCAUTHOR_BI FOR DOCAUTHOR ACTIVE BEFORE INSERT POSITION 0 AS
+BEGIN
+  IF (NEW.AuthorId IS NULL) THEN NEW.AuthorId = GEN_ID(GEN_DOCAUTHOR_ID, 1);
+END^
+CREATE TRIGGER SEQUENCES_BI FOR Sequences ACTIVE BEFORE INSERT POSITION 0 AS
+BEGIN
+  IF (NEW.SequenceId IS NULL) THEN NEW.SequenceId = GEN_ID(GEN_SEQUENCES_ID, 1);
+END^
+SET TERM ; ^
+
 COMMIT;

@@ -521,7 +521,7 @@ namespace Fb2Library.Tests
             }
         }
 
-        private sealed class LibraryUser : IUserInfoProvider
+        internal sealed class LibraryUser : IUserInfoProvider
         {
             public int CurrentUserId { get { return 3; } }
             public string CurrentUserName { get { return "reader"; } }

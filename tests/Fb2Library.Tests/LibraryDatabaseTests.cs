@@ -21,6 +21,13 @@ using EQATEC.Analytics.Monitor;
 using Fb2Library.Config;
 using Fb2Library.Dialogs;
 using Fb2Library.Providers;
+using Fb2Library.BookFormats;
+using Fb2Library.EventBroker;
+using Fb2Library.Import;
+using Fb2Library.ObjectModel;
+using Fb2Library.Services;
+using VirtualFileSystem.impl;
+using VirtualFileSystem.Provider.Local;
 using Xunit;
 
 namespace Fb2Library.Tests
@@ -153,6 +160,56 @@ namespace Fb2Library.Tests
             }
             finally
             {
+                DropFirebird(file);
+            }
+        }
+
+        [Fact]
+        public void FirebirdLibraryTakesANewBookWithItsAuthorLink()
+        {
+            string file = FirebirdData + "fb2library-test-" + Guid.NewGuid().ToString("N") + ".fdb";
+            string path = new ImportTests.Book { Title = "Solaris", Genre = "sf", DocumentId = "doc-2", Authors = new[] { new ImportTests.Person { First = "Stanisław", Last = "Lem" } } }
+                .Write(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".fb2"));
+            var manager = new DefaultFileSystemManager();
+            try
+            {
+                CompositionContainer container = Compose(typeof(LegacyDatabaseFactory), typeof(FirebirdInitialSchema), typeof(DefaultCollectionMigration));
+                container.GetExportedValue<LegacyDatabaseFactory>().CreateDatabase(file, NewLibrary(Guid.NewGuid().ToString()));
+                IConnectionProvider provider = FirebirdProvider(container, file);
+
+                // The document as the import reads it, through the book format factory.
+                Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+                var formats = new CompositionContainer(new TypeCatalog(typeof(MimeDatabase), typeof(BookFormatFactory), typeof(FictionBookMetadataService)));
+                manager.init();
+                manager.addProvider("file", new DefaultLocalFileProvider());
+                IMimeType mimeType = formats.GetExportedValue<IMimeDatabase>().GetFileType(path);
+                IFictionBook document = formats.GetExportedValue<IBookFormatFactory>().ReadMetadata(manager.ResolveFile(path), mimeType);
+
+                // DataAccessBase as the open library composes it.
+                var parts = new CompositionContainer(new TypeCatalog(typeof(DataAccessBase), typeof(GroupCatalog), typeof(EventAggregator), typeof(DatabaseSchemaManager)));
+                var batch = new CompositionBatch();
+                batch.AddExportedValue(provider);
+                batch.AddExportedValue<IUserInfoProvider>(new ImportTests.LibraryUser());
+                batch.AddExportedValue<IAnalyticsMonitor>(null);
+                batch.AddExportedValue<IConfigManager>(null);
+                parts.Compose(batch);
+                var book = new BookInfo();
+                using (DbManager db = provider.CreateDbManager(provider.ConnectionString))
+                    parts.GetExportedValue<DataAccessBase>().UpdateFictionBook(db, book, document, UpdateBookFields.All);
+
+                using (DbManager db = provider.CreateDbManager(provider.ConnectionString))
+                {
+                    var row = db.GetTable<BookInfo>().Where(x => x.BookId == book.BookId).Select(x => new { x.BookTitle, x.Userid, x.AuthorList }).Single();
+                    Assert.Equal("Solaris", row.BookTitle);
+                    Assert.Equal(3, row.Userid);
+                    int lem = db.GetTable<Author>().Where(x => x.LastName == "Lem").Select(x => x.Id).Single();
+                    Assert.Equal(new[] { lem }, db.GetTable<BookAuthor>().Where(x => x.BookId == book.BookId).Select(x => x.AuthorId).ToArray());
+                }
+            }
+            finally
+            {
+                manager.close();
+                File.Delete(path);
                 DropFirebird(file);
             }
         }
