@@ -27,11 +27,9 @@ using Fb2Library.Dialogs;
 using Fb2Library.Entities;
 using Fb2Library.EventBroker;
 using Fb2Library.Events;
-using Fb2Library.Extensibility;
 using Fb2Library.Properties;
 using Fb2Library.Providers;
 using Fb2Library.Services;
-using Fb2Library.Settings;
 using Fb2Library.ViewModels;
 using Fb2Library.Views;
 

@@ -31,7 +31,6 @@ namespace Fb2Library
     using BookCollection = Fb2Library.ViewModels.BookCollection;
     using Fb2Library.Views;
     using Fluent;
-    using IFactory = Data.IFactory;
 
     /// <summary>
     /// Interaction logic for MainWindow.xaml
@@ -839,13 +838,13 @@ namespace Fb2Library
                 options.CollectionFile = filePath;
 
                 // Create database and schema, initialize connection settings for new database
-                IFactory factory = this.container.GetExportedValue<T>();
+                IConnectionFactory factory = this.container.GetExportedValue<T>();
 
                 // Schema creation takes 10 of the 100 progress units.
                 ITaskToken setupTask = mainTaskToken.BeginTask("Создание структуры базы данных...", 100, 10);
                 try
                 {
-                    factory.CreateDb(options, setupTask);
+                    factory.CreateDatabase(options.FileName, options);
                 }
                 catch (Exception)
                 {
@@ -864,7 +863,7 @@ namespace Fb2Library
                 // Index book collection
                 if (collection is BookCollection)
                 {
-                    this.IndexBookCollection(mainTaskToken, (BookCollection)collection, filePath, options.DatabaseId);
+                    this.ImportBookCollection(mainTaskToken, factory.CreateFactory(options.FileName).CreateProvider(), options, filePath);
                     return;
                 }
 
