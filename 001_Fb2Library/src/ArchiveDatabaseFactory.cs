@@ -356,6 +356,10 @@ sealed partial class ArchiveDatabaseFactory : IConnectionFactory
             get { return true; }
         }
 
+        public System.Collections.Generic.IDictionary<string, string> Parameters {
+            get { return ConnectionParameters.Parse(this.ConnectionString); }
+        }
+
         public IConnectionProviderFactory Factory {
             get { return factory; }
         }

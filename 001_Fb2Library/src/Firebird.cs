@@ -491,6 +491,11 @@ private readonly Lazy<IStorageService> storageService;
 			get { return this.serverType == FbServerType.Embedded; }
 		}
 
+		public System.Collections.Generic.IDictionary<string, string> Parameters
+		{
+			get { return ConnectionParameters.Parse(this.ConnectionString); }
+		}
+
 		public bool IsUnicode
 		{
 			get

@@ -74,6 +74,7 @@ namespace Fb2Library.Tests
             public bool IsReadOnly { get { return false; } }
             public bool IsEmbedded { get { return true; } }
             public bool IsUnicode { get { return true; } }
+            public System.Collections.Generic.IDictionary<string, string> Parameters { get { return null; } }
             public ISchemaVersion SchemaVersion { get { throw new NotSupportedException(); } }
             public void Reconnect() { throw new NotSupportedException(); }
             public void ClearAllPools() { throw new NotSupportedException(); }

@@ -240,6 +240,11 @@ namespace Fb2Library
       }
     }
 
+    public IDictionary<string, string> Parameters
+    {
+      get { return connectionProvider != null ? connectionProvider.Parameters : null; }
+    }
+
     public bool IsUnicode
     {
       get

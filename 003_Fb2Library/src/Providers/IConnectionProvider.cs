@@ -17,6 +17,7 @@ namespace Fb2Library.Providers
 		bool IsReadOnly { get; }
 		bool IsEmbedded { get; }
 		bool IsUnicode { get; }
+		System.Collections.Generic.IDictionary<string, string> Parameters { get; }
 		ISchemaVersion SchemaVersion { get; }
 
 		void Reconnect();

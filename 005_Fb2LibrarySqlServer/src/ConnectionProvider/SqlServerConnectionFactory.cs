@@ -153,6 +153,11 @@ namespace Fb2Library.SqlServer.ConnectionProvider
                 get { return true; }
             }
 
+            public System.Collections.Generic.IDictionary<string, string> Parameters
+            {
+                get { return ConnectionParameters.Parse(this.ConnectionString); }
+            }
+
             public ISchemaVersion SchemaVersion
             {
                 [Pure]

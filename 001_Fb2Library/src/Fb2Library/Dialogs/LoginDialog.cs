@@ -1,0 +1,129 @@
+using System;
+using System.ComponentModel;
+using System.Configuration;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using BLToolkit.Data;
+using Fb2Library.Entities;
+using Fb2Library.Providers;
+
+namespace Fb2Library.Dialogs
+{
+	/// <summary>
+	/// Asks for the name and password of a library's user; MainWindow shows it again until
+	/// AuthenticateUser accepts them or the user cancels.
+	/// </summary>
+	public class LoginDialog : Window
+	{
+		private readonly TextBox userNameBox = new TextBox();
+		private readonly PasswordBox passwordBox = new PasswordBox();
+		private readonly LoginDialogToolkit toolkit = new LoginDialogToolkit();
+
+		public LoginDialog()
+		{
+			SizeToContent = SizeToContent.WidthAndHeight;
+			ResizeMode = ResizeMode.NoResize;
+			WindowStartupLocation = WindowStartupLocation.CenterOwner;
+
+			Button okButton = new Button { Content = "OK", IsDefault = true, MinWidth = 75 };
+			okButton.Click += (sender, e) => DialogResult = true;
+			Button cancelButton = new Button { Content = "Cancel", IsCancel = true, MinWidth = 75 };
+			StackPanel buttons = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
+			buttons.Children.Add(okButton);
+			buttons.Children.Add(cancelButton);
+
+			StackPanel panel = new StackPanel { Margin = new Thickness(8), MinWidth = 240 };
+			panel.Children.Add(userNameBox);
+			panel.Children.Add(passwordBox);
+			panel.Children.Add(buttons);
+			Content = panel;
+		}
+
+		public string DatabaseId { get; set; }
+
+		public bool IsRussian { get; set; }
+
+		public bool AutoLoginSuccessful { get; set; }
+
+		public string Username
+		{
+			get { return userNameBox.Text; }
+			set { userNameBox.Text = value; }
+		}
+
+		public LoginDialogToolkit Toolkit
+		{
+			get { return toolkit; }
+		}
+
+		/// <summary>
+		/// True when the library holds a user of the given name with the given password (an absent
+		/// password counts as empty), compared as MainWindow compares them on logging on.
+		/// </summary>
+		public bool AuthenticateUser(IConnectionProvider connectionProvider)
+		{
+			using (DbManager db = new DbManager(connectionProvider.DataProvider, connectionProvider.ConnectionString))
+			{
+				string username = Username;
+				UserInfo userInfo = db.GetTable<UserInfo>().FirstOrDefault(ui => ui.UserName == username);
+				return userInfo != null && String.Compare(userInfo.UserPass ?? string.Empty, passwordBox.Password ?? string.Empty, StringComparison.Ordinal) == 0;
+			}
+		}
+	}
+
+	/// <summary>
+	/// The login dialog's settings that outlive it: whether the user chose to register with Vatea.
+	/// </summary>
+	public class LoginDialogToolkit : INotifyPropertyChanged
+	{
+		private bool vateaRegister;
+
+		public event PropertyChangedEventHandler PropertyChanged;
+
+		public string DisplayName
+		{
+			get { return "Vatea"; }
+		}
+
+		public bool VateaRegister
+		{
+			get { return vateaRegister; }
+			set
+			{
+				if (vateaRegister != value)
+				{
+					vateaRegister = value;
+					PropertyChangedEventHandler handler = PropertyChanged;
+					if (handler != null)
+						handler(this, new PropertyChangedEventArgs("VateaRegister"));
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// The "registration" section of the program's configuration (opened writable): the login dialog's Vatea choice.
+	/// </summary>
+	public sealed class RegistrationConfigSection : ConfigurationSection
+	{
+		private static RegistrationConfigSection config;
+
+		public static RegistrationConfigSection Config
+		{
+			get
+			{
+				if (config == null)
+					config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).GetSection("registration") as RegistrationConfigSection ?? new RegistrationConfigSection();
+				return config;
+			}
+		}
+
+		[ConfigurationProperty("vateaRegister", DefaultValue = false)]
+		public bool VateaRegister
+		{
+			get { return (bool)this["vateaRegister"]; }
+			set { this["vateaRegister"] = value; }
+		}
+	}
+}
