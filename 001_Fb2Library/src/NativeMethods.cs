@@ -51,4 +51,24 @@ internal static class NativeMethods
 	// The reader keeps the display on while a book is open, if the settings ask for it.
 	[DllImport("kernel32.dll")]
 	public static extern EXECUTION_STATE SetThreadExecutionState(EXECUTION_STATE esFlags);
+
+	// Bringing a window to the front from a background thread: join the foreground thread's input
+	// queue (attach 1), set the window foreground, show it, detach again (attach 0).
+	[DllImport("user32.dll")]
+	public static extern IntPtr GetForegroundWindow();
+
+	[DllImport("kernel32.dll")]
+	public static extern IntPtr GetCurrentThreadId();
+
+	[DllImport("user32.dll")]
+	public static extern IntPtr GetWindowThreadProcessId(IntPtr hWnd, IntPtr lpdwProcessId);
+
+	[DllImport("user32.dll")]
+	public static extern bool AttachThreadInput(IntPtr idAttach, IntPtr idAttachTo, int fAttach);
+
+	[DllImport("user32.dll")]
+	public static extern bool SetForegroundWindow(IntPtr hWnd);
+
+	[DllImport("user32.dll")]
+	public static extern bool ShowWindow(IntPtr hWnd, uint nCmdShow);
 }
