@@ -12,10 +12,10 @@ internal sealed partial class ArchiveScanCommand : LibraryCommand, IPartImportsS
 	/// </summary>
 	IEnumerable<IFileObject> EnumerateFileObjects (string path)
 	{
-		var fileObject = _fileSystemFactory.ResolveFile (path);
-		if (_fileSystemFactory.CanCreateFileSystem (fileObject))
+		var fileObject = fileSystemManager.ResolveFile (path);
+		if (fileSystemManager.CanCreateFileSystem (fileObject))
 		{
-			fileObject = _fileSystemFactory.CreateFileSystem (fileObject);
+			fileObject = fileSystemManager.CreateFileSystem (fileObject);
 			var childFileObjects = fileObject.FindFiles (Selectors.SelectChildren);
 			if (childFileObjects == null)
 				throw new FileSystemException (string.Format (MessageResources.CannotListChildFiles, fileObject));
@@ -30,7 +30,7 @@ internal sealed partial class ArchiveScanCommand : LibraryCommand, IPartImportsS
 			finally
 			{
 				fileObject.Close ();
-				_fileSystemFactory.CloseFileSystem (fileObject.FileSystem);
+				fileSystemManager.CloseFileSystem (fileObject.FileSystem);
 			}
 		}
 		else if (fileObject.Exists)
