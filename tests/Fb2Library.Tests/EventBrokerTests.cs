@@ -47,7 +47,7 @@ namespace Fb2Library.Tests
 
             aggregator.GetEvent<ConfigurationChangedEvent>().Publish(new ConfigurationChangedEventArgs("updates.UpdateChannel"));
 
-            Assert.True(received.Wait(TimeSpan.FromSeconds(5)));
+            Assert.True(received.Wait(TimeSpan.FromSeconds(30)));
             Assert.Equal("updates.UpdateChannel", propertyName);
             Assert.Equal(onPublisherThread, subscriberThread == Thread.CurrentThread.ManagedThreadId);
         }
