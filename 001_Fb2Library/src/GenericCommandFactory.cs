@@ -1,159 +1,157 @@
+using System;
 using System.ComponentModel.Composition;
 using Fb2Library.Data;
 using Fb2Library.Import;
 
 /// <summary>
-/// The import commands a Firebird library is indexed with: the program's generic ones, exported
-/// under the contract "Generic", which write the mapped tables through linq2db.
+/// The program's generic import commands: a Firebird library is indexed with them as they are, a
+/// SQLite library's ImportCommandFactory derives from them, and the SQL Server command factory hands
+/// on to them under the contract "Generic". The program has no generic command for altering the
+/// sequences, reading the mapping tables, or updating and deleting single rows: those throw
+/// NotSupportedException.
 /// </summary>
+[Export("Generic", typeof(IImportCommandFactory))]
 [Export(typeof(GenericCommandFactory))]
 internal class GenericCommandFactory : IImportCommandFactory
 {
-    private readonly IImportCommandFactory commands;
+	public ReportImportProgressCommand CreateReportProgressCommand(int recordCount, int progress)
+	{
+		return new ReportImportProgressCommand(recordCount, progress);
+	}
 
-    [ImportingConstructor]
-    public GenericCommandFactory([Import("Generic")] IImportCommandFactory commands)
-    {
-        this.commands = commands;
-    }
+	public AlterSequencesCommandBase CreateAlterSequencesCommand(int authorId, int bookId, int sequenceId)
+	{
+		throw new NotSupportedException();
+	}
 
-    public ReportImportProgressCommand CreateReportProgressCommand(int recordCount, int progress)
-    {
-        return commands.CreateReportProgressCommand(recordCount, progress);
-    }
+	public ClearGenreGroupCommandBase CreateClearGenreGroupCommand()
+	{
+		return new ClearGenreGroupTableCommand();
+	}
 
-    public AlterSequencesCommandBase CreateAlterSequencesCommand(int authorId, int bookId, int sequenceId)
-    {
-        return commands.CreateAlterSequencesCommand(authorId, bookId, sequenceId);
-    }
+	public ImportGenreGroupCommandBase CreateImportGenreGroupCommand()
+	{
+		return new GenreGroupImportCommand();
+	}
 
-    public ClearGenreGroupCommandBase CreateClearGenreGroupCommand()
-    {
-        return commands.CreateClearGenreGroupCommand();
-    }
+	public ImportGenreCommandBase CreateImportGenreCommand()
+	{
+		return new GenreImportCommand();
+	}
 
-    public ImportGenreGroupCommandBase CreateImportGenreGroupCommand()
-    {
-        return commands.CreateImportGenreGroupCommand();
-    }
+	public ClearGenresCommandBase CreateClearGenresCommand()
+	{
+		return new ClearGenresCommand();
+	}
 
-    public ImportGenreCommandBase CreateImportGenreCommand()
-    {
-        return commands.CreateImportGenreCommand();
-    }
+	public ImportAuthorCommandBase CreateImportAuthorCommand()
+	{
+		return new AuthorImportCommand();
+	}
 
-    public ClearGenresCommandBase CreateClearGenresCommand()
-    {
-        return commands.CreateClearGenresCommand();
-    }
+	public ImportBookInfoCommandBase CreateImportBookCommand()
+	{
+		return new BookInfoImportCommand();
+	}
 
-    public ImportAuthorCommandBase CreateImportAuthorCommand()
-    {
-        return commands.CreateImportAuthorCommand();
-    }
+	public ImportSequenceCommandBase CreateImportSequenceCommand()
+	{
+		return new BatchImportCommand();
+	}
 
-    public ImportBookInfoCommandBase CreateImportBookCommand()
-    {
-        return commands.CreateImportBookCommand();
-    }
+	public ImportBookAuthorCommandBase CreateImportBookAuthorCommand()
+	{
+		return new ImportBookAuthorsCommand();
+	}
 
-    public ImportSequenceCommandBase CreateImportSequenceCommand()
-    {
-        return commands.CreateImportSequenceCommand();
-    }
+	public ImportBookGenreCommandBase CreateImportBookGenreCommand()
+	{
+		return new BookGenreImportCommand();
+	}
 
-    public ImportBookAuthorCommandBase CreateImportBookAuthorCommand()
-    {
-        return commands.CreateImportBookAuthorCommand();
-    }
+	public ImportBookSequenceCommandBase CreateImportBookSequenceCommand()
+	{
+		return new BookSequenceImportCommand();
+	}
 
-    public ImportBookGenreCommandBase CreateImportBookGenreCommand()
-    {
-        return commands.CreateImportBookGenreCommand();
-    }
+	public UpdateStatisticsCommandBase CreateUpdateStatisticsCommand()
+	{
+		return new UpdateStatisticsCommand();
+	}
 
-    public ImportBookSequenceCommandBase CreateImportBookSequenceCommand()
-    {
-        return commands.CreateImportBookSequenceCommand();
-    }
+	public ReadMappindTablesCommandBase CreateReadMappindTablesCommand()
+	{
+		throw new NotSupportedException();
+	}
 
-    public UpdateStatisticsCommandBase CreateUpdateStatisticsCommand()
-    {
-        return commands.CreateUpdateStatisticsCommand();
-    }
+	// Adding a row is importing it.
+	public ImportAuthorCommandBase CreateAddAuthorCommand()
+	{
+		return new AuthorImportCommand();
+	}
 
-    public ReadMappindTablesCommandBase CreateReadMappindTablesCommand()
-    {
-        return commands.CreateReadMappindTablesCommand();
-    }
+	public ImportAuthorCommandBase CreateUpdateAuthorCommand()
+	{
+		throw new NotSupportedException();
+	}
 
-    public ImportAuthorCommandBase CreateAddAuthorCommand()
-    {
-        return commands.CreateAddAuthorCommand();
-    }
+	public DeleteAuthorCommandBase CreateDeleteAuthorCommand()
+	{
+		throw new NotSupportedException();
+	}
 
-    public ImportAuthorCommandBase CreateUpdateAuthorCommand()
-    {
-        return commands.CreateUpdateAuthorCommand();
-    }
+	public ImportSequenceCommandBase CreateAddSequenceCommand()
+	{
+		return new BatchImportCommand();
+	}
 
-    public DeleteAuthorCommandBase CreateDeleteAuthorCommand()
-    {
-        return commands.CreateDeleteAuthorCommand();
-    }
+	public ImportSequenceCommandBase CreateUpdateSequenceCommand()
+	{
+		throw new NotSupportedException();
+	}
 
-    public ImportSequenceCommandBase CreateAddSequenceCommand()
-    {
-        return commands.CreateAddSequenceCommand();
-    }
+	public DeleteSequenceCommandBase CreateDeleteSequenceCommand()
+	{
+		throw new NotSupportedException();
+	}
 
-    public ImportSequenceCommandBase CreateUpdateSequenceCommand()
-    {
-        return commands.CreateUpdateSequenceCommand();
-    }
+	public ImportBookInfoCommandBase CreateAddBookCommand()
+	{
+		return new BookInfoImportCommand();
+	}
 
-    public DeleteSequenceCommandBase CreateDeleteSequenceCommand()
-    {
-        return commands.CreateDeleteSequenceCommand();
-    }
+	public DeleteBookCommandBase CreateDeleteBookCommand()
+	{
+		throw new NotSupportedException();
+	}
 
-    public ImportBookInfoCommandBase CreateAddBookCommand()
-    {
-        return commands.CreateAddBookCommand();
-    }
+	public ImportBookAuthorCommandBase CreateAddBookAuthorCommand()
+	{
+		return new ImportBookAuthorsCommand();
+	}
 
-    public DeleteBookCommandBase CreateDeleteBookCommand()
-    {
-        return commands.CreateDeleteBookCommand();
-    }
+	public ImportBookAuthorCommandBase CreateDeleteBookAuthorCommand()
+	{
+		throw new NotSupportedException();
+	}
 
-    public ImportBookAuthorCommandBase CreateAddBookAuthorCommand()
-    {
-        return commands.CreateAddBookAuthorCommand();
-    }
+	public ImportBookGenreCommandBase CreateAddBookGenreCommand()
+	{
+		return new BookGenreImportCommand();
+	}
 
-    public ImportBookAuthorCommandBase CreateDeleteBookAuthorCommand()
-    {
-        return commands.CreateDeleteBookAuthorCommand();
-    }
+	public ImportBookGenreCommandBase CreateDeleteBookGenreCommand()
+	{
+		throw new NotSupportedException();
+	}
 
-    public ImportBookGenreCommandBase CreateAddBookGenreCommand()
-    {
-        return commands.CreateAddBookGenreCommand();
-    }
+	public ImportBookSequenceCommandBase CreateAddBookSequenceCommand()
+	{
+		return new BookSequenceImportCommand();
+	}
 
-    public ImportBookGenreCommandBase CreateDeleteBookGenreCommand()
-    {
-        return commands.CreateDeleteBookGenreCommand();
-    }
-
-    public ImportBookSequenceCommandBase CreateAddBookSequenceCommand()
-    {
-        return commands.CreateAddBookSequenceCommand();
-    }
-
-    public ImportBookSequenceCommandBase CreateDeleteBookSequenceCommand()
-    {
-        return commands.CreateDeleteBookSequenceCommand();
-    }
+	public ImportBookSequenceCommandBase CreateDeleteBookSequenceCommand()
+	{
+		throw new NotSupportedException();
+	}
 }

@@ -7,9 +7,4 @@ using Fb2Library.Data;
 [Export(typeof(ImportCommandFactory))]
 internal sealed class ImportCommandFactory : GenericCommandFactory
 {
-    [ImportingConstructor]
-    public ImportCommandFactory([Import("Generic")] IImportCommandFactory commands)
-        : base(commands)
-    {
-    }
 }

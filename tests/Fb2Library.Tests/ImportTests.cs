@@ -482,7 +482,7 @@ namespace Fb2Library.Tests
                 "<book-author author-id='5' book-id='100'/><book-author author-id='6' book-id='100'/>" +
                 "<book-genre book-id='100' genre-id='sf'/>" +
                 "</FictionBook>");
-            IImportCommandFactory factory = new CompositionContainer(new TypeCatalog(typeof(GenericImportCommandFactory), typeof(ImportCommandFactory)))
+            IImportCommandFactory factory = new CompositionContainer(new TypeCatalog(typeof(GenericCommandFactory), typeof(ImportCommandFactory)))
                 .GetExportedValue<ImportCommandFactory>();
 
             List<AbstractImportCommand> commands;
@@ -599,7 +599,7 @@ namespace Fb2Library.Tests
 
                     // As a library imports a collection file: the importer reads it into the commands the
                     // "Generic" factory hands out, and each runs on the library.
-                    var container = new CompositionContainer(new TypeCatalog(typeof(GenericImportCommandFactory)));
+                    var container = new CompositionContainer(new TypeCatalog(typeof(GenericCommandFactory)));
                     var factory = container.GetExportedValue<IImportCommandFactory>("Generic");
                     var reader = new XmlTextReader(new StringReader("<FictionBook version=\"1\"><book-sequence sequence-id=\"3\" book-id=\"7\" part-number=\"2\" /></FictionBook>"));
                     reader.MoveToContent();

@@ -278,7 +278,7 @@ namespace Fb2Library.Tests
             // exports the open library, the service provider and the 7-Zip library (WPF, so given here).
             var catalog = new AggregateCatalog(
                 new TypeCatalog(typeof(SqlServerConnectionFactory), typeof(SqlServerCommandFactory), typeof(SqlServerDatabaseStorage), typeof(SqlServerDatabaseInfoViewModel), typeof(AddStatTablesMigration), typeof(AddUpdatedBooksIndex)),
-                new TypeCatalog(typeof(DefaultGenreTable), typeof(GenericImportCommandFactory), typeof(MimeDatabase), typeof(Fb2Library.BookFormats.BookFormatFactory), typeof(Fb2Library.BookFormats.FictionBookMetadataService),
+                new TypeCatalog(typeof(DefaultGenreTable), typeof(GenericCommandFactory), typeof(MimeDatabase), typeof(Fb2Library.BookFormats.BookFormatFactory), typeof(Fb2Library.BookFormats.FictionBookMetadataService),
                     typeof(BookInfoService), typeof(FileNameCreationService), typeof(Fb2Library.EventBroker.EventAggregator)));
             var container = new CompositionContainer(catalog);
             container.ComposeExportedValue(container);
