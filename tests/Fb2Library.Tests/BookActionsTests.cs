@@ -59,32 +59,6 @@ namespace Fb2Library.Tests
             }
         }
 
-        private sealed class OpenLibrary : IConnectionProvider
-        {
-            private readonly string connectionString;
-
-            public OpenLibrary(string connectionString)
-            {
-                this.connectionString = connectionString;
-            }
-
-            public string ConnectionString { get { return connectionString; } }
-            public string DataProviderName { get { return "SQLite"; } }
-            public DataProviderBase DataProvider { get { return new SqliteDataProvider(); } }
-            public bool IsReadOnly { get { return false; } }
-            public bool IsEmbedded { get { return true; } }
-            public bool IsUnicode { get { return true; } }
-            public System.Collections.Generic.IDictionary<string, string> Parameters { get { return null; } }
-            public ISchemaVersion SchemaVersion { get { throw new NotSupportedException(); } }
-            public void Reconnect() { throw new NotSupportedException(); }
-            public void ClearAllPools() { throw new NotSupportedException(); }
-            public AbstractMigrator CreateMigrator() { throw new NotSupportedException(); }
-            public IDatabaseAccessProvider CreateAccessProvider() { throw new NotSupportedException(); }
-            public IStorageService CreateStorage() { throw new NotSupportedException(); }
-            public IImportCommandFactory CreateCommandFactory() { throw new NotSupportedException(); }
-            public DbManager CreateDbManager(string connection) { return new DbManager(DataProvider, connection); }
-            public DbManager CreateDbManager(IDbConnection connection) { return new DbManager(DataProvider, connection); }
-        }
 
         private sealed class NoStorage : IServiceProvider
         {
@@ -95,7 +69,7 @@ namespace Fb2Library.Tests
         {
             var container = new CompositionContainer(new TypeCatalog(parts));
             var batch = new CompositionBatch();
-            batch.AddExportedValue<IConnectionProvider>(new OpenLibrary(connectionString));
+            batch.AddExportedValue<IConnectionProvider>(new ImportTests.OpenLibrary(connectionString));
             batch.AddExportedValue<IServiceProvider>(new NoStorage());
             container.Compose(batch);
             return container.GetExportedValue<T>();
@@ -215,7 +189,7 @@ namespace Fb2Library.Tests
             container.Compose(batch);
             var names = container.GetExportedValue<INameCreationService>();
             var exporter = container.GetExportedValue<IExportService>("ZippedFb2ExportService");
-            var library = new OpenLibrary(connectionString);
+            var library = new ImportTests.OpenLibrary(connectionString);
 
             // Author, then the series number and title; a group whose elements have no value drops out.
             char separator = Path.DirectorySeparatorChar;

@@ -314,7 +314,7 @@ namespace Fb2Library.Tests
         }
 
         // The open library as the program's connection provider hands it to the storage.
-        private sealed class OpenLibrary : IConnectionProvider, IDatabaseInfoProvider
+        internal sealed class OpenLibrary : IConnectionProvider, IDatabaseInfoProvider
         {
             private readonly string connectionString;
 

@@ -47,33 +47,6 @@ namespace Fb2Library.Tests
                                     "<description><title-info><book-title>Война и мир</book-title></title-info></description>" +
                                     "<body><section><title><p>Том первый</p></title><p>Текст</p></section></body></FictionBook>";
 
-        // The open library as the program's connection provider hands it to the storage.
-        private sealed class OpenLibrary : IConnectionProvider
-        {
-            private readonly string connectionString;
-
-            public OpenLibrary(string connectionString)
-            {
-                this.connectionString = connectionString;
-            }
-
-            public string ConnectionString { get { return connectionString; } }
-            public string DataProviderName { get { return "SQLite"; } }
-            public DataProviderBase DataProvider { get { return new SqliteDataProvider(); } }
-            public bool IsReadOnly { get { return false; } }
-            public bool IsEmbedded { get { return true; } }
-            public bool IsUnicode { get { return true; } }
-            public System.Collections.Generic.IDictionary<string, string> Parameters { get { return null; } }
-            public ISchemaVersion SchemaVersion { get { throw new NotSupportedException(); } }
-            public void Reconnect() { throw new NotSupportedException(); }
-            public void ClearAllPools() { throw new NotSupportedException(); }
-            public AbstractMigrator CreateMigrator() { throw new NotSupportedException(); }
-            public IDatabaseAccessProvider CreateAccessProvider() { throw new NotSupportedException(); }
-            public IStorageService CreateStorage() { throw new NotSupportedException(); }
-            public IImportCommandFactory CreateCommandFactory() { throw new NotSupportedException(); }
-            public DbManager CreateDbManager(string connectionString) { return new DbManager(new SqliteDataProvider(), connectionString); }
-            public DbManager CreateDbManager(IDbConnection connection) { return new DbManager(new SqliteDataProvider(), connection); }
-        }
 
         private static byte[] Zip(string name, string text)
         {
@@ -127,7 +100,7 @@ namespace Fb2Library.Tests
                 {
                     SevenZipLibrary.DefaultCodePage = 866;
                     CompositionBatch batch = new CompositionBatch();
-                    batch.AddExportedValue<IConnectionProvider>(new OpenLibrary(connectionString));
+                    batch.AddExportedValue<IConnectionProvider>(new ImportTests.OpenLibrary(connectionString));
                     batch.AddExportedValue(new SevenZipLibrary("7z.dll"));
                     batch.AddExportedValue<INameCreationService>(null);
                     batch.AddExportedValue<IBookFormatFactory>(null);
@@ -217,7 +190,7 @@ namespace Fb2Library.Tests
                 using (CompositionContainer container = new CompositionContainer(new TypeCatalog(typeof(BookFileStorage), typeof(MimeDatabase), typeof(EventAggregator))))
                 {
                     CompositionBatch batch = new CompositionBatch();
-                    batch.AddExportedValue<IConnectionProvider>(new OpenLibrary(connectionString));
+                    batch.AddExportedValue<IConnectionProvider>(new ImportTests.OpenLibrary(connectionString));
                     batch.AddExportedValue<IDatabaseInfoProvider>(new MountedLibrary(root));
                     batch.AddExportedValue<IFileSystemManager>(manager);
                     batch.AddExportedValue(library);
@@ -274,7 +247,7 @@ namespace Fb2Library.Tests
                 using (CompositionContainer container = new CompositionContainer(new TypeCatalog(typeof(ImageLoadingService), typeof(EventAggregator))))
                 {
                     CompositionBatch batch = new CompositionBatch();
-                    batch.AddExportedValue<IConnectionProvider>(new OpenLibrary(connectionString));
+                    batch.AddExportedValue<IConnectionProvider>(new ImportTests.OpenLibrary(connectionString));
                     batch.AddExportedValue<IConfigManager>(new Settings());
                     container.Compose(batch);
                     // Composed off any UI context, so the aggregator calls the service's handlers on the publisher's thread.
