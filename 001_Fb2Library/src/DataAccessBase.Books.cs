@@ -13,7 +13,7 @@ using Fb2Library.Services;
 /// Writing a book's metadata: the record built from the document, the authors, series and genre
 /// groups it names, and the author links.
 /// </summary>
-internal partial class DataAccessBase : IDatabaseAccessProvider
+internal partial class DataAccessBase : IStandardDataAccessProvider
 {
 	[Import(typeof(GroupCatalog))]
 	protected GroupCatalog GenreTable { get; set; }

@@ -15,9 +15,11 @@ using Fb2Library.Providers;
 /// The access provider for a library reached through the program's standard mappings: authors,
 /// translators, document authors and series are looked up and created through the entity tables.
 /// The derived providers replace single lookups with their own SQL or caches. NonShared, so every
-/// access provider a connection hands out is a new instance.
+/// access provider a connection hands out is a new instance. It is also the standard access provider
+/// the SQL Server module asks for.
 /// </summary>
 [Export(typeof(DataAccessBase))]
+[Export(typeof(IStandardDataAccessProvider))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
 internal partial class DataAccessBase : IPartImportsSatisfiedNotification
 {

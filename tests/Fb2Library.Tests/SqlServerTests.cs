@@ -279,7 +279,7 @@ namespace Fb2Library.Tests
             var catalog = new AggregateCatalog(
                 new TypeCatalog(typeof(SqlServerConnectionFactory), typeof(SqlServerCommandFactory), typeof(SqlServerDatabaseStorage), typeof(SqlServerDatabaseInfoViewModel), typeof(AddStatTablesMigration), typeof(AddUpdatedBooksIndex)),
                 new TypeCatalog(typeof(DefaultGenreTable), typeof(GenericCommandFactory), typeof(MimeDatabase), typeof(Fb2Library.BookFormats.BookFormatFactory), typeof(Fb2Library.BookFormats.FictionBookMetadataService),
-                    typeof(BookInfoService), typeof(FileNameCreationService), typeof(Fb2Library.EventBroker.EventAggregator)));
+                    typeof(BookInfoService), typeof(FileNameCreationService), typeof(Fb2Library.EventBroker.EventAggregator), typeof(DataAccessBase), typeof(GroupCatalog)));
             var container = new CompositionContainer(catalog);
             container.ComposeExportedValue(container);
             container.ComposeExportedValue<IConfigManager>(new ModuleConfig());
@@ -287,6 +287,8 @@ namespace Fb2Library.Tests
             container.ComposeExportedValue(provider);
             container.ComposeExportedValue<Fb2Library.Providers.IServiceProvider>(null);
             container.ComposeExportedValue<VirtualFileSystem.SevenZip.SevenZipLibrary>(null);
+            container.ComposeExportedValue<IUserInfoProvider>(new ImportTests.LibraryUser());
+            container.ComposeExportedValue<IDatabaseInfoProvider>(new ImportTests.OpenLibrary(""));
 
             foreach (ComposablePartDefinition part in catalog.Catalogs.First().Parts)
             {
@@ -302,6 +304,8 @@ namespace Fb2Library.Tests
             Assert.IsType<BookInfoImportCommand>(commands.CreateImportBookCommand());
             Assert.IsType<AuthorImportCommand>(commands.CreateAddAuthorCommand());
             Assert.Equal(3, commands.CreateReportProgressCommand(10, 3).Progress);
+            // ... and writes books through the program's standard access provider.
+            Assert.IsType<DataAccessBase>(provider.CreateAccessProvider());
         }
 
         [Fact]
