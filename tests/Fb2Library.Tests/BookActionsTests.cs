@@ -33,7 +33,7 @@ namespace Fb2Library.Tests
         {
             Directory.CreateDirectory(root);
             connectionString = "Data Source=" + Path.Combine(root, "library.db");
-            Execute("CREATE TABLE Authors (AuthorId INTEGER PRIMARY KEY, LastName TEXT, MiddleName TEXT, FirstName TEXT, NickName TEXT, FullName TEXT, " +
+            ImportTests.Execute(connectionString, "CREATE TABLE Authors (AuthorId INTEGER PRIMARY KEY, LastName TEXT, MiddleName TEXT, FirstName TEXT, NickName TEXT, FullName TEXT, " +
                     "FullNameFl TEXT, FullNameRu TEXT, DisplayName TEXT, EMail TEXT, Homepage TEXT, Info TEXT, LibraryId INTEGER, Visible INTEGER)",
                     "CREATE TABLE BOOK_AUTOR (BookId INTEGER, AuthorId INTEGER)",
                     "CREATE TABLE AUTOR_SYNONIMS (Id INTEGER PRIMARY KEY, AuthorId INTEGER, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT, Visible INTEGER)",
@@ -46,17 +46,6 @@ namespace Fb2Library.Tests
         {
             SQLiteConnection.ClearAllPools();
             Directory.Delete(root, true);
-        }
-
-        private void Execute(params string[] statements)
-        {
-            using (var connection = new SQLiteConnection(connectionString))
-            {
-                connection.Open();
-                foreach (string sql in statements)
-                    using (SQLiteCommand command = new SQLiteCommand(sql, connection))
-                        command.ExecuteNonQuery();
-            }
         }
 
 
@@ -172,7 +161,7 @@ namespace Fb2Library.Tests
         [Fact]
         public void SavedBooksGetTheFolderAndNameTheNamingPatternGivesFromTheLibrary()
         {
-            Execute("CREATE TABLE Books (BookId INTEGER PRIMARY KEY, BookTitle TEXT, Lang TEXT, SrcLang TEXT, Keywords TEXT, DateValue TEXT, DateText TEXT)",
+            ImportTests.Execute(connectionString, "CREATE TABLE Books (BookId INTEGER PRIMARY KEY, BookTitle TEXT, Lang TEXT, SrcLang TEXT, Keywords TEXT, DateValue TEXT, DateText TEXT)",
                     "CREATE TABLE Sequences (SequenceId INTEGER PRIMARY KEY, SequenceName TEXT, SequenceNumber INTEGER, ParentId INTEGER)",
                     "CREATE TABLE BOOK_SEQUENCE (BookId INTEGER, SequenceId INTEGER, SEQNUMBER TEXT)",
                     "CREATE TABLE BOOK_GENRE (BookId INTEGER, GenreId TEXT)",

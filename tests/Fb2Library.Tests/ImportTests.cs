@@ -346,7 +346,7 @@ namespace Fb2Library.Tests
             public string MountPoint { get { return null; } }
         }
 
-        private static void Execute(string connectionString, params string[] statements)
+        internal static void Execute(string connectionString, params string[] statements)
         {
             using (var connection = new SQLiteConnection(connectionString))
             {
