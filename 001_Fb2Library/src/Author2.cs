@@ -166,7 +166,7 @@ internal sealed class Author2 : SerializableNode, IEquatable<Author2>, IAuthorIn
 		}
 	}
 
-	public override void LoadFromXml(XmlElement element)
+	public override void ReadXml(XmlElement element)
 	{
 		if(element == null)
 			throw new ArgumentNullException("element");
@@ -189,7 +189,7 @@ internal sealed class Author2 : SerializableNode, IEquatable<Author2>, IAuthorIn
 	/// Appends children straight into the caller's parent element and returns that parent, or null
 	/// when nothing was appended to it.
 	/// </summary>
-	public override XmlElement SaveToXml(XmlDocument document, XmlElement parent)
+	public override XmlElement WriteXml(XmlDocument document, XmlElement parent)
 	{
 		XmlElement node;
 		if(document == null)
@@ -245,9 +245,15 @@ internal sealed class Author2 : SerializableNode, IEquatable<Author2>, IAuthorIn
 		return parent;
 	}
 
-	public override bool ShouldSerialize()
+	public bool ShouldSerialize()
 	{
 		return false;
+	}
+
+	public override bool IsEmpty()
+	{
+		return string.IsNullOrEmpty(_firstName) && string.IsNullOrEmpty(_middleName) && string.IsNullOrEmpty(_lastName)
+			&& string.IsNullOrEmpty(_nickName) && _homePages.Count == 0 && _eMails.Count == 0 && string.IsNullOrEmpty(_id);
 	}
 
 	public override bool IsDirty

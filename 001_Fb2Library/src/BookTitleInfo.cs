@@ -222,6 +222,11 @@ internal sealed partial class BookTitleInfo : ITitleInfoNode
         private string name;
         private int? match;
 
+        public GenreInfo2(string genre)
+        {
+            this.name = genre;
+        }
+
         /// <summary>
         /// Genre and Match are plain fields with no link back to the record.
         /// </summary>

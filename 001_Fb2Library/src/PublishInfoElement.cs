@@ -166,7 +166,7 @@ internal sealed class PublishInfoElement : SerializableNode, IPublishInfoNode
 				// Only the year part is kept; a value in none of these formats throws
 				// FormatException, which is swallowed, so an unparseable year leaves Year null
 				// instead of failing the whole read.
-				_year = DateTime.ParseExact(yearText, new[] { "CCYY", "CCYYMMDD", "CCYY-MM-DD", "CCYY-MM", "CCCCMM" }, CultureInfo.InvariantCulture, DateTimeStyles.None).Year;
+				_year = DateTime.ParseExact(yearText, new[] { "yyyy", "yyyyMMdd", "yyyy-MM-dd", "yyyy-MM", "yyyyMM" }, CultureInfo.InvariantCulture, DateTimeStyles.None).Year;
 			}
 			catch (FormatException)
 			{

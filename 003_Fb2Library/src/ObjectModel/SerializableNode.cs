@@ -71,12 +71,29 @@ namespace Fb2Library.ObjectModel
             return string.IsNullOrEmpty(value) ? null : value;
         }
 
-        protected IList<string> ReadTextElements(XmlElement element, string name)
+        protected List<string> ReadTextElements(XmlElement element, string name)
         {
             var values = new List<string>();
             foreach (XmlNode node in SelectChildren(element, name))
                 values.Add(node.InnerText);
             return values;
+        }
+
+        /// <summary>
+        /// Reads each named child element into a new node of type TNode.
+        /// </summary>
+        protected List<TInterface> ReadNestedElements<TInterface, TNode>(XmlElement element, string name)
+            where TNode : SerializableNode, TInterface, new()
+        {
+            var nodes = new List<TInterface>();
+            foreach (XmlElement child in SelectChildren(element, name))
+            {
+                var node = new TNode();
+                node.NamespaceManager = namespaceManager;
+                node.ReadXml(child);
+                nodes.Add(node);
+            }
+            return nodes;
         }
 
         protected XmlElement CreateTextElement(XmlDocument document, string name, string value)
