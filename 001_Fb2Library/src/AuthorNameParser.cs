@@ -63,6 +63,27 @@ internal partial class AuthorNameParser {
         public string Value {
             get { return _value; }
         }
+
+        /// <summary>
+        /// Takes the first match out of the value and returns the given group of it, or null when
+        /// nothing (or only blanks) matched.
+        /// </summary>
+        public string Extract(Regex regex, int group) {
+            Match match = regex.Match(_value);
+            if (!match.Success) {
+                return null;
+            }
+            string part = match.Groups[group].Value.Trim();
+            _value = _value.Remove(match.Index, match.Length).Trim();
+            return part.Length == 0 ? null : part;
+        }
+
+        /// <summary>
+        /// Drops the separator where it is left at either end of the value.
+        /// </summary>
+        public void Extract(char separator) {
+            _value = _value.Trim().Trim(separator).Trim();
+        }
     }
 
     protected sealed class ParsedAuthorName : IAuthorNameParts {

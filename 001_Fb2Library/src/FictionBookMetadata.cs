@@ -26,7 +26,7 @@ internal sealed class FictionBookMetadata : BookInfoBase
   {
     get
     {
-      foreach (var genre in this.book.Genres.Select(g => g.CountValue))
+      foreach (var genre in this.book.TitleInfo.Genres.Select(g => g.Genre))
       {
         // Every genre is reported with a fixed match of "100".
         yield return new { Genre = genre, Match = "100" };
@@ -77,7 +77,7 @@ internal sealed class FictionBookMetadata : BookInfoBase
       // fails when enumerated.
       foreach (var author in this.book.TitleInfo.Authors)
       {
-        yield return new { Names = ProcessName(author.FirstName, author.MiddleName, author.LastName), HomePage = author.HomePages.Select(p => p.Value).FirstOrDefault(), Email = author.Emails.Select(e => e.Value).FirstOrDefault() };
+        yield return new { Names = ProcessName(author.FirstName, author.MiddleName, author.LastName), HomePage = author.Homepage.FirstOrDefault(), Email = author.Email.FirstOrDefault() };
       }
     }
   }
@@ -89,9 +89,11 @@ internal sealed class FictionBookMetadata : BookInfoBase
   {
     get
     {
-      foreach (var info in this.book.BookPublisherInfo)
+      // A book has one publish-info, with one publisher.
+      var info = this.book.PublishInfo;
+      if (info != null)
       {
-        yield return new { BookPublishers = info.Publishers.Select(p => new { Name = p }), Publisher = info.PublisherName, Series = ProcessSequences(info.Sequences), City = info.CityPublished, Year = info.Year, ISBN = info.ISBN };
+        yield return new { BookPublishers = new[] { new { Name = info.Publisher } }, Publisher = info.Publisher, Series = ProcessSequences(info.Sequences), City = info.City, Year = info.Year, ISBN = info.ISBN };
       }
     }
   }
@@ -107,7 +109,7 @@ internal sealed class FictionBookMetadata : BookInfoBase
       var description_info = this.book.DocumentInfo;
       foreach (var author in description_info.Authors)
       {
-        yield return new { Publisher = ProcessName(author.FirstName, author.MiddleName, author.LastName), Program = description_info.ProgramUsed, PubDate = description_info.DateValue.ToString() };
+        yield return new { Publisher = ProcessName(author.FirstName, author.MiddleName, author.LastName), Program = description_info.ProgramUsed, PubDate = description_info.Date.ToString() };
       }
     }
   }
@@ -121,7 +123,7 @@ internal sealed class FictionBookMetadata : BookInfoBase
     return string.Join(" ", new[] { firstname, middlename, lastname }.Where(n => string.IsNullOrWhiteSpace(n) == false).ToArray());
   }
 
-  private static IEnumerable ProcessSequences(IEnumerable<IBookPublisherSequenceInfo> sequences)
+  private static IEnumerable ProcessSequences(IEnumerable<ISequenceInfoNode> sequences)
   {
     foreach (var sequence in sequences)
     {

@@ -352,6 +352,11 @@ internal sealed class HumanNameParser : AuthorNameParser
 
     private sealed class NicknameMap : ScoredMatcher
     {
+        public NicknameMap()
+            : base(0.4)
+        {
+        }
+
         /// <summary>
         /// Maps a nickname to a full name. Several keys share the same value, and one entry maps a
         /// word to itself.

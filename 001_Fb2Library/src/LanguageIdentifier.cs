@@ -57,7 +57,7 @@ sealed class LanguageIdentifier : ILanguageIdentifier {
 
 		TextFingerPrint inputFingerPrint = new TextFingerPrint(inputText);
 
-		return (from x in TextFingerPrints select new Tuple <string, double>(x.Key, x.Value.MeasureDistance(inputFingerPrint))).OrderBy(answer => {
+		return (from x in TextFingerPrints select new Tuple <string, double>(x.Key, x.Value.Distance(inputFingerPrint))).OrderBy(answer => {
 						return answer.Item2;
 					});
 	}
