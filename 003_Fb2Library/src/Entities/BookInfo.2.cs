@@ -15,10 +15,15 @@ namespace Fb2Library.Entities
         /// These extra fields are not columns of the Books table mapping; they carry display and
         /// export data.
         /// </summary>
+        [MapIgnore]
         public virtual string AuthorsList { get; set; }
+        [MapIgnore]
         public virtual string TranslatorsList { get; set; }
+        [MapIgnore]
         public virtual string GenresList { get; set; }
+        [MapIgnore]
         public virtual string SequencesList { get; set; }
+        [MapIgnore]
         public virtual string CollectionName { get; set; }
 
         [SuppressMessage("Microsoft.StyleCop.CSharp.DocumentationRules", "SA1602:EnumerationItemsMustBeDocumented")]
