@@ -15,7 +15,6 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using BLToolkit.Data;
-using Fb2Library.BookFormats;
 using Fb2Library.Config;
 using Fb2Library.Entities;
 using Fb2Library.EventBroker;
