@@ -1,3 +1,7 @@
+using System;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
 using System.Xml;
 using Fb2Library.ObjectModel;
 using Xunit;
@@ -43,6 +47,49 @@ namespace Fb2Library.Tests
             ISequenceInfoNode sequence = Assert.Single(publishInfo.Sequences);
             Assert.Equal("Русская классика", sequence.Name);
             Assert.Equal(3, sequence.Number);
+        }
+
+        /// <summary>
+        /// Another library's book row (LibraryImportStrategy reads them as BookTable) is a book whose
+        /// title-info is the row: genre codes from its list, the annotation from its description.
+        /// </summary>
+        [Fact]
+        public void AnotherLibrarysBookRowReadsAsABookThroughItsTitleInfo()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "fb2dom-" + Guid.NewGuid().ToString("N") + ".db");
+            string connectionString = "Data Source=" + file;
+            try
+            {
+                ImportTests.Execute(connectionString,
+                    "CREATE TABLE books (id INTEGER, id_author INTEGER, title TEXT, genres TEXT, file_name TEXT, file_size INTEGER, description TEXT, lang TEXT)",
+                    "INSERT INTO books VALUES (7, 3, 'Пикник на обочине', 'sf_social::sf:', 'picnic.fb2', 1200, 'Зона.', 'ru')");
+                BookTable book;
+                using (var connection = new SQLiteConnection(connectionString))
+                {
+                    connection.Open();
+                    using (var command = new DbCommandWrapper(connection.CreateCommand()))
+                    {
+                        command.CommandText = "SELECT id, id_author, title, genres, file_name, file_size, description, lang FROM books";
+                        book = Assert.Single(command.ReadEntities<BookTable>());
+                    }
+                }
+
+                ITitleInfoNode titleInfo = ((IFictionBook)book).TitleInfo;
+                Assert.Equal(7, book.BookId);
+                Assert.Equal("picnic.fb2", ((IDocumentContainer)book).FileName);
+                Assert.Equal("Пикник на обочине", titleInfo.BookTitle);
+                Assert.Equal("ru", titleInfo.Lang);
+                Assert.Equal(new[] { "sf_social", "sf" }, titleInfo.Genres.Select(g => g.Genre));
+                Assert.Equal("Зона.", titleInfo.Annotation.Annotation);
+                titleInfo.Annotation.Annotation = "Зона посещения.";
+                Assert.Equal("Зона посещения.", book.Description);
+                Assert.NotNull(((IFictionBook)book).DocumentInfo);
+            }
+            finally
+            {
+                SQLiteConnection.ClearAllPools();
+                File.Delete(file);
+            }
         }
 
         [Fact]
