@@ -88,20 +88,9 @@ internal sealed class SequenceInfoElement : SerializableNode, ISequenceInfoNode
 		}
 
 		_children.Clear();
-		// Only direct child "sequence" elements are selected, and each is read recursively into a
-		// nested series entry.
-		XmlNodeList nodes = node.SelectNodes("sequence");
-		if (nodes != null)
-		{
-			SequenceInfoElement tmp;
-			foreach (XmlElement sequenceNode in nodes)
-			{
-				tmp = new SequenceInfoElement();
-				tmp.ReadXml(sequenceNode);
-
-				_children.Add(tmp);
-			}
-		}
+		// Only direct child "sequence" elements (in the FictionBook namespace, as WriteXml writes
+		// them) are selected, and each is read recursively into a nested series entry.
+		_children.AddRange(ReadNestedElements<ISequenceInfoNode, SequenceInfoElement>(node, "sequence"));
 	}
 
 	public override XmlElement WriteXml(XmlDocument document, XmlElement element)
