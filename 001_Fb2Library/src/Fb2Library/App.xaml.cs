@@ -304,6 +304,7 @@ namespace Fb2Library
                 compositionContainer.ComposeExportedValue<IModuleCatalog>(catalogBuilder);
                 compositionContainer.ComposeExportedValue<ILoggerFacade>(new NullLoggerFacade());
                 compositionContainer.ComposeExportedValue<AggregateCatalog>(catalog);
+                compositionContainer.ComposeExportedValue<IServiceLocator>(serviceLocator);
                 
                 var mm = compositionContainer.GetExportedValue<IModuleManager>();
                 mm.Run();

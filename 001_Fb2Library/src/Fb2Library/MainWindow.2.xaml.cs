@@ -203,6 +203,14 @@ namespace Fb2Library
 			Authenticate(info.DatabaseId, false, provider);
 			CheckDatabaseSchema(provider);
 			storageService = provider.CreateStorage();
+			// The open library's storage is the IStorageService the services ask the container for.
+			CompositionBatch storageBatch = new CompositionBatch();
+			if (storagePart != null)
+			{
+				storageBatch.RemovePart(storagePart);
+			}
+			storagePart = storageBatch.AddExportedValue<IStorageService>(storageService);
+			container.Compose(storageBatch);
 			connectionProviderFactory = factory;
 
 			return provider;

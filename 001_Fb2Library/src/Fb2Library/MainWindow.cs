@@ -86,6 +86,7 @@ namespace Fb2Library
     private IMimeDatabase mimeDatabase;
     private global::RecentListProvider jumpListManager;
     private IStorageService storageService;
+    private System.ComponentModel.Composition.Primitives.ComposablePart storagePart;
     private IUpdatesManager updatesManager;
     private INetworkStatusProvider networkStatusProvider;
 
