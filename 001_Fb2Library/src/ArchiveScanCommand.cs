@@ -601,7 +601,7 @@ internal sealed partial class ArchiveScanCommand : LibraryCommand, IPartImportsS
         public CancellationTokenSource CancellationSource;
         public BufferBlock<BookInfo> BookBuffer;
 
-        internal sealed class BookExportContext
+        internal sealed partial class BookExportContext
         {
             public ExportJob Job;
             public BookQueueHolder Queue;
@@ -609,7 +609,7 @@ internal sealed partial class ArchiveScanCommand : LibraryCommand, IPartImportsS
             public BookInfo Book;
         }
 
-        internal sealed class ExportProcessContext
+        internal sealed partial class ExportProcessContext
         {
             public BookExportContext BookContext;
             public ExportJob Job;
@@ -628,7 +628,7 @@ internal sealed partial class ArchiveScanCommand : LibraryCommand, IPartImportsS
                 public ScanResult Result;
             }
 
-            internal sealed class ConversionContext
+            internal sealed partial class ConversionContext
             {
                 public ConversionStepContext Step;
                 public ExportProcessContext Stage;

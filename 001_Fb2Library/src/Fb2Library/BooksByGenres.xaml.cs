@@ -1087,6 +1087,41 @@ namespace Fb2Library
 			Dispatcher.Invoke(DispatcherPriority.ApplicationIdle, new Action(() => RefreshGenreCounts(scheduler)));
 		}
 
+		/// <summary>
+		/// Going online needs the full counts, going offline the counts of the books at hand; each kind is loaded once
+		/// per genre tree (state), and the filter is applied again once the counts are in.
+		/// </summary>
+		private void RefreshGenreCounts(TaskScheduler scheduler)
+		{
+			useOnlineGenreTable = ShouldHideUnavailableItems();
+			lock (lockObj)
+			{
+				if (viewSource == null)
+					return;
+
+				using (viewSource.DeferRefresh())
+				{
+					NotifyPropertyChanged("Count");
+				}
+			}
+
+			Task task = null;
+			if (networkStatusProvider.NetworkStatus == NetworkStatus.Online)
+			{
+				if ((state & LoadFlags.AllBooks) == 0)
+					task = LoadOnlineCountsAsync();
+			}
+			else if ((state & LoadFlags.AvailableBooks) == 0)
+			{
+				task = LoadAvailableCountsAsync();
+			}
+
+			if (task != null)
+				task.ContinueWith(t => ApplyFilter(), scheduler);
+			else
+				ApplyFilter();
+		}
+
 		private void OnViewClosed(ViewClosedEventArgs args)
 		{
 			if (Uri.Compare(args.ViewUri, XamlPathUri, UriComponents.PathAndQuery, UriFormat.Unescaped, StringComparison.InvariantCultureIgnoreCase) == 0)
