@@ -336,5 +336,35 @@ namespace Fb2Library.Tests
             // The image carries its binary for the page to decode.
             Assert.Equal(new byte[] { 0, 1, 2, 3 }, Convert.FromBase64String((string)chapter.Element(p + "BlockUIContainer").Element(p + "Image").Attribute("Tag")));
         }
+
+        [Fact]
+        public void BookOpenedWithAToolIsWrittenAsItIsByTheExporterItsEntryNamesByDefault()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "reader-tests-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                // ReadBookCommand hands a book of a type kept for the shell to ArchiveScanCommand with a new menu entry; the
+                // job takes the exporter the entry's Format names and the type of the book's extension.
+                using (CompositionContainer container = new CompositionContainer(new TypeCatalog(typeof(FileSystemExportService), typeof(ZipFb2Exporter), typeof(MimeDatabase))))
+                {
+                    CompositionBatch batch = new CompositionBatch();
+                    batch.AddExportedValue(new SevenZipLibrary("7z.dll"));
+                    container.Compose(batch);
+                    IExportService exporter = container.GetExport<IExportService>(new ExportActionElement().Format).Value;
+                    IMimeType mimeType = container.GetExportedValue<IMimeDatabase>().GetFileType("fb2");
+
+                    // The naming pattern may give a folder; it is made under the output folder.
+                    string path = exporter.Export(new MemoryStream(Encoding.UTF8.GetBytes(Book)), mimeType, root, Path.Combine("Толстой", "Война и мир"), false, 0);
+
+                    Assert.Equal(Path.Combine(root, "Толстой", "Война и мир.fb2"), path);
+                    Assert.Equal(Book, File.ReadAllText(path));
+                }
+            }
+            finally
+            {
+                if (Directory.Exists(root))
+                    Directory.Delete(root, true);
+            }
+        }
     }
 }
