@@ -37,7 +37,14 @@ internal sealed partial class ArchiveScanCommand
         if ((result & ScanResult.DeleteOnExit) != 0)
         {
             tempFile.Remove();
-            File.Delete(tempFile.Filename);
+            try
+            {
+                File.Delete(tempFile.Filename);
+            }
+            catch (IOException)
+            {
+                // A file the tool still holds stays in the temp folder.
+            }
         }
         else
         {
