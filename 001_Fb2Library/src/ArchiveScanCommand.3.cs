@@ -204,7 +204,7 @@ internal sealed partial class ArchiveScanCommand
                     throw new InvalidOperationException();
                 }
 
-                // The output folder stays the marker unless the user picked a folder: then the book goes to the
+                // While the output folder is still the marker (no folder was asked for), the book goes to the
                 // program's temp folder.
                 string folder = this.Job.OutputFolder == StringTable.GetString(2004206721) ? owner.foldersManager.TempPath : this.Job.OutputFolder;
                 string fileName = this.Job.NamingPattern != null
