@@ -26,6 +26,12 @@ namespace Fb2Library
             DependencyProperty.Register("DataSource", typeof(BookBuffer<BookViewModel>), typeof(BookListControl), new FrameworkPropertyMetadata(null, OnDataSourceChanged));
 
         /// <summary>
+        /// The selected books as the context menu's commands take them (a list of BookInfo).
+        /// </summary>
+        public static readonly DependencyProperty SelectedBooksProperty =
+            DependencyProperty.Register("SelectedBooks", typeof(List<Fb2Library.Entities.BookInfo>), typeof(BookListControl));
+
+        /// <summary>
         /// The composite commands and the contracts of the commands that serve them.
         /// </summary>
         private static readonly KeyValuePair<CompositeCommand, string>[] exportedHandlers = {
@@ -96,6 +102,11 @@ namespace Fb2Library
         public IList SelectedItems
         {
             get { return listView.SelectedItems; }
+        }
+
+        private void OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            SetValue(SelectedBooksProperty, listView.SelectedItems.OfType<Fb2Library.Entities.BookInfo>().ToList());
         }
 
         public void OnImportsSatisfied()
@@ -206,7 +217,7 @@ namespace Fb2Library
                 {
                     menuItems.Add(new Separator());
                 }
-                menuItem.SetBinding(MenuItem.CommandParameterProperty, new Binding("SelectedItems") { Source = listView });
+                menuItem.SetBinding(MenuItem.CommandParameterProperty, new Binding("SelectedBooks") { Source = this });
                 menuItems.Add(menuItem);
                 ICommandProvider provider = lazyCommand.Value as ICommandProvider;
                 if (provider != null)

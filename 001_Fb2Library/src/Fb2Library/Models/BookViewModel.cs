@@ -4,11 +4,11 @@ using System.ComponentModel;
 namespace Fb2Library.Models
 {
 	/// <summary>
-	/// A row of the book list: the book's columns together with the current user's marks (read,
+	/// A row of the book list (so the book commands take it as the book): the book's columns together with the current user's marks (read,
 	/// to read, favourite, rating, label). Marks changed by the book commands reach the rows through
 	/// BookUpdateEventArgs.ApplyChanges and are shown at once.
 	/// </summary>
-	public class BookViewModel : INotifyPropertyChanged
+	public class BookViewModel : Fb2Library.Entities.BookInfo, INotifyPropertyChanged
 	{
 		private bool isNotExists;
 		private bool readed;
@@ -26,19 +26,6 @@ namespace Fb2Library.Models
 		}
 
 		public event PropertyChangedEventHandler PropertyChanged;
-
-		public int BookId { get; set; }
-		public string BookTitle { get; set; }
-		public string AuthorList { get; set; }
-		public string Genrelist { get; set; }
-		public string Sequence { get; set; }
-		public string SequenceNumber { get; set; }
-		public int? SequenceId { get; set; }
-		public long? FileSize { get; set; }
-		public string FilePath { get; set; }
-		public string Extension { get; set; }
-		public string Lang { get; set; }
-		public DateTime? DateInserted { get; set; }
 
 		/// <summary>
 		/// The depth of the row in a grouped list: 0 at top level, one more under each group.
