@@ -25,7 +25,8 @@ using Fb2Library.EventBroker;
 /// </summary>
 [PartCreationPolicy(CreationPolicy.Shared)]
 [Export(typeof(BookFileStorage))]
-sealed class BookFileStorage: BookStorageBase, IStorageService, IPartImportsSatisfiedNotification {
+[Export(typeof(IFileSystemStorage))]
+sealed class BookFileStorage: BookStorageBase, IFileSystemStorage, IPartImportsSatisfiedNotification {
     readonly IConnectionProvider dbProvider;
     SevenZipLibrary library;
     IFileSystemManager manager;

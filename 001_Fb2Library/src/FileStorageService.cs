@@ -24,7 +24,8 @@ using VirtualFileSystem.SevenZip;
 /// </summary>
 [PartCreationPolicy(CreationPolicy.Shared)]
 [Export(typeof(FileStorageService))]
-internal sealed class FileStorageService : BookStorageBase, IStorageService, IPartImportsSatisfiedNotification
+[Export(typeof(IExternalStorage))]
+internal sealed class FileStorageService : BookStorageBase, IExternalStorage, IPartImportsSatisfiedNotification
 {
 	private readonly IConnectionProvider connectionProvider;
 	private readonly IMimeDatabase mimeDatabase;

@@ -279,7 +279,8 @@ namespace Fb2Library.Tests
             var catalog = new AggregateCatalog(
                 new TypeCatalog(typeof(SqlServerConnectionFactory), typeof(SqlServerCommandFactory), typeof(SqlServerDatabaseStorage), typeof(SqlServerDatabaseInfoViewModel), typeof(AddStatTablesMigration), typeof(AddUpdatedBooksIndex)),
                 new TypeCatalog(typeof(DefaultGenreTable), typeof(GenericCommandFactory), typeof(MimeDatabase), typeof(Fb2Library.BookFormats.BookFormatFactory), typeof(Fb2Library.BookFormats.FictionBookMetadataService),
-                    typeof(BookInfoService), typeof(FileNameCreationService), typeof(Fb2Library.EventBroker.EventAggregator), typeof(DataAccessBase), typeof(GroupCatalog)));
+                    typeof(BookInfoService), typeof(FileNameCreationService), typeof(Fb2Library.EventBroker.EventAggregator), typeof(DataAccessBase), typeof(GroupCatalog),
+                    typeof(BookFileStorage), typeof(FileStorageService)));
             var container = new CompositionContainer(catalog);
             container.ComposeExportedValue(container);
             container.ComposeExportedValue<IConfigManager>(new ModuleConfig());
@@ -287,6 +288,7 @@ namespace Fb2Library.Tests
             container.ComposeExportedValue(provider);
             container.ComposeExportedValue<Fb2Library.Providers.IServiceProvider>(null);
             container.ComposeExportedValue<VirtualFileSystem.SevenZip.SevenZipLibrary>(null);
+            container.ComposeExportedValue<VirtualFileSystem.IFileSystemManager>(new VirtualFileSystem.impl.DefaultFileSystemManager());
             container.ComposeExportedValue<IUserInfoProvider>(new ImportTests.LibraryUser());
             container.ComposeExportedValue<IDatabaseInfoProvider>(new ImportTests.OpenLibrary(""));
 
@@ -306,6 +308,12 @@ namespace Fb2Library.Tests
             Assert.Equal(3, commands.CreateReportProgressCommand(10, 3).Progress);
             // ... and writes books through the program's standard access provider.
             Assert.IsType<DataAccessBase>(provider.CreateAccessProvider());
+            // The stores the library's work mode picks besides its own blobs (0): book files the program names
+            // under the mount point (1), and the collection's own files where they lie (2).
+            Assert.IsType<BookFileStorage>(container.GetExportedValue<IFileSystemStorage>());
+            Assert.False(container.GetExportedValue<IFileSystemStorage>().IsExternal);
+            Assert.IsType<FileStorageService>(container.GetExportedValue<IExternalStorage>());
+            Assert.True(container.GetExportedValue<IExternalStorage>().IsExternal);
         }
 
         [Fact]

@@ -14,14 +14,15 @@ using Fb2Library.EventBroker;
 using Fb2Library.Httpd;
 using Fb2Library.Modularity;
 using Fb2Library.Services;
+using Fb2Library.SqlServer;
 using Xunit;
 
 namespace Fb2Library.Tests
 {
     public class StartTests
     {
-        // Stands for ConfigManager (still out of the build): sections of one config file, kept
-        // and saved the way ConfigManager keeps them.
+        // Stands for ConfigManager, which counts the processor cores through WMI (not implemented
+        // in Mono): sections of one config file, kept and saved the way ConfigManager keeps them.
         private sealed class FileConfigManager : IConfigManager
         {
             private readonly System.Configuration.Configuration config;
@@ -79,15 +80,17 @@ namespace Fb2Library.Tests
         [Fact]
         public void StartCompositionHasOneExportPerImportAndRunsTheModules()
         {
-            // As App.LoadModules: catalogs over the core, the program, DatabaseTools, Credits and Httpd;
-            // the assemblies built with WPF can't be reflected here, so their exported start types
-            // are named instead.
+            // As App.LoadModules: catalogs over the core, the program, DatabaseTools, Credits, Httpd and
+            // SqlServer; the assemblies built with WPF can't be reflected here, so their exported start
+            // types are named instead.
             var catalog = new AggregateCatalog();
             catalog.Catalogs.Add(new TypeCatalog(typeof(EventAggregator), typeof(ModuleTypeLoader)));
-            catalog.Catalogs.Add(new TypeCatalog(typeof(ModuleManager), typeof(RecentListProvider)));
+            catalog.Catalogs.Add(new TypeCatalog(typeof(ModuleManager), typeof(RecentListProvider), typeof(MimeDatabase),
+                typeof(AnalyticsMonitorAdapter), typeof(NetworkStatusProvider)));
             catalog.Catalogs.Add(new TypeCatalog(typeof(DatabaseToolsModule)));
-            catalog.Catalogs.Add(new TypeCatalog(typeof(HttpdModule)));
             catalog.Catalogs.Add(new AssemblyCatalog(typeof(CreditsModule).Assembly));
+            catalog.Catalogs.Add(new TypeCatalog(typeof(HttpdModule)));
+            catalog.Catalogs.Add(new TypeCatalog(typeof(SqlServerModule)));
             var container = new CompositionContainer(catalog);
             container.ComposeExportedValue<IConfigManager>(new FileConfigManager(NewConfigPath()));
             container.ComposeExportedValue<ILocalizationManager>(new FixedLocalizationManager());
@@ -107,11 +110,20 @@ namespace Fb2Library.Tests
                 }
             }
 
+            // What App imports besides its window.
+            Assert.NotNull(container.GetExportedValue<IMimeDatabase>());
+            Assert.NotNull(container.GetExportedValue<EQATEC.Analytics.Monitor.IAnalyticsMonitor>());
+
             container.GetExportedValue<IModuleManager>().Run();
 
             Assert.Equal(ModuleState.Initialized, moduleCatalog.Modules.Single(m => m.ModuleName == "DatabaseToolsModule").State);
             Assert.Equal(ModuleState.Initialized, moduleCatalog.Modules.Single(m => m.ModuleName == "CreditsModule").State);
             Assert.Equal(ModuleState.Initialized, moduleCatalog.Modules.Single(m => m.ModuleName == "HttpdModule").State);
+            // The SQL Server module is listed and waits to be asked for (OnDemand); its exports serve
+            // through the same container.
+            ModuleInfo sqlServer = moduleCatalog.Modules.Single(m => m.ModuleName == "SqlServerModule");
+            Assert.Equal(InitializationMode.OnDemand, sqlServer.InitializationMode);
+            Assert.Equal(ModuleState.NotLoaded, sqlServer.State);
             // Initialize built the server host from the module's section; it starts only when the
             // section says RunAtStartup.
             Assert.False(container.GetExportedValue<IHttpdModule>().IsStarted);

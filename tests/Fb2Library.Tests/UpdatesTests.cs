@@ -5,6 +5,7 @@ using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.Configuration;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -18,7 +19,9 @@ using Fb2Library.EventBroker;
 using Fb2Library.Events;
 using Fb2Library.Providers;
 using Fb2Library.Services;
+using Fb2Library.Storage;
 using VirtualFileSystem;
+using VirtualFileSystem.SevenZip;
 using VirtualFileSystem.impl;
 using Xunit;
 
@@ -252,6 +255,70 @@ namespace Fb2Library.Tests
                 IDownloadQueueItem item = Assert.Single(token.DownloadQueue);
                 Assert.Equal(DownloadQueueItemStatus.Error, item.DownloadStatus);
                 Assert.Equal(WebExceptionStatus.ProtocolError, item.ErrorCode);
+            }
+        }
+
+        [Fact]
+        public void DownloadStoresTheBookTheLibraryLacksAndMarksItPresent()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "downloads-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(root);
+            // A library that knows the book but holds no file of it; its connection maps isolation levels as the
+            // program's SQLite libraries do.
+            string connectionString = "Data Source=" + Path.Combine(root, "library.db") + ";Flags=MapIsolationLevels";
+            ImportTests.Execute(connectionString, "CREATE TABLE Books (BookId INTEGER PRIMARY KEY, Extension TEXT, FileName TEXT, Text BLOB)",
+                "INSERT INTO Books (BookId, Extension) VALUES (7, 'fb2')",
+                "CREATE TABLE \"Database\" (DatabaseId TEXT, DatabaseName TEXT, Version TEXT, NamingPattern TEXT, MountPoint TEXT, WorkMode INTEGER, Description TEXT, \"Limit\" INTEGER, ObjectCount INTEGER, Options INTEGER, Deleted INTEGER, Cover INTEGER)",
+                "INSERT INTO \"Database\" (DatabaseId, NamingPattern, WorkMode) VALUES ('library-1', '*BN*', 0)");
+            byte[] fb2 = File.ReadAllBytes(new ImportTests.Book { Title = "Solaris", Genre = "sf", DocumentId = "doc-2" }.Write(Path.Combine(root, "solaris.fb2")));
+            var window = new LibraryWindowExports();
+            // The window's file system manager with its local files (its scheme names are hidden strings).
+            var manager = new DefaultFileSystemManager();
+            manager.init();
+            manager.addProvider("file", new VirtualFileSystem.Provider.Local.DefaultLocalFileProvider());
+            try
+            {
+                using (var server = new LocalServer(request => Tuple.Create(200, fb2)))
+                using (CompositionContainer container = ComposeDownloads(Path.Combine(root, "downloads"), window, manager))
+                {
+                    // The open library's store for books kept in the database (work mode 0), as its provider makes it.
+                    var library = new ImportTests.OpenLibrary(connectionString);
+                    var storeParts = new CompositionContainer(new TypeCatalog(typeof(DatabaseStorage), typeof(FileNameCreationService), typeof(GroupPatternElement),
+                        typeof(OptionPatternElement), typeof(BookTitlePatternElement), typeof(EventAggregator)), container);
+                    var batch = new CompositionBatch();
+                    batch.AddExportedValue<IConnectionProvider>(library);
+                    batch.AddExportedValue(new SevenZipLibrary("7z.dll"));
+                    batch.AddExportedValue<IBookInfoService>(null);
+                    batch.AddExportedValue(storeParts);
+                    storeParts.Compose(batch);
+                    window.Storage = storeParts.GetExportedValue<IDatabaseStorage>();
+                    storeParts.GetExportedValue<IEventAggregator>().GetEvent<ConnectionStringChangedEvent>().Publish(EventArgs.Empty);
+                    Assert.False(window.Storage.IsBookExists(new BookInfo(7)));
+
+                    // The format factory reads its stylesheet from the current directory, as the program's own.
+                    Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+                    var book = new BookInfo { BookId = 7, Extension = ".fb2", FilePath = "http://127.0.0.1:" + server.Port + "/b/7/solaris.fb2" };
+                    IDownloadToken token = DownloadAndWait(container, book);
+
+                    IDownloadQueueItem item = Assert.Single(token.DownloadQueue);
+                    Assert.True(item.DownloadStatus == DownloadQueueItemStatus.Downloaded, item.ErrorText);
+                    Assert.False(token.HasError);
+                    Assert.True(window.Storage.IsBookExists(new BookInfo(7)));
+                    using (var db = library.CreateDbManager(connectionString))
+                        Assert.Equal("Solaris.zip", db.GetTable<BookInfo>().Where(x => x.BookId == 7).Select(x => x.FileName).Single());
+                    using (Stream content = window.Storage.GetBookContent(new BookInfo(7)))
+                    using (var copy = new MemoryStream())
+                    {
+                        content.CopyTo(copy);
+                        Assert.Equal(fb2, copy.ToArray());
+                    }
+                }
+            }
+            finally
+            {
+                manager.close();
+                System.Data.SQLite.SQLiteConnection.ClearAllPools();
+                Directory.Delete(root, true);
             }
         }
     }

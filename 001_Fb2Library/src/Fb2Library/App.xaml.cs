@@ -24,6 +24,7 @@ namespace Fb2Library
     using Fb2Library.Httpd;
     using Fb2Library.Modularity;
     using Fb2Library.Services;
+    using Fb2Library.SqlServer;
     using Fb2Library.Config;
     using BLToolkit.Common;
     using Fb2Library.Entities;
@@ -281,6 +282,7 @@ namespace Fb2Library
             catalog.Catalogs.Add(new AssemblyCatalog(typeof(DatabaseToolsModule).Assembly));
             catalog.Catalogs.Add(new AssemblyCatalog(typeof(CreditsModule).Assembly));
             catalog.Catalogs.Add(new AssemblyCatalog(typeof(HttpdModule).Assembly));
+            catalog.Catalogs.Add(new AssemblyCatalog(typeof(SqlServerModule).Assembly));
 
             compositionContainer = new CompositionContainer(catalog);
             serviceLocator = new ExportServiceLocator(compositionContainer);
