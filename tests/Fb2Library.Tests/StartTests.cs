@@ -85,8 +85,7 @@ namespace Fb2Library.Tests
             // types are named instead.
             var catalog = new AggregateCatalog();
             catalog.Catalogs.Add(new TypeCatalog(typeof(EventAggregator), typeof(ModuleTypeLoader)));
-            catalog.Catalogs.Add(new TypeCatalog(typeof(ModuleManager), typeof(RecentListProvider), typeof(MimeDatabase),
-                typeof(AnalyticsMonitorAdapter), typeof(NetworkStatusProvider)));
+            catalog.Catalogs.Add(new TypeCatalog(typeof(ModuleManager), typeof(RecentListProvider), typeof(MimeDatabase)));
             catalog.Catalogs.Add(new TypeCatalog(typeof(DatabaseToolsModule)));
             catalog.Catalogs.Add(new AssemblyCatalog(typeof(CreditsModule).Assembly));
             catalog.Catalogs.Add(new TypeCatalog(typeof(HttpdModule)));
@@ -110,9 +109,9 @@ namespace Fb2Library.Tests
                 }
             }
 
-            // What App imports besides its window.
+            // What App imports besides its window (the analytics adapter, left out here, writes an
+            // installation id into the machine's isolated storage).
             Assert.NotNull(container.GetExportedValue<IMimeDatabase>());
-            Assert.NotNull(container.GetExportedValue<EQATEC.Analytics.Monitor.IAnalyticsMonitor>());
 
             container.GetExportedValue<IModuleManager>().Run();
 
