@@ -288,6 +288,7 @@ namespace Fb2Library.Tests
                     var batch = new CompositionBatch();
                     batch.AddExportedValue<IConnectionProvider>(library);
                     batch.AddExportedValue(new SevenZipLibrary("7z.dll"));
+                    // The store asks the book info service only for books of a format it can't read.
                     batch.AddExportedValue<IBookInfoService>(null);
                     batch.AddExportedValue(storeParts);
                     storeParts.Compose(batch);
