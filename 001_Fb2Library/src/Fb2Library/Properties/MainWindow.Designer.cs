@@ -2,8 +2,8 @@ namespace Fb2Library.Properties {
     
     
     /// <summary>
-    /// The MainWindow strings (their .resx is missing; nothing reads a string of it yet). LocalizationManager
-    /// sets Culture with the other resource classes.
+    /// The MainWindow strings (their .resx is missing; MainWindow.resx holds the labels of the backstage tabs
+    /// the application menu reads by name). LocalizationManager sets Culture with the other resource classes.
     /// </summary>
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -35,6 +35,18 @@ namespace Fb2Library.Properties {
             }
             set {
                 resourceCulture = value;
+            }
+        }
+        
+        public static string New {
+            get {
+                return ResourceManager.GetString("New", resourceCulture);
+            }
+        }
+        
+        public static string Recent {
+            get {
+                return ResourceManager.GetString("Recent", resourceCulture);
             }
         }
     }
