@@ -26,9 +26,9 @@ namespace Fb2Library.Localization
 			if (ResourceType == null)
 				return Value;
 
-			PropertyInfo property = ResourceType.GetProperty(Value, BindingFlags.Public | BindingFlags.Static);
+			PropertyInfo property = ResourceType.GetProperty(Value, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);
 			if (property == null || property.PropertyType != typeof(string))
-				throw new InvalidOperationException(string.Format(CultureInfo.CurrentCulture, "Cannot retrieve property '{0}' because localization failed. Type '{1}' has no public static string property '{2}'.", propertyName, ResourceType.FullName, Value));
+				throw new InvalidOperationException(string.Format(CultureInfo.CurrentCulture, "Cannot retrieve property '{0}' because localization failed. Type '{1}' has no static string property '{2}'.", propertyName, ResourceType.FullName, Value));
 
 			return (string)property.GetValue(null, null);
 		}
