@@ -80,7 +80,7 @@ internal sealed class EditBookInfoCommand : LibraryCommand
 			// The relative page address is built from BookId, and the book itself is passed along
 			// with the navigation arguments.
 			Uri uri = new Uri(string.Format(StringTable.ejy(2004201659), book.BookId), UriKind.Relative);
-			navigationService.Navigate(new BookNavigationArgs(uri, book));
+			navigationService.Navigate(new BookNavigationTarget2(uri, book));
 		}
 	}
 }

@@ -1,14 +1,20 @@
 using System;
+using System.Collections;
 using System.Collections.ObjectModel;
 using System.ComponentModel.Composition;
+using System.Globalization;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using BLToolkit.Data;
+using BLToolkit.Data.Linq;
 using Fb2Library;
 using Fb2Library.Commands;
 using Fb2Library.Entities;
 using Fb2Library.EventBroker;
+using Fb2Library.Models;
 using Fb2Library.Providers;
 using Fb2Library.ViewModels;
 
@@ -114,6 +120,49 @@ sealed partial class LabelColorMenu : LibraryCommand, IMenuItemContainerProvider
             return base.OnCanExecute( parameter );
         }
 
+        /// <summary>
+        /// Checked when every selected row carries this colour, unchecked when none does, and
+        /// undetermined for a mixed selection.
+        /// </summary>
+        bool? ComputeIsChecked( object parameter )
+        {
+            var books = parameter as ICollection;
+            if( books == null )
+                return false;
+            bool? result = null;
+            foreach( var book in books.OfType<BookViewModel>() )
+            {
+                bool hasColor = book.LabelColor == _Color;
+                if( result == null )
+                    result = hasColor;
+                else if( result != hasColor )
+                    return null;
+            }
+            return result ?? false;
+        }
+
+        void OnIsCheckedChanged()
+        {
+            var handler = IsCheckedChanged;
+            if( handler != null )
+                handler( this, EventArgs.Empty );
+        }
+
+        /// <summary>
+        /// The book gets the label of this colour, the label row being added the first time the
+        /// colour is used; a label the book had before is replaced.
+        /// </summary>
+        protected override void ProcessBook( DbManager dbManager, BookInfo book )
+        {
+            string bookId = book.BookId.ToString( CultureInfo.InvariantCulture );
+            int? labelId = dbManager.GetTable<BookLabelInfo>().Where( l => l.Color == _Color ).Select( l => (int?)l.BookLabelId ).FirstOrDefault();
+            if( labelId == null )
+                labelId = Convert.ToInt32( dbManager.GetTable<BookLabelInfo>().InsertWithIdentity( () => new BookLabelInfo { Color = _Color } ) );
+            dbManager.GetTable<BookLibFlagInfo>().Where( f => f.BookId == bookId ).Delete();
+            dbManager.Into( dbManager.GetTable<BookLibFlagInfo>() ).Value( f => f.BookId, bookId ).Value( f => f.BookLabelId, labelId.Value ).Insert();
+            _EventAggregator.GetEvent<BookMarkChanged>().Publish( new BookActionEventArgs( book.BookId, ChangeKind.Update ) );
+        }
+
         internal sealed class LabelColorState
         {
             public LabelColorCommand command;
@@ -137,6 +186,13 @@ sealed partial class LabelColorMenu : LibraryCommand, IMenuItemContainerProvider
             _Owner.CloseContextMenu();
 
             base.OnExecute( parameter );
+        }
+
+        protected override void ProcessBook( DbManager dbManager, BookInfo book )
+        {
+            string bookId = book.BookId.ToString( CultureInfo.InvariantCulture );
+            dbManager.GetTable<BookLibFlagInfo>().Where( f => f.BookId == bookId ).Delete();
+            _EventAggregator.GetEvent<BookMarkChanged>().Publish( new BookActionEventArgs( book.BookId, ChangeKind.Update ) );
         }
 
         internal sealed class ClearLabelState

@@ -71,4 +71,41 @@ internal static class NativeMethods
 
 	[DllImport("user32.dll")]
 	public static extern bool ShowWindow(IntPtr hWnd, uint nCmdShow);
+
+	// The label menu keeps its resizing within the work area of the nearest monitor.
+	[StructLayout(LayoutKind.Sequential)]
+	public struct NativeRect
+	{
+		public int left;
+		public int top;
+		public int right;
+		public int bottom;
+
+		public static NativeRect FromRect(System.Windows.Rect rect)
+		{
+			return new NativeRect { left = (int)rect.Left, top = (int)rect.Top, right = (int)rect.Right, bottom = (int)rect.Bottom };
+		}
+
+		public System.Windows.Rect ToRect()
+		{
+			return new System.Windows.Rect(left, top, right - left, bottom - top);
+		}
+	}
+
+	// MONITORINFO: size must hold the structure's size before the call.
+	[StructLayout(LayoutKind.Sequential)]
+	public sealed class NativeWindowInfo
+	{
+		public int size;
+		public NativeRect monitor;
+		public NativeRect workArea;
+		public int flags;
+	}
+
+	[DllImport("user32.dll")]
+	public static extern IntPtr MonitorFromRect(ref NativeRect lprc, int dwFlags);
+
+	[DllImport("user32.dll")]
+	[return: MarshalAs(UnmanagedType.Bool)]
+	public static extern bool GetMonitorInfo(HandleRef hMonitor, [In, Out] NativeWindowInfo lpmi);
 }

@@ -63,6 +63,9 @@ internal sealed class SaveToDiskCommand : LibraryCommand
 	[Import(typeof(IBookFormatFactory))]
 	protected IBookFormatFactory FormatFactory { private get; set; }
 
+	[Import(typeof(IBookMetadataService))]
+	protected IBookMetadataService MetadataService { private get; set; }
+
 	[Import(typeof(INetworkStatusProvider))]
 	protected INetworkStatusProvider NetworkStatusProvider { private get; set; }
 
@@ -333,7 +336,7 @@ internal sealed class SaveToDiskCommand : LibraryCommand
 			settings.NamespaceHandling = NamespaceHandling.OmitDuplicates;
 			using (XmlWriter writer = XmlWriter.Create(stream, settings))
 			{
-				bel.hgk(document, writer);
+				MetadataService.Write(document, writer);
 			}
 		}
 	}

@@ -109,5 +109,11 @@ namespace Fb2Library.Entities
 		public virtual List<SequenceInfo> BookSequences { get; set; }
 		[MapIgnore]
 		public virtual List<IGenreInfoNode> BookGenres { get; set; }
+
+		[MapIgnore]
+		public virtual BookDescription Description
+		{
+			get { return new BookDescription(this); }
+		}
 	} 
 } 

@@ -9,8 +9,8 @@ namespace Fb2Library.Services
 	/// </summary>
 	public static class DefaultMimeTypes
 	{
-		public static readonly IMimeType Fb2 = new MimeType("application/x-fictionbook+xml", "FictionBook 2.0 document", null, ".fb2");
-		public static readonly IMimeType ApplicationFb = new MimeType("application/x-zip-compressed-fb2", "FictionBook 2.0 document (zip)", "application/zip", ".fb2.zip");
+		public static readonly IMimeType Fb2 = new MimeType("application/x-fictionbook+xml", "FictionBook 2.0 document", null, ".fb2") { Preferable = true };
+		public static readonly IMimeType ApplicationFb = new MimeType("application/x-zip-compressed-fb2", "FictionBook 2.0 document (zip)", "application/zip", ".fb2.zip") { Preferable = true };
 
 		public static IMimeType FictionBook
 		{
@@ -103,6 +103,8 @@ namespace Fb2Library.Services
 		{
 			get { return subClasses; }
 		}
+
+		public bool Preferable { get; set; }
 
 		public override bool Equals(object obj)
 		{

@@ -28,5 +28,11 @@ namespace Fb2Library.Services
 		string SubClass { get; }
 		System.Collections.Generic.IList<string> Aliases { get; }
 		System.Collections.Generic.IList<string> SubClasses { get; }
+
+		/// <summary>
+		/// A type whose stored file is saved as it is, rather than as a document written from the
+		/// library's metadata.
+		/// </summary>
+		bool Preferable { get; }
 	}
 }

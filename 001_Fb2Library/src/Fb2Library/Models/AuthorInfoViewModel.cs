@@ -1,5 +1,7 @@
 using System.ComponentModel.Composition;
 using System.Data.Linq.Mapping;
+using System.Linq;
+using BLToolkit.Data;
 using Fb2Library.Entities;
 using Fb2Library.Providers;
 
@@ -53,5 +55,16 @@ namespace Fb2Library.Models
 			}
 		}
 
+		/// <summary>
+		/// Once composed, the view model reads the author's photo from the library.
+		/// </summary>
+		public void OnImportsSatisfied()
+		{
+			int authorId = this.AuthorId;
+			using (DbManager db = this.connectionProvider.CreateDbManager(this.connectionProvider.ConnectionString))
+			{
+				this.photo = db.GetTable<AuthorInfo>().Where(a => a.AuthorId == authorId).Select(a => a.Photo).FirstOrDefault();
+			}
+		}
 	}
 }

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
+using System.Linq;
+using BLToolkit.Data;
 using Fb2Library.Entities;
 using Fb2Library.Providers;
 using Fb2Library.Services;
@@ -111,6 +113,38 @@ namespace Fb2Library.Models
 			{
 				return this.sequences.Count > 0;
 			}
+		}
+
+		/// <summary>
+		/// Once composed, the view model reads the book's authors, genres and series from the
+		/// library, and its cover through the image loader.
+		/// </summary>
+		public void OnImportsSatisfied()
+		{
+			int bookId = this.BookId;
+			using (DbManager db = this.connectionProvider.CreateDbManager(this.connectionProvider.ConnectionString))
+			{
+				this.authors = (from ba in db.GetTable<BookAuthor>()
+				                join a in db.GetTable<Author>() on ba.AuthorId equals a.AuthorId
+				                where ba.BookId == bookId
+				                select a).ToList();
+				this.genres = (from bg in db.GetTable<BookGenre>()
+				               join g in db.GetTable<GenreInfo>() on bg.GenreId equals g.GenreCode
+				               where bg.BookId == bookId
+				               select g).ToList();
+				this.sequences = (from bs in db.GetTable<BookSequence>()
+				                  join s in db.GetTable<Fb2Library.Entities.SequenceInfo>() on bs.SequenceId equals s.SequenceId
+				                  where bs.BookId == bookId
+				                  select new { s.SequenceId, s.SequenceName, bs.SequenceNumber })
+					.ToList()
+					.Select(s =>
+					{
+						int number;
+						return new SequenceInfo { Id = s.SequenceId, Name = s.SequenceName, Number = int.TryParse(s.SequenceNumber, out number) ? number : (int?)null };
+					})
+					.ToList();
+			}
+			this.coverpage = this.loadingService.GetBookCoverpage(LoadingPriority.IndividualBook, bookId).Result;
 		}
 	}
 }

@@ -1,0 +1,19 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+
+/// <summary>
+/// The label entry of the book list's context menu: one item per colour of the LabelColorMenu it
+/// shows (its DataContext), each running that colour's command.
+/// </summary>
+internal sealed class LabelBookMenuItem : MenuItem
+{
+    public LabelBookMenuItem()
+    {
+        var itemStyle = new Style( typeof( MenuItem ) );
+        itemStyle.Setters.Add( new Setter( HeaderedItemsControl.HeaderProperty, new Binding( "Title" ) ) );
+        itemStyle.Setters.Add( new Setter( MenuItem.CommandProperty, new Binding( "Command" ) ) );
+        ItemContainerStyle = itemStyle;
+        SetBinding( ItemsSourceProperty, new Binding( "Items" ) );
+    }
+}
