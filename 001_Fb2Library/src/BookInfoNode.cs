@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Collections.Specialized;
 using Fb2Library;
 using Fb2Library.Entities;
+using Fb2Library.Import;
 using Fb2Library.ObjectModel;
 using Fb2Library.Providers;
 using BLToolkit.Data;
@@ -467,6 +468,66 @@ internal sealed partial class BookInfoNode : IDocumentInfoNode, IChangeTracking,
 			// author lists are kept.
 			this.source.Clear();
 			this.IsChanged = false;
+		}
+
+		private void monitor_PropertyChanged(object sender, PropertyChangedEventArgs e)
+		{
+			this.source.Add(e.PropertyName);
+			this.IsChanged = true;
+		}
+
+		/// <summary>
+		/// An author added back after its removal cancels the removal, and the other way round.
+		/// </summary>
+		public void NotifyAdd(IAuthorInfoNode author)
+		{
+			ToggleListMembership(this.addedAuthors, this.removedAuthors, author);
+		}
+
+		public void NotifyRemove(IAuthorInfoNode author)
+		{
+			ToggleListMembership(this.removedAuthors, this.addedAuthors, author);
+		}
+
+		/// <summary>
+		/// Writes the document columns of the book's row; a removed document author loses its
+		/// link to the book, an added one that has a row gets one.
+		/// </summary>
+		public override void ApplyToDatabase(IDatabaseAccessProvider databaseAccessProvider, DbManager db)
+		{
+			int bookId = this._element.BookId;
+			db.GetTable<BookInfo>().Where(b => b.BookId == bookId)
+				.Set(b => b.ProgrammUsed, this._element.ProgrammUsed)
+				.Set(b => b.DocumentDateValue, this._element.DocumentDateValue)
+				.Set(b => b.DocumentDateText, this._element.DocumentDateText)
+				.Set(b => b.SrcUrl, this._element.SrcUrl)
+				.Set(b => b.SrcOcr, this._element.SrcOcr)
+				.Set(b => b.Id, this._element.Id)
+				.Set(b => b.Version, this._element.Version)
+				.Set(b => b.History, this._element.History)
+				.Update();
+			foreach (rh author in this.removedAuthors.OfType<rh>())
+			{
+				int authorId = author.AuthorId;
+				db.GetTable<BookDocAuthor>().Where(l => l.BookId == bookId && l.AuthorId == authorId).Delete();
+			}
+			foreach (rh author in this.addedAuthors.OfType<rh>().Where(a => a.HasAuthorId))
+			{
+				int authorId = author.AuthorId;
+				db.Into(db.GetTable<BookDocAuthor>()).Value(l => l.BookId, bookId).Value(l => l.AuthorId, authorId).Insert();
+			}
+		}
+
+		public override void ApplyToBook(IFictionBook fictionBook)
+		{
+			fictionBook.DocumentInfo = this._monitor;
+		}
+
+		/// <summary>
+		/// The book list shows none of the document's fields.
+		/// </summary>
+		public override void ApplyToViewModel(Fb2Library.Models.BookViewModel bookViewModel)
+		{
 		}
 	}
 	#endregion Вложенные типы

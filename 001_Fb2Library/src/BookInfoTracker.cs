@@ -7,6 +7,7 @@ using System.Linq.Expressions;
 
 using BLToolkit;
 using BLToolkit.Data;
+using BLToolkit.Data.Linq;
 using BLToolkit.Mapping;
 
 using Fb2Library;
@@ -117,6 +118,39 @@ internal sealed partial class BookInfoTracker : IPublishInfoNode, IChangeTrackin
 			// values.
 			_isChanged.Clear();
 			IsChanged = false;
+		}
+
+		private void __Owner_PropertyChanged(object sender, PropertyChangedEventArgs e)
+		{
+			_isChanged.Add(e.PropertyName);
+			IsChanged = true;
+		}
+
+		/// <summary>
+		/// Writes the publishing columns of the book's row.
+		/// </summary>
+		public override void ApplyToDatabase(Fb2Library.Import.IDatabaseAccessProvider databaseAccessProvider, DbManager db)
+		{
+			int bookId = _param.BookId;
+			db.GetTable<Fb2Library.Entities.BookInfo>().Where(b => b.BookId == bookId)
+				.Set(b => b.BookName, _param.BookName)
+				.Set(b => b.Publisher, _param.Publisher)
+				.Set(b => b.City, _param.City)
+				.Set(b => b.Year, _param.Year)
+				.Set(b => b.Isbn, _param.Isbn)
+				.Update();
+		}
+
+		public override void ApplyToBook(IFictionBook fictionBook)
+		{
+			fictionBook.PublishInfo = _owner;
+		}
+
+		/// <summary>
+		/// The book list shows none of the publishing fields.
+		/// </summary>
+		public override void ApplyToViewModel(Fb2Library.Models.BookViewModel bookViewModel)
+		{
 		}
 	}
 

@@ -6,6 +6,7 @@ using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Transactions;
 using BLToolkit.Data;
 using BLToolkit.Data.DataProvider;
 using Fb2Library.Data;
@@ -14,6 +15,7 @@ using Fb2Library.Entities;
 using Fb2Library.Import;
 using Fb2Library.Providers;
 using Fb2Library.Services;
+using Fb2Library.Storage;
 using VirtualFileSystem.SevenZip;
 using Xunit;
 using IServiceProvider = Fb2Library.Providers.IServiceProvider;
@@ -193,6 +195,45 @@ namespace Fb2Library.Tests
             string suffix = ".fb2" + StringTable.ejy(2004105694);
             Assert.True(File.Exists(Path.Combine(root, "Tolstoy Leo", "01 War and Peace" + suffix)));
             Assert.True(File.Exists(Path.Combine(root, "Chekhov Anton", "The Seagull" + suffix)));
+        }
+
+        /// <summary>
+        /// RemoveBookCommand hands each book to the library's store: a library that keeps its books in the database
+        /// loses the stored file of the book, whose row stays behind as a book that is no longer there.
+        /// </summary>
+        [Fact]
+        public void RemovingABookDropsTheFileTheLibraryDatabaseStores()
+        {
+            ImportTests.Execute(connectionString, "CREATE TABLE Books (BookId INTEGER PRIMARY KEY, Extension TEXT, FileName TEXT, Text BLOB)",
+                "INSERT INTO Books (BookId, Extension, FileName, Text) VALUES (10, 'fb2', 'War and Peace.fb2', X'504B0304'), (13, 'fb2', 'The Seagull.fb2', X'504B0304')");
+            using (var container = new CompositionContainer(new TypeCatalog(typeof(DatabaseStorage), typeof(MimeDatabase), typeof(Fb2Library.EventBroker.EventAggregator))))
+            {
+                var batch = new CompositionBatch();
+                batch.AddExportedValue<IConnectionProvider>(new ImportTests.OpenLibrary(connectionString));
+                batch.AddExportedValue(new SevenZipLibrary("7z.dll"));
+                batch.AddExportedValue<INameCreationService>(null);
+                batch.AddExportedValue<IBookFormatFactory>(null);
+                batch.AddExportedValue<IBookMetadataService>(null);
+                batch.AddExportedValue<IBookInfoService>(null);
+                container.Compose(batch);
+                IStorageService storage = container.GetExportedValue<IDatabaseStorage>();
+
+                // In a caller's transaction: the store's own scope reads uncommitted, which SQLite refuses.
+                using (var scope = new TransactionScope())
+                {
+                    storage.DeleteBook(new BookInfo(10));
+                    scope.Complete();
+                }
+
+                Assert.False(storage.IsBookExists(new BookInfo(10)));
+                Assert.True(storage.IsBookExists(new BookInfo(13)));
+            }
+            using (var db = new DbManager(new SqliteDataProvider(), connectionString))
+            {
+                BookInfo removed = db.GetTable<BookInfo>().Where(b => b.BookId == 10).Select(b => new BookInfo { BookId = b.BookId, FileName = b.FileName, Text = b.Text }).Single();
+                Assert.Null(removed.Text);
+                Assert.Null(removed.FileName);
+            }
         }
     }
 }

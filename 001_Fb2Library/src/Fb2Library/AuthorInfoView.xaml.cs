@@ -6,6 +6,7 @@ using System.ComponentModel.Composition.Hosting;
 using System.Data.Linq.Mapping;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
@@ -17,6 +18,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using BLToolkit.Data;
+using BLToolkit.Data.Linq;
 using Fb2Library.Commands;
 using Fb2Library.Config;
 using Fb2Library.Dialogs;
@@ -709,6 +711,89 @@ namespace Fb2Library
 			return Task.Factory.StartNew(() => UpdateSourceFiles(taskToken, changeSet, updateSourceFiles));
 		}
 
+		/// <summary>
+		/// Writes the author's row; with updateSourceFiles each of the author's books gets its
+		/// author list written into its stored file as well.
+		/// </summary>
+		void UpdateSourceFiles(ITaskToken taskToken, AuthorChangeSet changeSet, bool updateSourceFiles)
+		{
+			using (var dbManager = new DbManager(connectionProvider.DataProvider, connectionProvider.ConnectionString))
+			{
+				changeSet.Persist(dbManager);
+				taskToken.ReportProgress(10d);
+				if (updateSourceFiles)
+				{
+					int authorId = viewModel.AuthorId;
+					List<int> books = dbManager.GetTable<BookAuthor>().Where(ba => ba.AuthorId == authorId).Select(ba => ba.BookId).ToList();
+					for (int i = 0; i < books.Count; i++)
+					{
+						if (taskToken.CancellationPending)
+						{
+							return;
+						}
+						int bookId = books[i];
+						List<Author> authors = (from ba in dbManager.GetTable<BookAuthor>()
+						                        join a in dbManager.GetTable<Author>() on ba.AuthorId equals a.AuthorId
+						                        where ba.BookId == bookId
+						                        select a).ToList();
+						UpdateBookArtefact(dbManager, new BookInfo(bookId), authors, changeSet, viewModel);
+						taskToken.ReportProgress(10d + 90d * (i + 1) / books.Count);
+					}
+				}
+			}
+		}
+
+		void OnSaveChangesCompleted(ITaskToken taskToken)
+		{
+			taskToken.EndTask();
+			IsBusy = false;
+			ResetChangeNotification();
+		}
+
+		/// <summary>
+		/// The edited author went into the other one, so its page is closed.
+		/// </summary>
+		void OnMergeAuthorsCompleted(ITaskToken taskToken)
+		{
+			taskToken.EndTask();
+			IsBusy = false;
+			isAuthorRemoved = true;
+			viewManager.CloseView(navigationTarget.Uri);
+		}
+
+		void OnSynonymCreated(ITaskToken taskToken)
+		{
+			OnMergeAuthorsCompleted(taskToken);
+		}
+
+		/// <summary>
+		/// Shows the author the page was opened for: its row when it has one, otherwise the names
+		/// it was opened with.
+		/// </summary>
+		void UpdateAuthorViewModel()
+		{
+			if (navigationTarget == null)
+			{
+				AuthorViewModel = null;
+				return;
+			}
+			rh authorInfo = navigationTarget.AuthorInfo;
+			AuthorInfo author = null;
+			if (authorInfo.HasAuthorId)
+			{
+				int authorId = authorInfo.AuthorId;
+				using (var dbManager = new DbManager(connectionProvider.DataProvider, connectionProvider.ConnectionString))
+				{
+					author = dbManager.GetTable<AuthorInfo>().FirstOrDefault(a => a.AuthorId == authorId);
+				}
+			}
+			if (author == null)
+			{
+				author = new AuthorInfo { FirstName = authorInfo.FirstName, MiddleName = authorInfo.MiddleName, LastName = authorInfo.LastName, NickName = authorInfo.NickName };
+			}
+			AuthorViewModel = new AuthorNodeViewModel(author);
+		}
+
 		Author FindMatchingAuthor(DbManager dbManager, IAuthorInfoNode authorInfo)
 		{
 			// The repository type depends on whether the database is Unicode. Composing it
@@ -833,7 +918,7 @@ namespace Fb2Library
 				            changeSet.IsFieldChanged("LastName") ||
 				            changeSet.IsFieldChanged("NickName"))
 				        {
-				            var confirmations = configManager.GetConfigSection<ConfirmationsConfigSection>(ConfirmationsConfigSection.DEFAULT_NAME);
+				            var confirmations = configManager.GetConfigSection<ConfirmationsConfigSection>(ConfigFile.ConfirmationsSectionName);
 				            if (confirmations.AuthorUpdateSourceFiles == ShowConfirmationMode.Ask)
 				            {
 				                var dialog = new TaskDialog
@@ -1239,17 +1324,19 @@ namespace Fb2Library
 
 			public string LibraryId
 			{
-				get { return author.LibraryId; }
+				get { return author.LibraryId == null ? null : author.LibraryId.Value.ToString(CultureInfo.InvariantCulture); }
 				set
 				{
+					// The row keeps the id as a number.
+					int? libraryId = string.IsNullOrEmpty(value) ? (int?)null : int.Parse(value, CultureInfo.InvariantCulture);
 					// Equal values neither start tracking nor raise PropertyChanged.
-					if (author.LibraryId != value)
+					if (author.LibraryId != libraryId)
 					{
 						// The tracker must exist before the event is raised, because it subscribes
 						// to PropertyChanged in its constructor and records the field from that
 						// event.
 						BeginChangeTracking();
-						author.LibraryId = value;
+						author.LibraryId = libraryId;
 						RaisePropertyChanged("LibraryId");
 					}
 				}
@@ -1453,6 +1540,67 @@ namespace Fb2Library
 					changedFields.Clear();
 					IsChanged = false;
 				}
+
+				void OnOwnerPropertyChanged(object sender, PropertyChangedEventArgs e)
+				{
+					changedFields.Add(e.PropertyName);
+					IsChanged = true;
+				}
+
+				public override bool IsFieldChanged(string fieldName)
+				{
+					return changedFields.Contains(fieldName);
+				}
+
+				/// <summary>
+				/// Writes the author's row as the view model holds it.
+				/// </summary>
+				public override void Persist(DbManager dbManager)
+				{
+					AuthorInfo author = owner.author;
+					int authorId = author.AuthorId;
+					dbManager.GetTable<AuthorInfo>().Where(a => a.AuthorId == authorId)
+						.Set(a => a.FirstName, author.FirstName)
+						.Set(a => a.MiddleName, author.MiddleName)
+						.Set(a => a.LastName, author.LastName)
+						.Set(a => a.NickName, author.NickName)
+						.Set(a => a.EMail, author.EMail)
+						.Set(a => a.Homepage, author.Homepage)
+						.Set(a => a.Info, author.Info)
+						.Set(a => a.Bibliography, author.Bibliography)
+						.Set(a => a.Photo, author.Photo)
+						.Update();
+				}
+
+				/// <summary>
+				/// Copies the changed name parts to the author the page was opened for; false when
+				/// none of them changed.
+				/// </summary>
+				public override bool ApplyTo(IAuthorInfoNode target)
+				{
+					rh author = target as rh;
+					if (author == null)
+					{
+						return false;
+					}
+					bool applied = false;
+					if (IsFieldChanged("FirstName"))
+					{
+						author.FirstName = owner.FirstName;
+						applied = true;
+					}
+					if (IsFieldChanged("MiddleName"))
+					{
+						author.MiddleName = owner.MiddleName;
+						applied = true;
+					}
+					if (IsFieldChanged("LastName"))
+					{
+						author.LastName = owner.LastName;
+						applied = true;
+					}
+					return applied;
+				}
 			}
 		}
 		#endregion
@@ -1481,6 +1629,11 @@ namespace Fb2Library
 				return value == null
 				       	? Visibility.Visible
 				       	: Visibility.Collapsed;
+			}
+
+			public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+			{
+				throw new NotSupportedException();
 			}
 		}
         #endregion

@@ -9,5 +9,9 @@ namespace Fb2Library.Entities
 	{
 		public virtual int BookId { get; set; }
 		public virtual int AuthorId { get; set; }
+		/// <summary>
+		/// The author's place among the book's document authors.
+		/// </summary>
+		public virtual int SortKey { get; set; }
 	}
 }

@@ -86,6 +86,11 @@ namespace Fb2Library.ObjectModel
             internal set { readWriteFields.FirstName = value; }
         }
 
+        public override string NickName
+        {
+            get { return readWriteFields.NickName; }
+        }
+
         public override void SaveChanges(DataContext dataContext)
         {
             dataContext.Update(readWriteFields);

@@ -27,6 +27,22 @@ namespace Fb2Library.ObjectModel
             get { return false; }
         }
 
+        /// <summary>True once the author has a row (the database gives ids from 1).</summary>
+        public bool HasAuthorId
+        {
+            get { return AuthorId > 0; }
+        }
+
+        public virtual string NickName
+        {
+            get { return null; }
+        }
+
+        public string DisplayName
+        {
+            get { return FullName; }
+        }
+
         /// <summary>
         /// Last, first and middle name, the empty ones left out.
         /// </summary>
@@ -50,16 +66,6 @@ namespace Fb2Library.ObjectModel
         {
             get { return AuthorId.ToString(CultureInfo.InvariantCulture); }
             set { throw new NotSupportedException(); }
-        }
-
-        string IAuthorInfoNode.NickName
-        {
-            get { return null; }
-        }
-
-        string IAuthorInfoNode.DisplayName
-        {
-            get { return FullName; }
         }
 
         IList<string> IAuthorInfoNode.Homepage
