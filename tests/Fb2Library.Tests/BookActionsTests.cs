@@ -13,6 +13,7 @@ using Fb2Library.Data;
 using Fb2Library.Data.Migrations;
 using Fb2Library.Entities;
 using Fb2Library.Import;
+using Fb2Library.ObjectModel;
 using Fb2Library.Providers;
 using Fb2Library.Services;
 using Fb2Library.Storage;
@@ -233,6 +234,59 @@ namespace Fb2Library.Tests
                 BookInfo removed = db.GetTable<BookInfo>().Where(b => b.BookId == 10).Select(b => new BookInfo { BookId = b.BookId, FileName = b.FileName, Text = b.Text }).Single();
                 Assert.Null(removed.Text);
                 Assert.Null(removed.FileName);
+            }
+        }
+
+        /// <summary>
+        /// Editing a book's info: the publishing fields edited on the book's tracker reach the book's row through its
+        /// change set, which is clean again once accepted.
+        /// </summary>
+        [Fact]
+        public void EditedPublishingInfoIsWrittenToTheBookRow()
+        {
+            ImportTests.Execute(connectionString, "CREATE TABLE Books (BookId INTEGER PRIMARY KEY, BookName TEXT, Publisher TEXT, City TEXT, Year TEXT, Isbn TEXT)",
+                "INSERT INTO Books (BookId, BookName, Publisher, City, Year) VALUES (10, 'War and Peace', 'Russkii Vestnik', 'Moscow', '1869')");
+            var tracker = new BookInfoTracker(new BookInfo(10), new ImportTests.OpenLibrary(connectionString));
+
+            tracker.Publisher = "Penguin";
+            tracker.Year = 2005;
+            Assert.True(tracker.IsChanged);
+            using (var db = new DbManager(new SqliteDataProvider(), connectionString))
+            {
+                tracker.ChangeSet.ApplyToDatabase(null, db);
+                BookInfo row = db.GetTable<BookInfo>().Where(b => b.BookId == 10).Select(b => new BookInfo { BookName = b.BookName, Publisher = b.Publisher, City = b.City, Year = b.Year }).Single();
+                Assert.Equal(new[] { "War and Peace", "Penguin", "Moscow", "2005" }, new[] { row.BookName, row.Publisher, row.City, row.Year });
+            }
+            tracker.AcceptChanges();
+            Assert.False(tracker.IsChanged);
+        }
+
+        /// <summary>
+        /// A document author taken off the book loses its link when the change set is applied; one taken off and put
+        /// back is no change to the links.
+        /// </summary>
+        [Fact]
+        public void ARemovedDocumentAuthorLosesItsLinkUnlessPutBack()
+        {
+            ImportTests.Execute(connectionString, "CREATE TABLE Books (BookId INTEGER PRIMARY KEY, ProgrammUsed TEXT, DocumentDateValue TEXT, DocumentDateText TEXT, SrcUrl TEXT, SrcOcr TEXT, Id TEXT, Version TEXT, History TEXT)",
+                "CREATE TABLE DOCAUTHOR (AuthorId INTEGER PRIMARY KEY, Document TEXT, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT)",
+                "CREATE TABLE BOOK_DOCAUTOR (BookId INTEGER, AuthorId INTEGER, SortKey INTEGER)",
+                "INSERT INTO Books (BookId, ProgrammUsed, Version) VALUES (10, 'FB Editor', '1.0')",
+                "INSERT INTO DOCAUTHOR (AuthorId, FirstName, LastName) VALUES (1, 'Ivan', 'Scanner'), (2, 'Petr', 'Proofreader')",
+                "INSERT INTO BOOK_DOCAUTOR VALUES (10, 1, 0), (10, 2, 1)");
+            var node = new BookInfoNode(new BookInfo(10), new ImportTests.OpenLibrary(connectionString));
+
+            IAuthorInfoNode scanner = node.Authors[0];
+            IAuthorInfoNode proofreader = node.Authors[1];
+            node.Authors.Remove(scanner);
+            node.Authors.Remove(proofreader);
+            node.Authors.Add(proofreader);
+            node.ProgramUsed = "FictionBook Editor 2.6";
+            using (var db = new DbManager(new SqliteDataProvider(), connectionString))
+            {
+                node.ChangeSet.ApplyToDatabase(null, db);
+                Assert.Equal(new[] { 2 }, db.GetTable<BookDocAuthor>().Where(l => l.BookId == 10).Select(l => l.AuthorId).ToArray());
+                Assert.Equal("FictionBook Editor 2.6", db.GetTable<BookInfo>().Where(b => b.BookId == 10).Select(b => b.ProgrammUsed).Single());
             }
         }
     }
