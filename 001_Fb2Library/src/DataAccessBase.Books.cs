@@ -36,7 +36,7 @@ internal partial class DataAccessBase : IStandardDataAccessProvider
 		if (book.BookId == 0)
 		{
 			BookInfo created = CreateBookInfo(fictionBook, authors, translators, documentAuthors, sequences, internalGenres, genres);
-			created.BookId = book.BookId = Convert.ToInt32(db.GetTable<BookInfo>().InsertWithIdentity(() => new BookInfo { BookTitle = created.BookTitle, Genrelist = created.Genrelist, Userid = created.Userid, Id = created.Id, FilePath = created.FilePath, FileDate = created.FileDate, DateInserted = created.DateInserted }));
+			created.BookId = book.BookId = Convert.ToInt32(db.GetTable<BookInfo>().InsertWithIdentity(() => new BookInfo { BookTitle = created.BookTitle, Genrelist = created.Genrelist, Userid = created.Userid, Id = created.Id, Version = created.Version, FileSize = created.FileSize, FilePath = created.FilePath, FileDate = created.FileDate, DateInserted = created.DateInserted }));
 		}
 		BookInfo info = BuildUpdatedBookInfo(book.BookId, fictionBook, updateFields, authors, translators, documentAuthors, sequences, internalGenres, genres);
 		UpdateBookRecord(db, updateFields, info, fictionBook);
@@ -51,7 +51,8 @@ internal partial class DataAccessBase : IStandardDataAccessProvider
 	}
 
 	/// <summary>
-	/// The record of a new book: its people, series and genres, and the title.
+	/// The record of a new book: its people, series and genres, the title, and what the import's
+	/// duplicate check reads (the document id and version, the file size).
 	/// </summary>
 	protected virtual BookInfo CreateBookInfo(IFictionBook book, List<Author> authorList, List<Author> translatorList, List<Author> documentAuthorList, List<Fb2Library.Entities.SequenceInfo> sequenceInfoList, List<IGenreInfoNode> internalGenreList, List<SettingGroup> genreList)
 	{
@@ -59,11 +60,17 @@ internal partial class DataAccessBase : IStandardDataAccessProvider
 		info.BookTitle = book.TitleInfo.BookTitle;
 		info.Genrelist = TextSanitizer.JoinAll(fb2LibConfiguration.DefaultListDelimiter, genreList);
 		info.Userid = Gblid();
+		info.Id = book.DocumentInfo.Id;
+		info.Version = VersionHelpers.NormalizeVersionString(book.DocumentInfo.Version ?? 0);
+		var container = book as IDocumentContainer;
+		if (container != null)
+			info.FileSize = container.FileSize;
 		return info;
 	}
 
 	/// <summary>
-	/// The fields of an existing book that updateBookFields selects.
+	/// The fields of an existing book that updateBookFields selects; the series is the first one the
+	/// document names.
 	/// </summary>
 	protected virtual BookInfo BuildUpdatedBookInfo(int bookId, IFictionBook book, UpdateBookFields updateBookFields, List<Author> authorList, List<Author> translatorList, List<Author> documentAuthorList, List<Fb2Library.Entities.SequenceInfo> sequenceInfoList, List<IGenreInfoNode> internalGenreList, List<SettingGroup> genreList)
 	{
@@ -75,6 +82,12 @@ internal partial class DataAccessBase : IStandardDataAccessProvider
 			info.Genrelist = TextSanitizer.JoinAll(fb2LibConfiguration.DefaultListDelimiter, genreList);
 		if ((updateBookFields & UpdateBookFields.Authors) == UpdateBookFields.Authors)
 			info.AuthorList = TextSanitizer.JoinAll(fb2LibConfiguration.DefaultListDelimiter, authorList);
+		if ((updateBookFields & UpdateBookFields.Sequences) == UpdateBookFields.Sequences && sequenceInfoList.Count > 0)
+		{
+			info.SequenceId = sequenceInfoList[0].SequenceId;
+			info.Sequence = sequenceInfoList[0].SequenceName;
+			info.SequenceNumber = sequenceInfoList[0].SequenceNumber.HasValue ? sequenceInfoList[0].SequenceNumber.Value.ToString(System.Globalization.CultureInfo.InvariantCulture) : null;
+		}
 		if ((updateBookFields & UpdateBookFields.Annotation) == UpdateBookFields.Annotation && book.TitleInfo.Annotation != null)
 			info.Annotation = book.TitleInfo.Annotation.Annotation;
 		if ((updateBookFields & UpdateBookFields.UpdateDate) == UpdateBookFields.UpdateDate)
@@ -95,6 +108,8 @@ internal partial class DataAccessBase : IStandardDataAccessProvider
 			row.Set(b => b.Genrelist, bookInfo.Genrelist).Update();
 		if ((updateBookFields & UpdateBookFields.Authors) == UpdateBookFields.Authors)
 			row.Set(b => b.AuthorList, bookInfo.AuthorList).Update();
+		if ((updateBookFields & UpdateBookFields.Sequences) == UpdateBookFields.Sequences && bookInfo.SequenceId.HasValue)
+			row.Set(b => b.SequenceId, bookInfo.SequenceId).Set(b => b.Sequence, bookInfo.Sequence).Set(b => b.SequenceNumber, bookInfo.SequenceNumber).Update();
 		if ((updateBookFields & UpdateBookFields.Annotation) == UpdateBookFields.Annotation)
 			row.Set(b => b.Annotation, bookInfo.Annotation).Update();
 		if ((updateBookFields & UpdateBookFields.UpdateDate) == UpdateBookFields.UpdateDate)

@@ -314,9 +314,11 @@ internal sealed class ImportRunner
 		string documentId = book.DocumentInfo != null ? book.DocumentInfo.Id : null;
 		string title = book.TitleInfo != null ? book.TitleInfo.BookTitle : null;
 		existing = null;
+		// Only the columns the check reads (a whole Books row can't be read on every server).
+		IQueryable<BookInfo> books = db.GetTable<BookInfo>().Select(x => new BookInfo { BookId = x.BookId, BookTitle = x.BookTitle, Id = x.Id, Version = x.Version, FileSize = x.FileSize });
 		if (!string.IsNullOrEmpty(documentId))
 		{
-			existing = db.GetTable<BookInfo>().FirstOrDefault(x => x.Id == documentId);
+			existing = books.FirstOrDefault(x => x.Id == documentId);
 			if (existing != null)
 			{
 				float? version = book.DocumentInfo.Version;
@@ -329,7 +331,7 @@ internal sealed class ImportRunner
 				return existing.BookTitle == title ? ImportStatus.Duplicate : ImportStatus.DuplicateTitleDiffer;
 			}
 		}
-		existing = db.GetTable<BookInfo>().FirstOrDefault(x => x.BookTitle == title && x.FileSize == fileSize);
+		existing = books.FirstOrDefault(x => x.BookTitle == title && x.FileSize == fileSize);
 		if (existing != null && !string.IsNullOrEmpty(documentId) && !string.IsNullOrEmpty(existing.Id))
 			return ImportStatus.DuplicateIDsDiffer;
 		return ImportStatus.Duplicate;

@@ -264,14 +264,11 @@ namespace Fb2Library.Tests
         }
 
         /// <summary>
-        /// MainWindow's import: the strategy lists the books of the folder, its subfolder and the
-        /// books inside its archives (a .zip and a .fb2.zip), and reads each book's metadata; the
-        /// malformed book fails its read, which the runner logs as ParsingError.
+        /// A folder of books as the tests import it: two authors and a series, a translated book in a
+        /// subfolder, a malformed book, a .zip holding a book with a cover and a .fb2.zip.
         /// </summary>
-        [Fact]
-        public void AFolderIsScannedIntoItsBooksAndTheBooksInsideItsArchives()
+        private string WriteBooksFolder(SevenZipLibrary library)
         {
-            SevenZipLibrary library = new SevenZipLibrary("7z.dll");
             manager.addProvider("zip", new SevenZipFileProvider(library));
             manager.addExtensionMap("zip", "zip");
             manager.Replicator = new DefaultFileReplicator();
@@ -284,6 +281,19 @@ namespace Fb2Library.Tests
             File.WriteAllText(Path.Combine(folder, "broken.fb2"), "<" + N(2004106543) + "><" + N(2004106557) + ">");
             Zip(library, new Book { Title = "Улитка на склоне", Genre = "sf", DocumentId = "doc-3", Cover = new byte[] { 0xFF, 0xD8, 1 } }.Write(Path.Combine(folder, "snail.fb2")), Path.Combine(folder, "snail.zip"));
             Zip(library, new Book { Title = "Трудно быть богом", Genre = "sf", DocumentId = "doc-4" }.Write(Path.Combine(folder, "god.fb2")), Path.Combine(folder, "god.fb2.zip"));
+            return folder;
+        }
+
+        /// <summary>
+        /// MainWindow's import: the strategy lists the books of the folder, its subfolder and the
+        /// books inside its archives (a .zip and a .fb2.zip), and reads each book's metadata; the
+        /// malformed book fails its read, which the runner logs as ParsingError.
+        /// </summary>
+        [Fact]
+        public void AFolderIsScannedIntoItsBooksAndTheBooksInsideItsArchives()
+        {
+            SevenZipLibrary library = new SevenZipLibrary("7z.dll");
+            string folder = WriteBooksFolder(library);
             var strategy = new FileSystemImportStrategy(manager, container.GetExportedValue<IMimeDatabase>(), container.GetExportedValue<IBookFormatFactory>());
             var source = new FileSystemImportSource("library-1") { FileObject = manager.ResolveFile(folder), SelectFoundFiles = true, IncludeSubDirs = true };
 
@@ -335,7 +345,8 @@ namespace Fb2Library.Tests
             public void Reconnect() { throw new NotSupportedException(); }
             public void ClearAllPools() { throw new NotSupportedException(); }
             public AbstractMigrator CreateMigrator() { throw new NotSupportedException(); }
-            public IDatabaseAccessProvider CreateAccessProvider() { throw new NotSupportedException(); }
+            public IDatabaseAccessProvider AccessProvider { get; set; }
+            public IDatabaseAccessProvider CreateAccessProvider() { if (AccessProvider == null) throw new NotSupportedException(); return AccessProvider; }
             public IStorageService CreateStorage() { throw new NotSupportedException(); }
             public IImportCommandFactory CreateCommandFactory() { throw new NotSupportedException(); }
             public DbManager CreateDbManager(string connection) { return new DbManager(new SqliteDataProvider(), connection); }
@@ -454,6 +465,90 @@ namespace Fb2Library.Tests
             Assert.Equal(2, reopened.Entries.Count);
         }
 
+        /// <summary>The program's window as the service provider: the open library's book store.</summary>
+        private sealed class LibraryServices : Fb2Library.Providers.IServiceProvider
+        {
+            public IStorageService Storage { get; set; }
+        }
+
+        /// <summary>
+        /// MainWindow's import of a folder into the open library, as the runner does it: each good
+        /// book is written through the library's access provider and store with its authors,
+        /// translator, series, genre and cover, and logged Added; the malformed one is logged
+        /// ParsingError. Importing the folder again finds each book in the library by its document
+        /// id: Duplicate, and no second row.
+        /// </summary>
+        [Fact]
+        public void AFolderIsImportedIntoTheLibraryAndAgainAsDuplicates()
+        {
+            // Opened as ArchiveDatabaseFactory opens a library: isolation levels mapped onto SQLite's.
+            string connectionString = "Data Source=" + Path.Combine(root, "library.fbl") + ";Flags=MapIsolationLevels";
+            Execute(connectionString, "CREATE TABLE Authors (AuthorId INTEGER PRIMARY KEY, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT, EMail TEXT, Homepage TEXT, Info TEXT)",
+                "CREATE TABLE AUTOR_SYNONIMS (Id INTEGER PRIMARY KEY, AuthorId INTEGER, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT)",
+                "CREATE TABLE TRANSLATE (AuthorId INTEGER PRIMARY KEY, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT, EMail TEXT, Homepage TEXT)",
+                "CREATE TABLE DOCAUTHOR (AuthorId INTEGER PRIMARY KEY, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT)",
+                "CREATE TABLE Sequences (SequenceId INTEGER PRIMARY KEY, SequenceName TEXT)",
+                "CREATE TABLE Books (BookId INTEGER PRIMARY KEY, BookTitle TEXT, Genrelist TEXT, AuthorList TEXT, Annotation TEXT, DateUpdated DATETIME, Coverpage BLOB, Userid INTEGER, " +
+                "Id TEXT, Version TEXT, FileSize INTEGER, FileName TEXT, FilePath TEXT, FileDate DATETIME, DateInserted DATETIME, SequenceId INTEGER, Sequence TEXT, SequenceNumber TEXT)",
+                "CREATE TABLE BOOK_AUTOR (BookId INTEGER, AuthorId INTEGER)");
+            SevenZipLibrary sevenZip = new SevenZipLibrary("7z.dll");
+            string folder = WriteBooksFolder(sevenZip);
+
+            // The open library's parts as the program composes them, the book store by reference.
+            var library = new OpenLibrary(connectionString);
+            var services = new LibraryServices();
+            var parts = new CompositionContainer(new TypeCatalog(typeof(DataAccessBase), typeof(GroupCatalog), typeof(EventAggregator), typeof(BookInfoService), typeof(FileStorageService)), container);
+            var batch = new CompositionBatch();
+            batch.AddExportedValue<IConnectionProvider>(library);
+            batch.AddExportedValue<IDatabaseInfoProvider>(library);
+            batch.AddExportedValue<IUserInfoProvider>(new LibraryUser());
+            batch.AddExportedValue<IFileSystemManager>(manager);
+            batch.AddExportedValue(sevenZip);
+            batch.AddExportedValue<Fb2Library.Providers.IServiceProvider>(services);
+            parts.Compose(batch);
+            library.AccessProvider = parts.GetExportedValue<DataAccessBase>();
+            services.Storage = parts.GetExportedValue<FileStorageService>();
+            // The genre catalog, spelled in the string table's markers: one group holding "sf".
+            using (var genres = new StringReader("<" + N(2004155123) + " " + N(2004210170) + "='fiction'><" + N(2004154687) + " " + N(2004210170) + "='sf'/></" + N(2004155123) + ">"))
+            using (XmlReader xml = XmlReader.Create(genres))
+                parts.GetExportedValue<GroupCatalog>().LoadGroups(xml);
+            var strategy = new FileSystemImportStrategy(manager, container.GetExportedValue<IMimeDatabase>(), container.GetExportedValue<IBookFormatFactory>());
+            Func<ImportRunner> import = () =>
+            {
+                var runner = new ImportRunner(strategy, new FileSystemImportSource("library-1") { FileObject = manager.ResolveFile(folder), SelectFoundFiles = true, IncludeSubDirs = true });
+                parts.SatisfyImportsOnce(runner);
+                runner.Scan(new TaskToken("Import", 0, true));
+                runner.Process(new TaskToken("Import", 5, true));
+                return runner;
+            };
+
+            Dictionary<string, ImportStatus> first = import().Documents.ToDictionary(x => Path.GetFileName(x.FileName), x => x.Status);
+
+            Assert.Equal(new Dictionary<string, ImportStatus> { { "picnic.fb2", ImportStatus.Added }, { "solaris.fb2", ImportStatus.Added }, { "snail.fb2", ImportStatus.Added },
+                { "god.fb2", ImportStatus.Added }, { "broken.fb2", ImportStatus.ParsingError } }, first);
+            using (var db = new DbManager(new SqliteDataProvider(), connectionString))
+            {
+                var books = db.GetTable<BookInfo>().Select(x => new { x.BookId, x.BookTitle, x.Genrelist, x.Sequence, x.SequenceNumber, x.Coverpage, x.FileName }).ToList().ToDictionary(x => x.BookTitle);
+                Assert.Equal(4, books.Count);
+                Assert.All(books.Values, x => Assert.Equal("sf", x.Genrelist));
+                Assert.Equal("Мир Полудня", books["Пикник на обочине"].Sequence);
+                Assert.Equal("3", books["Пикник на обочине"].SequenceNumber);
+                Assert.Equal(new byte[] { 0xFF, 0xD8, 1 }, books["Улитка на склоне"].Coverpage);
+                Assert.EndsWith("snail.zip!/snail.fb2", books["Улитка на склоне"].FileName);
+                int picnic = books["Пикник на обочине"].BookId;
+                Assert.Equal(new[] { "Аркадий", "Борис" }, db.GetTable<BookAuthor>().Where(x => x.BookId == picnic)
+                    .Join(db.GetTable<Author>(), x => x.AuthorId, a => a.Id, (x, a) => a.FirstName).OrderBy(x => x).ToArray());
+                Assert.Equal("Брускин", db.GetTable<Translator>().Select(x => x.LastName).Single());
+            }
+
+            Dictionary<string, ImportStatus> again = import().Documents.ToDictionary(x => Path.GetFileName(x.FileName), x => x.Status);
+
+            Assert.Equal(new Dictionary<string, ImportStatus> { { "picnic.fb2", ImportStatus.Duplicate }, { "solaris.fb2", ImportStatus.Duplicate }, { "snail.fb2", ImportStatus.Duplicate },
+                { "god.fb2", ImportStatus.Duplicate }, { "broken.fb2", ImportStatus.ParsingError } }, again);
+            using (var db = new DbManager(new SqliteDataProvider(), connectionString))
+                Assert.Equal(4, db.GetTable<BookInfo>().Count());
+        }
+
         /// <summary>
         /// A collection file indexed as the program does it: FictionBookImporter turns its items
         /// into the SQLite library's import commands, and the batch runs them in one transaction.
@@ -543,7 +638,7 @@ namespace Fb2Library.Tests
             Execute(connectionString, "CREATE TABLE Authors (AuthorId INTEGER PRIMARY KEY, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT, EMail TEXT, Homepage TEXT, Info TEXT)",
                 "CREATE TABLE AUTOR_SYNONIMS (Id INTEGER PRIMARY KEY, AuthorId INTEGER, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT)",
                 "CREATE TABLE Books (BookId INTEGER PRIMARY KEY, BookTitle TEXT, Genrelist TEXT, AuthorList TEXT, Annotation TEXT, DateUpdated DATETIME, Coverpage BLOB, Userid INTEGER, " +
-                "Id TEXT, FilePath TEXT, FileDate DATETIME, DateInserted DATETIME)",
+                "Id TEXT, Version TEXT, FileSize INTEGER, FilePath TEXT, FileDate DATETIME, DateInserted DATETIME)",
                 "INSERT INTO Books (BookId, BookTitle) VALUES (4, 'Пикник на обочине')",
                 "CREATE TABLE BOOK_AUTOR (BookId INTEGER, AuthorId INTEGER)");
             string path = new Book { Title = "Solaris", Genre = "sf", DocumentId = "doc-2", Authors = new[] { new Person { First = "Stanisław", Last = "Lem" } } }.Write(Path.Combine(root, "solaris.fb2"));
