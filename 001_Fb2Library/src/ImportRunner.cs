@@ -32,6 +32,7 @@ internal sealed class ImportRunner
 	private IConnectionProvider connectionProvider;
 	private IBookInfoService bookInfoService;
 	private IFileSystemManager fileSystemManager;
+	private IDatabaseInfoProvider databaseInfoProvider;
 
 	private enum ProcessMode
 	{
@@ -62,6 +63,20 @@ internal sealed class ImportRunner
 	public IFileSystemManager FileSystemManager
 	{
 		set { fileSystemManager = value; }
+	}
+
+	[Import(typeof(IDatabaseInfoProvider))]
+	public IDatabaseInfoProvider DatabaseInfoProvider
+	{
+		set { databaseInfoProvider = value; }
+	}
+
+	/// <summary>
+	/// The schema of the library the import writes to.
+	/// </summary>
+	public SchemaVersion SchemaVersion
+	{
+		get { return databaseInfoProvider.SchemaVersion; }
 	}
 
 	public IImportStrategy Strategy
@@ -269,9 +284,7 @@ internal sealed class ImportRunner
 					return status;
 				}
 			}
-			BookInfo bookInfo = mode == ProcessMode.Replace
-				? db.GetTable<BookInfo>().First(x => x.BookId == bookId)
-				: new BookInfo();
+			BookInfo bookInfo = mode == ProcessMode.Replace ? new BookInfo(bookId) : new BookInfo();
 			if (container != null && container.FileObject != null)
 			{
 				using (Stream content = container.FileObject.Content.InputStream)

@@ -27,7 +27,7 @@ sealed class ImportSettingsSerializer : ImportXmlSerializerBase<ImportSettingsMo
 	}
 
 	protected override BookImportEntry BuildImportEntry(BookKeyConverter bookKey) {
-		// Saved entries from ReadDocumentEntries take priority over loaded books, so earlier
+		// Saved entries from ReadImportEntries take priority over loaded books, so earlier
 		// import choices survive. A key found in neither gives null.
 		if (_importEntries != null && bookKey.BookKey != null && _importEntries.Contains(bookKey.BookKey)) {
 			return _importEntries[bookKey.BookKey];
@@ -60,8 +60,8 @@ sealed class ImportSettingsSerializer : ImportXmlSerializerBase<ImportSettingsMo
 		return source;
 	}
 
-	public override IEnumerable<ImportEntry> ReadDocumentEntries(XmlReader reader) {
-		IEnumerable<ImportEntry> entries = base.ReadDocumentEntries(reader);
+	public override IEnumerable<ImportEntry> ReadImportEntries(XmlReader reader) {
+		IEnumerable<ImportEntry> entries = base.ReadImportEntries(reader);
 		_importEntries = new ImportSettingsSerializer.ImportEntryCollection();
 		string key;
 		foreach (BookImportEntry entry in entries) {
@@ -74,7 +74,7 @@ sealed class ImportSettingsSerializer : ImportXmlSerializerBase<ImportSettingsMo
 		return entries;
 	}
 
-	protected override bool OnReadImportItem(XmlReader reader, ImportSettingsTarget collection) {
+	protected override bool ReadSettingsElement(XmlReader reader, ImportSettingsTarget collection) {
 		switch (reader.Name) {
 			case "filename" : {
 				collection.FileName = reader.ReadString();

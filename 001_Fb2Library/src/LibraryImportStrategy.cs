@@ -10,6 +10,7 @@ using Fb2Library;
 using Fb2Library.BookFormats;
 using Fb2Library.Import;
 using Fb2Library.ObjectModel;
+using Fb2Library.Providers;
 using Fb2Library.Services;
 using VirtualFileSystem;
 

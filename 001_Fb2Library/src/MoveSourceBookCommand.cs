@@ -1,17 +1,17 @@
 using System;
 using System.ComponentModel;
 using System.ComponentModel.Composition;
+using System.Collections.Generic;
 using System.Linq;
 using EQATEC.Analytics.Monitor;
 using Fb2Library;
 using Fb2Library.CodeServices;
 using Fb2Library.Data;
 using Fb2Library.Import;
-using Fb2Library.MetaData;
 using Fb2Library.Properties;
 using Fb2Library.Providers;
-using Fb2Library.T;
-using Fb2Library.ViewComponents;
+using Fb2Library.Services;
+using VirtualFileSystem;
 using Infragistics.Windows.DataPresenter;
 
 [ExportCommand("ProcessLog.ContextMenu", LabelTitle = "ImportView_MoveSourceBookCommand", AfterCommand = "CreateBookMetadataCommand", ResourceType = typeof(Strings))]
@@ -19,6 +19,11 @@ internal sealed partial class MoveSourceBookCommand : FileRelocationCommandBase 
 	private IAnalyticsMonitor analyticsMonitor;
 	private IProgressMonitor progressMonitor;
 	private IDatabaseInfoProvider databaseInfoProvider;
+
+	[ImportingConstructor]
+	public MoveSourceBookCommand(IFileSystemManager fileSystemManager, IFoldersManager foldersManager)
+		: base(fileSystemManager, foldersManager, "MoveSourceBookCommand", typeof(MoveSourceBookCommand)) {
+	}
 
 	[Import(typeof(IAnalyticsMonitor))]
 	protected IAnalyticsMonitor AnalyticsMonitor {
@@ -74,7 +79,7 @@ internal sealed partial class MoveSourceBookCommand : FileRelocationCommandBase 
 			// below casts it.
 			var backgroundWorker = new BackgroundWorker {WorkerReportsProgress = true, WorkerSupportsCancellation = true};
 			backgroundWorker.DoWork += (s, e) => MoveSelectedBooks(view, backgroundWorker, e);
-			ITaskToken taskToken = progressMonitor.BeginTask(Strings.Import_MoveSourceBook_Processing, canMove, isCancelable: true);
+			ITaskToken taskToken = progressMonitor.BeginTask(Strings.Import_MoveSourceBook_Processing, canMove, cancelable: true);
 			backgroundWorker.ProgressChanged += (s, e) => view.CurrentItemProgress = (int)e.UserState;
 			// Runs whether the work finished, failed or was cancelled, so the view state is reset
 			// and the progress task is closed in every case.
@@ -84,6 +89,22 @@ internal sealed partial class MoveSourceBookCommand : FileRelocationCommandBase 
 			                                       	taskToken.Dispose();
 			                                       };
 			backgroundWorker.RunWorkerAsync();
+		}
+	}
+
+	/// <summary>
+	/// Moves the source file of each selected import task to the folder its status names, reporting
+	/// the number of files done as the progress's UserState.
+	/// </summary>
+	private void MoveSelectedBooks(IImportView view, BackgroundWorker worker, DoWorkEventArgs e) {
+		List<ImportTask> tasks = view.SelectedItems.OfType<DataRecord>().Select(p => p.DataItem).OfType<ImportTask>().ToList();
+		for (int i = 0; i < tasks.Count; i++) {
+			if (worker.CancellationPending) {
+				e.Cancel = true;
+				return;
+			}
+			RelocateImportedFile(tasks[i]);
+			worker.ReportProgress((i + 1) * 100 / tasks.Count, i + 1);
 		}
 	}
 }

@@ -30,7 +30,7 @@ internal sealed class OpenLibraryBookCommand : LibraryCommand
     public OpenLibraryBookCommand() : base(StringTable.ejy(2004205262), typeof(Fb2Library.ImportView))
     {
         archiveScanCommand = new ArchiveScanCommand();
-        Fb2Library.App.hry(archiveScanCommand);
+        Fb2Library.App.ComposePart(archiveScanCommand);
     }
 
     [Import(typeof(Fb2Library.Providers.IServiceProvider))]
@@ -100,7 +100,7 @@ internal sealed class OpenLibraryBookCommand : LibraryCommand
                         // The internal viewer is reached by navigation; the relative URI carries
                         // the BookId and the BookInfo goes along with it.
                         var destinationUri = new Uri(string.Format(StringTable.ejy(2004204829), bookInfo.BookId), UriKind.Relative);
-                        navigationService.Navigate(new wk(destinationUri, bookInfo));
+                        navigationService.Navigate(new BookNavigationTarget2(destinationUri, bookInfo));
                     }
                     else if (mimeEntry.Action == MimeTypeOpenAction.OpenUsingShellExecute)
                     {
@@ -112,7 +112,7 @@ internal sealed class OpenLibraryBookCommand : LibraryCommand
                         startInfo.DeleteOnExit = true;
                         startInfo.IgnoreChanges = true;
 
-                        archiveScanCommand.Execute(new aey(startInfo, new BookInfo[] { bookInfo }));
+                        archiveScanCommand.Execute(new BookSelectionArgs(startInfo, new BookInfo[] { bookInfo }));
                     }
                     else if (mimeEntry.Action == MimeTypeOpenAction.OpenUsingUserCommand)
                     {
@@ -121,7 +121,7 @@ internal sealed class OpenLibraryBookCommand : LibraryCommand
                         // If the configured user command is missing, the request is dropped
                         // without notice.
                         if (userMenuEntry != null)
-                            archiveScanCommand.Execute(new aey(userMenuEntry, new BookInfo[] { bookInfo }));
+                            archiveScanCommand.Execute(new BookSelectionArgs(userMenuEntry, new BookInfo[] { bookInfo }));
                     }
                 }
             }

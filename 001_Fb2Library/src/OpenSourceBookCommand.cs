@@ -116,7 +116,7 @@ internal sealed class OpenSourceBookCommand : LibraryCommand
                         // Unlike the library command, the viewer URI and the navigation state here
                         // hold the file URI, not a book id.
                         var navigateUri = new Uri(string.Format(StringTable.ejy(2004204829), fileName.URI), UriKind.Relative);
-                        navigationService.Navigate(new wk(navigateUri, fileName.URI));
+                        navigationService.Navigate(new BookNavigationTarget2(navigateUri, fileName.URI));
                     }
                     else if (mimeEntry.Action == MimeTypeOpenAction.OpenUsingShellExecute || mimeEntry.Action == MimeTypeOpenAction.OpenUsingUserCommand)
                     {
@@ -211,7 +211,7 @@ internal sealed class OpenSourceBookCommand : LibraryCommand
                         // EnableRaisingEvents must be set or Exited never fires, and the temp file
                         // would never be closed.
                         process.EnableRaisingEvents = true;
-                        process.Exited += delegate { if (tempFile != null) tempFile.Close(); };
+                        process.Exited += delegate { if (tempFile != null) tempFile.Release(); };
                         process.Start();
                     }
                 }

@@ -472,17 +472,12 @@ namespace Fb2Library.Tests
         }
 
         /// <summary>
-        /// MainWindow's import of a folder into the open library, as the runner does it: each good
-        /// book is written through the library's access provider and store with its authors,
-        /// translator, series, genre and cover, and logged Added; the malformed one is logged
-        /// ParsingError. Importing the folder again finds each book in the library by its document
-        /// id: Duplicate, and no second row.
+        /// An open library (opened as ArchiveDatabaseFactory opens one: isolation levels mapped onto
+        /// SQLite's) with the parts an import composes, the book store by reference, and a genre
+        /// catalog in the string table's markers holding "sf".
         /// </summary>
-        [Fact]
-        public void AFolderIsImportedIntoTheLibraryAndAgainAsDuplicates()
+        private CompositionContainer OpenImportLibrary(string connectionString, SevenZipLibrary sevenZip)
         {
-            // Opened as ArchiveDatabaseFactory opens a library: isolation levels mapped onto SQLite's.
-            string connectionString = "Data Source=" + Path.Combine(root, "library.fbl") + ";Flags=MapIsolationLevels";
             Execute(connectionString, "CREATE TABLE Authors (AuthorId INTEGER PRIMARY KEY, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT, EMail TEXT, Homepage TEXT, Info TEXT)",
                 "CREATE TABLE AUTOR_SYNONIMS (Id INTEGER PRIMARY KEY, AuthorId INTEGER, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT)",
                 "CREATE TABLE TRANSLATE (AuthorId INTEGER PRIMARY KEY, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT, EMail TEXT, Homepage TEXT)",
@@ -491,10 +486,6 @@ namespace Fb2Library.Tests
                 "CREATE TABLE Books (BookId INTEGER PRIMARY KEY, BookTitle TEXT, Genrelist TEXT, AuthorList TEXT, Annotation TEXT, DateUpdated DATETIME, Coverpage BLOB, Userid INTEGER, " +
                 "Id TEXT, Version TEXT, FileSize INTEGER, FileName TEXT, FilePath TEXT, FileDate DATETIME, DateInserted DATETIME, SequenceId INTEGER, Sequence TEXT, SequenceNumber TEXT)",
                 "CREATE TABLE BOOK_AUTOR (BookId INTEGER, AuthorId INTEGER)");
-            SevenZipLibrary sevenZip = new SevenZipLibrary("7z.dll");
-            string folder = WriteBooksFolder(sevenZip);
-
-            // The open library's parts as the program composes them, the book store by reference.
             var library = new OpenLibrary(connectionString);
             var services = new LibraryServices();
             var parts = new CompositionContainer(new TypeCatalog(typeof(DataAccessBase), typeof(GroupCatalog), typeof(EventAggregator), typeof(BookInfoService), typeof(FileStorageService)), container);
@@ -508,21 +499,39 @@ namespace Fb2Library.Tests
             parts.Compose(batch);
             library.AccessProvider = parts.GetExportedValue<DataAccessBase>();
             services.Storage = parts.GetExportedValue<FileStorageService>();
-            // The genre catalog, spelled in the string table's markers: one group holding "sf".
             using (var genres = new StringReader("<" + N(2004155123) + " " + N(2004210170) + "='fiction'><" + N(2004154687) + " " + N(2004210170) + "='sf'/></" + N(2004155123) + ">"))
             using (XmlReader xml = XmlReader.Create(genres))
                 parts.GetExportedValue<GroupCatalog>().LoadGroups(xml);
-            var strategy = new FileSystemImportStrategy(manager, container.GetExportedValue<IMimeDatabase>(), container.GetExportedValue<IBookFormatFactory>());
-            Func<ImportRunner> import = () =>
-            {
-                var runner = new ImportRunner(strategy, new FileSystemImportSource("library-1") { FileObject = manager.ResolveFile(folder), SelectFoundFiles = true, IncludeSubDirs = true });
-                parts.SatisfyImportsOnce(runner);
-                runner.Scan(new TaskToken("Import", 0, true));
-                runner.Process(new TaskToken("Import", 5, true));
-                return runner;
-            };
+            return parts;
+        }
 
-            Dictionary<string, ImportStatus> first = import().Documents.ToDictionary(x => Path.GetFileName(x.FileName), x => x.Status);
+        /// <summary>MainWindow's import of a folder: the runner composed, the folder scanned and processed.</summary>
+        private ImportRunner Import(CompositionContainer parts, string folder)
+        {
+            var strategy = new FileSystemImportStrategy(manager, container.GetExportedValue<IMimeDatabase>(), container.GetExportedValue<IBookFormatFactory>());
+            var runner = new ImportRunner(strategy, new FileSystemImportSource("library-1") { FileObject = manager.ResolveFile(folder), SelectFoundFiles = true, IncludeSubDirs = true });
+            parts.SatisfyImportsOnce(runner);
+            runner.Scan(new TaskToken("Import", 0, true));
+            runner.Process(new TaskToken("Import", runner.Entries.Count, true));
+            return runner;
+        }
+
+        /// <summary>
+        /// MainWindow's import of a folder into the open library, as the runner does it: each good
+        /// book is written through the library's access provider and store with its authors,
+        /// translator, series, genre and cover, and logged Added; the malformed one is logged
+        /// ParsingError. Importing the folder again finds each book in the library by its document
+        /// id: Duplicate, and no second row.
+        /// </summary>
+        [Fact]
+        public void AFolderIsImportedIntoTheLibraryAndAgainAsDuplicates()
+        {
+            string connectionString = "Data Source=" + Path.Combine(root, "library.fbl") + ";Flags=MapIsolationLevels";
+            SevenZipLibrary sevenZip = new SevenZipLibrary("7z.dll");
+            string folder = WriteBooksFolder(sevenZip);
+            CompositionContainer parts = OpenImportLibrary(connectionString, sevenZip);
+
+            Dictionary<string, ImportStatus> first = Import(parts, folder).Documents.ToDictionary(x => Path.GetFileName(x.FileName), x => x.Status);
 
             Assert.Equal(new Dictionary<string, ImportStatus> { { "picnic.fb2", ImportStatus.Added }, { "solaris.fb2", ImportStatus.Added }, { "snail.fb2", ImportStatus.Added },
                 { "god.fb2", ImportStatus.Added }, { "broken.fb2", ImportStatus.ParsingError } }, first);
@@ -541,12 +550,69 @@ namespace Fb2Library.Tests
                 Assert.Equal("Брускин", db.GetTable<Translator>().Select(x => x.LastName).Single());
             }
 
-            Dictionary<string, ImportStatus> again = import().Documents.ToDictionary(x => Path.GetFileName(x.FileName), x => x.Status);
+            Dictionary<string, ImportStatus> again = Import(parts, folder).Documents.ToDictionary(x => Path.GetFileName(x.FileName), x => x.Status);
 
             Assert.Equal(new Dictionary<string, ImportStatus> { { "picnic.fb2", ImportStatus.Duplicate }, { "solaris.fb2", ImportStatus.Duplicate }, { "snail.fb2", ImportStatus.Duplicate },
                 { "god.fb2", ImportStatus.Duplicate }, { "broken.fb2", ImportStatus.ParsingError } }, again);
             using (var db = new DbManager(new SqliteDataProvider(), connectionString))
                 Assert.Equal(4, db.GetTable<BookInfo>().Count());
+        }
+
+        /// <summary>
+        /// The process log's actions on a duplicate: "create new items" adds its book as a second
+        /// book; "replace" writes the book over the library's book it duplicates (here a new title
+        /// under the same document id), adding no row.
+        /// </summary>
+        [Fact]
+        public void ADuplicateIsAddedAsANewBookOrReplacesTheLibrarysBook()
+        {
+            string connectionString = "Data Source=" + Path.Combine(root, "library.fbl") + ";Flags=MapIsolationLevels";
+            CompositionContainer parts = OpenImportLibrary(connectionString, new SevenZipLibrary("7z.dll"));
+            string folder = Path.Combine(root, "books");
+            Directory.CreateDirectory(folder);
+            string path = Path.Combine(folder, "picnic.fb2");
+            new Book { Title = "Пикник на обочине", Genre = "sf", DocumentId = "doc-1" }.Write(path);
+            int bookId = Import(parts, folder).Documents.Single().BookId.Value;
+
+            ImportRunner again = Import(parts, folder);
+            again.CreateNewItems(again.Documents.ToList(), new TaskToken("Import", 1, true));
+
+            Assert.Equal(ImportStatus.Added, again.Documents.Single().Status);
+            Assert.NotEqual(bookId, again.Documents.Single().BookId);
+            new Book { Title = "Пикник на обочине (2)", Genre = "sf", DocumentId = "doc-1" }.Write(path);
+            ImportRunner changed = Import(parts, folder);
+            Assert.Equal(ImportStatus.DuplicateTitleDiffer, changed.Documents.Single().Status);
+            changed.ReplaceItems(changed.Documents.ToList(), new TaskToken("Import", 1, true));
+
+            Assert.Equal(ImportStatus.Updated, changed.Documents.Single().Status);
+            using (var db = new DbManager(new SqliteDataProvider(), connectionString))
+            {
+                Assert.Equal(2, db.GetTable<BookInfo>().Count());
+                Assert.Equal("Пикник на обочине (2)", db.GetTable<BookInfo>().Where(x => x.BookId == bookId).Select(x => x.BookTitle).Single());
+            }
+        }
+
+        /// <summary>
+        /// "Delete source file" on the log: the file goes from the disk, its entry from the log.
+        /// </summary>
+        [Fact]
+        public void DeletingASourceFileTakesItFromTheDiskAndTheLog()
+        {
+            string folder = Path.Combine(root, "books");
+            Directory.CreateDirectory(folder);
+            string broken = Path.Combine(folder, "broken.fb2");
+            File.WriteAllText(broken, "<" + N(2004106543) + ">");
+            var strategy = new FileSystemImportStrategy(manager, container.GetExportedValue<IMimeDatabase>(), container.GetExportedValue<IBookFormatFactory>());
+            var runner = new ImportRunner(strategy, new FileSystemImportSource("library-1") { FileObject = manager.ResolveFile(folder), SelectFoundFiles = true })
+                { ConnectionProvider = new OpenLibrary("Data Source=" + Path.Combine(root, "library.fbl")), FileSystemManager = manager };
+            runner.Scan(new TaskToken("Import", 0, true));
+            runner.Process(new TaskToken("Import", 1, true));
+
+            runner.DeleteSourceFiles(runner.Documents.ToList());
+
+            Assert.False(File.Exists(broken));
+            Assert.Empty(runner.Documents);
+            Assert.Empty(runner.Entries);
         }
 
         /// <summary>

@@ -17,6 +17,14 @@ namespace Fb2Library.Providers
           {
           }
 
+          /// <summary>
+          /// The database version's major number; 0 when there is no version.
+          /// </summary>
+          public int Major
+          {
+               get { return dbVersion != null ? dbVersion.Major : 0; }
+          }
+
           public SchemaVersion(Version dbVersion, string version)
           {
                this.dbVersion = dbVersion;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Infragistics.Windows.DataPresenter;
 
 namespace Fb2Library.Import
@@ -25,6 +26,12 @@ namespace Fb2Library.Import
         /// The import the log belongs to.
         /// </summary>
         ImportRunner ViewModel { get; }
+
+        /// <summary>
+        /// Adds the books of these entries to the library as new books (the import's CreateNewItems);
+        /// gives what the caller shows when it is done.
+        /// </summary>
+        object AppendNewBookItems(IEnumerable<Fb2DocumentEntry> entries);
     }
 
     /// <summary>

@@ -2631,5 +2631,11 @@ namespace Fb2Library.Properties {
                 return ResourceManager.GetString("MyHomeLibImportDialog_OpenFileDialogFilter", resourceCulture);
             }
         }
+        
+        internal static string Import_MoveSourceBook_Processing {
+            get {
+                return ResourceManager.GetString("Import_MoveSourceBook_Processing", resourceCulture);
+            }
+        }
     }
 }
