@@ -560,8 +560,8 @@ namespace Fb2Library.Tests
 
         /// <summary>
         /// The process log's actions on a duplicate: "create new items" adds its book as a second
-        /// book; "replace" writes the book over the library's book it duplicates (here a new title
-        /// under the same document id), adding no row.
+        /// book; "replace" writes the book over the library's book it duplicates (here a newer version
+        /// of the document under a new title), adding no row.
         /// </summary>
         [Fact]
         public void ADuplicateIsAddedAsANewBookOrReplacesTheLibrarysBook()
@@ -579,9 +579,9 @@ namespace Fb2Library.Tests
 
             Assert.Equal(ImportStatus.Added, again.Documents.Single().Status);
             Assert.NotEqual(bookId, again.Documents.Single().BookId);
-            new Book { Title = "Пикник на обочине (2)", Genre = "sf", DocumentId = "doc-1" }.Write(path);
+            new Book { Title = "Пикник на обочине (2)", Genre = "sf", DocumentId = "doc-1", Version = "2.0" }.Write(path);
             ImportRunner changed = Import(parts, folder);
-            Assert.Equal(ImportStatus.DuplicateTitleDiffer, changed.Documents.Single().Status);
+            Assert.Equal(ImportStatus.DuplicateNewer, changed.Documents.Single().Status);
             changed.ReplaceItems(changed.Documents.ToList(), new TaskToken("Import", 1, true));
 
             Assert.Equal(ImportStatus.Updated, changed.Documents.Single().Status);
@@ -590,6 +590,30 @@ namespace Fb2Library.Tests
                 Assert.Equal(2, db.GetTable<BookInfo>().Count());
                 Assert.Equal("Пикник на обочине (2)", db.GetTable<BookInfo>().Where(x => x.BookId == bookId).Select(x => x.BookTitle).Single());
             }
+        }
+
+        /// <summary>
+        /// "Reprocess" on the log: a book that failed its read is read again once it is mended, and
+        /// goes into the library.
+        /// </summary>
+        [Fact]
+        public void AMendedBookIsReprocessedIntoTheLibrary()
+        {
+            string connectionString = "Data Source=" + Path.Combine(root, "library.fbl") + ";Flags=MapIsolationLevels";
+            CompositionContainer parts = OpenImportLibrary(connectionString, new SevenZipLibrary("7z.dll"));
+            string folder = Path.Combine(root, "books");
+            Directory.CreateDirectory(folder);
+            string path = Path.Combine(folder, "solaris.fb2");
+            File.WriteAllText(path, "<" + N(2004106543) + ">");
+            ImportRunner runner = Import(parts, folder);
+            Assert.Equal(ImportStatus.ParsingError, runner.Documents.Single().Status);
+            new Book { Title = "Solaris", Genre = "sf", DocumentId = "doc-2" }.Write(path);
+
+            runner.Reprocess(runner.Documents.ToList(), new TaskToken("Import", 1, true));
+
+            Assert.Equal(ImportStatus.Added, runner.Documents.Single().Status);
+            using (var db = new DbManager(new SqliteDataProvider(), connectionString))
+                Assert.Equal("Solaris", db.GetTable<BookInfo>().Where(x => x.BookId == runner.Documents.Single().BookId).Select(x => x.BookTitle).Single());
         }
 
         /// <summary>
