@@ -404,9 +404,9 @@ internal sealed partial class LibraryImportStrategy : IImportStrategy
 						}
 
 						// <title-info>
-						bookEntry.TitleInfo.Date = fictionBook.TitleInfo.Date;
-						bookEntry.TitleInfo.Keywords = fictionBook.TitleInfo.Keywords;
-						bookEntry.TitleInfo.SourceLang = fictionBook.TitleInfo.SourceLang;
+						((BookTitleInfo)bookEntry.TitleInfo).Date = fictionBook.TitleInfo.Date;
+						((BookTitleInfo)bookEntry.TitleInfo).Keywords = fictionBook.TitleInfo.Keywords;
+						((BookTitleInfo)bookEntry.TitleInfo).SourceLang = fictionBook.TitleInfo.SourceLang;
 
 						foreach (var translator in fictionBook.TitleInfo.Translators)
 						{
