@@ -36,7 +36,7 @@ internal partial class DataAccessBase : IStandardDataAccessProvider
 		if (book.BookId == 0)
 		{
 			BookInfo created = CreateBookInfo(fictionBook, authors, translators, documentAuthors, sequences, internalGenres, genres);
-			created.BookId = book.BookId = Convert.ToInt32(db.GetTable<BookInfo>().InsertWithIdentity(() => new BookInfo { BookTitle = created.BookTitle, Genrelist = created.Genrelist, Userid = created.Userid, Id = created.Id, Version = created.Version, FileSize = created.FileSize, FilePath = created.FilePath, FileDate = created.FileDate, DateInserted = created.DateInserted }));
+			created.BookId = book.BookId = Convert.ToInt32(db.GetTable<BookInfo>().InsertWithIdentity(() => new BookInfo { BookTitle = created.BookTitle, Genrelist = created.Genrelist, Userid = created.Userid, Id = created.Id, FilePath = created.FilePath, FileDate = created.FileDate, DateInserted = created.DateInserted }));
 		}
 		BookInfo info = BuildUpdatedBookInfo(book.BookId, fictionBook, updateFields, authors, translators, documentAuthors, sequences, internalGenres, genres);
 		UpdateBookRecord(db, updateFields, info, fictionBook);
@@ -51,8 +51,7 @@ internal partial class DataAccessBase : IStandardDataAccessProvider
 	}
 
 	/// <summary>
-	/// The record of a new book: its people, series and genres, the title, and what the import's
-	/// duplicate check reads (the document id and version, the file size).
+	/// The record of a new book: its people, series and genres, and the title.
 	/// </summary>
 	protected virtual BookInfo CreateBookInfo(IFictionBook book, List<Author> authorList, List<Author> translatorList, List<Author> documentAuthorList, List<Fb2Library.Entities.SequenceInfo> sequenceInfoList, List<IGenreInfoNode> internalGenreList, List<SettingGroup> genreList)
 	{
@@ -60,17 +59,13 @@ internal partial class DataAccessBase : IStandardDataAccessProvider
 		info.BookTitle = book.TitleInfo.BookTitle;
 		info.Genrelist = TextSanitizer.JoinAll(fb2LibConfiguration.DefaultListDelimiter, genreList);
 		info.Userid = Gblid();
-		info.Id = book.DocumentInfo.Id;
-		info.Version = VersionHelpers.NormalizeVersionString(book.DocumentInfo.Version ?? 0);
-		var container = book as IDocumentContainer;
-		if (container != null)
-			info.FileSize = container.FileSize;
 		return info;
 	}
 
 	/// <summary>
-	/// The fields of an existing book that updateBookFields selects; the series is the first one the
-	/// document names.
+	/// The fields of an existing book that updateBookFields selects, the series being the first one
+	/// the document names; and always what the import's duplicate check reads (the document id and
+	/// version, the file size).
 	/// </summary>
 	protected virtual BookInfo BuildUpdatedBookInfo(int bookId, IFictionBook book, UpdateBookFields updateBookFields, List<Author> authorList, List<Author> translatorList, List<Author> documentAuthorList, List<Fb2Library.Entities.SequenceInfo> sequenceInfoList, List<IGenreInfoNode> internalGenreList, List<SettingGroup> genreList)
 	{
@@ -92,12 +87,18 @@ internal partial class DataAccessBase : IStandardDataAccessProvider
 			info.Annotation = book.TitleInfo.Annotation.Annotation;
 		if ((updateBookFields & UpdateBookFields.UpdateDate) == UpdateBookFields.UpdateDate)
 			info.DateUpdated = DateTime.Now;
+		info.Id = book.DocumentInfo.Id;
+		info.Version = VersionHelpers.NormalizeVersionString(book.DocumentInfo.Version ?? 0);
+		var container = book as IDocumentContainer;
+		if (container != null)
+			info.FileSize = container.FileSize;
 		info.Userid = Gblid();
 		return info;
 	}
 
 	/// <summary>
-	/// Writes the selected fields of bookInfo to the book's row; the others keep their values.
+	/// Writes the selected fields of bookInfo to the book's row, and its document id, version and
+	/// file size; the others keep their values.
 	/// </summary>
 	protected virtual void UpdateBookRecord(DbManager db, UpdateBookFields updateBookFields, BookInfo bookInfo, IFictionBook book)
 	{
@@ -116,6 +117,9 @@ internal partial class DataAccessBase : IStandardDataAccessProvider
 			row.Set(b => b.DateUpdated, bookInfo.DateUpdated).Update();
 		if ((updateBookFields & UpdateBookFields.Coverpage) == UpdateBookFields.Coverpage)
 			SaveCoverpage(db, bookInfo, book);
+		row.Set(b => b.Id, bookInfo.Id).Set(b => b.Version, bookInfo.Version).Update();
+		if (bookInfo.FileSize.HasValue)
+			row.Set(b => b.FileSize, bookInfo.FileSize).Update();
 	}
 
 	/// <summary>

@@ -561,7 +561,7 @@ namespace Fb2Library.Tests
         /// <summary>
         /// The process log's actions on a duplicate: "create new items" adds its book as a second
         /// book; "replace" writes the book over the library's book it duplicates (here a newer version
-        /// of the document under a new title), adding no row.
+        /// of the document under a new title, which the library's book then carries), adding no row.
         /// </summary>
         [Fact]
         public void ADuplicateIsAddedAsANewBookOrReplacesTheLibrarysBook()
@@ -588,7 +588,9 @@ namespace Fb2Library.Tests
             using (var db = new DbManager(new SqliteDataProvider(), connectionString))
             {
                 Assert.Equal(2, db.GetTable<BookInfo>().Count());
-                Assert.Equal("Пикник на обочине (2)", db.GetTable<BookInfo>().Where(x => x.BookId == bookId).Select(x => x.BookTitle).Single());
+                var replaced = db.GetTable<BookInfo>().Where(x => x.BookId == bookId).Select(x => new { x.BookTitle, x.Version }).Single();
+                Assert.Equal("Пикник на обочине (2)", replaced.BookTitle);
+                Assert.Equal("2.0", replaced.Version);
             }
         }
 
