@@ -63,7 +63,9 @@ internal partial class DataAccessBase : IStandardDataAccessProvider
 	}
 
 	/// <summary>
-	/// The fields of an existing book that updateBookFields selects.
+	/// The fields of an existing book that updateBookFields selects, the series being the first one
+	/// the document names; and always what the import's duplicate check reads (the document id and
+	/// version, the file size).
 	/// </summary>
 	protected virtual BookInfo BuildUpdatedBookInfo(int bookId, IFictionBook book, UpdateBookFields updateBookFields, List<Author> authorList, List<Author> translatorList, List<Author> documentAuthorList, List<Fb2Library.Entities.SequenceInfo> sequenceInfoList, List<IGenreInfoNode> internalGenreList, List<SettingGroup> genreList)
 	{
@@ -75,16 +77,28 @@ internal partial class DataAccessBase : IStandardDataAccessProvider
 			info.Genrelist = TextSanitizer.JoinAll(fb2LibConfiguration.DefaultListDelimiter, genreList);
 		if ((updateBookFields & UpdateBookFields.Authors) == UpdateBookFields.Authors)
 			info.AuthorList = TextSanitizer.JoinAll(fb2LibConfiguration.DefaultListDelimiter, authorList);
+		if ((updateBookFields & UpdateBookFields.Sequences) == UpdateBookFields.Sequences && sequenceInfoList.Count > 0)
+		{
+			info.SequenceId = sequenceInfoList[0].SequenceId;
+			info.Sequence = sequenceInfoList[0].SequenceName;
+			info.SequenceNumber = sequenceInfoList[0].SequenceNumber.HasValue ? sequenceInfoList[0].SequenceNumber.Value.ToString(System.Globalization.CultureInfo.InvariantCulture) : null;
+		}
 		if ((updateBookFields & UpdateBookFields.Annotation) == UpdateBookFields.Annotation && book.TitleInfo.Annotation != null)
 			info.Annotation = book.TitleInfo.Annotation.Annotation;
 		if ((updateBookFields & UpdateBookFields.UpdateDate) == UpdateBookFields.UpdateDate)
 			info.DateUpdated = DateTime.Now;
+		info.Id = book.DocumentInfo.Id;
+		info.Version = VersionHelpers.NormalizeVersionString(book.DocumentInfo.Version ?? 0);
+		var container = book as IDocumentContainer;
+		if (container != null)
+			info.FileSize = container.FileSize;
 		info.Userid = Gblid();
 		return info;
 	}
 
 	/// <summary>
-	/// Writes the selected fields of bookInfo to the book's row; the others keep their values.
+	/// Writes the selected fields of bookInfo to the book's row, and its document id, version and
+	/// file size; the others keep their values.
 	/// </summary>
 	protected virtual void UpdateBookRecord(DbManager db, UpdateBookFields updateBookFields, BookInfo bookInfo, IFictionBook book)
 	{
@@ -95,12 +109,17 @@ internal partial class DataAccessBase : IStandardDataAccessProvider
 			row.Set(b => b.Genrelist, bookInfo.Genrelist).Update();
 		if ((updateBookFields & UpdateBookFields.Authors) == UpdateBookFields.Authors)
 			row.Set(b => b.AuthorList, bookInfo.AuthorList).Update();
+		if ((updateBookFields & UpdateBookFields.Sequences) == UpdateBookFields.Sequences && bookInfo.SequenceId.HasValue)
+			row.Set(b => b.SequenceId, bookInfo.SequenceId).Set(b => b.Sequence, bookInfo.Sequence).Set(b => b.SequenceNumber, bookInfo.SequenceNumber).Update();
 		if ((updateBookFields & UpdateBookFields.Annotation) == UpdateBookFields.Annotation)
 			row.Set(b => b.Annotation, bookInfo.Annotation).Update();
 		if ((updateBookFields & UpdateBookFields.UpdateDate) == UpdateBookFields.UpdateDate)
 			row.Set(b => b.DateUpdated, bookInfo.DateUpdated).Update();
 		if ((updateBookFields & UpdateBookFields.Coverpage) == UpdateBookFields.Coverpage)
 			SaveCoverpage(db, bookInfo, book);
+		row.Set(b => b.Id, bookInfo.Id).Set(b => b.Version, bookInfo.Version).Update();
+		if (bookInfo.FileSize.HasValue)
+			row.Set(b => b.FileSize, bookInfo.FileSize).Update();
 	}
 
 	/// <summary>
