@@ -32,6 +32,7 @@ internal sealed class ImportRunner
 	private IConnectionProvider connectionProvider;
 	private IBookInfoService bookInfoService;
 	private IFileSystemManager fileSystemManager;
+	private IDatabaseInfoProvider databaseInfoProvider;
 
 	private enum ProcessMode
 	{
@@ -62,6 +63,20 @@ internal sealed class ImportRunner
 	public IFileSystemManager FileSystemManager
 	{
 		set { fileSystemManager = value; }
+	}
+
+	[Import(typeof(IDatabaseInfoProvider))]
+	public IDatabaseInfoProvider DatabaseInfoProvider
+	{
+		set { databaseInfoProvider = value; }
+	}
+
+	/// <summary>
+	/// The schema of the library the import writes to.
+	/// </summary>
+	public SchemaVersion SchemaVersion
+	{
+		get { return databaseInfoProvider.SchemaVersion; }
 	}
 
 	public IImportStrategy Strategy
@@ -269,9 +284,7 @@ internal sealed class ImportRunner
 					return status;
 				}
 			}
-			BookInfo bookInfo = mode == ProcessMode.Replace
-				? db.GetTable<BookInfo>().First(x => x.BookId == bookId)
-				: new BookInfo();
+			BookInfo bookInfo = mode == ProcessMode.Replace ? new BookInfo(bookId) : new BookInfo();
 			if (container != null && container.FileObject != null)
 			{
 				using (Stream content = container.FileObject.Content.InputStream)
@@ -314,9 +327,11 @@ internal sealed class ImportRunner
 		string documentId = book.DocumentInfo != null ? book.DocumentInfo.Id : null;
 		string title = book.TitleInfo != null ? book.TitleInfo.BookTitle : null;
 		existing = null;
+		// Only the columns the check reads (a whole Books row can't be read on every server).
+		IQueryable<BookInfo> books = db.GetTable<BookInfo>().Select(x => new BookInfo { BookId = x.BookId, BookTitle = x.BookTitle, Id = x.Id, Version = x.Version, FileSize = x.FileSize });
 		if (!string.IsNullOrEmpty(documentId))
 		{
-			existing = db.GetTable<BookInfo>().FirstOrDefault(x => x.Id == documentId);
+			existing = books.FirstOrDefault(x => x.Id == documentId);
 			if (existing != null)
 			{
 				float? version = book.DocumentInfo.Version;
@@ -329,7 +344,7 @@ internal sealed class ImportRunner
 				return existing.BookTitle == title ? ImportStatus.Duplicate : ImportStatus.DuplicateTitleDiffer;
 			}
 		}
-		existing = db.GetTable<BookInfo>().FirstOrDefault(x => x.BookTitle == title && x.FileSize == fileSize);
+		existing = books.FirstOrDefault(x => x.BookTitle == title && x.FileSize == fileSize);
 		if (existing != null && !string.IsNullOrEmpty(documentId) && !string.IsNullOrEmpty(existing.Id))
 			return ImportStatus.DuplicateIDsDiffer;
 		return ImportStatus.Duplicate;

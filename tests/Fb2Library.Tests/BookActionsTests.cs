@@ -6,14 +6,17 @@ using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Transactions;
 using BLToolkit.Data;
 using BLToolkit.Data.DataProvider;
 using Fb2Library.Data;
 using Fb2Library.Data.Migrations;
 using Fb2Library.Entities;
 using Fb2Library.Import;
+using Fb2Library.ObjectModel;
 using Fb2Library.Providers;
 using Fb2Library.Services;
+using Fb2Library.Storage;
 using VirtualFileSystem.SevenZip;
 using Xunit;
 using IServiceProvider = Fb2Library.Providers.IServiceProvider;
@@ -193,6 +196,98 @@ namespace Fb2Library.Tests
             string suffix = ".fb2" + StringTable.ejy(2004105694);
             Assert.True(File.Exists(Path.Combine(root, "Tolstoy Leo", "01 War and Peace" + suffix)));
             Assert.True(File.Exists(Path.Combine(root, "Chekhov Anton", "The Seagull" + suffix)));
+        }
+
+        /// <summary>
+        /// RemoveBookCommand hands each book to the library's store: a library that keeps its books in the database
+        /// loses the stored file of the book, whose row stays behind as a book that is no longer there.
+        /// </summary>
+        [Fact]
+        public void RemovingABookDropsTheFileTheLibraryDatabaseStores()
+        {
+            ImportTests.Execute(connectionString, "CREATE TABLE Books (BookId INTEGER PRIMARY KEY, Extension TEXT, FileName TEXT, Text BLOB)",
+                "INSERT INTO Books (BookId, Extension, FileName, Text) VALUES (10, 'fb2', 'War and Peace.fb2', X'504B0304'), (13, 'fb2', 'The Seagull.fb2', X'504B0304')");
+            using (var container = new CompositionContainer(new TypeCatalog(typeof(DatabaseStorage), typeof(MimeDatabase), typeof(Fb2Library.EventBroker.EventAggregator))))
+            {
+                var batch = new CompositionBatch();
+                batch.AddExportedValue<IConnectionProvider>(new ImportTests.OpenLibrary(connectionString));
+                batch.AddExportedValue(new SevenZipLibrary("7z.dll"));
+                batch.AddExportedValue<INameCreationService>(null);
+                batch.AddExportedValue<IBookFormatFactory>(null);
+                batch.AddExportedValue<IBookMetadataService>(null);
+                batch.AddExportedValue<IBookInfoService>(null);
+                container.Compose(batch);
+                IStorageService storage = container.GetExportedValue<IDatabaseStorage>();
+
+                // In a caller's transaction: the store's own scope reads uncommitted, which SQLite refuses.
+                using (var scope = new TransactionScope())
+                {
+                    storage.DeleteBook(new BookInfo(10));
+                    scope.Complete();
+                }
+
+                Assert.False(storage.IsBookExists(new BookInfo(10)));
+                Assert.True(storage.IsBookExists(new BookInfo(13)));
+            }
+            using (var db = new DbManager(new SqliteDataProvider(), connectionString))
+            {
+                BookInfo removed = db.GetTable<BookInfo>().Where(b => b.BookId == 10).Select(b => new BookInfo { BookId = b.BookId, FileName = b.FileName, Text = b.Text }).Single();
+                Assert.Null(removed.Text);
+                Assert.Null(removed.FileName);
+            }
+        }
+
+        /// <summary>
+        /// Editing a book's info: the publishing fields edited on the book's tracker reach the book's row through its
+        /// change set, which is clean again once accepted.
+        /// </summary>
+        [Fact]
+        public void EditedPublishingInfoIsWrittenToTheBookRow()
+        {
+            ImportTests.Execute(connectionString, "CREATE TABLE Books (BookId INTEGER PRIMARY KEY, BookName TEXT, Publisher TEXT, City TEXT, Year TEXT, Isbn TEXT)",
+                "INSERT INTO Books (BookId, BookName, Publisher, City, Year) VALUES (10, 'War and Peace', 'Russkii Vestnik', 'Moscow', '1869')");
+            var tracker = new BookInfoTracker(new BookInfo(10), new ImportTests.OpenLibrary(connectionString));
+
+            tracker.Publisher = "Penguin";
+            tracker.Year = 2005;
+            Assert.True(tracker.IsChanged);
+            using (var db = new DbManager(new SqliteDataProvider(), connectionString))
+            {
+                tracker.ChangeSet.ApplyToDatabase(null, db);
+                BookInfo row = db.GetTable<BookInfo>().Where(b => b.BookId == 10).Select(b => new BookInfo { BookName = b.BookName, Publisher = b.Publisher, City = b.City, Year = b.Year }).Single();
+                Assert.Equal(new[] { "War and Peace", "Penguin", "Moscow", "2005" }, new[] { row.BookName, row.Publisher, row.City, row.Year });
+            }
+            tracker.AcceptChanges();
+            Assert.False(tracker.IsChanged);
+        }
+
+        /// <summary>
+        /// A document author taken off the book loses its link when the change set is applied; one taken off and put
+        /// back is no change to the links.
+        /// </summary>
+        [Fact]
+        public void ARemovedDocumentAuthorLosesItsLinkUnlessPutBack()
+        {
+            ImportTests.Execute(connectionString, "CREATE TABLE Books (BookId INTEGER PRIMARY KEY, ProgrammUsed TEXT, DocumentDateValue TEXT, DocumentDateText TEXT, SrcUrl TEXT, SrcOcr TEXT, Id TEXT, Version TEXT, History TEXT)",
+                "CREATE TABLE DOCAUTHOR (AuthorId INTEGER PRIMARY KEY, Document TEXT, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT)",
+                "CREATE TABLE BOOK_DOCAUTOR (BookId INTEGER, AuthorId INTEGER, SortKey INTEGER)",
+                "INSERT INTO Books (BookId, ProgrammUsed, Version) VALUES (10, 'FB Editor', '1.0')",
+                "INSERT INTO DOCAUTHOR (AuthorId, FirstName, LastName) VALUES (1, 'Ivan', 'Scanner'), (2, 'Petr', 'Proofreader')",
+                "INSERT INTO BOOK_DOCAUTOR VALUES (10, 1, 0), (10, 2, 1)");
+            var node = new BookInfoNode(new BookInfo(10), new ImportTests.OpenLibrary(connectionString));
+
+            IAuthorInfoNode scanner = node.Authors[0];
+            IAuthorInfoNode proofreader = node.Authors[1];
+            node.Authors.Remove(scanner);
+            node.Authors.Remove(proofreader);
+            node.Authors.Add(proofreader);
+            node.ProgramUsed = "FictionBook Editor 2.6";
+            using (var db = new DbManager(new SqliteDataProvider(), connectionString))
+            {
+                node.ChangeSet.ApplyToDatabase(null, db);
+                Assert.Equal(new[] { 2 }, db.GetTable<BookDocAuthor>().Where(l => l.BookId == 10).Select(l => l.AuthorId).ToArray());
+                Assert.Equal("FictionBook Editor 2.6", db.GetTable<BookInfo>().Where(b => b.BookId == 10).Select(b => b.ProgrammUsed).Single());
+            }
         }
     }
 }
