@@ -136,6 +136,7 @@ CREATE TABLE Authors (
     EMail       VARCHAR(1024),
     Homepage    VARCHAR(1024),
     Info        BLOB SUB_TYPE TEXT,
+    FullName    VARCHAR(1024),
     CONSTRAINT PK_AUTHORS PRIMARY KEY (AuthorId)
 );
 
@@ -176,8 +177,10 @@ CREATE TABLE DOCAUTHOR (
 CREATE GENERATOR GEN_SEQUENCES_ID;
 
 CREATE TABLE Sequences (
-    SequenceId    INTEGER NOT NULL,
-    SequenceName  VARCHAR(1024),
+    SequenceId      INTEGER NOT NULL,
+    SequenceName    VARCHAR(1024),
+    SequenceNumber  INTEGER,
+    ParentId        INTEGER,
     CONSTRAINT PK_SEQUENCES PRIMARY KEY (SequenceId)
 );
 
@@ -185,6 +188,62 @@ CREATE TABLE BOOK_AUTOR (
     BookId    INTEGER NOT NULL,
     AuthorId  INTEGER NOT NULL
 );
+
+/* The genre catalog and the books' genre, series and document-author links. A collection file is indexed into a
+   Firebird library with the generic import commands (GenericCommandFactory: GenreGroupImportCommand, GenreImportCommand,
+   AuthorImportCommand with FullName above, BookGenreImportCommand, BookSequenceImportCommand); the genres and series
+   pages, the HTTP module's genre and book catalogs and BookInfoAdapter read them (the HTTP book list reads whole
+   Genres rows, the series page whole Sequences rows, AuthorCache the series' ParentId). Group names are cut to 30
+   characters and genre descriptions to 51 and 50 before they are written. Editing a book's document authors
+   (BookInfoNode) writes BOOK_DOCAUTOR and reads it in SortKey order. The pages count the books at hand through
+   Linq.IsBookExists, which asks BOOK_STORAGE. */
+CREATE TABLE GRGENRE (
+    Id      VARCHAR(40) NOT NULL,
+    RuName  VARCHAR(30),
+    EnName  VARCHAR(30),
+    CONSTRAINT PK_GRGENRE PRIMARY KEY (Id)
+);
+
+CREATE GENERATOR GEN_GENRES_ID;
+
+CREATE TABLE Genres (
+    GenreId        INTEGER NOT NULL,
+    GenreCode      VARCHAR(40),
+    GenreAlias     VARCHAR(252),
+    ParentCode     VARCHAR(40),
+    RuDescription  VARCHAR(51),
+    EnDescription  VARCHAR(50),
+    CONSTRAINT PK_GENRES PRIMARY KEY (GenreId)
+);
+
+CREATE TABLE BOOK_GENRE (
+    BookId   INTEGER NOT NULL,
+    GenreId  VARCHAR(40) NOT NULL
+);
+
+CREATE TABLE BOOK_SEQUENCE (
+    BookId      INTEGER NOT NULL,
+    SequenceId  INTEGER NOT NULL,
+    SEQNUMBER   VARCHAR(40)
+);
+
+CREATE TABLE BOOK_DOCAUTOR (
+    BookId    INTEGER NOT NULL,
+    AuthorId  INTEGER NOT NULL,
+    SortKey   INTEGER DEFAULT 0 NOT NULL
+);
+
+CREATE TABLE BOOK_STORAGE (
+    Id      INTEGER NOT NULL,
+    BookId  INTEGER NOT NULL,
+    Ext     VARCHAR(40),
+    Text    BLOB,
+    CONSTRAINT PK_BOOK_STORAGE PRIMARY KEY (Id)
+);
+
+/* The HTTP module's authors catalog reads this list on a Firebird ("Fdp") library; on the others it projects the
+   same two columns from Authors' AuthorId and FullName. */
+CREATE VIEW VIEW_AUTHORS_LIST (AUTORID, NAME) AS SELECT AuthorId, FullName FROM Authors;
 
 CREATE TABLE HISTORY (
     BookId    INTEGER NOT NULL,
@@ -225,6 +284,10 @@ END^
 CREATE TRIGGER SEQUENCES_BI FOR Sequences ACTIVE BEFORE INSERT POSITION 0 AS
 BEGIN
   IF (NEW.SequenceId IS NULL) THEN NEW.SequenceId = GEN_ID(GEN_SEQUENCES_ID, 1);
+END^
+CREATE TRIGGER GENRES_BI FOR Genres ACTIVE BEFORE INSERT POSITION 0 AS
+BEGIN
+  IF (NEW.GenreId IS NULL) THEN NEW.GenreId = GEN_ID(GEN_GENRES_ID, 1);
 END^
 SET TERM ; ^
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using System.Xml.Serialization;
 using System.Configuration;
 using System.Threading.Tasks;
@@ -82,7 +83,7 @@ namespace Fb2Library.Tests
             var migrations = new FirebirdMigrations();
             container.ComposeParts(migrations);
             var options = new FbConnectionStringBuilder { DataSource = "127.0.0.1", Database = file, UserID = "sysdba", Password = "masterkey", Dialect = 3, Charset = "UTF8", Pooling = false };
-            return new LegacyDatabaseFactory.FirebirdConnectionProvider(container, null, options, false, "UTF8", migrations.Items);
+            return new LegacyDatabaseFactory.FirebirdConnectionProvider(container, container.GetExportedValue<LegacyDatabaseFactory>().CreateFactory(file), options, false, "UTF8", migrations.Items);
         }
 
         private static FdpCreateDbOptions NewLibrary(string databaseId)
@@ -168,7 +169,7 @@ namespace Fb2Library.Tests
         public void FirebirdLibraryTakesANewBookWithItsAuthorLink()
         {
             string file = FirebirdData + "fb2library-test-" + Guid.NewGuid().ToString("N") + ".fdb";
-            string path = new ImportTests.Book { Title = "Solaris", Genre = "sf", DocumentId = "doc-2", Authors = new[] { new ImportTests.Person { First = "Stanisław", Last = "Lem" } } }
+            string path = new ImportTests.Book { Title = "Solaris", Genre = "sf", DocumentId = "doc-2", Sequence = "Lem's novels", SequenceNumber = 4, Authors = new[] { new ImportTests.Person { First = "Stanisław", Last = "Lem" } } }
                 .Write(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".fb2"));
             var manager = new DefaultFileSystemManager();
             try
@@ -204,12 +205,65 @@ namespace Fb2Library.Tests
                     Assert.Equal(3, row.Userid);
                     int lem = db.GetTable<Author>().Where(x => x.LastName == "Lem").Select(x => x.Id).Single();
                     Assert.Equal(new[] { lem }, db.GetTable<BookAuthor>().Where(x => x.BookId == book.BookId).Select(x => x.AuthorId).ToArray());
+                    // The series it names is created; the series page reads whole rows.
+                    Assert.Equal(new[] { "Lem's novels" }, db.GetTable<Fb2Library.Entities.SequenceInfo>().ToList().Select(x => x.SequenceName));
                 }
             }
             finally
             {
                 manager.close();
                 File.Delete(path);
+                DropFirebird(file);
+            }
+        }
+
+        /// <summary>
+        /// A collection file indexed into a Firebird library with the commands its provider hands out: the genre
+        /// catalog, the authors and the book with its author, genre and series links.
+        /// </summary>
+        [Fact]
+        public void FirebirdLibraryIndexesACollectionFileWithItsGenreAndSeriesLinks()
+        {
+            string file = FirebirdData + "fb2library-test-" + Guid.NewGuid().ToString("N") + ".fdb";
+            try
+            {
+                CompositionContainer container = Compose(typeof(LegacyDatabaseFactory), typeof(FirebirdInitialSchema), typeof(DefaultCollectionMigration), typeof(GenericCommandFactory));
+                container.GetExportedValue<LegacyDatabaseFactory>().CreateDatabase(file, NewLibrary(Guid.NewGuid().ToString()));
+                IConnectionProvider provider = FirebirdProvider(container, file);
+                var reader = new XmlTextReader(new StringReader("<FictionBook version='20240101'>" +
+                    "<genre-group id='1' name='Фантастика' en-name='Science fiction' code='sf_all'/>" +
+                    "<genre id='10' group-id='1' code='sf' desc='Научная фантастика' en-desc='Science fiction'/>" +
+                    "<author id='5' first-name='Аркадий' last-name='Стругацкий' full-name='Стругацкий Аркадий'/>" +
+                    "<sequence id='7' name='Мир Полудня'/>" +
+                    "<book id='100' title='Пикник на обочине' lang='ru' file-type='fb2' file-size='1234'/>" +
+                    "<book-author author-id='5' book-id='100'/><book-genre book-id='100' genre-id='sf'/>" +
+                    "<book-sequence sequence-id='7' book-id='100' part-number='3'/>" +
+                    "</FictionBook>"));
+                reader.MoveToContent();
+                var importer = new FictionBookImporter(reader, provider.CreateCommandFactory(), "library-1");
+                using (DbManager db = provider.CreateDbManager(provider.ConnectionString))
+                using (IDbTransaction transaction = db.BeginTransaction())
+                {
+                    foreach (AbstractImportCommand command in importer.EnumerateCommands())
+                        command.Execute(db, importer.Context);
+                    transaction.Commit();
+                }
+
+                using (DbManager db = provider.CreateDbManager(provider.ConnectionString))
+                {
+                    Assert.Equal("Фантастика", db.GetTable<GenreGroup>().Single(x => x.Id == "sf_all").RuName);
+                    Assert.Equal("sf_all", db.GetTable<GenreInfo>().Single(x => x.GenreCode == "sf").ParentCode);
+                    Assert.Equal("Стругацкий Аркадий", db.GetTable<Author>().Where(x => x.AuthorId == 5).Select(x => x.FullName).Single());
+                    Assert.Equal("Пикник на обочине", db.GetTable<BookInfo>().Where(x => x.BookId == 100).Select(x => x.BookTitle).Single());
+                    Assert.Equal(new[] { 5 }, db.GetTable<BookAuthor>().Where(x => x.BookId == 100).Select(x => x.AuthorId).ToArray());
+                    Assert.Equal(new[] { "sf" }, db.GetTable<BookGenre>().Where(x => x.BookId == 100).Select(x => x.GenreId).ToArray());
+                    BookSequence link = db.GetTable<BookSequence>().Single(x => x.BookId == 100);
+                    Assert.Equal(7, link.SequenceId);
+                    Assert.Equal("3", link.SequenceNumber);
+                }
+            }
+            finally
+            {
                 DropFirebird(file);
             }
         }
