@@ -11,7 +11,7 @@ using Fb2Library.Services;
 
 /// <summary>
 /// Writing a book's metadata: the record built from the document, the authors, series and genre
-/// groups it names, and the author links.
+/// groups it names, and the book's author, series and genre links.
 /// </summary>
 internal partial class DataAccessBase : IStandardDataAccessProvider
 {
@@ -20,8 +20,8 @@ internal partial class DataAccessBase : IStandardDataAccessProvider
 
 	/// <summary>
 	/// Looks up or creates the people and series the document names, rewrites the fields
-	/// updateFields selects and, with Authors, the book's author links. Authors created on the way
-	/// are announced through OnAuthorAdded once the record is written.
+	/// updateFields selects and, with Authors, Sequences and Genres, the book's links to them.
+	/// Authors created on the way are announced through OnAuthorAdded once the record is written.
 	/// </summary>
 	public IDataAccessResult UpdateFictionBook(DbManager db, BookInfo book, IFictionBook fictionBook, UpdateBookFields updateFields)
 	{
@@ -44,6 +44,18 @@ internal partial class DataAccessBase : IStandardDataAccessProvider
 		{
 			db.GetTable<BookAuthor>().Where(x => x.BookId == info.BookId).Delete();
 			SaveBookAuthors(db, authors, info);
+		}
+		if ((updateFields & UpdateBookFields.Sequences) == UpdateBookFields.Sequences)
+		{
+			db.GetTable<BookSequence>().Where(x => x.BookId == info.BookId).Delete();
+			foreach (Fb2Library.Entities.SequenceInfo sequence in sequences)
+				db.GetTable<BookSequence>().Insert(() => new BookSequence { BookId = info.BookId, SequenceId = sequence.SequenceId, SequenceNumber = sequence.SequenceNumber.HasValue ? sequence.SequenceNumber.Value.ToString(System.Globalization.CultureInfo.InvariantCulture) : null });
+		}
+		if ((updateFields & UpdateBookFields.Genres) == UpdateBookFields.Genres)
+		{
+			db.GetTable<BookGenre>().Where(x => x.BookId == info.BookId).Delete();
+			foreach (string genre in internalGenres.Select(g => g.Genre).Distinct())
+				db.GetTable<BookGenre>().Insert(() => new BookGenre { BookId = info.BookId, GenreId = genre });
 		}
 		foreach (Author author in transaction.AddedAuthors)
 			OnAuthorAdded(author);

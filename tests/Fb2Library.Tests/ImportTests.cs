@@ -485,7 +485,8 @@ namespace Fb2Library.Tests
                 "CREATE TABLE Sequences (SequenceId INTEGER PRIMARY KEY, SequenceName TEXT)",
                 "CREATE TABLE Books (BookId INTEGER PRIMARY KEY, BookTitle TEXT, Genrelist TEXT, AuthorList TEXT, Annotation TEXT, DateUpdated DATETIME, Coverpage BLOB, Userid INTEGER, " +
                 "Id TEXT, Version TEXT, FileSize INTEGER, FileName TEXT, FilePath TEXT, FileDate DATETIME, DateInserted DATETIME, SequenceId INTEGER, Sequence TEXT, SequenceNumber TEXT)",
-                "CREATE TABLE BOOK_AUTOR (BookId INTEGER, AuthorId INTEGER)");
+                "CREATE TABLE BOOK_AUTOR (BookId INTEGER, AuthorId INTEGER)", "CREATE TABLE BOOK_SEQUENCE (BookId INTEGER, SequenceId INTEGER, SEQNUMBER TEXT)",
+                "CREATE TABLE BOOK_GENRE (BookId INTEGER, GenreId TEXT)");
             var library = new OpenLibrary(connectionString);
             var services = new LibraryServices();
             var parts = new CompositionContainer(new TypeCatalog(typeof(DataAccessBase), typeof(GroupCatalog), typeof(EventAggregator), typeof(BookInfoService), typeof(FileStorageService)), container);
@@ -548,6 +549,9 @@ namespace Fb2Library.Tests
                 Assert.Equal(new[] { "Аркадий", "Борис" }, db.GetTable<BookAuthor>().Where(x => x.BookId == picnic)
                     .Join(db.GetTable<Author>(), x => x.AuthorId, a => a.Id, (x, a) => a.FirstName).OrderBy(x => x).ToArray());
                 Assert.Equal("Брускин", db.GetTable<Translator>().Select(x => x.LastName).Single());
+                // The series and genre pages find the books through their links.
+                Assert.Equal("3", db.GetTable<BookSequence>().Where(x => x.BookId == picnic).Select(x => x.SequenceNumber).Single());
+                Assert.Equal(4, db.GetTable<BookGenre>().Count(x => x.GenreId == "sf"));
             }
 
             Dictionary<string, ImportStatus> again = Import(parts, folder).Documents.ToDictionary(x => Path.GetFileName(x.FileName), x => x.Status);
@@ -732,7 +736,8 @@ namespace Fb2Library.Tests
                 "CREATE TABLE Books (BookId INTEGER PRIMARY KEY, BookTitle TEXT, Genrelist TEXT, AuthorList TEXT, Annotation TEXT, DateUpdated DATETIME, Coverpage BLOB, Userid INTEGER, " +
                 "Id TEXT, Version TEXT, FileSize INTEGER, FilePath TEXT, FileDate DATETIME, DateInserted DATETIME)",
                 "INSERT INTO Books (BookId, BookTitle) VALUES (4, 'Пикник на обочине')",
-                "CREATE TABLE BOOK_AUTOR (BookId INTEGER, AuthorId INTEGER)");
+                "CREATE TABLE BOOK_AUTOR (BookId INTEGER, AuthorId INTEGER)", "CREATE TABLE BOOK_GENRE (BookId INTEGER, GenreId TEXT)",
+                "CREATE TABLE BOOK_SEQUENCE (BookId INTEGER, SequenceId INTEGER, SEQNUMBER TEXT)");
             string path = new Book { Title = "Solaris", Genre = "sf", DocumentId = "doc-2", Authors = new[] { new Person { First = "Stanisław", Last = "Lem" } } }.Write(Path.Combine(root, "solaris.fb2"));
             var library = new OpenLibrary(connectionString);
             var parts = new CompositionContainer(new TypeCatalog(typeof(DataAccessBase), typeof(GroupCatalog), typeof(EventAggregator)));
