@@ -181,6 +181,8 @@ CREATE TABLE Sequences (
     SequenceName    VARCHAR(1024),
     SequenceNumber  INTEGER,
     ParentId        INTEGER,
+    /* the HTTP series catalog reads the name as SEQUENCES.SEQUENCE */
+    Sequence        COMPUTED BY (SequenceName),
     CONSTRAINT PK_SEQUENCES PRIMARY KEY (SequenceId)
 );
 
