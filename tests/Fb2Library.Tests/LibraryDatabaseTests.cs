@@ -200,7 +200,8 @@ namespace Fb2Library.Tests
 
                 using (DbManager db = provider.CreateDbManager(provider.ConnectionString))
                 {
-                    var row = db.GetTable<BookInfo>().Where(x => x.BookId == book.BookId).Select(x => new { x.BookTitle, x.Userid, x.AuthorList }).Single();
+                    // The whole row, as the pages read it (its Date and Year are names Firebird reserves).
+                    BookInfo row = db.GetTable<BookInfo>().Where(x => x.BookId == book.BookId).Single();
                     Assert.Equal("Solaris", row.BookTitle);
                     Assert.Equal(3, row.Userid);
                     int lem = db.GetTable<Author>().Where(x => x.LastName == "Lem").Select(x => x.Id).Single();
