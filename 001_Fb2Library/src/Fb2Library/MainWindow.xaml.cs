@@ -664,7 +664,18 @@ namespace Fb2Library
 
 			if (navigationTarget != null)
 			{
+				// The page the target was given shows it and serves the shared commands until the
+				// next navigation deactivates it.
+				INavigableView view = navigationTarget.Page as INavigableView;
+
+				if (view != null)
+				{
+					view.Target = navigationTarget;
+					view.Activate();
+				}
+
 				OnNavigated(navigationTarget);
+				eventAggregator.GetEvent<NavigatedEvent>().Publish(new NavigatedEventArgs(navigationTarget.Page));
 			}
 		}
 
@@ -798,13 +809,18 @@ namespace Fb2Library
 		}
 
 		/// <summary>
-		/// The page that shows a target: a book opens in the reader, an author in the author view,
+		/// The page that shows a target: a book opens in the reader or the book info view, an author in the author view,
 		/// search results in the search view; other targets name their page by their path.
 		/// </summary>
 		private static Uri GetPageUri(NavigationTarget target, Uri absoluteUri)
 		{
-			if (target is BookNavigationTarget2)
-				return new Uri("/Fb2Reader.xaml", UriKind.Relative);
+			// A book opens in the book info view when the target has the address the edit command
+			// builds for it (the same string, with the book's id), otherwise in the reader.
+			BookNavigationTarget2 book = target as BookNavigationTarget2;
+			if (book != null)
+				return book.BookInfo != null && target.Uri.OriginalString == string.Format(StringTable.ejy(2004201659), book.BookInfo.BookId)
+					? new Uri("/BookInfoView.xaml", UriKind.Relative)
+					: new Uri("/Fb2Reader.xaml", UriKind.Relative);
 			if (target is AuthorInfoNavigationTarget)
 				return new Uri("/AuthorInfoView.xaml", UriKind.Relative);
 			if (target is SearchResultsPage)
