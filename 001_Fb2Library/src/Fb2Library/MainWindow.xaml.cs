@@ -665,13 +665,17 @@ namespace Fb2Library
 			if (navigationTarget != null)
 			{
 				// The page the target was given shows it and serves the shared commands until the
-				// next navigation deactivates it.
+				// next navigation deactivates it; a refresh deactivated nothing.
 				INavigableView view = navigationTarget.Page as INavigableView;
 
 				if (view != null)
 				{
 					view.Target = navigationTarget;
-					view.Activate();
+
+					if (navigationTarget.NavigationMode != NavigationMode.Refresh)
+					{
+						view.Activate();
+					}
 				}
 
 				OnNavigated(navigationTarget);
@@ -752,7 +756,7 @@ namespace Fb2Library
 
 					// Deactivate currently active view unless we're refreshing since in that case we don't know if this view is being
 					// navigated away yet.
-					if (e.NavigationMode != NavigationMode.Refresh)
+					if (navigationTarget.NavigationMode != NavigationMode.Refresh)
 					{
 						if (activeViews.ContainsKey(relativeUri))
 						{
