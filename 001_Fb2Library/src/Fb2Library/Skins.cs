@@ -12,49 +12,49 @@ namespace Fb2Library
 		/// Содержит скин интерфейса, сделанный в стилевом оформлении
 		/// приложений пакета программ Microsoft Office 2007.
 		/// </summary>
-		private static readonly Lazy<ResourceDictionary> officeBlueSkin = new Lazy<ResourceDictionary>(()=> new ResourceDictionary { Source = new Uri("/Fb2Library;component/Resources/OfficeBlue.xaml", UriKind.Absolute) });
+		private static readonly Lazy<ResourceDictionary> officeBlueSkin = new Lazy<ResourceDictionary>(()=> new ResourceDictionary { Source = new Uri("/Fb2Library;component/Resources/OfficeBlue.xaml", UriKind.Relative) });
 		
 		/// <summary>
 		/// Содержит скин интерфейса, сделанный в стилевом оформлении
 		/// приложений пакета программ Microsoft Office 2007.
 		/// </summary>
-		private static readonly Lazy<ResourceDictionary> officeSilverSkin = new Lazy<ResourceDictionary>(()=> new ResourceDictionary { Source = new Uri("/Fb2Library;component/Resources/OfficeSilver.xaml", UriKind.Absolute) });
+		private static readonly Lazy<ResourceDictionary> officeSilverSkin = new Lazy<ResourceDictionary>(()=> new ResourceDictionary { Source = new Uri("/Fb2Library;component/Resources/OfficeSilver.xaml", UriKind.Relative) });
 		
 		/// <summary>
 		/// Содержит скин интерфейса, сделанный в стилевом оформлении
 		/// приложений пакета программ Microsoft Office 2007.
 		/// </summary>
-		private static readonly Lazy<ResourceDictionary> officeBlackSkin = new Lazy<ResourceDictionary>(()=> new ResourceDictionary { Source = new Uri("/Fb2Library;component/Resources/OfficeBlack.xaml", UriKind.Absolute) });
+		private static readonly Lazy<ResourceDictionary> officeBlackSkin = new Lazy<ResourceDictionary>(()=> new ResourceDictionary { Source = new Uri("/Fb2Library;component/Resources/OfficeBlack.xaml", UriKind.Relative) });
 		
 		/// <summary>
 		/// Содержит скин интерфейса, сделанный в стилевом оформлении
 		/// операционной системы Microsoft Windows Vista.
 		/// </summary>
-		private static readonly Lazy<ResourceDictionary> vistaSkin = new Lazy<ResourceDictionary>(() => new ResourceDictionary { Source = new Uri("/Fb2Library;component/Resources/Vista.xaml", UriKind.Absolute) });
+		private static readonly Lazy<ResourceDictionary> vistaSkin = new Lazy<ResourceDictionary>(() => new ResourceDictionary { Source = new Uri("/Fb2Library;component/Resources/Vista.xaml", UriKind.Relative) });
 		
 		/// <summary>
 		/// Содержит скин интерфейса, сделанный в стилевом оформлении
 		/// операционной системы Microsoft Windows 7.
 		/// </summary>
-		private static readonly Lazy<ResourceDictionary> windowsSevenSkin = new Lazy<ResourceDictionary>(()=> new ResourceDictionary { Source = new Uri("/Fb2Library;component/Resources/Seven.xaml", UriKind.Absolute) });
+		private static readonly Lazy<ResourceDictionary> windowsSevenSkin = new Lazy<ResourceDictionary>(()=> new ResourceDictionary { Source = new Uri("/Fb2Library;component/Resources/Seven.xaml", UriKind.Relative) });
 		
 		/// <summary>
 		/// Содержит скин интерфейса, сделанный в стилевом оформлении
 		/// приложений пакета программ Microsoft Office 2007.
 		/// </summary>
-		private static readonly Lazy<ResourceDictionary> ribbonBlueSkin = new Lazy<ResourceDictionary>(()=> new ResourceDictionary { Source = new Uri("/Fb2Library;component/Resources/RibbonBlue.xaml", UriKind.Absolute) });
+		private static readonly Lazy<ResourceDictionary> ribbonBlueSkin = new Lazy<ResourceDictionary>(()=> new ResourceDictionary { Source = new Uri("/Fb2Library;component/Resources/RibbonBlue.xaml", UriKind.Relative) });
 		
 		/// <summary>
 		/// Содержит скин интерфейса, сделанный в стилевом оформлении
 		/// приложений пакета программ Microsoft Office 2007.
 		/// </summary>
-		private static readonly Lazy<ResourceDictionary> ribbonSilverSkin = new Lazy<ResourceDictionary>(()=> new ResourceDictionary { Source = new Uri("/Fb2Library;component/Resources/RibbonSilver.xaml", UriKind.Absolute) });
+		private static readonly Lazy<ResourceDictionary> ribbonSilverSkin = new Lazy<ResourceDictionary>(()=> new ResourceDictionary { Source = new Uri("/Fb2Library;component/Resources/RibbonSilver.xaml", UriKind.Relative) });
 		
 		/// <summary>
 		/// Содержит скин интерфейса, сделанный в стилевом оформлении
 		/// приложений пакета программ Microsoft Office 2007.
 		/// </summary>
-		private static readonly Lazy<ResourceDictionary> ribbonBlackSkin = new Lazy<ResourceDictionary>(()=> new ResourceDictionary { Source = new Uri("/Fb2Library;component/Resources/RibbonBlack.xaml", UriKind.Absolute) });
+		private static readonly Lazy<ResourceDictionary> ribbonBlackSkin = new Lazy<ResourceDictionary>(()=> new ResourceDictionary { Source = new Uri("/Fb2Library;component/Resources/RibbonBlack.xaml", UriKind.Relative) });
 
 		/// <summary>
 		/// Возвращает скин интерфейса, сделанный в стилевом оформлении

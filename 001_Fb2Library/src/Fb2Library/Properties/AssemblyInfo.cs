@@ -1,0 +1,4 @@
+using System.Windows;
+
+// WPF finds the default styles of the controls that set DefaultStyleKey in themes/generic.xaml of this assembly.
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
