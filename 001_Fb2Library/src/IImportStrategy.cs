@@ -7,8 +7,8 @@ namespace Fb2Library.Import
 {
     /// <summary>
     /// One source of books to import: it lists the entries of a source, opens a scope for a run,
-    /// makes the log entry of each processed book and reads its metadata, and gives the serializer
-    /// of its import log.
+    /// makes the log entry of each processed book and reads its metadata (in brief, for the log's
+    /// book view), and gives the serializer of its import log.
     /// </summary>
     internal interface IImportStrategy
     {
@@ -19,6 +19,8 @@ namespace Fb2Library.Import
         Fb2DocumentEntry CreateDocumentEntry(IImportScope scope, ImportEntry entry);
 
         IFictionBook GetMetadata(IImportScope scope, ImportEntry entry);
+
+        BriefBookInfo GetBriefInfo(ImportSourceBase source, Fb2DocumentEntry document);
 
         ImportLogSerializer CreateOptions();
     }

@@ -186,6 +186,25 @@ internal sealed class ImportRunner
 		RemoveFromList(deleted);
 	}
 
+	/// <summary>
+	/// The library book a document was added as or duplicates, in brief (none when it has no book
+	/// or the library no longer holds it).
+	/// </summary>
+	public BriefBookInfo GetLibraryBookInfo(Fb2DocumentEntry document)
+	{
+		if (!document.BookId.HasValue)
+			return null;
+		int bookId = document.BookId.Value;
+		using (var db = new DbManager(connectionProvider.DataProvider, connectionProvider.ConnectionString))
+		{
+			// Only the columns the brief info reads, as FindDuplicate reads them.
+			BookRecord record = db.GetTable<BookInfo>().Where(x => x.BookId == bookId)
+				.Select(x => new BookRecord { BookId = x.BookId, BookTitle = x.BookTitle, SequenceId = x.SequenceId, Sequence = x.Sequence, SequenceNumber = x.SequenceNumber, Id = x.Id, Version = x.Version, FileName = x.FileName, FilePath = x.FilePath, FileSize = x.FileSize, FileDate = x.FileDate, Extension = x.Extension })
+				.FirstOrDefault();
+			return record != null ? new BriefBookInfo(db, record) : null;
+		}
+	}
+
 	public void SaveLog(string path)
 	{
 		ImportLogSerializer serializer = strategy.CreateOptions();

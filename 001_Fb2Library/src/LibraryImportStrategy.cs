@@ -269,7 +269,7 @@ internal sealed partial class LibraryImportStrategy : IImportStrategy
 	}
 
 	// Получить краткое описание книги.
-	public BriefBookInfo GetBriefBookInfo(ImportSourceBase source, Fb2DocumentEntry document)
+	public BriefBookInfo GetBriefInfo(ImportSourceBase source, Fb2DocumentEntry document)
 	{
 		DatabaseSettings importSource = source as DatabaseSettings;
 

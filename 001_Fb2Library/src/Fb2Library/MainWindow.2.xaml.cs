@@ -647,14 +647,16 @@ namespace Fb2Library
 				var viewSourceUri = new Uri(String.Format("/FB2Library;component/Views/ImportViewDispatcher.xaml"), UriKind.Relative);
 				var navigationEvent = eventAggregator.GetEvent<NavigatedEvent>();
 				SubscriptionToken[] subscriptionToken = new SubscriptionToken[1];
-				// The handler unsubscribes only once the navigated object is this runner.
-				// Navigations to other objects leave it subscribed.
+				// The handler hands the runner to the import view and unsubscribes once the
+				// navigated page is that view. Navigations to other pages leave it subscribed.
 				subscriptionToken[0] = navigationEvent.Subscribe(ThreadOption.UIThread, true,
 				                                                 e =>
 				                                                 	{
-				                                                 		if (e.Page == context)
+				                                                 		var view = e.Page as ImportView;
+				                                                 		if (view != null)
 				                                                 		{
 				                                                 			navigationEvent.Unsubscribe(subscriptionToken[0]);
+				                                                 			view.ViewModel = context;
 				                                                 		}
 				                                                 	});
 			                                                 	

@@ -12,7 +12,8 @@ namespace Fb2Library
 {
 	/// <summary>
 	/// Starting an import from the file system: the folder to import is chosen, and the import
-	/// runner for it opens in the import view, as a reopened import log does.
+	/// runner for it opens in the import view (which looks for the folder's books), as a reopened
+	/// import log does.
 	/// </summary>
 	public partial class MainWindow
 	{
@@ -43,6 +44,19 @@ namespace Fb2Library
 			if (navigationService != null)
 			{
 				var viewSourceUri = new Uri(String.Format("/FB2Library;component/Views/ImportViewDispatcher.xaml"), UriKind.Relative);
+				var navigationEvent = eventAggregator.GetEvent<NavigatedEvent>();
+				SubscriptionToken[] subscriptionToken = new SubscriptionToken[1];
+				// As OpenImportLog does: the import view is handed the runner once it is shown.
+				subscriptionToken[0] = navigationEvent.Subscribe(ThreadOption.UIThread, true,
+				                                                 e =>
+				                                                 	{
+				                                                 		var view = e.Page as ImportView;
+				                                                 		if (view != null)
+				                                                 		{
+				                                                 			navigationEvent.Unsubscribe(subscriptionToken[0]);
+				                                                 			view.ViewModel = context;
+				                                                 		}
+				                                                 	});
 				navigationService.Navigate(new ImportViewNavigationTarget(viewSourceUri));
 			}
 		}

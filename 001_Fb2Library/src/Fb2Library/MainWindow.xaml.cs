@@ -666,6 +666,10 @@ namespace Fb2Library
 			{
 				OnNavigated(navigationTarget);
 			}
+
+			// Those waiting for a navigation (a view being closed, a page to be handed its model)
+			// get the page shown.
+			eventAggregator.GetEvent<NavigatedEvent>().Publish(new NavigatedEventArgs(navigationTarget != null ? navigationTarget.Page : e.Content));
 		}
 
 		/// <summary>
@@ -799,7 +803,8 @@ namespace Fb2Library
 
 		/// <summary>
 		/// The page that shows a target: a book opens in the reader, an author in the author view,
-		/// search results in the search view; other targets name their page by their path.
+		/// search results in the search view, an import in the import view; other targets name their
+		/// page by their path.
 		/// </summary>
 		private static Uri GetPageUri(NavigationTarget target, Uri absoluteUri)
 		{
@@ -809,6 +814,8 @@ namespace Fb2Library
 				return new Uri("/AuthorInfoView.xaml", UriKind.Relative);
 			if (target is SearchResultsPage)
 				return new Uri("/SearchView.xaml", UriKind.Relative);
+			if (target is ImportViewNavigationTarget)
+				return new Uri(ImportView.SourcePath, UriKind.Relative);
 			return new Uri(absoluteUri.LocalPath, UriKind.Relative);
 		}
 

@@ -2,8 +2,8 @@ namespace Fb2Library.Properties {
     
     
     /// <summary>
-    /// The ImportView strings (their .resx is missing; nothing reads a string of it yet). LocalizationManager
-    /// sets Culture with the other resource classes.
+    /// The ImportView strings: the labels of the file list's context menu (ImportViewCommands reads them by
+    /// name). LocalizationManager sets Culture with the other resource classes.
     /// </summary>
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
@@ -35,6 +35,30 @@ namespace Fb2Library.Properties {
             }
             set {
                 resourceCulture = value;
+            }
+        }
+        
+        public static string Clear {
+            get {
+                return ResourceManager.GetString("Clear", resourceCulture);
+            }
+        }
+        
+        public static string ClearSelection {
+            get {
+                return ResourceManager.GetString("ClearSelection", resourceCulture);
+            }
+        }
+        
+        public static string RemoveProcessed {
+            get {
+                return ResourceManager.GetString("RemoveProcessed", resourceCulture);
+            }
+        }
+        
+        public static string SelectAll {
+            get {
+                return ResourceManager.GetString("SelectAll", resourceCulture);
             }
         }
     }
