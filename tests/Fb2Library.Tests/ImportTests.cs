@@ -595,6 +595,36 @@ namespace Fb2Library.Tests
         }
 
         /// <summary>
+        /// The import view's two books for a duplicate in the log: the source book as its file gives it
+        /// and the library's book it duplicates (which "open library book" opens), read from the library
+        /// with its authors.
+        /// </summary>
+        [Fact]
+        public void ADuplicatesSourceBookAndLibraryBookAreReadForTheLog()
+        {
+            string connectionString = "Data Source=" + Path.Combine(root, "library.fbl") + ";Flags=MapIsolationLevels";
+            CompositionContainer parts = OpenImportLibrary(connectionString, new SevenZipLibrary("7z.dll"));
+            // The tables the brief info of a library book reads besides those the import writes.
+            Execute(connectionString, "ALTER TABLE Books ADD COLUMN Extension TEXT", "CREATE TABLE Genres (GenreId INTEGER PRIMARY KEY, GenreCode TEXT, RuDescription TEXT, EnDescription TEXT)",
+                "CREATE TABLE BOOK_GENRE (BookId INTEGER, GenreId TEXT)", "CREATE TABLE BOOK_DOCAUTOR (BookId INTEGER, AuthorId INTEGER)", "CREATE TABLE BOOK_TRANSLATE (BookId INTEGER, AuthorId INTEGER)");
+            string folder = Path.Combine(root, "books");
+            Directory.CreateDirectory(folder);
+            new Book { Title = "Solaris", Genre = "sf", DocumentId = "doc-2", Authors = new[] { new Person { First = "Stanisław", Last = "Lem" } } }.Write(Path.Combine(folder, "solaris.fb2"));
+            Import(parts, folder);
+            ImportRunner again = Import(parts, folder);
+            Fb2DocumentEntry duplicate = again.Documents.Single();
+
+            BriefBookInfo source = again.Strategy.GetBriefInfo(again.Source, duplicate);
+            BriefBookInfo library = again.GetLibraryBookInfo(duplicate);
+
+            Assert.Equal("Solaris", source.BookTitle);
+            Assert.Equal(duplicate.BookId, library.BookId);
+            Assert.Equal("Solaris", library.BookTitle);
+            Assert.Equal(new[] { "Lem" }, library.Authors.Select(x => x.LastName).ToArray());
+            Assert.EndsWith("solaris.fb2", library.FileName);
+        }
+
+        /// <summary>
         /// "Reprocess" on the log: a book that failed its read is read again once it is mended, and
         /// goes into the library.
         /// </summary>
