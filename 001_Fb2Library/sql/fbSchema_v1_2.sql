@@ -196,7 +196,8 @@ CREATE TABLE BOOK_AUTOR (
    AuthorImportCommand with FullName above, BookGenreImportCommand, BookSequenceImportCommand); the genres and series
    pages, the HTTP module's genre and book catalogs and BookInfoAdapter read them (the HTTP book list reads whole
    Genres rows, the series page whole Sequences rows, AuthorCache the series' ParentId). Group names are cut to 30
-   characters and genre descriptions to 51 and 50 before they are written. Editing a book's document authors
+   characters and genre descriptions to 51 and 50 before they are written. The import links a book's translators
+   (BOOK_TRANSLATE) and document authors (BOOK_DOCAUTOR), which the import view's library book reads; editing them
    (BookInfoNode) writes BOOK_DOCAUTOR and reads it in SortKey order. The pages count the books at hand through
    Linq.IsBookExists, which asks BOOK_STORAGE. */
 CREATE TABLE GRGENRE (
@@ -227,6 +228,11 @@ CREATE TABLE BOOK_SEQUENCE (
     BookId      INTEGER NOT NULL,
     SequenceId  INTEGER NOT NULL,
     SEQNUMBER   VARCHAR(40)
+);
+
+CREATE TABLE BOOK_TRANSLATE (
+    BookId    INTEGER NOT NULL,
+    AuthorId  INTEGER NOT NULL
 );
 
 CREATE TABLE BOOK_DOCAUTOR (

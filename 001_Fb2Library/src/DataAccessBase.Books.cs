@@ -20,7 +20,8 @@ internal partial class DataAccessBase : IStandardDataAccessProvider
 
 	/// <summary>
 	/// Looks up or creates the people and series the document names, rewrites the fields
-	/// updateFields selects and, with Authors, Sequences and Genres, the book's links to them.
+	/// updateFields selects and, with Authors (with the translators and document authors),
+	/// Sequences and Genres, the book's links to them.
 	/// Authors created on the way are announced through OnAuthorAdded once the record is written.
 	/// </summary>
 	public IDataAccessResult UpdateFictionBook(DbManager db, BookInfo book, IFictionBook fictionBook, UpdateBookFields updateFields)
@@ -44,6 +45,12 @@ internal partial class DataAccessBase : IStandardDataAccessProvider
 		{
 			db.GetTable<BookAuthor>().Where(x => x.BookId == info.BookId).Delete();
 			SaveBookAuthors(db, authors, info);
+			db.GetTable<BookTranslator>().Where(x => x.BookId == info.BookId).Delete();
+			foreach (Author translator in translators)
+				db.GetTable<BookTranslator>().Insert(() => new BookTranslator { BookId = info.BookId, AuthorId = translator.Id });
+			db.GetTable<BookDocAuthor>().Where(x => x.BookId == info.BookId).Delete();
+			for (int i = 0; i < documentAuthors.Count; i++)
+				db.GetTable<BookDocAuthor>().Insert(() => new BookDocAuthor { BookId = info.BookId, AuthorId = documentAuthors[i].Id, SortKey = i });
 		}
 		if ((updateFields & UpdateBookFields.Sequences) == UpdateBookFields.Sequences)
 		{

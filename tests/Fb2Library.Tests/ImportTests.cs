@@ -486,7 +486,8 @@ namespace Fb2Library.Tests
                 "CREATE TABLE Books (BookId INTEGER PRIMARY KEY, BookTitle TEXT, Genrelist TEXT, AuthorList TEXT, Annotation TEXT, DateUpdated DATETIME, Coverpage BLOB, Userid INTEGER, " +
                 "Id TEXT, Version TEXT, FileSize INTEGER, FileName TEXT, FilePath TEXT, FileDate DATETIME, DateInserted DATETIME, SequenceId INTEGER, Sequence TEXT, SequenceNumber TEXT)",
                 "CREATE TABLE BOOK_AUTOR (BookId INTEGER, AuthorId INTEGER)", "CREATE TABLE BOOK_SEQUENCE (BookId INTEGER, SequenceId INTEGER, SEQNUMBER TEXT)",
-                "CREATE TABLE BOOK_GENRE (BookId INTEGER, GenreId TEXT)");
+                "CREATE TABLE BOOK_GENRE (BookId INTEGER, GenreId TEXT)", "CREATE TABLE BOOK_TRANSLATE (BookId INTEGER, AuthorId INTEGER)",
+                "CREATE TABLE BOOK_DOCAUTOR (BookId INTEGER, AuthorId INTEGER, SortKey INTEGER)");
             var library = new OpenLibrary(connectionString);
             var services = new LibraryServices();
             var parts = new CompositionContainer(new TypeCatalog(typeof(DataAccessBase), typeof(GroupCatalog), typeof(EventAggregator), typeof(BookInfoService), typeof(FileStorageService)), container);
@@ -549,6 +550,7 @@ namespace Fb2Library.Tests
                 Assert.Equal(new[] { "Аркадий", "Борис" }, db.GetTable<BookAuthor>().Where(x => x.BookId == picnic)
                     .Join(db.GetTable<Author>(), x => x.AuthorId, a => a.Id, (x, a) => a.FirstName).OrderBy(x => x).ToArray());
                 Assert.Equal("Брускин", db.GetTable<Translator>().Select(x => x.LastName).Single());
+                Assert.Equal(books["Solaris"].BookId, db.GetTable<BookTranslator>().Select(x => x.BookId).Single());
                 // The series and genre pages find the books through their links.
                 Assert.Equal("3", db.GetTable<BookSequence>().Where(x => x.BookId == picnic).Select(x => x.SequenceNumber).Single());
                 Assert.Equal(4, db.GetTable<BookGenre>().Count(x => x.GenreId == "sf"));
@@ -609,8 +611,7 @@ namespace Fb2Library.Tests
             string connectionString = "Data Source=" + Path.Combine(root, "library.fbl") + ";Flags=MapIsolationLevels";
             CompositionContainer parts = OpenImportLibrary(connectionString, new SevenZipLibrary("7z.dll"));
             // The tables the brief info of a library book reads besides those the import writes.
-            Execute(connectionString, "ALTER TABLE Books ADD COLUMN Extension TEXT", "CREATE TABLE Genres (GenreId INTEGER PRIMARY KEY, GenreCode TEXT, RuDescription TEXT, EnDescription TEXT)",
-                "CREATE TABLE BOOK_DOCAUTOR (BookId INTEGER, AuthorId INTEGER)", "CREATE TABLE BOOK_TRANSLATE (BookId INTEGER, AuthorId INTEGER)");
+            Execute(connectionString, "ALTER TABLE Books ADD COLUMN Extension TEXT", "CREATE TABLE Genres (GenreId INTEGER PRIMARY KEY, GenreCode TEXT, RuDescription TEXT, EnDescription TEXT)");
             string folder = Path.Combine(root, "books");
             Directory.CreateDirectory(folder);
             new Book { Title = "Solaris", Genre = "sf", DocumentId = "doc-2", Authors = new[] { new Person { First = "Stanisław", Last = "Lem" } } }.Write(Path.Combine(folder, "solaris.fb2"));
@@ -767,7 +768,8 @@ namespace Fb2Library.Tests
                 "Id TEXT, Version TEXT, FileSize INTEGER, FilePath TEXT, FileDate DATETIME, DateInserted DATETIME)",
                 "INSERT INTO Books (BookId, BookTitle) VALUES (4, 'Пикник на обочине')",
                 "CREATE TABLE BOOK_AUTOR (BookId INTEGER, AuthorId INTEGER)", "CREATE TABLE BOOK_GENRE (BookId INTEGER, GenreId TEXT)",
-                "CREATE TABLE BOOK_SEQUENCE (BookId INTEGER, SequenceId INTEGER, SEQNUMBER TEXT)");
+                "CREATE TABLE BOOK_SEQUENCE (BookId INTEGER, SequenceId INTEGER, SEQNUMBER TEXT)", "CREATE TABLE BOOK_TRANSLATE (BookId INTEGER, AuthorId INTEGER)",
+                "CREATE TABLE BOOK_DOCAUTOR (BookId INTEGER, AuthorId INTEGER, SortKey INTEGER)");
             string path = new Book { Title = "Solaris", Genre = "sf", DocumentId = "doc-2", Authors = new[] { new Person { First = "Stanisław", Last = "Lem" } } }.Write(Path.Combine(root, "solaris.fb2"));
             var library = new OpenLibrary(connectionString);
             var parts = new CompositionContainer(new TypeCatalog(typeof(DataAccessBase), typeof(GroupCatalog), typeof(EventAggregator)));
