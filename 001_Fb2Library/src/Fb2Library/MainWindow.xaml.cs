@@ -679,8 +679,11 @@ namespace Fb2Library
 				}
 
 				OnNavigated(navigationTarget);
-				eventAggregator.GetEvent<NavigatedEvent>().Publish(new NavigatedEventArgs(navigationTarget.Page));
 			}
+
+			// Those waiting for a navigation (a view being closed, a page to be handed its model)
+			// get the page shown.
+			eventAggregator.GetEvent<NavigatedEvent>().Publish(new NavigatedEventArgs(navigationTarget != null ? navigationTarget.Page : e.Content));
 		}
 
 		/// <summary>
@@ -813,8 +816,9 @@ namespace Fb2Library
 		}
 
 		/// <summary>
-		/// The page that shows a target: a book opens in the reader or the book info view, an author in the author view,
-		/// search results in the search view; other targets name their page by their path.
+		/// The page that shows a target: a book opens in the reader or the book info view, an author
+		/// in the author view, search results in the search view, an import in the import view; other
+		/// targets name their page by their path.
 		/// </summary>
 		private static Uri GetPageUri(NavigationTarget target, Uri absoluteUri)
 		{
@@ -829,6 +833,8 @@ namespace Fb2Library
 				return new Uri("/AuthorInfoView.xaml", UriKind.Relative);
 			if (target is SearchResultsPage)
 				return new Uri("/SearchView.xaml", UriKind.Relative);
+			if (target is ImportViewNavigationTarget)
+				return new Uri(ImportView.SourcePath, UriKind.Relative);
 			return new Uri(absoluteUri.LocalPath, UriKind.Relative);
 		}
 
