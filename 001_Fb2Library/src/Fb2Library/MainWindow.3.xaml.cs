@@ -425,9 +425,10 @@ namespace Fb2Library
 
                 if (viewUri != null)
                 {
-                    // View URIs are made absolute and then cut back to their local path, so page
-                    // creators are looked up without query or fragment.
-                    Uri uri = new Uri(new Uri(App.BaseUri, viewUri).LocalPath, UriKind.Relative);
+                    // The page's creator is found as the navigation found it: by the page its target
+                    // opens in, else by the view URI's local path (no query or fragment).
+                    INavigableView view = page as INavigableView;
+                    Uri uri = GetPageUri(view != null ? view.Target : null, new Uri(App.BaseUri, viewUri));
                     if (this.pageCreators.ContainsKey(uri))
                     {
                         ExportFactory<Page, IPageMetadataView> pageCreator = this.pageCreators[uri];
