@@ -207,16 +207,8 @@ namespace Fb2Library.Tests
         {
             ImportTests.Execute(connectionString, "CREATE TABLE Books (BookId INTEGER PRIMARY KEY, Extension TEXT, FileName TEXT, Text BLOB)",
                 "INSERT INTO Books (BookId, Extension, FileName, Text) VALUES (10, 'fb2', 'War and Peace.fb2', X'504B0304'), (13, 'fb2', 'The Seagull.fb2', X'504B0304')");
-            using (var container = new CompositionContainer(new TypeCatalog(typeof(DatabaseStorage), typeof(MimeDatabase), typeof(Fb2Library.EventBroker.EventAggregator))))
+            using (CompositionContainer container = ReaderTests.ComposeDatabaseStorage(connectionString))
             {
-                var batch = new CompositionBatch();
-                batch.AddExportedValue<IConnectionProvider>(new ImportTests.OpenLibrary(connectionString));
-                batch.AddExportedValue(new SevenZipLibrary("7z.dll"));
-                batch.AddExportedValue<INameCreationService>(null);
-                batch.AddExportedValue<IBookFormatFactory>(null);
-                batch.AddExportedValue<IBookMetadataService>(null);
-                batch.AddExportedValue<IBookInfoService>(null);
-                container.Compose(batch);
                 IStorageService storage = container.GetExportedValue<IDatabaseStorage>();
 
                 // In a caller's transaction: the store's own scope reads uncommitted, which SQLite refuses.

@@ -70,6 +70,21 @@ namespace Fb2Library.Tests
             }
         }
 
+        /// <summary>The library's database storage as its connection provider composes it.</summary>
+        internal static CompositionContainer ComposeDatabaseStorage(string connectionString)
+        {
+            var container = new CompositionContainer(new TypeCatalog(typeof(DatabaseStorage), typeof(MimeDatabase), typeof(EventAggregator)));
+            var batch = new CompositionBatch();
+            batch.AddExportedValue<IConnectionProvider>(new ImportTests.OpenLibrary(connectionString));
+            batch.AddExportedValue(new SevenZipLibrary("7z.dll"));
+            batch.AddExportedValue<INameCreationService>(null);
+            batch.AddExportedValue<IBookFormatFactory>(null);
+            batch.AddExportedValue<IBookMetadataService>(null);
+            batch.AddExportedValue<IBookInfoService>(null);
+            container.Compose(batch);
+            return container;
+        }
+
         [Fact]
         public void BookKeptInTheDatabaseComesBackUnpackedForTheReader()
         {
@@ -95,18 +110,9 @@ namespace Fb2Library.Tests
                     command.ExecuteNonQuery();
                 }
 
-                // The storage as the library's connection provider composes it.
-                using (CompositionContainer container = new CompositionContainer(new TypeCatalog(typeof(DatabaseStorage), typeof(MimeDatabase), typeof(EventAggregator))))
+                SevenZipLibrary.DefaultCodePage = 866;
+                using (CompositionContainer container = ComposeDatabaseStorage(connectionString))
                 {
-                    SevenZipLibrary.DefaultCodePage = 866;
-                    CompositionBatch batch = new CompositionBatch();
-                    batch.AddExportedValue<IConnectionProvider>(new ImportTests.OpenLibrary(connectionString));
-                    batch.AddExportedValue(new SevenZipLibrary("7z.dll"));
-                    batch.AddExportedValue<INameCreationService>(null);
-                    batch.AddExportedValue<IBookFormatFactory>(null);
-                    batch.AddExportedValue<IBookMetadataService>(null);
-                    batch.AddExportedValue<IBookInfoService>(null);
-                    container.Compose(batch);
                     IDatabaseStorage storage = container.GetExportedValue<IDatabaseStorage>();
 
                     // ReadBookCommand opens the book only when the storage has it, then the reader asks for its content
