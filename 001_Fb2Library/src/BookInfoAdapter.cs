@@ -47,18 +47,7 @@ internal sealed class BookInfoAdapter : IFictionBook, ITitleInfoNode
                        select new AuthorRecord { AuthorId = a.AuthorId, FirstName = a.FirstName, MiddleName = a.MiddleName, LastName = a.LastName, NickName = a.NickName })
                 .ToList<IAuthorInfoNode>();
 
-            // A series number that isn't a whole number is left out, as FB2 keeps only those.
-            sequences = (from bs in db.GetTable<BookSequence>()
-                         join s in db.GetTable<Fb2Library.Entities.SequenceInfo>() on bs.SequenceId equals s.SequenceId
-                         where bs.BookId == bookId
-                         select new { s.SequenceId, s.SequenceName, bs.SequenceNumber })
-                .ToList()
-                .Select(s =>
-                {
-                    int number;
-                    return (ISequenceInfoNode)new SequenceInfo { Id = s.SequenceId, Name = s.SequenceName, Number = int.TryParse(s.SequenceNumber, out number) ? number : (int?)null };
-                })
-                .ToList();
+            sequences = ReadSequences(db, bookId).ToList<ISequenceInfoNode>();
 
             genres = db.GetTable<BookGenre>()
                 .Where(bg => bg.BookId == bookId)
@@ -67,6 +56,25 @@ internal sealed class BookInfoAdapter : IFictionBook, ITitleInfoNode
                 .Select(g => (IGenreInfoNode)new GenreEntry(g, null))
                 .ToList();
         }
+    }
+
+    /// <summary>
+    /// The series the book is linked to, with its number in each; a series number that isn't a whole
+    /// number is left out, as FB2 keeps only those.
+    /// </summary>
+    internal static List<SequenceInfo> ReadSequences(DbManager db, int bookId)
+    {
+        return (from bs in db.GetTable<BookSequence>()
+                join s in db.GetTable<Fb2Library.Entities.SequenceInfo>() on bs.SequenceId equals s.SequenceId
+                where bs.BookId == bookId
+                select new { s.SequenceId, s.SequenceName, bs.SequenceNumber })
+            .ToList()
+            .Select(s =>
+            {
+                int number;
+                return new SequenceInfo { Id = s.SequenceId, Name = s.SequenceName, Number = int.TryParse(s.SequenceNumber, out number) ? number : (int?)null };
+            })
+            .ToList();
     }
 
     public ITitleInfoNode TitleInfo

@@ -132,17 +132,7 @@ namespace Fb2Library.Models
 				               join g in db.GetTable<GenreInfo>() on bg.GenreId equals g.GenreCode
 				               where bg.BookId == bookId
 				               select g).ToList();
-				this.sequences = (from bs in db.GetTable<BookSequence>()
-				                  join s in db.GetTable<Fb2Library.Entities.SequenceInfo>() on bs.SequenceId equals s.SequenceId
-				                  where bs.BookId == bookId
-				                  select new { s.SequenceId, s.SequenceName, bs.SequenceNumber })
-					.ToList()
-					.Select(s =>
-					{
-						int number;
-						return new SequenceInfo { Id = s.SequenceId, Name = s.SequenceName, Number = int.TryParse(s.SequenceNumber, out number) ? number : (int?)null };
-					})
-					.ToList();
+				this.sequences = BookInfoAdapter.ReadSequences(db, bookId);
 			}
 			this.coverpage = this.loadingService.GetBookCoverpage(LoadingPriority.IndividualBook, bookId).Result;
 		}
