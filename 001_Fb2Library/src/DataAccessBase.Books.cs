@@ -56,7 +56,10 @@ internal partial class DataAccessBase : IStandardDataAccessProvider
 		{
 			db.GetTable<BookSequence>().Where(x => x.BookId == info.BookId).Delete();
 			foreach (Fb2Library.Entities.SequenceInfo sequence in sequences)
-				db.GetTable<BookSequence>().Insert(() => new BookSequence { BookId = info.BookId, SequenceId = sequence.SequenceId, SequenceNumber = sequence.SequenceNumber.HasValue ? sequence.SequenceNumber.Value.ToString(System.Globalization.CultureInfo.InvariantCulture) : null });
+			{
+				string number = SequenceNumberText(sequence);
+				db.GetTable<BookSequence>().Insert(() => new BookSequence { BookId = info.BookId, SequenceId = sequence.SequenceId, SequenceNumber = number });
+			}
 		}
 		if ((updateFields & UpdateBookFields.Genres) == UpdateBookFields.Genres)
 		{
@@ -100,7 +103,7 @@ internal partial class DataAccessBase : IStandardDataAccessProvider
 		{
 			info.SequenceId = sequenceInfoList[0].SequenceId;
 			info.Sequence = sequenceInfoList[0].SequenceName;
-			info.SequenceNumber = sequenceInfoList[0].SequenceNumber.HasValue ? sequenceInfoList[0].SequenceNumber.Value.ToString(System.Globalization.CultureInfo.InvariantCulture) : null;
+			info.SequenceNumber = SequenceNumberText(sequenceInfoList[0]);
 		}
 		if ((updateBookFields & UpdateBookFields.Annotation) == UpdateBookFields.Annotation && book.TitleInfo.Annotation != null)
 			info.Annotation = book.TitleInfo.Annotation.Annotation;
@@ -113,6 +116,14 @@ internal partial class DataAccessBase : IStandardDataAccessProvider
 			info.FileSize = container.FileSize;
 		info.Userid = Gblid();
 		return info;
+	}
+
+	/// <summary>
+	/// A book's number in a series as the book rows and series links keep it: text, or null.
+	/// </summary>
+	private static string SequenceNumberText(Fb2Library.Entities.SequenceInfo sequence)
+	{
+		return sequence.SequenceNumber.HasValue ? sequence.SequenceNumber.Value.ToString(System.Globalization.CultureInfo.InvariantCulture) : null;
 	}
 
 	/// <summary>
