@@ -636,34 +636,7 @@ namespace Fb2Library
 			scannerContext.Filter = section.Filter;
 			var context = new ImportRunner(importStrategy, scannerContext);
 			context.Load(logSerializer);
-			var batch = new CompositionBatch();
-			// The runner is composed into the container so its imports are satisfied before the
-			// import view navigates to it.
-			AttributedModelServices.AddPart(batch, context);
-			container.Compose(batch);
-			var navigationService = viewFrame.NavigationService;
-			if (navigationService != null)
-			{
-				var viewSourceUri = new Uri(String.Format("/FB2Library;component/Views/ImportViewDispatcher.xaml"), UriKind.Relative);
-				var navigationEvent = eventAggregator.GetEvent<NavigatedEvent>();
-				SubscriptionToken[] subscriptionToken = new SubscriptionToken[1];
-				// The handler hands the runner to the import view and unsubscribes once the
-				// navigated page is that view. Navigations to other pages leave it subscribed.
-				subscriptionToken[0] = navigationEvent.Subscribe(ThreadOption.UIThread, true,
-				                                                 e =>
-				                                                 	{
-				                                                 		var view = e.Page as ImportView;
-				                                                 		if (view != null)
-				                                                 		{
-				                                                 			navigationEvent.Unsubscribe(subscriptionToken[0]);
-				                                                 			view.ViewModel = context;
-				                                                 		}
-				                                                 	});
-			                                                 	
-				
-				
-				navigationService.Navigate(new ImportViewNavigationTarget(viewSourceUri));
-			}
+			ShowImportView(context);
 		}
 	}
 }

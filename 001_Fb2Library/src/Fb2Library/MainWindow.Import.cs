@@ -36,7 +36,16 @@ namespace Fb2Library
 			var section = configManager.GetConfigSection<ImportsConfigSection>(ConfigFile.ImportsSectionName);
 			importSource.DontCheckForDuplicate = section.DontCheckForDuplicate;
 			importSource.Filter = section.Filter;
-			var context = new ImportRunner(strategy, importSource);
+			ShowImportView(new ImportRunner(strategy, importSource));
+		}
+
+		/// <summary>
+		/// Composes the runner into the container, so its imports are satisfied, and navigates to the
+		/// import view, which is handed the runner once it is shown (other pages shown meanwhile leave
+		/// the handler subscribed).
+		/// </summary>
+		private void ShowImportView(ImportRunner context)
+		{
 			var batch = new CompositionBatch();
 			AttributedModelServices.AddPart(batch, context);
 			container.Compose(batch);
@@ -46,7 +55,6 @@ namespace Fb2Library
 				var viewSourceUri = new Uri(String.Format("/FB2Library;component/Views/ImportViewDispatcher.xaml"), UriKind.Relative);
 				var navigationEvent = eventAggregator.GetEvent<NavigatedEvent>();
 				SubscriptionToken[] subscriptionToken = new SubscriptionToken[1];
-				// As OpenImportLog does: the import view is handed the runner once it is shown.
 				subscriptionToken[0] = navigationEvent.Subscribe(ThreadOption.UIThread, true,
 				                                                 e =>
 				                                                 	{
