@@ -22,6 +22,9 @@ CREATE VIEW Database (DatabaseId, DatabaseName, Version, NamingPattern, MountPoi
 AS SELECT DatabaseId, DatabaseName, SchemaVersion, NamingPattern, MountPoint, WorkMode, Description, "LIMIT",
     ObjectCount, Options, Deleted, Cover FROM DbHeader;
 
+/* The database tools page reads the header row as VERINFO. */
+CREATE VIEW VERINFO AS SELECT DatabaseId, Version, NamingPattern, MountPoint, WorkMode FROM Database;
+
 CREATE TABLE SCHEMAINFO (
     Prefix   VARCHAR(15) NOT NULL,
     Version  INTEGER NOT NULL,

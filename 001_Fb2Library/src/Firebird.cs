@@ -612,7 +612,7 @@ public ProviderFactory(CompositionContainer container, FbConnectionStringBuilder
 
 					using (var cmd = new DbCommandWrapper(conn.CreateCommand()))
 					{
-						cmd.CommandText = "SELECT RDB$GET_CONTEXT('SYSTEM', 'EXT_CONN_POOL_SIZE')";
+						cmd.CommandText = "SELECT RDB$CHARACTER_SET_NAME FROM RDB$DATABASE";
 						cmd.CommandType = CommandType.Text;
 
 						charset = cmd.ReadFirstValue<string>();

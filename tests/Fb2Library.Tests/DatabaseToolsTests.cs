@@ -124,46 +124,37 @@ namespace Fb2Library.Tests
         [Fact]
         public void FirebirdInfoViewModelReportsTheServersFiguresForTheLibrary()
         {
-            string file = "/var/lib/firebird/3.0/data/" + Guid.NewGuid().ToString("N") + ".fdb";
-            string connectionString = "DataSource=127.0.0.1;Port=3050;Database=" + file + ";User=SYSDBA;Password=masterkey;Charset=UTF8;Pooling=false";
-            FbConnection.CreateDatabase(connectionString, 8192, true, true);
+            string file = LibraryDatabaseTests.FirebirdData + Guid.NewGuid().ToString("N") + ".fdb";
             try
             {
-                using (FbConnection connection = new FbConnection(connectionString))
-                {
-                    connection.Open();
-                    // The header table under the name and the columns the view model reads.
-                    foreach (string sql in new[] {
-                        "CREATE TABLE VERINFO (DatabaseId VARCHAR(40), Version VARCHAR(15), NamingPattern VARCHAR(252), MountPoint VARCHAR(4096), WorkMode INTEGER)",
-                        "INSERT INTO VERINFO VALUES ('5d1c6f1e-0000-4000-8000-000000000002', '1.5.0.0', '%a/%t', '/srv/books', 0)" })
-                    {
-                        using (FbCommand command = new FbCommand(sql, connection))
-                            command.ExecuteNonQuery();
-                    }
-                }
+                // A library the program creates, opened as it opens a file.
+                CompositionContainer parts = LibraryDatabaseTests.Compose(typeof(LegacyDatabaseFactory), typeof(FirebirdInitialSchema));
+                parts.GetExportedValue<LegacyDatabaseFactory>().CreateDatabase(file, LibraryDatabaseTests.NewLibrary("5d1c6f1e-0000-4000-8000-000000000002"));
+                IConnectionProvider provider = LibraryDatabaseTests.FirebirdProvider(parts, file);
 
                 // Mono has no WPF, and the view model's importing constructor takes the main
                 // window: it is made without it, given the library, and told its imports are in.
                 FdpDatabaseViewModel viewModel = (FdpDatabaseViewModel)FormatterServices.GetUninitializedObject(typeof(FdpDatabaseViewModel));
-                typeof(FdpDatabaseViewModel).GetField("connectionProvider", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .SetValue(viewModel, new OpenLibrary(connectionString, "Fdp", new FdpDataProvider()));
+                typeof(FdpDatabaseViewModel).GetField("connectionProvider", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(viewModel, provider);
                 viewModel.OnImportsSatisfied();
 
-                int pages;
-                using (FbConnection connection = new FbConnection(connectionString))
+                int pages, pageSize;
+                using (FbConnection connection = new FbConnection(provider.ConnectionString))
                 {
                     connection.Open();
                     pages = new FbDatabaseInfo(connection).GetDatabaseSizeInPages();
+                    pageSize = new FbDatabaseInfo(connection).GetPageSize();
                 }
                 Assert.Equal(Path.GetFileNameWithoutExtension(file), viewModel.DatabaseName);
                 Assert.Null(viewModel.FileName);
                 Assert.Equal("5d1c6f1e-0000-4000-8000-000000000002", viewModel.DatabaseId);
-                Assert.Equal("%a/%t", viewModel.NamingPattern);
-                Assert.True(viewModel.IsSchemaUpgradeSupported);
-                Assert.Equal(8192, viewModel.PageSize);
+                Assert.Equal("*AA*\\*BN*", viewModel.NamingPattern);
+                Assert.Equal("/books", viewModel.MountPoint);
+                Assert.Equal(1, viewModel.WorkingMode);
+                Assert.Equal("1.2.1", viewModel.SchemaVersion);
+                Assert.False(viewModel.IsSchemaUpgradeSupported);
                 Assert.Equal(pages, viewModel.DatabaseSizeInPages);
-                Assert.Equal((pages + 30) * 8192L, viewModel.FileSize);
-                Assert.True(viewModel.ForceWrites);
+                Assert.Equal((pages + 30) * (long)pageSize, viewModel.FileSize);
                 Assert.False(viewModel.IsReadOnly);
                 Assert.Equal("12.0", viewModel.ODSVersion);
                 Assert.Contains("Firebird 3.0", viewModel.ServerVersion);
@@ -171,7 +162,7 @@ namespace Fb2Library.Tests
             }
             finally
             {
-                FbConnection.DropDatabase(connectionString);
+                LibraryDatabaseTests.DropFirebird(file);
             }
         }
 

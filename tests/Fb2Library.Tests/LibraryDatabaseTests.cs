@@ -40,7 +40,7 @@ namespace Fb2Library.Tests
     /// </summary>
     public class LibraryDatabaseTests
     {
-        private const string FirebirdData = "/var/lib/firebird/3.0/data/";
+        internal const string FirebirdData = "/var/lib/firebird/3.0/data/";
 
         /// <summary>A configuration with no database entries: every section comes new.</summary>
         private sealed class EmptyConfigManager : IConfigManager
@@ -54,7 +54,7 @@ namespace Fb2Library.Tests
         }
 
         /// <summary>As App composes them: the factories with the migrations exported under their provider names.</summary>
-        private static CompositionContainer Compose(params Type[] parts)
+        internal static CompositionContainer Compose(params Type[] parts)
         {
             var container = new CompositionContainer(new TypeCatalog(parts));
             container.ComposeExportedValue(container);
@@ -62,50 +62,41 @@ namespace Fb2Library.Tests
             return container;
         }
 
-        private static void DropFirebird(string file)
+        internal static void DropFirebird(string file)
         {
             FbConnection.ClearAllPools();
             FbConnection.DropDatabase(new FbConnectionStringBuilder { DataSource = "127.0.0.1", Database = file, UserID = "SYSDBA", Password = "masterkey" }.ToString());
         }
 
-        private sealed class FirebirdMigrations
+        /// <summary>The provider the program gets when it opens the file: ProviderFactory.CreateProvider.</summary>
+        internal static IConnectionProvider FirebirdProvider(CompositionContainer container, string file)
         {
-            [ImportMany("Firebird")]
-            public IEnumerable<ExportFactory<Migration, IMigrationMetadata>> Items { get; set; }
+            return container.GetExportedValue<LegacyDatabaseFactory>().CreateFactory(file).CreateProvider();
         }
 
-        /// <summary>
-        /// The provider ProviderFactory.CreateProvider would return for the file on the server. CreateProvider
-        /// itself can't get that far on Firebird 3 (see the first test), so the provider is built as it builds it.
-        /// </summary>
-        private static IConnectionProvider FirebirdProvider(CompositionContainer container, string file)
-        {
-            var migrations = new FirebirdMigrations();
-            container.ComposeParts(migrations);
-            var options = new FbConnectionStringBuilder { DataSource = "127.0.0.1", Database = file, UserID = "sysdba", Password = "masterkey", Dialect = 3, Charset = "UTF8", Pooling = false };
-            return new LegacyDatabaseFactory.FirebirdConnectionProvider(container, container.GetExportedValue<LegacyDatabaseFactory>().CreateFactory(file), options, false, "UTF8", migrations.Items);
-        }
-
-        private static FdpCreateDbOptions NewLibrary(string databaseId)
+        internal static FdpCreateDbOptions NewLibrary(string databaseId)
         {
             return new FdpCreateDbOptions { DatabaseId = databaseId, WorkMode = 1, MountPoint = "/books", NamingPattern = "*AA*\\*BN*" };
         }
 
         [Fact]
-        public void FirebirdLibraryIsCreatedWithItsInfoButOpeningStopsAtTheCharsetQuery()
+        public void FirebirdLibraryIsCreatedAndOpensWithItsInfoAndUsers()
         {
             string file = FirebirdData + "fb2library-test-" + Guid.NewGuid().ToString("N") + ".fdb";
             string databaseId = Guid.NewGuid().ToString();
             try
             {
                 CompositionContainer container = Compose(typeof(LegacyDatabaseFactory), typeof(FirebirdInitialSchema), typeof(DefaultCollectionMigration));
-                var factory = container.GetExportedValue<LegacyDatabaseFactory>();
-                factory.CreateDatabase(file, NewLibrary(databaseId));
+                container.GetExportedValue<LegacyDatabaseFactory>().CreateDatabase(file, NewLibrary(databaseId));
+
+                // Opened as MainWindow.OpenFile opens a file: the charset probe reads the library's UTF8.
+                IConnectionProvider provider = FirebirdProvider(container, file);
+                Assert.Equal("UTF8", new FbConnectionStringBuilder(provider.ConnectionString).Charset);
 
                 // What MainWindow.Reconnect reads once the library is open.
                 var schemaManager = new DatabaseSchemaManager();
                 var parts = new CompositionContainer();
-                parts.ComposeExportedValue(FirebirdProvider(container, file));
+                parts.ComposeExportedValue(provider);
                 parts.ComposeExportedValue<IAnalyticsMonitor>(null);
                 parts.ComposeExportedValue<IConfigManager>(null);
                 parts.ComposeParts(schemaManager);
@@ -115,9 +106,7 @@ namespace Fb2Library.Tests
                 Assert.Equal(new Version(1, 2, 1), schemaManager.SchemaVersion.DbVersion);
                 Assert.True(schemaManager.IsUnicode);
 
-                // The user row MainWindow.AuthenticateUser looks up by name before it compares the password (the
-                // comparison itself is in the WPF window, not run here).
-                IConnectionProvider provider = FirebirdProvider(container, file);
+                // The user row MainWindow.AuthenticateUser looks up by name before it compares the password.
                 using (DbManager db = provider.CreateDbManager(provider.ConnectionString))
                 {
                     db.SetCommand("INSERT INTO USERS (UserName, UserPass, HasPassword, IsOwner) VALUES (@name, @pass, 1, 1)",
@@ -126,11 +115,6 @@ namespace Fb2Library.Tests
                     Assert.True(user.HasPassword);
                     Assert.Equal("secret", user.UserPass);
                 }
-
-                // The charset query CreateProvider sends has no FROM clause, which Firebird 3 rejects: the
-                // program's open ends in its DatabaseException.
-                var error = Assert.Throws<DatabaseException>(() => factory.CreateFactory(file).CreateProvider());
-                Assert.Contains("SQL error code = -104", error.Message);
             }
             finally
             {
