@@ -32,6 +32,13 @@ namespace Fb2Library.Options
         [ImportMany(AllowRecomposition = true)]
         protected IEnumerable<ExportFactory<Page, IOptionPageMetadata>> Pages { get; set; }
 
+        /// <summary>
+        /// The pages declared with [OptionPageMetadata] (the modules' pages): the attribute may be
+        /// used more than once, so MEF hands its values over as arrays, one entry per use.
+        /// </summary>
+        [ImportMany(AllowRecomposition = true)]
+        protected IEnumerable<ExportFactory<Page, IOptionsPageMetadata>> ModulePages { get; set; }
+
         [Import(typeof(IConfigManager))]
         protected IConfigManager ConfigManager { get; set; }
 
@@ -119,9 +126,14 @@ namespace Fb2Library.Options
             // must resolve.
             var generalGroupMetadata = this.ResolveGroupMetadataByType(typeof(GeneralOptionsGroup));
 
+            // Each entry of a module page's metadata lists that page once, as the others are listed.
+            var pages = this.Pages.Concat(this.ModulePages.SelectMany(f => f.Metadata.PageUri.Select((uri, i) => new ExportFactory<Page, IOptionPageMetadata>(
+                () => { var export = f.CreateExport(); return Tuple.Create<Page, Action>(export.Value, export.Dispose); },
+                new OptionPageMetadataView(new Dictionary<string, object> { { "PageUri", uri }, { "CategoryName", f.Metadata.CategoryName[i] }, { "ResourceType", null }, { "Position", f.Metadata.Position[i] }, { "OptionsGroup", f.Metadata.OptionsGroup[i] } })))));
+
             // This order is also the order of _optionPages, and so the order in which the OK
             // button calls AcceptChanges on the pages.
-            foreach (ExportFactory<Page, IOptionPageMetadata> item in this.Pages.OrderBy(f => f.Metadata.Position))
+            foreach (ExportFactory<Page, IOptionPageMetadata> item in pages.OrderBy(f => f.Metadata.Position))
             {
                 // trying to create Option page instance with all nessessary imports
                 Page page = item.CreateExport().Value;
