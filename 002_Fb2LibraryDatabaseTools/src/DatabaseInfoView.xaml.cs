@@ -131,6 +131,33 @@ namespace Fb2Library.DatabaseTools
             set { userInfoProvider = value; }
         }
 
+        /// <summary>
+        /// The modules' templates for their own view models (SQL Server): their facts and their
+        /// tools, shown where the page shows those of Firebird and SQLite.
+        /// </summary>
+        [ImportMany("DatabaseInfoView.DataTemplates")]
+        protected IEnumerable<DataTemplate> DataTemplates
+        {
+            set { AddTemplates(providerInfo, value); }
+        }
+
+        [ImportMany("DatabaseInfoView.Commands.DataTemplates")]
+        protected IEnumerable<DataTemplate> CommandsDataTemplates
+        {
+            set { AddTemplates(providerCommands, value); }
+        }
+
+        /// <summary>
+        /// Each template serves its view model's type within the element.
+        /// </summary>
+        private static void AddTemplates(FrameworkElement element, IEnumerable<DataTemplate> templates)
+        {
+            foreach (DataTemplate template in templates)
+            {
+                element.Resources[new DataTemplateKey(template.DataType)] = template;
+            }
+        }
+
         public bool IsModified
         {
             get { return (bool)GetValue(IsModifiedProperty); }

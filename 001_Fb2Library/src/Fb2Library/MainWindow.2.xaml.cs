@@ -533,6 +533,18 @@ namespace Fb2Library
 			}
 		}
 
+		/// <summary>
+		/// Opens a page by its address, as the database tools page (a module's) is reached.
+		/// </summary>
+		private void GoToPageCommand_Executed(object sender, ExecutedRoutedEventArgs e)
+		{
+			string page = e.Parameter as string;
+			if (page != null)
+			{
+				viewFrame.NavigationService.Navigate(new NavigationTarget(new Uri(page, UriKind.Relative)));
+			}
+		}
+
 		private void OpenRecentItemCommand_Executed(object parameter)
 		{
 			RecentItem item = parameter as RecentItem;
