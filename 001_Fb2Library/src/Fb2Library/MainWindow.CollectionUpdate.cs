@@ -33,9 +33,10 @@ namespace Fb2Library
 		/// <summary>
 		/// Indexes a collection file (a zip holding the collection's XML) into the library behind
 		/// provider: FictionBookImporter turns the XML into import commands, which run in batches,
-		/// each batch in one transaction. Without options the open library's id is used.
+		/// each batch in one transaction. Without options the open library's id is used. Returns
+		/// the highest book id the file holds.
 		/// </summary>
-		private void ImportBookCollection(ITaskToken progress, IConnectionProvider provider, CreateDbOptions options, string fileName)
+		private int ImportBookCollection(ITaskToken progress, IConnectionProvider provider, CreateDbOptions options, string fileName)
 		{
 			string databaseId = options != null ? options.DatabaseId : databaseSchemaManager.DatabaseId;
 			using (IArchive archive = ArchiveFactory.OpenArchive(fileName))
@@ -65,6 +66,7 @@ namespace Fb2Library
 
 				context.batchBlock.Complete();
 				context.actionBlock.Completion.Wait();
+				return importer.MaxBookId;
 			}
 		}
 
@@ -162,12 +164,12 @@ namespace Fb2Library
 			{
 				/// <summary>
 				/// Indexes the downloaded file into the open library; its commands bring the
-				/// collection to the item's version.
+				/// collection to the item's version, and the job's total to its last book.
 				/// </summary>
 				public void OnDownloaded(Task<string> task)
 				{
 					ITaskToken indexTask = Progress.BeginTask(Properties.Strings.UpdateCollectionProgressMonitor_CheckForUpdates, 100, 50);
-					Owner.Host.ImportBookCollection(indexTask, Owner.Host.connectionProvider, null, task.Result);
+					Owner.TotalBooks = Math.Max(Owner.TotalBooks, Owner.Host.ImportBookCollection(indexTask, Owner.Host.connectionProvider, null, task.Result));
 				}
 
 				/// <summary>

@@ -429,22 +429,16 @@ namespace Fb2Library
 			// Subscribe to an update available event
 			eventAggregator.GetEvent<ApplicationUpdateAvailableEvent>().Subscribe(ThreadOption.UIThread, args =>
 			{
-				// Captured inside the UI-thread handler so the continuation that opens the browser
-				// also runs on the UI thread.
+				// Captured inside the UI-thread handler so the continuation that shows the update's
+				// choices (download, release notes, skip) also runs on the UI thread.
 				TaskScheduler scheduler = TaskScheduler.FromCurrentSynchronizationContext();
 
+				// The details button answers OK, which the handler waits for; a notice dismissed
+				// otherwise offers nothing.
 				ShowNotification(NotificationSeverity.Info, NotificationScope.System, Strings.MainWindow_UpdatesAvailableNotification_Header, Strings.MainWindow_UpdatesAvailableNotification_Content, new TaskDialogButtonData[]
 				{
-					new TaskDialogButtonData(TaskDialogButtons.Close, Strings.MainWindow_UpdatesAvailableNotification_DetailsButton, null)
-				}).ContinueWith(t =>
-				{
-					// The continuation runs however the notification was closed, so the changes
-					// page opens after any dismissal when a URI was supplied.
-					if (args.ChangesUri != null)
-					{
-						OpenLinkInBrowser(args.ChangesUri.ToString());
-					}
-				}, scheduler);
+					new TaskDialogButtonData(TaskDialogButtons.OK, Strings.MainWindow_UpdatesAvailableNotification_DetailsButton, null)
+				}).ContinueWith(new UpdateAvailableHandler { UpdateInfo = args, Owner = this }.OnUpdateDialogClosed, scheduler);
 			});
 
 			// Update routed commands not updatable by databinding
