@@ -17,9 +17,9 @@ internal sealed class ConnectionFactoryProvider : Fb2Library.Providers.IConnecti
 		this.mainWindow = window;
 	}
 	/// <summary>
-	/// Maps a type name to a factory: "SQLite" gives ArchiveDatabaseFactory and "Firebird" gives
-	/// LegacyDatabaseFactory. The match is exact and case-sensitive, and each call asks the
-	/// container again.
+	/// Maps a type name to a factory: "SQLite" gives ArchiveDatabaseFactory, "Firebird" gives
+	/// LegacyDatabaseFactory, and another name the factory a module exports under it ("MsSql2008").
+	/// The match is exact and case-sensitive, and each call asks the container again.
 	/// </summary>
 	public Fb2Library.Data.IConnectionFactory GetConnectionFactory(string dbmsType)
 	{
@@ -42,7 +42,14 @@ internal sealed class ConnectionFactoryProvider : Fb2Library.Providers.IConnecti
 				return this.container.GetExportedValue<ArchiveDatabaseFactory>();
 			}
 		}
-		// Any other name throws here.
+		foreach (System.Lazy<Fb2Library.Data.IConnectionFactory, Fb2Library.IConnectionFactoryMetadata> factory in this.container.GetExports<Fb2Library.Data.IConnectionFactory, Fb2Library.IConnectionFactoryMetadata>())
+		{
+			if (factory.Metadata.ProviderName == dbmsType)
+			{
+				return factory.Value;
+			}
+		}
+		// A name no factory is exported under throws here.
 		throw new System.ArgumentOutOfRangeException(string.Empty);
 	}
 	public void OpenDatabaseFile(Fb2Library.Data.IConnectionFactory factory, string filename)

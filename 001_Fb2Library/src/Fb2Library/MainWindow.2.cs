@@ -134,7 +134,11 @@ namespace Fb2Library
     {
       if (connectionSettings == null) throw new ArgumentNullException("connectionSettings");
 
-      IConnectionFactory connectionFactory = container.GetExportedValue<LegacyDatabaseFactory>();
+      // Settings of a module's kind (SQL Server) connect through the factory the module exports for
+      // them; the program's own settings through Firebird's.
+      Lazy<IConnectionFactory, IConnectionFactoryMetadata> moduleFactory = container.GetExports<IConnectionFactory, IConnectionFactoryMetadata>()
+        .FirstOrDefault(f => f.Metadata.ConnectionSettings == connectionSettings.GetType());
+      IConnectionFactory connectionFactory = moduleFactory != null ? moduleFactory.Value : container.GetExportedValue<LegacyDatabaseFactory>();
 
       if (connectionSettings.Password == null)
       {

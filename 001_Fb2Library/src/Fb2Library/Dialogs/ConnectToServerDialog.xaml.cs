@@ -6,7 +6,9 @@ using System.ComponentModel.Composition;
 using System.Configuration;
 using System.IO;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Data;
+using System.Windows.Input;
 using System.Xml.Serialization;
 using Fb2Library.Config;
 using Fb2Library.Data;
@@ -57,6 +59,16 @@ namespace Fb2Library.Dialogs
 			set { configManager = value; }
 		}
 
+		/// <summary>
+		/// The modules' commands that connect to their kind of server: each is a tab holding the
+		/// settings it offers, shown through the module's template.
+		/// </summary>
+		[ImportMany("Fb2Library.ConnectToDbMenu", typeof(ICommand))]
+		protected IEnumerable<Lazy<ICommand, ICommandMetadataView>> ConnectCommands { get; set; }
+
+		[ImportMany("ConnectToServerTabControl.DataTemplates")]
+		protected IEnumerable<DataTemplate> DataTemplates { get; set; }
+
 		
 		/// <summary>
 		/// The recent servers are filled in here rather than in the constructor because the config
@@ -68,6 +80,16 @@ namespace Fb2Library.Dialogs
 			foreach (RecentServerElement recentServer in configSection.Items)
 			{
 				recentServerCollection.Add(recentServer);
+			}
+
+			foreach (DataTemplate template in DataTemplates)
+			{
+				connectToServerTabControl.Resources[new DataTemplateKey(template.DataType)] = template;
+			}
+
+			foreach (Lazy<ICommand, ICommandMetadataView> command in ConnectCommands)
+			{
+				connectToServerTabControl.Items.Add(new TabItem { Header = command.Metadata.LabelTitle.AsSafeValue(), Content = ((IBackstageTab)command.Value).Content });
 			}
 		}
 
@@ -288,6 +310,13 @@ namespace Fb2Library.Dialogs
 
 					// Cancelling the click keeps the dialog open while any binding has an error.
 					args.Cancel = !validates;
+				}
+
+				// A module's tab connects with the settings it holds, once the dialog closes.
+				ConnectionSettings moduleSettings = ((TabItem)connectToServerTabControl.SelectedItem).Content as ConnectionSettings;
+				if (selectedButton.Button == TaskDialogButtons.Ok && !args.Cancel && moduleSettings != null)
+				{
+					ConnectionSettings = moduleSettings;
 				}
 			}
 		}
