@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
 using Fb2Library;
-using Fb2Library.Commands;
 using Fb2Library.ViewModels;
 
 /// <summary>
@@ -9,18 +8,9 @@ using Fb2Library.ViewModels;
 /// content is the recent items view model, which registers the pin, unpin and remove handlers.
 /// </summary>
 [ExportCommand("Fb2Library.ApplicationMenu", ResourceType = typeof(Fb2Library.Properties.MainWindow), Name = "RecentItemCommand", LabelTitle = "Recent", KeyTipKey = "R")]
-internal sealed class RecentItemCommand : LibraryCommand, IBackstageTab {
-	private readonly Lazy<RecentItemsViewModel> recentItemsTab;
-
+internal sealed class RecentItemCommand : BackstageTab<RecentItemsViewModel> {
 	[ImportingConstructor]
 	public RecentItemCommand(Lazy<RecentItemsViewModel> recentItemsViewModel)
-		: base("RecentItemCommand", typeof(Fb2Library.MainWindow)) {
-		recentItemsTab = recentItemsViewModel;
+		: base("RecentItemCommand", recentItemsViewModel) {
 	}
-
-	#region IBackstageTab Members
-	public object Content {
-		get { return this.recentItemsTab.Value; }
-	}
-	#endregion
 }

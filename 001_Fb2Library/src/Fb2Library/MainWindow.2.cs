@@ -284,7 +284,7 @@ namespace Fb2Library
     /// again to provide new credentials.
     /// </summary>
     /// <returns>False, if credentials are incorrect or user is disabled, true otherwise.</returns>
-    private bool AuthenticateUser(IConnectionProvider connectionProvider, string username, string password)
+    internal bool AuthenticateUser(IConnectionProvider connectionProvider, string username, string password)
     {
       using (DbManager db = new DbManager(connectionProvider.DataProvider, connectionProvider.ConnectionString))
       {
@@ -319,7 +319,7 @@ namespace Fb2Library
     private UserInfo GuessUserInfo(RecentUserCredentialsElement recentCredentials, IConnectionProvider connectionProvider)
     {
       if (recentCredentials != null)
-        return new UserInfo { UserName = recentCredentials.UserName, UserPass = recentCredentials.Password, HasPassword = recentCredentials.RememberPassword };
+        return new UserInfo { UserName = recentCredentials.UserName, UserPass = recentCredentials.PlainTextPassword, HasPassword = recentCredentials.RememberPassword };
 
       using (DbManager db = new DbManager(connectionProvider.DataProvider, connectionProvider.ConnectionString))
       {

@@ -798,7 +798,8 @@ namespace Fb2Library
             switch (collection.CollectionType)
             {
                 case ViewModels.CollectionType.Local:
-                    getCollectionFileTask = Task.Factory.StartNew<string>(() => collection.Uri.LocalPath);
+                    // The local collection has no file (nor Uri): the library is created empty.
+                    getCollectionFileTask = Task.Factory.StartNew<string>(() => string.Empty);
                     break;
 
                 case ViewModels.CollectionType.Online:
@@ -827,9 +828,10 @@ namespace Fb2Library
                     token.ThrowIfCancellationRequested();
                 }
 
-                // Check: failed to resolve collection file, or download failed
+                // Check: failed to resolve collection file, or download failed (the local
+                // collection's empty path is no failure)
                 string filePath = antecedent.IsCompleted ? antecedent.Result : null;
-                if (string.IsNullOrEmpty(filePath))
+                if (filePath == null)
                 {
                     mainTaskToken.IsTaskCanceled = true;
                     token.ThrowIfCancellationRequested();
@@ -860,6 +862,12 @@ namespace Fb2Library
                 // Dispose ends the setup step, a sub-task of the main token whichever monitor
                 // shows it.
                 setupTask.Dispose();
+
+                // The local collection has nothing to index
+                if (filePath.Length == 0)
+                {
+                    return;
+                }
 
                 // Index book collection
                 if (collection is BookCollection)
@@ -914,6 +922,17 @@ namespace Fb2Library
                         dialog.Owner = this;
 
                     dialog.Show();
+                }
+                else
+                {
+                    // The new library opens as a library file does
+                    try
+                    {
+                        this.OpenDatabaseFile<T>(options.FileName);
+                    }
+                    catch (UserCanceledException)
+                    {
+                    }
                 }
 
             }, CancellationToken.None, TaskContinuationOptions.None, syncTaskContext);

@@ -342,6 +342,8 @@ namespace Fb2Library
 			}
 
 			networkStatus = new NetworkStatusViewModel(networkStatusProvider);
+			// The ribbon's online and offline buttons bind their visibility through it.
+			NotifyPropertyChanged("NetworkStatus");
 
 			// Restore window size from the configuration file
 			try

@@ -1,23 +1,24 @@
 using System;
 using System.ComponentModel;
 using System.Configuration;
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using BLToolkit.Data;
-using Fb2Library.Entities;
+using Fb2Library.Config;
 using Fb2Library.Providers;
+using Fb2Library.Services;
 
 namespace Fb2Library.Dialogs
 {
 	/// <summary>
 	/// Asks for the name and password of a library's user; MainWindow shows it again until
-	/// AuthenticateUser accepts them or the user cancels.
+	/// AuthenticateUser accepts them or the user cancels. A user who asks to be remembered is
+	/// remembered for the library (DatabaseId), and next time logs on without it.
 	/// </summary>
 	public class LoginDialog : Window
 	{
 		private readonly TextBox userNameBox = new TextBox();
 		private readonly PasswordBox passwordBox = new PasswordBox();
+		private readonly CheckBox rememberBox = new CheckBox { Content = "Remember me" };
 		private readonly LoginDialogToolkit toolkit = new LoginDialogToolkit();
 
 		public LoginDialog()
@@ -36,6 +37,7 @@ namespace Fb2Library.Dialogs
 			StackPanel panel = new StackPanel { Margin = new Thickness(8), MinWidth = 240 };
 			panel.Children.Add(userNameBox);
 			panel.Children.Add(passwordBox);
+			panel.Children.Add(rememberBox);
 			panel.Children.Add(buttons);
 			Content = panel;
 		}
@@ -58,17 +60,24 @@ namespace Fb2Library.Dialogs
 		}
 
 		/// <summary>
-		/// True when the library holds a user of the given name with the given password (an absent
-		/// password counts as empty), compared as MainWindow compares them on logging on.
+		/// Logs the user on through the main window that owns the dialog, as its automatic log-on
+		/// does (the name and password checked against the library's users; the user made current).
+		/// False leaves the current user as it was.
 		/// </summary>
 		public bool AuthenticateUser(IConnectionProvider connectionProvider)
 		{
-			using (DbManager db = new DbManager(connectionProvider.DataProvider, connectionProvider.ConnectionString))
+			if (!((MainWindow)Owner).AuthenticateUser(connectionProvider, Username, passwordBox.Password))
+				return false;
+
+			if (rememberBox.IsChecked == true)
 			{
-				string username = Username;
-				UserInfo userInfo = db.GetTable<UserInfo>().FirstOrDefault(ui => ui.UserName == username);
-				return userInfo != null && String.Compare(userInfo.UserPass ?? string.Empty, passwordBox.Password ?? string.Empty, StringComparison.Ordinal) == 0;
+				IConfigManager configManager = ((IServiceLocator)Application.Current).GetInstance<IConfigManager>();
+				RecentUserCredentialsElementCollection items = configManager.GetConfigSection<RecentUserCredentialsConfigSection>("recentUserCredentials").Items;
+				items.Remove(DatabaseId);
+				items.Add(new RecentUserCredentialsElement { DatabaseId = DatabaseId, UserName = Username, RememberPassword = true, PlainTextPassword = passwordBox.Password });
+				configManager.SaveChanges();
 			}
+			return true;
 		}
 	}
 

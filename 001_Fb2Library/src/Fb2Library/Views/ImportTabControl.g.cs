@@ -10,6 +10,13 @@ namespace Fb2Library.Views {
     public sealed class ImportTabControl : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector {
         
         private bool _contentLoaded;
+
+        /// <summary>
+        /// Loads the view's XAML when the DataTemplate of its backstage tab's view model (App.xaml) creates it.
+        /// </summary>
+        public ImportTabControl() {
+            this.InitializeComponent();
+        }
         /// <summary>
         /// InitializeComponent
         /// </summary>

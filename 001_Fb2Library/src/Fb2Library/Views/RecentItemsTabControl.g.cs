@@ -32,6 +32,13 @@ namespace Fb2Library.Views {
         
         private bool _contentLoaded;
 
+        /// <summary>
+        /// Loads the view's XAML when the DataTemplate of its backstage tab's view model (App.xaml) creates it.
+        /// </summary>
+        public RecentItemsTabControl() {
+            this.InitializeComponent();
+        }
+
         private void OnPinToTopClicked(object sender, System.Windows.RoutedEventArgs e) {
 			System.Windows.Controls.MenuItem menuItem = (sender as System.Windows.Controls.MenuItem);
             if (menuItem != null)
