@@ -155,9 +155,14 @@ sealed partial class LabelColorMenu : LibraryCommand, IMenuItemContainerProvider
         protected override void ProcessBook( DbManager dbManager, BookInfo book )
         {
             string bookId = book.BookId.ToString( CultureInfo.InvariantCulture );
-            int? labelId = dbManager.GetTable<BookLabelInfo>().Where( l => l.Color == _Color ).Select( l => (int?)l.BookLabelId ).FirstOrDefault();
+            IQueryable<int?> label = dbManager.GetTable<BookLabelInfo>().Where( l => l.Color == _Color ).Select( l => (int?)l.BookLabelId );
+            int? labelId = label.FirstOrDefault();
             if( labelId == null )
-                labelId = Convert.ToInt32( dbManager.GetTable<BookLabelInfo>().InsertWithIdentity( () => new BookLabelInfo { Color = _Color } ) );
+            {
+                // The label row has no key for Firebird to return on insert, so it is read back by its colour.
+                dbManager.GetTable<BookLabelInfo>().Insert( () => new BookLabelInfo { Color = _Color } );
+                labelId = label.FirstOrDefault();
+            }
             dbManager.GetTable<BookLibFlagInfo>().Where( f => f.BookId == bookId ).Delete();
             dbManager.Into( dbManager.GetTable<BookLibFlagInfo>() ).Value( f => f.BookId, bookId ).Value( f => f.BookLabelId, labelId.Value ).Insert();
             _EventAggregator.GetEvent<BookMarkChanged>().Publish( new BookActionEventArgs( book.BookId, ChangeKind.Update ) );

@@ -17,8 +17,9 @@ namespace BLToolkit.Mapping
 		private static MappingSchema CreateSchema()
 		{
 			var schema = new MappingSchema("BLToolkit");
-			schema.AddMetadataReader(new MetadataReader());
+			// The reader added last is asked first: a column this reader gives stands over System.Data.Linq's.
 			schema.AddMetadataReader(new SystemDataLinqAttributeReader());
+			schema.AddMetadataReader(new MetadataReader());
 			return schema;
 		}
 
@@ -51,7 +52,13 @@ namespace BLToolkit.Mapping
 				result.Add(new ColumnAttribute(memberInfo.Name));
 			if (memberInfo.IsDefined(typeof(DataAccess.PrimaryKeyAttribute), true)
 				|| type.GetCustomAttributes(typeof(DataAccess.PrimaryKeyAttribute), true).Cast<DataAccess.PrimaryKeyAttribute>().Any(a => a.MemberName == memberInfo.Name))
+			{
+				// linq2db takes a System.Data.Linq [Column]'s IsPrimaryKey over a [PrimaryKey], so such a column comes as a key here.
+				var column = (System.Data.Linq.Mapping.ColumnAttribute)Attribute.GetCustomAttribute(memberInfo, typeof(System.Data.Linq.Mapping.ColumnAttribute));
+				if (column != null)
+					result.Add(new ColumnAttribute(column.Name ?? memberInfo.Name) { IsPrimaryKey = true, CanBeNull = column.CanBeNull, IsIdentity = column.IsDbGenerated });
 				result.Add(new LinqToDB.Mapping.PrimaryKeyAttribute());
+			}
 			if (memberInfo.IsDefined(typeof(NonUpdatableAttribute), true) || memberInfo.IsDefined(typeof(DataAccess.IdentityAttribute), true))
 				result.Add(new LinqToDB.Mapping.IdentityAttribute());
 			var nullable = Attribute.GetCustomAttributes(memberInfo, typeof(NullableAttribute)).Cast<NullableAttribute>()
