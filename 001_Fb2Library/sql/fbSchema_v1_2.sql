@@ -37,10 +37,10 @@ CREATE TABLE USERS (
     UserId       INTEGER NOT NULL,
     UserName     VARCHAR(64) NOT NULL,
     UserPass     VARCHAR(64),
-    HasPassword  SMALLINT DEFAULT 0 NOT NULL,
+    HasPassword  CHAR(1) DEFAULT '0' NOT NULL,
     Name         VARCHAR(252),
-    IsOwner      SMALLINT DEFAULT 0 NOT NULL,
-    CanEdit      SMALLINT DEFAULT 0 NOT NULL,
+    IsOwner      CHAR(1) DEFAULT '0' NOT NULL,
+    CanEdit      CHAR(1) DEFAULT '0' NOT NULL,
     CONSTRAINT PK_USERS PRIMARY KEY (UserId),
     CONSTRAINT UNQ_USERS_NAME UNIQUE (UserName)
 );
@@ -140,8 +140,24 @@ CREATE TABLE Authors (
     Homepage    VARCHAR(1024),
     Info        BLOB SUB_TYPE TEXT,
     FullName    VARCHAR(1024),
+    FullNameFl   VARCHAR(1024),
+    FullNameRu   VARCHAR(1024),
+    DisplayName  VARCHAR(1024),
+    LibraryId    INTEGER,
+    Visible      CHAR(1) DEFAULT '1' NOT NULL,
+    Photo        BLOB,
+    Bibliography BLOB SUB_TYPE TEXT,
     CONSTRAINT PK_AUTHORS PRIMARY KEY (AuthorId)
 );
+
+/* Editing an author (AuthorInfoView, AuthorInfoViewModel) reads and writes the author's row with its photo and
+   bibliography under this name. */
+CREATE VIEW AUTOR (AuthorId, LastName, MiddleName, FirstName, NickName, FullName, FullNameFl, FullNameRu, DisplayName,
+    EMail, Homepage, Info, LibraryId, Visible, PHOTO, BIBLIOGRAPHI)
+AS SELECT AuthorId, LastName, MiddleName, FirstName, NickName, FullName, FullNameFl, FullNameRu, DisplayName,
+    EMail, Homepage, Info, LibraryId, Visible, Photo, Bibliography FROM Authors;
+
+CREATE GENERATOR GEN_AUTOR_SYNONIMS_ID;
 
 CREATE TABLE AUTOR_SYNONIMS (
     Id          INTEGER NOT NULL,
@@ -150,6 +166,7 @@ CREATE TABLE AUTOR_SYNONIMS (
     MiddleName  VARCHAR(252),
     LastName    VARCHAR(252),
     NickName    VARCHAR(252),
+    Visible     CHAR(1) DEFAULT '1' NOT NULL,
     CONSTRAINT PK_AUTOR_SYNONIMS PRIMARY KEY (Id)
 );
 
@@ -170,6 +187,7 @@ CREATE GENERATOR GEN_DOCAUTHOR_ID;
 
 CREATE TABLE DOCAUTHOR (
     AuthorId    INTEGER NOT NULL,
+    Document    VARCHAR(1024),
     FirstName   VARCHAR(252),
     MiddleName  VARCHAR(252),
     LastName    VARCHAR(252),
@@ -191,7 +209,9 @@ CREATE TABLE Sequences (
 
 CREATE TABLE BOOK_AUTOR (
     BookId    INTEGER NOT NULL,
-    AuthorId  INTEGER NOT NULL
+    AuthorId  INTEGER NOT NULL,
+    /* the authors page's link record reads the author as AUTORID */
+    AUTORID   COMPUTED BY (AuthorId)
 );
 
 /* The genre catalog and the books' genre, series and document-author links. A collection file is indexed into a
@@ -259,20 +279,62 @@ CREATE VIEW VIEW_AUTHORS_LIST (AUTORID, NAME) AS SELECT AuthorId, FullName FROM 
 CREATE TABLE HISTORY (
     BookId    INTEGER NOT NULL,
     UserId    INTEGER NOT NULL,
-    Read      SMALLINT DEFAULT 0 NOT NULL,
-    Favorite  SMALLINT DEFAULT 0 NOT NULL
+    Read      CHAR(1) DEFAULT '0' NOT NULL,
+    Favorite  CHAR(1) DEFAULT '0' NOT NULL,
+    DateRead  TIMESTAMP,
+    "DATE"    TIMESTAMP
 );
 
 CREATE TABLE TOREAD (
     BookId  INTEGER NOT NULL,
     UserId  INTEGER NOT NULL,
-    Read    SMALLINT DEFAULT 0 NOT NULL
+    Read    CHAR(1) DEFAULT '0' NOT NULL,
+    "DATE"  TIMESTAMP
 );
 
 CREATE TABLE GRADE (
     BookId  INTEGER NOT NULL,
     UserId  INTEGER NOT NULL,
     Score   INTEGER DEFAULT 0 NOT NULL
+);
+
+/* The label colour menu (LabelColorCommand, ClearLabelCommand): a label row per colour and a book's label. */
+CREATE GENERATOR GEN_BOOKLABELS_ID;
+
+CREATE TABLE Booklabels (
+    BookLabelId  INTEGER NOT NULL,
+    LabelName    VARCHAR(252),
+    Color        INTEGER DEFAULT 0 NOT NULL,
+    CONSTRAINT PK_BOOKLABELS PRIMARY KEY (BookLabelId)
+);
+
+CREATE TABLE Books_Booklabels (
+    BookId       VARCHAR(40) NOT NULL,
+    BookLabelId  INTEGER NOT NULL
+);
+
+/* The user's collections (CollectionCommandBase, the library browser, the collection folders): a tree in nested-set
+   numbering (LFT, RGT), and the books in each. */
+CREATE GENERATOR GEN_COLLECTION_ID;
+
+CREATE TABLE COLLECTION (
+    COLLECTIONID  INTEGER NOT NULL,
+    PARENTID      INTEGER,
+    NAME          VARCHAR(252),
+    TYPE          INTEGER DEFAULT 0 NOT NULL,
+    "FILTER"      BLOB SUB_TYPE TEXT,
+    LFT           INTEGER DEFAULT 0 NOT NULL,
+    RGT           INTEGER DEFAULT 0 NOT NULL,
+    UID           CHAR(16) CHARACTER SET OCTETS,
+    LIMITED       CHAR(1) DEFAULT '0' NOT NULL,
+    MAX_LIMIT     INTEGER DEFAULT 0 NOT NULL,
+    CONSTRAINT PK_COLLECTION PRIMARY KEY (COLLECTIONID)
+);
+
+CREATE TABLE BOOK_COLLECTION (
+    COLLECTIONID  INTEGER NOT NULL,
+    BOOKID        INTEGER NOT NULL,
+    USERID        INTEGER NOT NULL
 );
 
 SET TERM ^ ;
@@ -299,6 +361,18 @@ END^
 CREATE TRIGGER GENRES_BI FOR Genres ACTIVE BEFORE INSERT POSITION 0 AS
 BEGIN
   IF (NEW.GenreId IS NULL) THEN NEW.GenreId = GEN_ID(GEN_GENRES_ID, 1);
+END^
+CREATE TRIGGER AUTOR_SYNONIMS_BI FOR AUTOR_SYNONIMS ACTIVE BEFORE INSERT POSITION 0 AS
+BEGIN
+  IF (NEW.Id IS NULL) THEN NEW.Id = GEN_ID(GEN_AUTOR_SYNONIMS_ID, 1);
+END^
+CREATE TRIGGER BOOKLABELS_BI FOR Booklabels ACTIVE BEFORE INSERT POSITION 0 AS
+BEGIN
+  IF (NEW.BookLabelId IS NULL) THEN NEW.BookLabelId = GEN_ID(GEN_BOOKLABELS_ID, 1);
+END^
+CREATE TRIGGER COLLECTION_BI FOR COLLECTION ACTIVE BEFORE INSERT POSITION 0 AS
+BEGIN
+  IF (NEW.COLLECTIONID IS NULL) THEN NEW.COLLECTIONID = GEN_ID(GEN_COLLECTION_ID, 1);
 END^
 SET TERM ; ^
 

@@ -31,24 +31,32 @@ namespace Fb2Library.Tests
     {
         private readonly string root = Path.Combine(Path.GetTempPath(), "book-actions-" + Guid.NewGuid().ToString("N"));
         private readonly string connectionString;
+        private readonly string file = LibraryDatabaseTests.FirebirdData + "book-actions-" + Guid.NewGuid().ToString("N") + ".fdb";
+        private readonly IConnectionProvider library;
 
+        /// <summary>
+        /// A library the program creates on Firebird with Tolstoy under two spellings (the second also as a synonym),
+        /// Chekhov and their books.
+        /// </summary>
         public BookActionsTests()
         {
             Directory.CreateDirectory(root);
             connectionString = "Data Source=" + Path.Combine(root, "library.db");
-            ImportTests.Execute(connectionString, "CREATE TABLE Authors (AuthorId INTEGER PRIMARY KEY, LastName TEXT, MiddleName TEXT, FirstName TEXT, NickName TEXT, FullName TEXT, " +
-                    "FullNameFl TEXT, FullNameRu TEXT, DisplayName TEXT, EMail TEXT, Homepage TEXT, Info TEXT, LibraryId INTEGER, Visible INTEGER)",
-                    "CREATE TABLE BOOK_AUTOR (BookId INTEGER, AuthorId INTEGER)",
-                    "CREATE TABLE AUTOR_SYNONIMS (Id INTEGER PRIMARY KEY, AuthorId INTEGER, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT, Visible INTEGER)",
-                    "INSERT INTO Authors (AuthorId, LastName, FirstName, Visible) VALUES (1, 'Tolstoy', 'Leo', 1), (2, 'Tolstoi', 'Lev', 1), (3, 'Chekhov', 'Anton', 1)",
-                    "INSERT INTO BOOK_AUTOR VALUES (10, 1), (11, 2), (12, 2), (12, 1), (13, 3)",
-                    "INSERT INTO AUTOR_SYNONIMS (AuthorId, LastName, FirstName, Visible) VALUES (2, 'Tolstoj', 'Lev', 1)");
+            library = FirebirdSchemaTests.CreateLibrary(file, LibraryDatabaseTests.NewLibrary(Guid.NewGuid().ToString()));
+            FirebirdSchemaTests.Execute(library, "INSERT INTO Authors (AuthorId, LastName, FirstName) VALUES (1, 'Tolstoy', 'Leo')",
+                    "INSERT INTO Authors (AuthorId, LastName, FirstName) VALUES (2, 'Tolstoi', 'Lev')",
+                    "INSERT INTO Authors (AuthorId, LastName, FirstName) VALUES (3, 'Chekhov', 'Anton')",
+                    "INSERT INTO BOOK_AUTOR (BookId, AuthorId) VALUES (10, 1)", "INSERT INTO BOOK_AUTOR (BookId, AuthorId) VALUES (11, 2)",
+                    "INSERT INTO BOOK_AUTOR (BookId, AuthorId) VALUES (12, 2)", "INSERT INTO BOOK_AUTOR (BookId, AuthorId) VALUES (12, 1)",
+                    "INSERT INTO BOOK_AUTOR (BookId, AuthorId) VALUES (13, 3)",
+                    "INSERT INTO AUTOR_SYNONIMS (AuthorId, LastName, FirstName) VALUES (2, 'Tolstoj', 'Lev')");
         }
 
         public void Dispose()
         {
             SQLiteConnection.ClearAllPools();
             Directory.Delete(root, true);
+            LibraryDatabaseTests.DropFirebird(file);
         }
 
 
@@ -61,7 +69,7 @@ namespace Fb2Library.Tests
         {
             var container = new CompositionContainer(new TypeCatalog(parts));
             var batch = new CompositionBatch();
-            batch.AddExportedValue<IConnectionProvider>(new ImportTests.OpenLibrary(connectionString));
+            batch.AddExportedValue<IConnectionProvider>(library);
             batch.AddExportedValue<IServiceProvider>(new NoStorage());
             container.Compose(batch);
             return container.GetExportedValue<T>();
@@ -80,7 +88,7 @@ namespace Fb2Library.Tests
 
             service.MergeAuthors(token, 2, 1, false, true).Wait();
 
-            using (var db = new DbManager(new SqliteDataProvider(), connectionString))
+            using (DbManager db = library.CreateDbManager(library.ConnectionString))
             {
                 // Book 12 had both authors and keeps one link.
                 Assert.Equal(new[] { 10, 11, 12 }, BooksOf(db, 1));
@@ -116,7 +124,7 @@ namespace Fb2Library.Tests
 
             service.DeleteAuthor(new TaskToken("Delete", 100, false), 2, false, false).Wait();
 
-            using (var db = new DbManager(new SqliteDataProvider(), connectionString))
+            using (DbManager db = library.CreateDbManager(library.ConnectionString))
             {
                 Assert.Equal(new[] { 1, 3 }, db.GetTable<Author>().Select(a => a.AuthorId).OrderBy(id => id).ToArray());
                 Assert.Empty(BooksOf(db, 2));
@@ -164,14 +172,11 @@ namespace Fb2Library.Tests
         [Fact]
         public void SavedBooksGetTheFolderAndNameTheNamingPatternGivesFromTheLibrary()
         {
-            ImportTests.Execute(connectionString, "CREATE TABLE Books (BookId INTEGER PRIMARY KEY, BookTitle TEXT, Lang TEXT, SrcLang TEXT, Keywords TEXT, DateValue TEXT, DateText TEXT)",
-                    "CREATE TABLE Sequences (SequenceId INTEGER PRIMARY KEY, SequenceName TEXT, SequenceNumber INTEGER, ParentId INTEGER)",
-                    "CREATE TABLE BOOK_SEQUENCE (BookId INTEGER, SequenceId INTEGER, SEQNUMBER TEXT)",
-                    "CREATE TABLE BOOK_GENRE (BookId INTEGER, GenreId TEXT)",
-                    "INSERT INTO Books (BookId, BookTitle, Lang) VALUES (10, 'War and Peace', 'ru'), (13, 'The Seagull', 'ru')",
+            FirebirdSchemaTests.Execute(library, "INSERT INTO Books (BookId, BookTitle, Lang) VALUES (10, 'War and Peace', 'ru')",
+                    "INSERT INTO Books (BookId, BookTitle, Lang) VALUES (13, 'The Seagull', 'ru')",
                     "INSERT INTO Sequences (SequenceId, SequenceName) VALUES (1, 'Epics')",
-                    "INSERT INTO BOOK_SEQUENCE VALUES (10, 1, '1')",
-                    "INSERT INTO BOOK_GENRE VALUES (10, 'prose_classic')");
+                    "INSERT INTO BOOK_SEQUENCE (BookId, SequenceId, SEQNUMBER) VALUES (10, 1, '1')",
+                    "INSERT INTO BOOK_GENRE (BookId, GenreId) VALUES (10, 'prose_classic')");
             var container = new CompositionContainer(new TypeCatalog(typeof(FileNameCreationService), typeof(Fb2Library.Services.GroupPatternElement),
                 typeof(Fb2Library.Services.OptionPatternElement), typeof(AuthorLastNamePatternElement), typeof(AuthorFirstNamePatternElement),
                 typeof(SequenceNumberElement), typeof(BookTitlePatternElement), typeof(ZipFb2Exporter)));
@@ -181,7 +186,6 @@ namespace Fb2Library.Tests
             container.Compose(batch);
             var names = container.GetExportedValue<INameCreationService>();
             var exporter = container.GetExportedValue<IExportService>("ZippedFb2ExportService");
-            var library = new ImportTests.OpenLibrary(connectionString);
 
             // Author, then the series number and title; a group whose elements have no value drops out.
             char separator = Path.DirectorySeparatorChar;
@@ -236,14 +240,13 @@ namespace Fb2Library.Tests
         [Fact]
         public void EditedPublishingInfoIsWrittenToTheBookRow()
         {
-            ImportTests.Execute(connectionString, "CREATE TABLE Books (BookId INTEGER PRIMARY KEY, BookName TEXT, Publisher TEXT, City TEXT, Year TEXT, Isbn TEXT)",
-                "INSERT INTO Books (BookId, BookName, Publisher, City, Year) VALUES (10, 'War and Peace', 'Russkii Vestnik', 'Moscow', '1869')");
-            var tracker = new BookInfoTracker(new BookInfo(10), new ImportTests.OpenLibrary(connectionString));
+            FirebirdSchemaTests.Execute(library, "INSERT INTO Books (BookId, BookName, Publisher, City, \"YEAR\") VALUES (10, 'War and Peace', 'Russkii Vestnik', 'Moscow', '1869')");
+            var tracker = new BookInfoTracker(new BookInfo(10), library);
 
             tracker.Publisher = "Penguin";
             tracker.Year = 2005;
             Assert.True(tracker.IsChanged);
-            using (var db = new DbManager(new SqliteDataProvider(), connectionString))
+            using (DbManager db = library.CreateDbManager(library.ConnectionString))
             {
                 tracker.ChangeSet.ApplyToDatabase(null, db);
                 BookInfo row = db.GetTable<BookInfo>().Where(b => b.BookId == 10).Select(b => new BookInfo { BookName = b.BookName, Publisher = b.Publisher, City = b.City, Year = b.Year }).Single();
@@ -260,13 +263,11 @@ namespace Fb2Library.Tests
         [Fact]
         public void ARemovedDocumentAuthorLosesItsLinkUnlessPutBack()
         {
-            ImportTests.Execute(connectionString, "CREATE TABLE Books (BookId INTEGER PRIMARY KEY, ProgrammUsed TEXT, DocumentDateValue TEXT, DocumentDateText TEXT, SrcUrl TEXT, SrcOcr TEXT, Id TEXT, Version TEXT, History TEXT)",
-                "CREATE TABLE DOCAUTHOR (AuthorId INTEGER PRIMARY KEY, Document TEXT, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT)",
-                "CREATE TABLE BOOK_DOCAUTOR (BookId INTEGER, AuthorId INTEGER, SortKey INTEGER)",
-                "INSERT INTO Books (BookId, ProgrammUsed, Version) VALUES (10, 'FB Editor', '1.0')",
-                "INSERT INTO DOCAUTHOR (AuthorId, FirstName, LastName) VALUES (1, 'Ivan', 'Scanner'), (2, 'Petr', 'Proofreader')",
-                "INSERT INTO BOOK_DOCAUTOR VALUES (10, 1, 0), (10, 2, 1)");
-            var node = new BookInfoNode(new BookInfo(10), new ImportTests.OpenLibrary(connectionString));
+            FirebirdSchemaTests.Execute(library, "INSERT INTO Books (BookId, ProgrammUsed, Version) VALUES (10, 'FB Editor', '1.0')",
+                "INSERT INTO DOCAUTHOR (AuthorId, FirstName, LastName) VALUES (1, 'Ivan', 'Scanner')",
+                "INSERT INTO DOCAUTHOR (AuthorId, FirstName, LastName) VALUES (2, 'Petr', 'Proofreader')",
+                "INSERT INTO BOOK_DOCAUTOR (BookId, AuthorId, SortKey) VALUES (10, 1, 0)", "INSERT INTO BOOK_DOCAUTOR (BookId, AuthorId, SortKey) VALUES (10, 2, 1)");
+            var node = new BookInfoNode(new BookInfo(10), library);
 
             IAuthorInfoNode scanner = node.Authors[0];
             IAuthorInfoNode proofreader = node.Authors[1];
@@ -274,7 +275,7 @@ namespace Fb2Library.Tests
             node.Authors.Remove(proofreader);
             node.Authors.Add(proofreader);
             node.ProgramUsed = "FictionBook Editor 2.6";
-            using (var db = new DbManager(new SqliteDataProvider(), connectionString))
+            using (DbManager db = library.CreateDbManager(library.ConnectionString))
             {
                 node.ChangeSet.ApplyToDatabase(null, db);
                 Assert.Equal(new[] { 2 }, db.GetTable<BookDocAuthor>().Where(l => l.BookId == 10).Select(l => l.AuthorId).ToArray());

@@ -3,7 +3,6 @@ using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.ComponentModel.Composition.Primitives;
 using System.Configuration;
-using System.Data.SQLite;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -15,7 +14,9 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using BLToolkit.Data;
+using EQATEC.Analytics.Monitor;
 using Fb2Library.Config;
+using Fb2Library.Dialogs;
 using Fb2Library.Entities;
 using Fb2Library.EventBroker;
 using Fb2Library.Httpd;
@@ -64,17 +65,17 @@ namespace Fb2Library.Tests
         }
 
         /// <summary>
-        /// The HTTP module over an open SQLite library, composed as App composes it (the Httpd
-        /// assembly's catalog, the program's MIME database and the library's storage) with what the
-        /// main window exports for the open library, and started as the module manager starts it,
-        /// on a free port of 127.0.0.1. The library holds Lem's three books and one by the
-        /// Strugatskys in a series, all science fiction; two books make a catalog page.
+        /// The HTTP module over an open Firebird library the program's factory creates, composed as App composes it
+        /// (the Httpd assembly's catalog, the program's MIME database and the library's storage) with what the main
+        /// window exports for the open library, and started as the module manager starts it, on a free port of
+        /// 127.0.0.1. The library holds Lem's three books and one by the Strugatskys in a series, all science
+        /// fiction; two books make a catalog page.
         /// </summary>
         public sealed class LibraryServer : IDisposable
         {
             public static readonly byte[] Solaris = Encoding.UTF8.GetBytes("<FictionBook><body><p>Solaris</p></body></FictionBook>");
 
-            private readonly string file = Path.Combine(Path.GetTempPath(), "httpd-" + Guid.NewGuid().ToString("N") + ".fbl");
+            private readonly string file = LibraryDatabaseTests.FirebirdData + "httpd-" + Guid.NewGuid().ToString("N") + ".fdb";
             private readonly CompositionContainer container;
             private readonly DefaultFileSystemManager manager = new DefaultFileSystemManager();
             public readonly int Port = FreePort();
@@ -82,18 +83,12 @@ namespace Fb2Library.Tests
 
             public LibraryServer()
             {
-                string connectionString = "Data Source=" + file;
-                var library = new ImportTests.OpenLibrary(connectionString);
-                using (DbManager db = library.CreateDbManager(connectionString))
+                // A library that keeps its books in the database (work mode 0).
+                FdpCreateDbOptions options = LibraryDatabaseTests.NewLibrary("library-1");
+                options.WorkMode = 0;
+                IConnectionProvider library = FirebirdSchemaTests.CreateLibrary(file, options);
+                using (DbManager db = library.CreateDbManager(library.ConnectionString))
                 {
-                    db.CreateTable<BookInfo>();
-                    db.CreateTable<Author>();
-                    db.CreateTable<BookAuthor>();
-                    db.CreateTable<GenreGroup>();
-                    db.CreateTable<GenreInfo>();
-                    db.CreateTable<BookGenre>();
-                    db.CreateTable<BookSerieViewModel>();
-                    db.CreateTable<BookSequence>();
                     string[] titles = { "Solaris", "The Invincible", "Fiasco", "Roadside Picnic" };
                     for (int id = 1; id <= 4; id++)
                     {
@@ -105,11 +100,11 @@ namespace Fb2Library.Tests
                     db.Insert(new BookSequence { BookId = 4, SequenceId = 7, SequenceNumber = "3" });
                 }
                 // Rows whose ids the mapping leaves to the database.
-                ImportTests.Execute(connectionString, "INSERT INTO Authors (AuthorId, FirstName, LastName, FullName, Visible) VALUES (1, 'Stanisław', 'Lem', 'Stanisław Lem', 1)",
-                    "INSERT INTO Authors (AuthorId, FirstName, LastName, FullName, Visible) VALUES (2, 'Arkady', 'Strugatsky', 'Arkady Strugatsky', 1)",
+                FirebirdSchemaTests.Execute(library, "INSERT INTO Authors (AuthorId, FirstName, LastName, FullName) VALUES (1, 'Stanisław', 'Lem', 'Stanisław Lem')",
+                    "INSERT INTO Authors (AuthorId, FirstName, LastName, FullName) VALUES (2, 'Arkady', 'Strugatsky', 'Arkady Strugatsky')",
                     "INSERT INTO GRGENRE (Id, RuName, EnName) VALUES ('sf_all', 'Фантастика', 'Science fiction')",
                     "INSERT INTO Genres (GenreId, GenreCode, ParentCode, RuDescription, EnDescription) VALUES (10, 'sf', 'sf_all', 'Научная фантастика', 'Science fiction')",
-                    "INSERT INTO SEQUENCES (SEQUENCEID, SEQUENCE) VALUES (7, 'Noon Universe')");
+                    "INSERT INTO Sequences (SequenceId, SequenceName) VALUES (7, 'Noon Universe')");
 
                 var config = new HttpdConfig();
                 config.Section.ListenOn = IPAddress.Loopback;
@@ -118,13 +113,13 @@ namespace Fb2Library.Tests
                 config.Section.Catalog.MaxItemsPerQuery = 2;
                 manager.init();
                 manager.addProvider("file", new DefaultLocalFileProvider());
-                container = new CompositionContainer(new AggregateCatalog(HttpdCatalog(), new TypeCatalog(typeof(MimeDatabase), typeof(DatabaseStorage), typeof(EventAggregator))));
+                container = new CompositionContainer(new AggregateCatalog(HttpdCatalog(), new TypeCatalog(typeof(MimeDatabase), typeof(DatabaseStorage), typeof(EventAggregator), typeof(DatabaseSchemaManager))));
                 var batch = new CompositionBatch();
                 batch.AddExportedValue(container);
                 batch.AddExportedValue<IConfigManager>(config);
                 // What the main window exports for the open library.
                 batch.AddExportedValue<IConnectionProvider>(library);
-                batch.AddExportedValue<IDatabaseInfoProvider>(library);
+                batch.AddExportedValue<IAnalyticsMonitor>(null);
                 batch.AddExportedValue<IFileSystemManager>(manager);
                 batch.AddExportedValue(new SevenZipLibrary("7z.dll"));
                 // App's service locator over its container, and the open library's storage
@@ -140,8 +135,10 @@ namespace Fb2Library.Tests
                 batch.AddExportedValue<IBookMetadataService>(null);
                 batch.AddExportedValue<IBookInfoService>(null);
                 container.Compose(batch);
-                // The open library's storage, as its SQLite provider creates it.
+                // The open library's storage (FbStorageService is this DatabaseStorage), and its header as
+                // MainWindow.Reconnect reads it.
                 container.ComposeExportedValue<IStorageService>(container.GetExportedValue<IDatabaseStorage>());
+                container.GetExportedValue<DatabaseSchemaManager>().LoadDatabaseInfo();
 
                 Module = container.GetExportedValue<IHttpdModule>();
                 ((IModule)Module).Initialize();
@@ -171,8 +168,7 @@ namespace Fb2Library.Tests
                 Module.Stop();
                 container.Dispose();
                 manager.close();
-                SQLiteConnection.ClearAllPools();
-                File.Delete(file);
+                LibraryDatabaseTests.DropFirebird(file);
             }
         }
 
