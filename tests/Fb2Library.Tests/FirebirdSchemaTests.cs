@@ -6,6 +6,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
 using BLToolkit.Data;
+using BLToolkit.Data.Linq;
 using Fb2Library.Data.Migrations;
 using Fb2Library.Dialogs;
 using Fb2Library.Entities;
@@ -123,6 +124,37 @@ namespace Fb2Library.Tests
                     }
                 }
                 Assert.Empty(refused);
+            }
+            finally
+            {
+                LibraryDatabaseTests.DropFirebird(file);
+            }
+        }
+
+        /// <summary>
+        /// The book lists' base query over a created library gives each book the user's marks as the mark commands
+        /// write them (MarkAsReadCommand, MarkToReadCommand: their statements are made here, since the commands derive
+        /// from WPF's RoutedCommand): a read book, a queued one, one with neither.
+        /// </summary>
+        [Fact]
+        public void TheBookListsShowTheMarksAsTheCommandsWriteThem()
+        {
+            string file = LibraryDatabaseTests.FirebirdData + "fb2library-test-" + Guid.NewGuid().ToString("N") + ".fdb";
+            try
+            {
+                IConnectionProvider library = CreateLibrary(file, LibraryDatabaseTests.NewLibrary(Guid.NewGuid().ToString()));
+                Execute(library, "INSERT INTO Books (BookId, BookTitle) VALUES (1, 'Solaris')", "INSERT INTO Books (BookId, BookTitle) VALUES (2, 'Fiasco')",
+                    "INSERT INTO Books (BookId, BookTitle) VALUES (3, 'Eden')");
+                using (DbManager db = library.CreateDbManager(library.ConnectionString))
+                {
+                    db.Into(db.GetTable<History>()).Value(h => h.BookId, 1).Value(h => h.UserId, 3).Value(h => h.Read, true).Value(h => h.DateRead, () => Sql.CurrentTimestamp).Insert();
+                    db.Into(db.GetTable<ToRead>()).Value(t => t.BookId, 2).Value(t => t.UserId, 3).Value(t => t.Read, false).Value(t => t.Date, () => Sql.CurrentTimestamp).Insert();
+
+                    List<Models.BookViewModel> books = VirtualFolderViewModel.GetBaseQuery(db, 3).OrderBy(b => b.BookId).ToList();
+                    Assert.Equal(new[] { true, false, false }, books.Select(b => b.Readed));
+                    Assert.Equal(new[] { false, true, false }, books.Select(b => b.ToRead));
+                    Assert.Equal(new[] { 1 }, VirtualFolderViewModel.GetBaseQuery(db, 3).Where(b => b.Readed).Select(b => b.BookId));
+                }
             }
             finally
             {
