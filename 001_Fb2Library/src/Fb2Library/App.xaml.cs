@@ -312,7 +312,7 @@ namespace Fb2Library
                 mm.Run();
 
                 // Relies on configManager having been imported by the batch above.
-                var generalConfig = configManager.GetConfigSection<GeneralConfigSection>("fb2librarygeneral");
+                var generalConfig = configManager.GetConfigSection<GeneralConfigSection>(GeneralConfigSection.SectionName);
                 // Application-level resources, so anything resolving these keys picks up the
                 // configured modes.
                 Resources["TextFormattingMode"] = generalConfig.TextFormattingMode;

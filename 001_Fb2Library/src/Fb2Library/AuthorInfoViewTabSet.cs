@@ -32,6 +32,17 @@ namespace Fb2Library {
     internal ToggleButton FormatToggle13;
     bool __contentLoaded;
 
+    /// <summary>
+    /// InitializeComponent's resource is named by a hidden string, so the tab is built here: a button for each
+    /// command the author page registers while it is active.
+    /// </summary>
+    public AuthorInfoViewTabSet() {
+      var group = new RibbonGroupBox();
+      foreach (System.Windows.Input.ICommand command in new[] { AuthorInfoView.SaveChangesCommand, AuthorInfoView.LoadPhotoCommand, AuthorInfoView.SavePhotoCommand, AuthorInfoView.ClearPhotoCommand })
+        group.Items.Add(new Button { Command = command });
+      Items.Add(new RibbonTabItem { Content = group });
+    }
+
 
     public IEnumerable<FontFamily> FontFamilies {
       get {

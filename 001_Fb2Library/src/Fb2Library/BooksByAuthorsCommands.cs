@@ -32,5 +32,12 @@ namespace Fb2Library
 		[ExportCommand(@"AuthorList.ContextMenu", LabelTitle = "BooksByAuthors_MarkAuthorAsSynonymCommand", AfterCommand = "MergeAuthorsCommand", ResourceType = typeof(Strings))]
 		public static RoutedUICommand MarkAuthorAsSynonymCommand
 			= new RoutedUICommand("MarkAuthorAsSynonym","MarkAuthorAsSynonym", typeof (BooksByAuthors));
+
+		/// <summary>
+		/// Opens the selected author's metadata page (AuthorMetadataView).
+		/// </summary>
+		[ExportCommand(@"AuthorList.ContextMenu", LabelTitle = "Metadata...")]
+		public static RoutedCommand ViewMetadataCommand
+			= new RoutedCommand("ViewMetadata", typeof (BooksByAuthors));
 	}
 }

@@ -12,5 +12,9 @@ namespace Fb2Library
 	[ExportContextualTabSet("/Fb2Reader.xaml")]
 	public sealed partial class Fb2ReaderTabSet : RibbonContextualTabGroup
 	{
+		public Fb2ReaderTabSet()
+		{
+			InitializeComponent();
+		}
 	}
 }

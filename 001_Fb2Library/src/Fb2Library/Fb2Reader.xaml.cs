@@ -395,7 +395,7 @@ namespace Fb2Library
 		/// </summary>
 		public void Activate()
 		{
-			GeneralConfigSection generalConfig = _cfgManager.GetConfigSection<GeneralConfigSection>("generalSettings");
+			GeneralConfigSection generalConfig = _cfgManager.GetConfigSection<GeneralConfigSection>(GeneralConfigSection.SectionName);
 			if (generalConfig.PreventScreensaver)
 			{
 				NativeMethods.SetThreadExecutionState(NativeMethods.EXECUTION_STATE.ES_DISPLAY_REQUIRED | NativeMethods.EXECUTION_STATE.ES_CONTINUOUS);
@@ -982,7 +982,7 @@ namespace Fb2Library
 				case "PreventScreensaver":
 					if (_isActive)
 					{
-						GeneralConfigSection generalConfig = _cfgManager.GetConfigSection<GeneralConfigSection>("generalSettings");
+						GeneralConfigSection generalConfig = _cfgManager.GetConfigSection<GeneralConfigSection>(GeneralConfigSection.SectionName);
 						if (generalConfig.PreventScreensaver)
 						{
 							NativeMethods.SetThreadExecutionState(NativeMethods.EXECUTION_STATE.ES_DISPLAY_REQUIRED | NativeMethods.EXECUTION_STATE.ES_CONTINUOUS);

@@ -162,7 +162,7 @@ namespace Fb2Library.Options
             try
             {
 
-                var gcs = manager.GetConfigSection<GeneralConfigSection>("GeneralConfig");
+                var gcs = manager.GetConfigSection<GeneralConfigSection>(GeneralConfigSection.SectionName);
                 GeneralConfig = new GeneralConfigSectionWrapper(gcs);
                 // Only a change to ArrangeText is forwarded right away as a reader redraw; other
                 // general settings wait for AcceptChanges.
