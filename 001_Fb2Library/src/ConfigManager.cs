@@ -25,6 +25,11 @@ sealed class ConfigManager: IConfigManager, IPartImportsSatisfiedNotification
   /// configuration rather than the static app config.
   /// </summary>
   readonly Configuration config;
+  /// <summary>
+  /// The contract under which ReloadExportServices composes the export service the exports section selects.
+  /// </summary>
+  internal const string CurrentExportServiceContract = "CurrentExportService";
+
   CompositionContainer container;
   IEnumerable<ExportFactory<IExportService, IExportServiceMetadata>> exportServices;
   IEventAggregator eventAggregator;
@@ -180,7 +185,7 @@ sealed class ConfigManager: IConfigManager, IPartImportsSatisfiedNotification
       batch.RemovePart(exportToken);
     //  Создание и сохранение нового сервиса для пременения его настроек в дальнейшем
     if (currentExport != null)
-      exportToken = batch.AddExportedValue(currentExport.CreateExport().Value);
+      exportToken = batch.AddExportedValue(CurrentExportServiceContract, currentExport.CreateExport().Value);
     // Compose runs even for an empty batch, which is harmless.
     container.Compose(batch);
   }

@@ -4,24 +4,35 @@ using System.Windows;
 using Fb2Library;
 using Fb2Library.Dialogs;
 using BLToolkit.Data;
+using DevExpress.Data.Filtering.Helpers;
 using Fb2Library.Events;
 using Fb2Library.Providers;
 using Fb2Library.EventBroker;
 
 [Export(typeof(CreateCollectionCommand))]
-internal sealed class CreateCollectionCommand : CollectionCommandBase
+internal class CreateCollectionCommand : CollectionCommandBase
 {
     private readonly IConnectionProvider _connectionProvider;
     private readonly IEventAggregator _eventAggregator;
     private readonly Window _ownerWindow;
+    private readonly CollectionType _collectionType;
 
     [ImportingConstructor]
     public CreateCollectionCommand(IDatabaseInfoProvider databaseInfoProvider, IConnectionProvider connectionProvider, IEventAggregator eventAggregator, [Import("MainWindow")] Window ownerWindow)
+        : this(databaseInfoProvider, connectionProvider, eventAggregator, ownerWindow, CollectionType.UserCollection)
+    {
+    }
+
+    /// <summary>
+    /// The command that adds a collection folder, a collection or a smart collection.
+    /// </summary>
+    protected CreateCollectionCommand(IDatabaseInfoProvider databaseInfoProvider, IConnectionProvider connectionProvider, IEventAggregator eventAggregator, Window ownerWindow, CollectionType collectionType)
         : base("AddBookCollectionCommand", databaseInfoProvider)
     {
         _connectionProvider = connectionProvider;
         _eventAggregator = eventAggregator;
         _ownerWindow = ownerWindow;
+        _collectionType = collectionType;
     }
 
     /// <summary>
@@ -42,11 +53,10 @@ internal sealed class CreateCollectionCommand : CollectionCommandBase
                 parentId = ((BookCollectionFolderViewModel)parent).CollectionId;
             }
             
-            var vm = new FilterHostBase();
-
-            var dlg = new ManualCollectionDialog();
+            // The smart collection's dialog holds its own filter editor and FilterControlAdapter.
+            TaskDialog dlg = _collectionType == CollectionType.SmartCollection ? (TaskDialog)new SmartCollectionDialog() : new ManualCollectionDialog { DataContext = new FilterHostBase() };
+            var vm = (FilterHostBase)dlg.DataContext;
             dlg.Title = Fb2Library.Properties.Strings.NewBookCollection_Title;
-            dlg.DataContext = vm;
             dlg.Owner = _ownerWindow;
             dlg.Buttons.Add(new TaskDialogButtonData(TaskDialogButtons.OK));
             dlg.Buttons.Add(new TaskDialogButtonData(TaskDialogButtons.Cancel));
@@ -67,16 +77,26 @@ internal sealed class CreateCollectionCommand : CollectionCommandBase
 
                 using (var db = new DbManager(_connectionProvider.DataProvider, _connectionProvider.ConnectionString))
                 {
-                    // Type 1 marks a collection created by the user through this dialog.
-                    var type = new BookCollectionTable { Name = vm.Name, Type = 1 };
+                    // The row's type is the command's: 0 a folder, 1 a collection, 2 a smart collection with its filter.
+                    var type = new BookCollectionTable { Name = vm.Name, Type = (int)_collectionType };
+                    var criteria = vm as FilterControlAdapter;
+                    if (criteria != null)
+                    {
+                        type.Filter = CriteriaToBasicStyleParameterlessProcessor.ToString(criteria.FilterCriteria);
+                        type.Limit = criteria.Limit;
+                        type.MaxCount = criteria.MaxCount;
+                    }
                     int id = InsertCollection(db, parentId, type);
 
                     // The folder key is a slug of the name, so two names with the same slug give
                     // folders with the same key.
-                    var folder = new BookCollectionViewModel(_connectionProvider, TextSanitizer.ToSlug(vm.Name), id)
-                    {
-                        Title = vm.Name
-                    };
+                    string name = TextSanitizer.ToSlug(vm.Name);
+                    BookCollectionFolderViewModel folder = _collectionType == CollectionType.ConstCollection
+                        ? new BookCollectionFolderViewModel(_connectionProvider, name, id)
+                        : criteria != null
+                            ? new FilteredBookCollectionViewModel(_connectionProvider, type.Filter, name, id) { Limit = type.Limit, MaxCount = type.MaxCount }
+                            : new BookCollectionViewModel(_connectionProvider, name, id);
+                    folder.Title = vm.Name;
 
                     children.Add(folder);
 
@@ -90,4 +110,30 @@ internal sealed class CreateCollectionCommand : CollectionCommandBase
         }
     }
 
+}
+
+/// <summary>
+/// The library browser's new collection folder (LibraryBrowserCommands.NewCollectionFolderCommand).
+/// </summary>
+[Export(typeof(NewCollectionFolderCommandContract))]
+internal sealed class CreateCollectionFolderCommand : CreateCollectionCommand, NewCollectionFolderCommandContract
+{
+    [ImportingConstructor]
+    public CreateCollectionFolderCommand(IDatabaseInfoProvider databaseInfoProvider, IConnectionProvider connectionProvider, IEventAggregator eventAggregator, [Import("MainWindow")] Window ownerWindow)
+        : base(databaseInfoProvider, connectionProvider, eventAggregator, ownerWindow, CollectionType.ConstCollection)
+    {
+    }
+}
+
+/// <summary>
+/// The library browser's new smart collection (LibraryBrowserCommands.NewSmartCollectionCommand).
+/// </summary>
+[Export(typeof(NewSmartCollectionCommandContract))]
+internal sealed class CreateSmartCollectionCommand : CreateCollectionCommand, NewSmartCollectionCommandContract
+{
+    [ImportingConstructor]
+    public CreateSmartCollectionCommand(IDatabaseInfoProvider databaseInfoProvider, IConnectionProvider connectionProvider, IEventAggregator eventAggregator, [Import("MainWindow")] Window ownerWindow)
+        : base(databaseInfoProvider, connectionProvider, eventAggregator, ownerWindow, CollectionType.SmartCollection)
+    {
+    }
 }

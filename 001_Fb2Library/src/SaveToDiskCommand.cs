@@ -36,7 +36,7 @@ internal sealed class SaveToDiskCommand : LibraryCommand
 	[Import(typeof(INameCreationService))]
 	protected INameCreationService NameCreationService { private get; set; }
 
-	[Import(typeof(IExportService), AllowRecomposition = true)]
+	[Import(global::ConfigManager.CurrentExportServiceContract, typeof(IExportService), AllowRecomposition = true)]
 	protected IExportService ExportService { private get; set; }
 
 	[Import(typeof(IConnectionProvider))]

@@ -209,7 +209,9 @@ namespace Fb2Library
             }
             foreach (Lazy<ICommand, ICommandMetadataView> lazyCommand in commands)
             {
-                MenuItem menuItem = new MenuItem();
+                // A command that builds its own item (the label colours, the collection removal) shows in that one.
+                IMenuItemContainerProvider containerProvider = lazyCommand.Value as IMenuItemContainerProvider;
+                MenuItem menuItem = containerProvider != null ? containerProvider.CreateItemContainer(lazyCommand.Value) : new MenuItem();
                 menuItem.Command = lazyCommand.Value;
                 menuItem.Header = MetadataExtensions.FirstValue<string>(lazyCommand.Metadata.LabelTitle);
                 menuItem.IsCheckable = MetadataExtensions.FirstValue<bool>(lazyCommand.Metadata.IsCheckable);
