@@ -7,6 +7,8 @@ using BLToolkit.Data;
 using BLToolkit.Data.Linq;
 using Fb2Library;
 using Fb2Library.Entities;
+using Fb2Library.EventBroker;
+using Fb2Library.Events;
 using Fb2Library.ObjectModel;
 using Fb2Library.Providers;
 using Fb2Library.Services;
@@ -14,7 +16,8 @@ using IServiceProvider = Fb2Library.Providers.IServiceProvider;
 
 /// <summary>
 /// Author maintenance on the open library: similar names, merging two authors (the books and
-/// synonyms of one pass to the other), synonyms and deleting an author.
+/// synonyms of one pass to the other), synonyms and deleting an author. An author that goes is announced by
+/// AuthorRemovedEvent once its removal is committed.
 /// </summary>
 [Export(typeof(IAuthorInfoService))]
 internal sealed class AuthorInfoService : IAuthorInfoService
@@ -26,6 +29,7 @@ internal sealed class AuthorInfoService : IAuthorInfoService
 
     private IConnectionProvider connectionProvider;
     private IServiceProvider serviceProvider;
+    private IEventAggregator eventAggregator;
 
     [Import(typeof(IConnectionProvider))]
     protected IConnectionProvider ConnectionProvider
@@ -37,6 +41,12 @@ internal sealed class AuthorInfoService : IAuthorInfoService
     protected IServiceProvider ServiceProvider
     {
         set { serviceProvider = value; }
+    }
+
+    [Import(typeof(IEventAggregator))]
+    protected IEventAggregator EventAggregator
+    {
+        set { eventAggregator = value; }
     }
 
     public IEnumerable<Author> FindSimularAuthors(IAuthorInfoNode info)
@@ -105,12 +115,17 @@ internal sealed class AuthorInfoService : IAuthorInfoService
                     }
                 }
 
+                Author author = db.GetTable<Author>().FirstOrDefault(a => a.AuthorId == authorId);
                 using (var transaction = db.BeginTransaction())
                 {
                     db.GetTable<BookAuthor>().Where(ba => ba.AuthorId == authorId).Delete();
                     db.GetTable<AuthorSynonym>().Where(s => s.AuthorId == authorId).Delete();
                     db.GetTable<Author>().Where(a => a.AuthorId == authorId).Delete();
                     transaction.Commit();
+                }
+                if (author != null)
+                {
+                    eventAggregator.GetEvent<AuthorRemovedEvent>().Publish(new AuthorRemovedEventArgs(author));
                 }
                 token.ReportProgress(100d);
             }
@@ -149,6 +164,7 @@ internal sealed class AuthorInfoService : IAuthorInfoService
             db.GetTable<Author>().Where(a => a.AuthorId == sourceAuthorId).Delete();
 
             transaction.Commit();
+            eventAggregator.GetEvent<AuthorRemovedEvent>().Publish(new AuthorRemovedEventArgs(source));
             token.ReportProgress(100d);
         }
     }

@@ -7,7 +7,10 @@ internal enum ChangeKind
 {
     Update,
     RemovedFromCollection,
-    BooksRemoved
+    /// <summary>
+    /// The name BookCollectionViewModel awaits a removal from the collection under.
+    /// </summary>
+    BooksRemoved = RemovedFromCollection
 }
 
 /// <summary>

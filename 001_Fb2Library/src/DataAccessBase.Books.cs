@@ -5,6 +5,7 @@ using System.Linq;
 using BLToolkit.Data;
 using BLToolkit.Data.Linq;
 using Fb2Library.Entities;
+using Fb2Library.Events;
 using Fb2Library.Import;
 using Fb2Library.ObjectModel;
 using Fb2Library.Services;
@@ -22,7 +23,8 @@ internal partial class DataAccessBase : IStandardDataAccessProvider
 	/// Looks up or creates the people and series the document names, rewrites the fields
 	/// updateFields selects and, with Authors (with the translators and document authors),
 	/// Sequences and Genres, the book's links to them.
-	/// Authors created on the way are announced through OnAuthorAdded once the record is written.
+	/// Authors created on the way are announced through OnAuthorAdded once the record is written, then the book
+	/// through BookAddedEvent, or, when it was in the library, BookUpdatedEvent with its links before and after.
 	/// </summary>
 	public IDataAccessResult UpdateFictionBook(DbManager db, BookInfo book, IFictionBook fictionBook, UpdateBookFields updateFields)
 	{
@@ -34,12 +36,14 @@ internal partial class DataAccessBase : IStandardDataAccessProvider
 		List<IGenreInfoNode> internalGenres = fictionBook.TitleInfo.Genres.ToList();
 		List<SettingGroup> genres = internalGenres.Select(g => GenreTable[g.Genre]).Where(g => g != null).Distinct().ToList();
 
-		if (book.BookId == 0)
+		bool isNew = book.BookId == 0;
+		if (isNew)
 		{
 			BookInfo created = CreateBookInfo(fictionBook, authors, translators, documentAuthors, sequences, internalGenres, genres);
 			created.BookId = book.BookId = Convert.ToInt32(db.GetTable<BookInfo>().InsertWithIdentity(() => new BookInfo { BookTitle = created.BookTitle, Genrelist = created.Genrelist, Userid = created.Userid, Id = created.Id, FilePath = created.FilePath, FileDate = created.FileDate, DateInserted = created.DateInserted }));
 		}
 		BookInfo info = BuildUpdatedBookInfo(book.BookId, fictionBook, updateFields, authors, translators, documentAuthors, sequences, internalGenres, genres);
+		int[][] linksBefore = isNew ? null : BookLinks(db, info.BookId);
 		UpdateBookRecord(db, updateFields, info, fictionBook);
 		if ((updateFields & UpdateBookFields.Authors) == UpdateBookFields.Authors)
 		{
@@ -69,7 +73,25 @@ internal partial class DataAccessBase : IStandardDataAccessProvider
 		}
 		foreach (Author author in transaction.AddedAuthors)
 			OnAuthorAdded(author);
+		if (isNew)
+		{
+			EventAggregator.GetEvent<BookAddedEvent>().Publish(new BookAddedEventArgs(info, authors, sequences));
+		}
+		else
+		{
+			int[][] links = BookLinks(db, info.BookId);
+			EventAggregator.GetEvent<BookUpdatedEvent>().Publish(new BookUpdatedEventArgs(info, linksBefore[0], links[0], linksBefore[1], links[1]));
+		}
 		return new DataAccessResult(book.FileName, updateFields, info);
+	}
+
+	/// <summary>
+	/// The ids of the authors and of the series the book is linked to.
+	/// </summary>
+	internal static int[][] BookLinks(DbManager db, int bookId)
+	{
+		return new[] { db.GetTable<BookAuthor>().Where(x => x.BookId == bookId).Select(x => x.AuthorId).ToArray(),
+			db.GetTable<BookSequence>().Where(x => x.BookId == bookId).Select(x => x.SequenceId).ToArray() };
 	}
 
 	/// <summary>

@@ -200,10 +200,11 @@ internal partial class DataAccessBase : IPartImportsSatisfiedNotification
 	}
 
 	/// <summary>
-	/// Called for each author a finished write created.
+	/// Called for each author a finished write created; announces it through AuthorAddedEvent.
 	/// </summary>
 	protected virtual void OnAuthorAdded(Author author)
 	{
+		EventAggregator.GetEvent<Fb2Library.Events.AuthorAddedEvent>().Publish(new Fb2Library.Events.AuthorAddedEventArgs(author));
 	}
 
 	#endregion

@@ -13,6 +13,7 @@ using Fb2Library;
 using Fb2Library.Commands;
 using Fb2Library.Dialogs;
 using Fb2Library.Entities;
+using Fb2Library.Events;
 using Fb2Library.Models;
 using Fb2Library.Properties;
 using Fb2Library.Providers;
@@ -201,9 +202,17 @@ internal sealed class RemoveBookCommand : LibraryCommand
           break;
         }
 
+        // The book's author and series links, read before it goes, tell the pages whose counts drop.
+        int[][] links;
+        using (BLToolkit.Data.DbManager db = conProvider.CreateDbManager(conProvider.ConnectionString))
+        {
+          links = DataAccessBase.BookLinks(db, item.BookId);
+        }
+
         // The library entry goes first, so a failed file delete leaves the book out of the
         // database with its file still on disk.
         storage.DeleteBook(item);
+        eventAggr.GetEvent<BookRemovedEvent>().Publish(new BookRemovedEventArgs(item.BookId, links[0], links[1]));
 
         if (remove_files)
         {

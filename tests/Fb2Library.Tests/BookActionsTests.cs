@@ -36,14 +36,22 @@ namespace Fb2Library.Tests
         {
             Directory.CreateDirectory(root);
             connectionString = "Data Source=" + Path.Combine(root, "library.db");
-            ImportTests.Execute(connectionString, "CREATE TABLE Authors (AuthorId INTEGER PRIMARY KEY, LastName TEXT, MiddleName TEXT, FirstName TEXT, NickName TEXT, FullName TEXT, " +
-                    "FullNameFl TEXT, FullNameRu TEXT, DisplayName TEXT, EMail TEXT, Homepage TEXT, Info TEXT, LibraryId INTEGER, Visible INTEGER)",
-                    "CREATE TABLE BOOK_AUTOR (BookId INTEGER, AuthorId INTEGER)",
-                    "CREATE TABLE AUTOR_SYNONIMS (Id INTEGER PRIMARY KEY, AuthorId INTEGER, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT, Visible INTEGER)",
-                    "INSERT INTO Authors (AuthorId, LastName, FirstName, Visible) VALUES (1, 'Tolstoy', 'Leo', 1), (2, 'Tolstoi', 'Lev', 1), (3, 'Chekhov', 'Anton', 1)",
-                    "INSERT INTO BOOK_AUTOR VALUES (10, 1), (11, 2), (12, 2), (12, 1), (13, 3)",
-                    "INSERT INTO AUTOR_SYNONIMS (AuthorId, LastName, FirstName, Visible) VALUES (2, 'Tolstoj', 'Lev', 1)");
+            ImportTests.Execute(connectionString, AuthorsLibrary);
         }
+
+        /// <summary>
+        /// Three authors (Tolstoy 1, Tolstoi 2 with the synonym Tolstoj, Chekhov 3) and their books' links.
+        /// </summary>
+        internal static readonly string[] AuthorsLibrary =
+        {
+            "CREATE TABLE Authors (AuthorId INTEGER PRIMARY KEY, LastName TEXT, MiddleName TEXT, FirstName TEXT, NickName TEXT, FullName TEXT, " +
+            "FullNameFl TEXT, FullNameRu TEXT, DisplayName TEXT, EMail TEXT, Homepage TEXT, Info TEXT, LibraryId INTEGER, Visible INTEGER)",
+            "CREATE TABLE BOOK_AUTOR (BookId INTEGER, AuthorId INTEGER)",
+            "CREATE TABLE AUTOR_SYNONIMS (Id INTEGER PRIMARY KEY, AuthorId INTEGER, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT, Visible INTEGER)",
+            "INSERT INTO Authors (AuthorId, LastName, FirstName, Visible) VALUES (1, 'Tolstoy', 'Leo', 1), (2, 'Tolstoi', 'Lev', 1), (3, 'Chekhov', 'Anton', 1)",
+            "INSERT INTO BOOK_AUTOR VALUES (10, 1), (11, 2), (12, 2), (12, 1), (13, 3)",
+            "INSERT INTO AUTOR_SYNONIMS (AuthorId, LastName, FirstName, Visible) VALUES (2, 'Tolstoj', 'Lev', 1)"
+        };
 
         public void Dispose()
         {
@@ -52,7 +60,7 @@ namespace Fb2Library.Tests
         }
 
 
-        private sealed class NoStorage : IServiceProvider
+        internal sealed class NoStorage : IServiceProvider
         {
             public IStorageService Storage { get { return null; } }
         }
@@ -63,6 +71,7 @@ namespace Fb2Library.Tests
             var batch = new CompositionBatch();
             batch.AddExportedValue<IConnectionProvider>(new ImportTests.OpenLibrary(connectionString));
             batch.AddExportedValue<IServiceProvider>(new NoStorage());
+            batch.AddExportedValue<Fb2Library.EventBroker.IEventAggregator>(new Fb2Library.EventBroker.EventAggregator());
             container.Compose(batch);
             return container.GetExportedValue<T>();
         }

@@ -148,7 +148,7 @@ namespace Fb2Library.Tests
             }
         }
 
-        private IFictionBook ReadThroughFactory(string path)
+        internal IFictionBook ReadThroughFactory(string path)
         {
             IBookFormatFactory factory = container.GetExportedValue<IBookFormatFactory>();
             IMimeType mimeType = container.GetExportedValue<IMimeDatabase>().GetFileType(path);
@@ -744,6 +744,21 @@ namespace Fb2Library.Tests
             }
         }
 
+        /// <summary>
+        /// The tables a book's write fills (the record, its people and their links), with book 4 in them.
+        /// </summary>
+        internal static readonly string[] BookTables =
+        {
+            "CREATE TABLE Authors (AuthorId INTEGER PRIMARY KEY, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT, EMail TEXT, Homepage TEXT, Info TEXT)",
+            "CREATE TABLE AUTOR_SYNONIMS (Id INTEGER PRIMARY KEY, AuthorId INTEGER, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT)",
+            "CREATE TABLE Books (BookId INTEGER PRIMARY KEY, BookTitle TEXT, Genrelist TEXT, AuthorList TEXT, Annotation TEXT, DateUpdated DATETIME, Coverpage BLOB, Userid INTEGER, " +
+            "Id TEXT, Version TEXT, FileSize INTEGER, FilePath TEXT, FileDate DATETIME, DateInserted DATETIME)",
+            "INSERT INTO Books (BookId, BookTitle) VALUES (4, 'Пикник на обочине')",
+            "CREATE TABLE BOOK_AUTOR (BookId INTEGER, AuthorId INTEGER)", "CREATE TABLE BOOK_GENRE (BookId INTEGER, GenreId TEXT)",
+            "CREATE TABLE BOOK_SEQUENCE (BookId INTEGER, SequenceId INTEGER, SEQNUMBER TEXT)", "CREATE TABLE BOOK_TRANSLATE (BookId INTEGER, AuthorId INTEGER)",
+            "CREATE TABLE BOOK_DOCAUTOR (BookId INTEGER, AuthorId INTEGER, SortKey INTEGER)"
+        };
+
         internal sealed class LibraryUser : IUserInfoProvider
         {
             public int CurrentUserId { get { return 3; } }
@@ -762,14 +777,7 @@ namespace Fb2Library.Tests
         public void ANewBookIsInsertedWithItsAuthorLinks()
         {
             string connectionString = "Data Source=" + Path.Combine(root, "library.fbl");
-            Execute(connectionString, "CREATE TABLE Authors (AuthorId INTEGER PRIMARY KEY, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT, EMail TEXT, Homepage TEXT, Info TEXT)",
-                "CREATE TABLE AUTOR_SYNONIMS (Id INTEGER PRIMARY KEY, AuthorId INTEGER, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT)",
-                "CREATE TABLE Books (BookId INTEGER PRIMARY KEY, BookTitle TEXT, Genrelist TEXT, AuthorList TEXT, Annotation TEXT, DateUpdated DATETIME, Coverpage BLOB, Userid INTEGER, " +
-                "Id TEXT, Version TEXT, FileSize INTEGER, FilePath TEXT, FileDate DATETIME, DateInserted DATETIME)",
-                "INSERT INTO Books (BookId, BookTitle) VALUES (4, 'Пикник на обочине')",
-                "CREATE TABLE BOOK_AUTOR (BookId INTEGER, AuthorId INTEGER)", "CREATE TABLE BOOK_GENRE (BookId INTEGER, GenreId TEXT)",
-                "CREATE TABLE BOOK_SEQUENCE (BookId INTEGER, SequenceId INTEGER, SEQNUMBER TEXT)", "CREATE TABLE BOOK_TRANSLATE (BookId INTEGER, AuthorId INTEGER)",
-                "CREATE TABLE BOOK_DOCAUTOR (BookId INTEGER, AuthorId INTEGER, SortKey INTEGER)");
+            Execute(connectionString, BookTables);
             string path = new Book { Title = "Solaris", Genre = "sf", DocumentId = "doc-2", Authors = new[] { new Person { First = "Stanisław", Last = "Lem" } } }.Write(Path.Combine(root, "solaris.fb2"));
             var library = new OpenLibrary(connectionString);
             var parts = new CompositionContainer(new TypeCatalog(typeof(DataAccessBase), typeof(GroupCatalog), typeof(EventAggregator)));

@@ -528,6 +528,9 @@ namespace Fb2Library
             var bookRemoved = eventAggregator.GetEvent<BookRemovedEvent>();
             bookRemoved.Subscribe(ThreadOption.UIThread, OnBookDeleted);
 
+            // A book marked (read, to read, favourite, rating, label) shows its mark once the list is read again.
+            eventAggregator.GetEvent<BookMarkChanged>().Subscribe(ThreadOption.UIThread, e => UpdateSelection());
+
             var configChanged = eventAggregator.GetEvent<ConfigurationChangedEvent>();
             configChanged.Subscribe(ThreadOption.UIThread, OnConfigChanged);
 

@@ -257,6 +257,7 @@ namespace Fb2Library
 			eventAggregator.GetEvent<ConfigurationChangedEvent>().Subscribe(ThreadOption.UIThread, OnConfigurationChanged);
 			eventAggregator.GetEvent<ScreenOrientationChangedEvent>().Subscribe(ThreadOption.UIThread, OnScreenOrientationChanged);
 			eventAggregator.GetEvent<CurrentUserChangedEvent>().Subscribe(ThreadOption.UIThread, OnCurrentUserChanged);
+			eventAggregator.GetEvent<BookMarkChanged>().Subscribe(ThreadOption.UIThread, e => LoadLibraryAsync());
 			eventAggregator.GetEvent<NetworkStatusChangedEvent>().Subscribe(ThreadOption.UIThread, OnNetworkStatusChanged);
 
 			layout = layoutManager.CreateLayout(XamlPathUri.ToString());

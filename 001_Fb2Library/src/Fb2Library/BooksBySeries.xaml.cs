@@ -771,6 +771,7 @@ namespace Fb2Library
 
 			CurrentCultureChangedEvent currentCultureChangedEvent = EventAggregator.GetEvent<CurrentCultureChangedEvent>();
 			currentCultureChangedEvent.Subscribe(ThreadOption.UIThread, e => SequenceList_UpdateContextMenu());
+			EventAggregator.GetEvent<BookMarkChanged>().Subscribe(ThreadOption.UIThread, e => UpdateBookList());
 
 			// Text options and the hide flag are set after the subscriptions, so config changes
 			// made after this point are not lost.

@@ -128,6 +128,7 @@ namespace Fb2Library {
       _eventAggregator.GetEvent<ConnectionStringChangedEvent>().Subscribe(ThreadOption.UIThread, OnConnectionStringChanged);
       _eventAggregator.GetEvent<ConfigurationChangedEvent>().Subscribe(ThreadOption.UIThread, OnConfigurationChanged);
       _eventAggregator.GetEvent<CurrentUserChangedEvent>().Subscribe(ThreadOption.UIThread, OnCurrentUserChanged);
+      _eventAggregator.GetEvent<BookMarkChanged>().Subscribe(ThreadOption.UIThread, a => CollectionChanged());
       _view = _layoutManager.CreateLayout("/LibraryBrowser.xaml");
       _view.RegisterControl(bookList);
       _eventAggregator.GetEvent<ViewClosedEvent>().Subscribe(ThreadOption.PublisherThread, OnViewClosed);

@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using BLToolkit.Data;
+using BLToolkit.Data.DataProvider;
+using Fb2Library.Entities;
+using Fb2Library.EventBroker;
+using Fb2Library.Events;
+using Fb2Library.Import;
+using Fb2Library.Providers;
+using Fb2Library.Services;
+using Xunit;
+using IServiceProvider = Fb2Library.Providers.IServiceProvider;
+
+namespace Fb2Library.Tests
+{
+    /// <summary>
+    /// The joins the pages and the book and author actions make through the event broker, where they run beneath
+    /// WPF. The pages, the library browser, the collection commands and SaveToDiskCommand derive from WPF types that
+    /// Mono can't load, so their composition is followed through the code only (see README).
+    /// </summary>
+    public class PageJoinsTests : IDisposable
+    {
+        private readonly string root = Path.Combine(Path.GetTempPath(), "page-joins-" + Guid.NewGuid().ToString("N"));
+        private readonly string connectionString;
+
+        public PageJoinsTests()
+        {
+            Directory.CreateDirectory(root);
+            connectionString = "Data Source=" + Path.Combine(root, "library.db");
+        }
+
+        public void Dispose()
+        {
+            SQLiteConnection.ClearAllPools();
+            Directory.Delete(root, true);
+        }
+
+        private CompositionContainer Compose(params Type[] parts)
+        {
+            var container = new CompositionContainer(new TypeCatalog(parts.Concat(new[] { typeof(EventAggregator), typeof(GroupCatalog) })));
+            var library = new ImportTests.OpenLibrary(connectionString);
+            var batch = new CompositionBatch();
+            batch.AddExportedValue<IConnectionProvider>(library);
+            batch.AddExportedValue<IDatabaseInfoProvider>(library);
+            batch.AddExportedValue<IUserInfoProvider>(new ImportTests.LibraryUser());
+            batch.AddExportedValue<IServiceProvider>(new BookActionsTests.NoStorage());
+            container.Compose(batch);
+            return container;
+        }
+
+        /// <summary>
+        /// The author lookup the Firebird libraries import through (AuthorCache) hears that a merged author is gone,
+        /// so no book is linked to its deleted row afterwards.
+        /// </summary>
+        [Fact]
+        public void AMergedAuthorIsNoLongerFoundByTheImportsAuthorLookup()
+        {
+            ImportTests.Execute(connectionString, BookActionsTests.AuthorsLibrary);
+            CompositionContainer parts = Compose(typeof(AuthorInfoService), typeof(AuthorCache));
+            var lookup = parts.GetExportedValue<AuthorCache>();
+            var tolstoi = new AuthorRecord { LastName = "Tolstoi", FirstName = "Lev" };
+
+            using (var db = new DbManager(new SqliteDataProvider(), connectionString))
+            {
+                Assert.Equal(2, lookup.FindAuthor(tolstoi, db).Id);
+
+                parts.GetExportedValue<IAuthorInfoService>().MergeAuthors(new TaskToken("Merge", 100, false), 2, 1, false, false).Wait();
+
+                Author found = lookup.FindAuthor(tolstoi, db);
+                Assert.NotEqual(2, found == null ? 0 : found.Id);
+            }
+        }
+
+        /// <summary>
+        /// Writing a book announces what the pages count by: the author it created, then the new book with its
+        /// authors; written again under another author, the book's author links before and after.
+        /// </summary>
+        [Fact]
+        public void WritingABookAnnouncesItsNewAuthorThenTheBookAddedAndUpdated()
+        {
+            ImportTests.Execute(connectionString, ImportTests.BookTables);
+            CompositionContainer parts = Compose(typeof(DataAccessBase));
+            var heard = new List<string>();
+            var events = parts.GetExportedValue<IEventAggregator>();
+            events.GetEvent<AuthorAddedEvent>().Subscribe(ThreadOption.PublisherThread, true, e => heard.Add("author " + e.Author.Id));
+            events.GetEvent<BookAddedEvent>().Subscribe(ThreadOption.PublisherThread, true, e => heard.Add("added " + e.Book.BookId + " by " + string.Join(",", e.Authors.Select(a => a.Id))));
+            events.GetEvent<BookUpdatedEvent>().Subscribe(ThreadOption.PublisherThread, true, e => heard.Add("updated " + e.Book.BookId + " from " + string.Join(",", e.Authors) + " to " + string.Join(",", e.UpdatedAuthors)));
+            var book = new BookInfo();
+
+            using (var import = new ImportTests())
+            using (var db = new DbManager(new SqliteDataProvider(), connectionString))
+            {
+                foreach (string author in new[] { "Lem", "Strugatsky" })
+                {
+                    string path = new ImportTests.Book { Title = "Solaris", Genre = "sf", DocumentId = "doc-2", Authors = new[] { new ImportTests.Person { First = "S.", Last = author } } }
+                        .Write(Path.Combine(root, author + ".fb2"));
+                    parts.GetExportedValue<DataAccessBase>().UpdateFictionBook(db, book, import.ReadThroughFactory(path), UpdateBookFields.All);
+                }
+            }
+
+            Assert.Equal(new[] { "author 1", "added 5 by 1", "author 2", "updated 5 from 1 to 2" }, heard);
+        }
+    }
+}
