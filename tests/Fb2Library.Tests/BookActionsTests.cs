@@ -60,7 +60,7 @@ namespace Fb2Library.Tests
         }
 
 
-        private sealed class NoStorage : IServiceProvider
+        internal sealed class NoStorage : IServiceProvider
         {
             public IStorageService Storage { get { return null; } }
         }
@@ -71,6 +71,7 @@ namespace Fb2Library.Tests
             var batch = new CompositionBatch();
             batch.AddExportedValue<IConnectionProvider>(library);
             batch.AddExportedValue<IServiceProvider>(new NoStorage());
+            batch.AddExportedValue<Fb2Library.EventBroker.IEventAggregator>(new Fb2Library.EventBroker.EventAggregator());
             container.Compose(batch);
             return container.GetExportedValue<T>();
         }
