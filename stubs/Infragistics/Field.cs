@@ -146,9 +146,21 @@ namespace Infragistics.Windows.DataPresenter
 			this.owner = owner;
 		}
 
+		/// <summary>
+		/// As the grid makes a layout for data it has none for, a key no layout has gets a new, empty one.
+		/// </summary>
 		public FieldLayout this[string key]
 		{
-			get { return this.FirstOrDefault(l => Equals(l.Key, key)); }
+			get
+			{
+				FieldLayout layout = this.FirstOrDefault(l => Equals(l.Key, key));
+				if (layout == null)
+				{
+					layout = new FieldLayout { Key = key };
+					Add(layout);
+				}
+				return layout;
+			}
 		}
 
 		public int IndexOfKey(object key)

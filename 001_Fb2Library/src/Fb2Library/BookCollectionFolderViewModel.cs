@@ -93,7 +93,7 @@ namespace Fb2Library
                                     model = new BookCollectionViewModel(_connectionProvider, TextSanitizer.ToSlug(collection.Name), collection.CollectionId);
                                     break;
                                 case (int)CollectionType.SmartCollection:
-                                    var folder = new FilteredBookCollectionViewModel(_connectionProvider, collection.Filter, TextSanitizer.ToSlug(collection.Name), _collectionId);
+                                    var folder = new FilteredBookCollectionViewModel(_connectionProvider, collection.Filter, TextSanitizer.ToSlug(collection.Name), collection.CollectionId);
                                     folder.Limit = collection.Limit;
                                     folder.MaxCount = collection.MaxCount;
                                     model = folder;
