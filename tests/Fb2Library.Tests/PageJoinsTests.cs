@@ -119,5 +119,27 @@ namespace Fb2Library.Tests
 
             Assert.Equal(new[] { "author 1", "added 5 by 1", "author 2", "updated 5 from 1 to 2" }, heard);
         }
+
+        /// <summary>
+        /// Add a new book... of the authors page: an empty book is written through the library's access provider under
+        /// the selected author, linked to it, with no author created.
+        /// </summary>
+        [Fact]
+        public void AddANewBookWritesAnEmptyBookUnderTheSelectedAuthor()
+        {
+            ImportTests.Execute(connectionString, ImportTests.BookTables);
+            ImportTests.Execute(connectionString, "INSERT INTO Authors (AuthorId, FirstName, LastName) VALUES (7, 'Stanisław', 'Lem')");
+            CompositionContainer parts = Compose(typeof(DataAccessBase));
+            var library = (ImportTests.OpenLibrary)parts.GetExportedValue<IConnectionProvider>();
+            library.AccessProvider = parts.GetExportedValue<DataAccessBase>();
+
+            BookInfo book = AddEmptyBook.Write(library, new Author { Id = 7, FirstName = "Stanisław", LastName = "Lem" });
+
+            using (var db = new DbManager(new SqliteDataProvider(), connectionString))
+            {
+                Assert.Equal(new[] { 7 }, db.GetTable<BookAuthor>().Where(x => x.BookId == book.BookId).Select(x => x.AuthorId).ToArray());
+                Assert.Equal(1, db.GetTable<Author>().Count());
+            }
+        }
     }
 }

@@ -214,6 +214,7 @@ namespace Fb2Library
                 MenuItem menuItem = containerProvider != null ? containerProvider.CreateItemContainer(lazyCommand.Value) : new MenuItem();
                 menuItem.Command = lazyCommand.Value;
                 menuItem.Header = MetadataExtensions.FirstValue<string>(lazyCommand.Metadata.LabelTitle);
+                menuItem.HeaderTemplate = MetadataExtensions.FirstValue<object>((object[])lazyCommand.Metadata.LabelTemplate) as DataTemplate;
                 menuItem.IsCheckable = MetadataExtensions.FirstValue<bool>(lazyCommand.Metadata.IsCheckable);
                 if (MetadataExtensions.FirstValue<bool>(lazyCommand.Metadata.BeginGroup) && menuItems.Count > 0)
                 {

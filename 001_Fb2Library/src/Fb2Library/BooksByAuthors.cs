@@ -1272,6 +1272,16 @@ namespace Fb2Library
             }
         }
 
+        private void OnAddEmptyBookCommandExecuted(object sender, ExecutedRoutedEventArgs e)
+        {
+            AddEmptyBook.Execute(connectionProvider, navigation, SelectedAuthor);
+        }
+
+        private void OnAddEmptyBookCommandCanExecute(object sender, CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = SelectedAuthor != null && !databaseInfoProvider.IsReadOnly;
+        }
+
         private void OnViewMetadataCanExecuted(object sender, CanExecuteRoutedEventArgs e)
         {
             var author = SelectedAuthor;
@@ -1309,9 +1319,9 @@ namespace Fb2Library
                 {
                     menuItems.Add(new Separator());
                 }
-                // Every command receives the grid's Target as its parameter through a binding, so
-                // it sees the current value when it runs.
-                var binding = new Binding("Target") {Source = dataGrid};
+                // Every command receives the grid's selected records as its parameter through a
+                // binding, so it sees the current selection when it runs.
+                var binding = new Binding("SelectedItems.Records") {Source = dataGrid};
                 menuItem.SetBinding(MenuItem.CommandParameterProperty, binding);
                 menuItems.Add(menuItem);
                 // Commands that provide further commands become submenus, built recursively.

@@ -931,6 +931,17 @@ namespace Fb2Library
 			}
 		}
 
+		private void OnAddEmptyBookCommand(object sender, ExecutedRoutedEventArgs e)
+		{
+			AddEmptyBook.Execute(connectionProvider, navigationService, SelectedGenres[0]);
+		}
+
+		private void OnCanAddEmptyBookCommand(object sender, CanExecuteRoutedEventArgs e)
+		{
+			// A book goes under one genre; a group or an empty selection disables the command.
+			e.CanExecute = SelectedGenres != null && SelectedGenres.Count == 1 && !databaseInfoProvider.IsReadOnly;
+		}
+
 		private void OnRecordActivatedThrottled(EventPattern<RecordActivatedEventArgs> pattern)
 		{
 			// Throttle delivers on a timer thread, so the grid and dependency properties have to

@@ -1490,6 +1490,18 @@ namespace Fb2Library
 		}
 		#endregion ShowBooksExecuted
 
+		#region AddEmptyBookExecuted
+		private void AddEmptyBookExecuted(object sender, ExecutedRoutedEventArgs e)
+		{
+			AddEmptyBook.Execute(ConnectionProvider, Navigation, SelectedSequence);
+		}
+
+		private void AddEmptyBook_CanExecute(object sender, CanExecuteRoutedEventArgs e)
+		{
+			e.CanExecute = SelectedSequence != null && !DatabaseInfoProvider.IsReadOnly;
+		}
+		#endregion AddEmptyBookExecuted
+
 		#region CommandBinding_CanExecute
 		private void CommandBinding_CanExecute(object sender, CanExecuteRoutedEventArgs e)
 		{

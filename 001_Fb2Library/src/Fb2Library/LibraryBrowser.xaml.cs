@@ -93,6 +93,11 @@ namespace Fb2Library {
       set { _databaseInfoProvider = value; }
     }
 
+    [Import(typeof (System.Windows.Navigation.NavigationService))]
+    protected System.Windows.Navigation.NavigationService Navigation {
+      set { _navigation = value; }
+    }
+
     [Import(typeof (NewCollectionFolderCommandContract))]
     protected ICommand NewCollectionFolderCommand {
       set { _newCollectionFolderCommand = value; }
@@ -229,6 +234,7 @@ namespace Fb2Library {
     private ILayoutManager _layoutManager;
     private IImageLoadingService _loadingService;
     private IDatabaseInfoProvider _databaseInfoProvider;
+    private System.Windows.Navigation.NavigationService _navigation;
     private ICommand _newCollectionFolderCommand;
     private ICommand _newCollectionCommand;
     private ICommand _newSmartCollectionCommand;
@@ -533,6 +539,11 @@ namespace Fb2Library {
 
     private void TreeView_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e) {
       SelectedFolder = e.NewValue as AbstractFolderViewModel;
+      // A plain collection (not a folder, not a smart collection) opens in the collection page, where its books can
+      // be removed from it.
+      if (SelectedFolder != null && SelectedFolder.GetType() == typeof (BookCollectionViewModel)) {
+        _navigation.Navigate(new NavigationTarget(new Uri(Collection.SourcePath, UriKind.Relative), SelectedFolder));
+      }
     }
 
     #endregion
