@@ -376,4 +376,7 @@ BEGIN
 END^
 SET TERM ; ^
 
+/* Every library the program creates has its owner, who logs on without a password (MainWindow.GuessUserInfo). */
+INSERT INTO USERS (UserName, IsOwner, CanEdit) VALUES ('owner', '1', '1');
+
 COMMIT;

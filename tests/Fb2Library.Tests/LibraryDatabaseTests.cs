@@ -109,6 +109,10 @@ namespace Fb2Library.Tests
                 // The user row MainWindow.AuthenticateUser looks up by name before it compares the password.
                 using (DbManager db = provider.CreateDbManager(provider.ConnectionString))
                 {
+                    // The owner MainWindow.GuessUserInfo logs on at open: the library's, with no password.
+                    UserInfo owner = db.GetTable<UserInfo>().First(ui => ui.IsOwner);
+                    Assert.False(owner.HasPassword);
+
                     db.SetCommand("INSERT INTO USERS (UserName, UserPass, HasPassword, IsOwner) VALUES (@name, @pass, 1, 1)",
                         db.Parameter("@name", "reader"), db.Parameter("@pass", "secret")).ExecuteNonQuery();
                     UserInfo user = db.GetTable<UserInfo>().FirstOrDefault(ui => ui.UserName == "reader");
