@@ -273,6 +273,22 @@ namespace Fb2Library.Tests
         }
 
         [Fact]
+        public void WebServerPageStartOnATakenPortIsRecordedAsFailed()
+        {
+            // A second module on the port the library's server holds, started by the Web Server page's Start.
+            var config = new HttpdConfig();
+            config.Section.ListenOn = IPAddress.Loopback;
+            config.Section.ServerPort = server.Port;
+            var module = new HttpdModule(new CompositionContainer(), config);
+            module.Initialize();
+            var model = new Fb2Library.Httpd.Options.HttpModuleViewModel(module);
+
+            model.StartCommand.Execute(null);
+
+            Assert.True(model.IsStartFailed);
+        }
+
+        [Fact]
         public void TheOpdsCatalogListsTheLibrarysAuthorsSeriesAndGenresWithWorkingLinks()
         {
             XElement root = server.Feed("/opds");

@@ -32,8 +32,8 @@ namespace Fb2Library.Httpd.Options
 			// The module keeps this view model alive through the handler, which is never removed.
 			this.httpdModule.IsStartedChanged += OnIsStartedChanged;
 
-			this.startServerCommand = new StartServerCommand(httpdModule);
-			this.stopServerCommand = new StopServerCommand(httpdModule);
+			this.startServerCommand = new StartServerCommand(this, httpdModule);
+			this.stopServerCommand = new StopServerCommand(this, httpdModule);
 		}
 
 		private void OnIsStartedChanged(object sender, EventArgs e)
@@ -174,13 +174,16 @@ namespace Fb2Library.Httpd.Options
 
 		private sealed class StartServerCommand : ServerCommandBase
 		{
-			public StartServerCommand(IHttpdModule module) : base(module)
+			private readonly HttpModuleViewModel owner;
+
+			public StartServerCommand(HttpModuleViewModel owner, IHttpdModule module) : base(module)
 			{
+				this.owner = owner;
 			}
 
 			protected override void Execute(IHttpdModule module)
 			{
-				module.Start();
+				owner.Start();
 			}
 
 			/// <summary>
@@ -198,13 +201,16 @@ namespace Fb2Library.Httpd.Options
 
 		private sealed class StopServerCommand : ServerCommandBase
 		{
-			public StopServerCommand(IHttpdModule module) : base(module)
+			private readonly HttpModuleViewModel owner;
+
+			public StopServerCommand(HttpModuleViewModel owner, IHttpdModule module) : base(module)
 			{
+				this.owner = owner;
 			}
 
 			protected override void Execute(IHttpdModule module)
 			{
-				module.Stop();
+				owner.Stop();
 			}
 
 			protected override bool CanExecute(IHttpdModule module)
