@@ -422,6 +422,10 @@ namespace Fb2Library
         [STAThread]
         public static void Main(string[] args)
         {
+            // MainWindow.Authenticate runs the log-in dialog inline on the dispatcher's scheduler, which needs
+            // every dispatcher operation to share one synchronization context; set before any dispatcher reads it.
+            BaseCompatibilityPreferences.ReuseDispatcherSynchronizationContextInstance = true;
+
             // Called before the single-instance check, so a second instance runs it too.
             ConfigureApplicationDirectories();
 
