@@ -395,6 +395,7 @@ namespace Fb2Library
 
 				Owner.notifications.Add(Notification);
 				Owner.NotifyPropertyChanged(StringTable.Get(2004122929));
+				Owner.NotifyPropertyChanged("ActiveNotification");
 
 				// No continuation options are given, so the notification is removed however the
 				// completion task ends, faulted and canceled included.
@@ -405,6 +406,7 @@ namespace Fb2Library
 			{
 				Owner.notifications.Remove(Notification);
 				Owner.NotifyPropertyChanged(StringTable.Get(2004122929));
+				Owner.NotifyPropertyChanged("ActiveNotification");
 			}
 		}
 

@@ -199,8 +199,7 @@ namespace Fb2Library
 				if (activeViewUri != null)
 				{
 					// The key drops the query and fragment, so every variant of a view URI maps to
-					// the same layout command list. The indexer throws if the view has no
-					// registered entry.
+					// the same layout command list. A view with no layouts gets an empty list.
 					Uri baseUri = new Uri(App.BaseUri, activeViewUri);
 					Uri key = new Uri(baseUri.LocalPath, UriKind.Relative);
 
@@ -690,6 +689,9 @@ namespace Fb2Library
 		{
 			Action action = () =>
 			{
+				// The active view is the page the target is shown in, the URI its layouts are listed under.
+				ActiveViewUri = GetPageUri(target, new Uri(App.BaseUri, target.Uri));
+
 				if (pages.ContainsKey(target.Uri))
 				{
 					TabItem tabItem = pages[target.Uri];
@@ -700,8 +702,6 @@ namespace Fb2Library
 					{
 						tabItem.IsSelected = true;
 					}
-
-					NotifyPropertyChanged("ActiveViewUri");
 				}
 			};
 
@@ -927,6 +927,13 @@ namespace Fb2Library
 		private void OnActiveViewChanged()
 		{
 			NotifyPropertyChanged("ActiveViewUri");
+			NotifyPropertyChanged("SwitchLayoutCommands");
+		}
+
+		private void NotificationButton_Click(object sender, RoutedEventArgs e)
+		{
+			// The button's data is the active notice's button that closes it.
+			ActiveNotification.Close((TaskDialogButtonData)((FrameworkElement)sender).DataContext);
 		}
 	}
 }
