@@ -443,6 +443,7 @@ using Fb2Library.Entities;
         /// </summary>
         protected override void OnSequenceAdded(Fb2Library.Entities.SequenceInfo sequence)
         {
+            base.OnSequenceAdded(sequence);
             if (_sequencesCatalog == null)
             {
                 lock (_syncRootS)

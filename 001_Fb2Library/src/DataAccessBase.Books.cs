@@ -23,8 +23,9 @@ internal partial class DataAccessBase : IStandardDataAccessProvider
 	/// Looks up or creates the people and series the document names, rewrites the fields
 	/// updateFields selects and, with Authors (with the translators and document authors),
 	/// Sequences and Genres, the book's links to them.
-	/// Authors created on the way are announced through OnAuthorAdded once the record is written, then the book
-	/// through BookAddedEvent, or, when it was in the library, BookUpdatedEvent with its links before and after.
+	/// Authors and series created on the way are announced through OnAuthorAdded and OnSequenceAdded once the record
+	/// is written, then the book through BookAddedEvent, or, when it was in the library, BookUpdatedEvent with its links
+	/// before and after.
 	/// </summary>
 	public IDataAccessResult UpdateFictionBook(DbManager db, BookInfo book, IFictionBook fictionBook, UpdateBookFields updateFields)
 	{
@@ -32,7 +33,7 @@ internal partial class DataAccessBase : IStandardDataAccessProvider
 		List<Author> authors = fictionBook.TitleInfo.Authors.Select(a => FindOrCreateAuthor(a, db, transaction)).ToList();
 		List<Author> translators = fictionBook.TitleInfo.Translators.Select(a => FindOrCreateTranslator(a, db, transaction)).ToList();
 		List<Author> documentAuthors = fictionBook.DocumentInfo.Authors.Select(a => FindOrCreateDocumentAuthor(a, db)).ToList();
-		List<Fb2Library.Entities.SequenceInfo> sequences = fictionBook.TitleInfo.Sequences.Select(s => FindOrCreateSequence(s, db)).ToList();
+		List<Fb2Library.Entities.SequenceInfo> sequences = fictionBook.TitleInfo.Sequences.Select(s => FindOrCreateSequence(s, db, transaction)).ToList();
 		List<IGenreInfoNode> internalGenres = fictionBook.TitleInfo.Genres.ToList();
 		List<SettingGroup> genres = internalGenres.Select(g => GenreTable[g.Genre]).Where(g => g != null).Distinct().ToList();
 
@@ -73,6 +74,8 @@ internal partial class DataAccessBase : IStandardDataAccessProvider
 		}
 		foreach (Author author in transaction.AddedAuthors)
 			OnAuthorAdded(author);
+		foreach (Fb2Library.Entities.SequenceInfo sequence in transaction.AddedSequences)
+			OnSequenceAdded(sequence);
 		if (isNew)
 		{
 			EventAggregator.GetEvent<BookAddedEvent>().Publish(new BookAddedEventArgs(info, authors, sequences));
@@ -194,10 +197,16 @@ internal partial class DataAccessBase : IStandardDataAccessProvider
 	private sealed class DataAccessTransaction : IDataAccessTransaction
 	{
 		private readonly List<Author> addedAuthors = new List<Author>();
+		private readonly List<Fb2Library.Entities.SequenceInfo> addedSequences = new List<Fb2Library.Entities.SequenceInfo>();
 
 		public IList<Author> AddedAuthors
 		{
 			get { return this.addedAuthors; }
+		}
+
+		public IList<Fb2Library.Entities.SequenceInfo> AddedSequences
+		{
+			get { return this.addedSequences; }
 		}
 	}
 

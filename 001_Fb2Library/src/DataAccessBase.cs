@@ -229,19 +229,23 @@ internal partial class DataAccessBase : IPartImportsSatisfiedNotification
 		return sequence;
 	}
 
-	protected Fb2Library.Entities.SequenceInfo FindOrCreateSequence(ISequenceInfoNode node, DbManager db)
+	protected Fb2Library.Entities.SequenceInfo FindOrCreateSequence(ISequenceInfoNode node, DbManager db, IDataAccessTransaction transaction)
 	{
 		Fb2Library.Entities.SequenceInfo sequence = FindSequence(node, db);
 		if (sequence != null)
 			return sequence;
 		sequence = new Fb2Library.Entities.SequenceInfo { SequenceName = node.Name };
 		sequence.SequenceId = Convert.ToInt32(db.GetTable<Fb2Library.Entities.SequenceInfo>().InsertWithIdentity(() => new Fb2Library.Entities.SequenceInfo { SequenceName = node.Name }));
-		OnSequenceAdded(sequence);
+		transaction.AddedSequences.Add(sequence);
 		return new Fb2Library.Entities.SequenceInfo(sequence) { SequenceNumber = node.Number };
 	}
 
+	/// <summary>
+	/// Called for each series a finished write created; announces it through SequenceAddedEvent.
+	/// </summary>
 	protected virtual void OnSequenceAdded(Fb2Library.Entities.SequenceInfo sequence)
 	{
+		EventAggregator.GetEvent<Fb2Library.Events.SequenceAddedEvent>().Publish(new Fb2Library.Events.SequenceAddedEventArgs(sequence));
 	}
 
 	#endregion

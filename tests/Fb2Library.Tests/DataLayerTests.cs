@@ -116,11 +116,12 @@ namespace Fb2Library.Tests
             public string AuthorInfo { get { return null; } }
         }
 
-        private sealed class BookWrite : Fb2Library.Import.IDataAccessTransaction
+        internal sealed class BookWrite : Fb2Library.Import.IDataAccessTransaction
         {
             private readonly List<Fb2Library.Entities.Author> authors = new List<Fb2Library.Entities.Author>();
 
             public IList<Fb2Library.Entities.Author> AddedAuthors { get { return authors; } }
+            public IList<Fb2Library.Entities.SequenceInfo> AddedSequences { get { return null; } }
         }
 
         [Fact]

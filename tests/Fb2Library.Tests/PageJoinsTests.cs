@@ -141,5 +141,31 @@ namespace Fb2Library.Tests
                 Assert.Equal(1, db.GetTable<Author>().Count());
             }
         }
+
+        /// <summary>
+        /// A book naming a series the library hasn't got announces the series, once written and before the book, to
+        /// the series page; through the Firebird import's access provider (AuthorCache), which keeps series too.
+        /// </summary>
+        [Fact]
+        public void WritingABookWithANewSeriesAnnouncesTheSeriesBeforeTheBook()
+        {
+            ImportTests.Execute(connectionString, ImportTests.BookTables);
+            ImportTests.Execute(connectionString, "CREATE TABLE Sequences (SequenceId INTEGER PRIMARY KEY, SequenceName TEXT, ParentId INTEGER)",
+                "ALTER TABLE Books ADD COLUMN SequenceId INTEGER", "ALTER TABLE Books ADD COLUMN Sequence TEXT", "ALTER TABLE Books ADD COLUMN SequenceNumber TEXT");
+            CompositionContainer parts = Compose(typeof(AuthorCache));
+            var heard = new List<string>();
+            var events = parts.GetExportedValue<IEventAggregator>();
+            events.GetEvent<SequenceAddedEvent>().Subscribe(ThreadOption.PublisherThread, true, e => heard.Add("series " + e.Sequence.SequenceId + " " + e.Sequence.SequenceName));
+            events.GetEvent<BookAddedEvent>().Subscribe(ThreadOption.PublisherThread, true, e => heard.Add("added " + e.Book.BookId));
+
+            using (var import = new ImportTests())
+            using (var db = new DbManager(new SqliteDataProvider(), connectionString))
+            {
+                string path = new ImportTests.Book { Title = "Solaris", Genre = "sf", DocumentId = "doc-2", Sequence = "Lem's novels", SequenceNumber = 4 }.Write(Path.Combine(root, "solaris.fb2"));
+                parts.GetExportedValue<AuthorCache>().UpdateFictionBook(db, new BookInfo(), import.ReadThroughFactory(path), UpdateBookFields.All);
+            }
+
+            Assert.Equal(new[] { "series 1 Lem's novels", "added 5" }, heard);
+        }
     }
 }
