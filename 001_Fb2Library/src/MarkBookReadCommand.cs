@@ -13,8 +13,8 @@ using Fb2Library.Properties;
 internal sealed class MarkBookReadCommand : MarkBookCommandBase
 {
     /// <summary>
-    /// Upserts the user's History row as read and marks any ToRead row as read, all in one
-    /// transaction.
+    /// Upserts the user's History row as read and favourite and marks any ToRead row as read, all in
+    /// one transaction.
     /// </summary>
     protected override void MarkAsRecord(DbManager db, BookInfo book, int userID)
     {
@@ -37,11 +37,12 @@ internal sealed class MarkBookReadCommand : MarkBookCommandBase
             }
             else
             {
-                // An existing row only gets Read set; Favorite and DateRead keep their earlier
-                // values, unlike a new row.
+                // An existing row gets Read and Favorite set; DateRead keeps its earlier value,
+                // unlike a new row.
                 db.GetTable<History>()
                     .Where(h => h.BookId == book.BookId && h.UserId == userID)
                     .Set(h => h.Read, true)
+                    .Set(h => h.Favorite, true)
                     .Update();
             }
 
