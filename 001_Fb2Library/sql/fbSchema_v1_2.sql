@@ -345,6 +345,11 @@ END^
 CREATE TRIGGER AUTHORS_BI FOR Authors ACTIVE BEFORE INSERT POSITION 0 AS
 BEGIN
   IF (NEW.AuthorId IS NULL) THEN NEW.AuthorId = GEN_ID(GEN_AUTHORS_ID, 1);
+  /* An author written without a full name (by the import or by editing a book) gets "Last First Middle", or else its
+     nickname, as its full and display name. An author from a collection file keeps the full name it brings. */
+  IF (NEW.FullName IS NULL) THEN NEW.FullName = COALESCE(NULLIF(TRIM(COALESCE(NEW.LastName || ' ', '')
+    || COALESCE(NEW.FirstName || ' ', '') || COALESCE(NEW.MiddleName, '')), ''), NEW.NickName);
+  IF (NEW.DisplayName IS NULL) THEN NEW.DisplayName = NEW.FullName;
 END^
 CREATE TRIGGER TRANSLATE_BI FOR TRANSLATE ACTIVE BEFORE INSERT POSITION 0 AS
 BEGIN

@@ -80,13 +80,14 @@ namespace Fb2Library.Tests
             private readonly DefaultFileSystemManager manager = new DefaultFileSystemManager();
             public readonly int Port = FreePort();
             public readonly IHttpdModule Module;
+            public readonly IConnectionProvider Library;
 
             public LibraryServer()
             {
                 // A library that keeps its books in the database (work mode 0).
                 FdpCreateDbOptions options = LibraryDatabaseTests.NewLibrary("library-1");
                 options.WorkMode = 0;
-                IConnectionProvider library = FirebirdSchemaTests.CreateLibrary(file, options);
+                IConnectionProvider library = Library = FirebirdSchemaTests.CreateLibrary(file, options);
                 using (DbManager db = library.CreateDbManager(library.ConnectionString))
                 {
                     string[] titles = { "Solaris", "The Invincible", "Fiasco", "Roadside Picnic" };
@@ -327,6 +328,36 @@ namespace Fb2Library.Tests
             XElement sf = server.Feed(EntryLink(group, "Научная фантастика"));
             Assert.Equal(new[] { "Fiasco", "Roadside Picnic" }, Titles(sf));
             Assert.Equal(new[] { "Solaris", "The Invincible" }, Titles(server.Feed(Link(sf, "next"))));
+        }
+
+        /// <summary>
+        /// An author the program writes (the import or a book's edit, through DataAccessBase as the open library
+        /// composes it) brings no full name; the library composes one, so the authors catalog lists it by name.
+        /// </summary>
+        [Fact]
+        public void AnAuthorTheProgramWritesIsListedByName()
+        {
+            var parts = new CompositionContainer(new TypeCatalog(typeof(DataAccessBase), typeof(GroupCatalog), typeof(EventAggregator), typeof(DatabaseSchemaManager)));
+            var batch = new CompositionBatch();
+            batch.AddExportedValue(server.Library);
+            batch.AddExportedValue<IUserInfoProvider>(new ImportTests.LibraryUser());
+            batch.AddExportedValue<IAnalyticsMonitor>(null);
+            batch.AddExportedValue<IConfigManager>(null);
+            parts.Compose(batch);
+            // The fixture's authors were written with their ids, past which the library's generator is set.
+            FirebirdSchemaTests.Execute(server.Library, "SET GENERATOR GEN_AUTHORS_ID TO 2");
+            using (DbManager db = server.Library.CreateDbManager(server.Library.ConnectionString))
+            {
+                int id = parts.GetExportedValue<DataAccessBase>().FindOrCreateAuthor(new AuthorRecord { FirstName = "Kir", LastName = "Bulychev" }, db, new DataLayerTests.BookWrite()).Id;
+                try
+                {
+                    Assert.Contains("Bulychev Kir", Titles(server.Feed("/opds/authors")));
+                }
+                finally
+                {
+                    db.GetTable<Author>().Where(a => a.AuthorId == id).Delete();
+                }
+            }
         }
 
         [Fact]
