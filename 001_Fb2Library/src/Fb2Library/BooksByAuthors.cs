@@ -702,7 +702,7 @@ namespace Fb2Library
         private static System.Linq.Expressions.Expression<Func<Author, string>> DisplayNameExpression()
         {
             var a = System.Linq.Expressions.Expression.Parameter(typeof(Author), "author");
-            var f = System.Linq.Expressions.Expression.Constant(default(string), typeof(string));
+            var f = System.Linq.Expressions.Expression.Property(a, typeof(Author).GetMethod("get_DisplayName"));
             return System.Linq.Expressions.Expression.Lambda<Func<Author, string>>(f, a);
         }
 

@@ -83,6 +83,15 @@ namespace Fb2Library.Models
 			}
 		}
 
+		/// <summary>
+		/// The name the page shows (its grid's field, the merge window, the clipboard): the one its author query
+		/// reads into FullName.
+		/// </summary>
+		public override string DisplayName
+		{
+			get { return FullName; }
+		}
+
 		[Column(CanBeNull = false, Name = "ISALIAS")]
 		public bool IsAlias
 		{
