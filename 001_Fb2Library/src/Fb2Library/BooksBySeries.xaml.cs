@@ -942,10 +942,17 @@ namespace Fb2Library
 			int sequenceId = sequence.SequenceId;
 			using (DbManager db = new DbManager(ConnectionProvider.DataProvider, ConnectionProvider.ConnectionString))
 			{
-				var query = VirtualFolderViewModel.GetBaseQuery(db, UserInfoProvider.CurrentUserId)
-					.Where(b => db.GetTable<BookSequence>().Any(l => l.BookId == b.BookId && l.SequenceId == sequenceId));
-				books = new BookBuffer<BookViewModel>(query.ToList());
+				books = new BookBuffer<BookViewModel>(GetSeriesBooks(db, UserInfoProvider.CurrentUserId, sequenceId).ToList());
 			}
+		}
+
+		/// <summary>
+		/// The books of a series with the user's marks (this page's book list and the series books page).
+		/// </summary>
+		internal static IQueryable<BookViewModel> GetSeriesBooks(DbManager db, int userId, int sequenceId)
+		{
+			return VirtualFolderViewModel.GetBaseQuery(db, userId)
+				.Where(b => db.GetTable<BookSequence>().Any(l => l.BookId == b.BookId && l.SequenceId == sequenceId));
 		}
 
 		/// <summary>

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Controls;
 using BLToolkit.Data;
-using Fb2Library.Entities;
 using Fb2Library.Models;
 using Fb2Library.Providers;
 
@@ -69,8 +68,7 @@ namespace Fb2Library
 				{
 					using (DbManager db = new DbManager(connectionProvider.DataProvider, connectionProvider.ConnectionString))
 					{
-						return VirtualFolderViewModel.GetBaseQuery(db, userId)
-							.Where(b => db.GetTable<BookSequence>().Any(l => l.BookId == b.BookId && l.SequenceId == sequenceId)).ToList();
+						return BooksBySeries.GetSeriesBooks(db, userId, sequenceId).ToList();
 					}
 				})
 				.ContinueWith(t =>
