@@ -253,9 +253,9 @@ namespace Fb2Library
 			_xslt.Load("Fb2Reader.xsl", settings, new MarkedTextUriResolver());
 
 			AddHandler(Hyperlink.RequestNavigateEvent, new RequestNavigateEventHandler(OnRequestNavigate));
-			Type flowDocumentPageViewer = typeof(FrameworkElement).Assembly.GetType("System.Windows.Documents.FlowDocumentPageViewer");
-			_saveMethod = flowDocumentPageViewer.GetMethod("SaveToJournal");
-			_loadMethod = flowDocumentPageViewer.GetMethod("LoadFromJournal");
+			Type journalState = typeof(FrameworkElement).Assembly.GetType("MS.Internal.AppModel.IJournalState");
+			_saveMethod = journalState.GetMethod("GetJournalState");
+			_loadMethod = journalState.GetMethod("RestoreJournalState");
 			_documentPageViewProperty = typeof(FlowDocumentReader).GetProperty("DocumentPageView", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 			if (_documentPageViewProperty != null)
 			{
