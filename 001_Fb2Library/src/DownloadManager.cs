@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Mime;
+using System.Threading;
 using System.Threading.Tasks;
 using Fb2Library.Config;
 using Fb2Library.Entities;
@@ -79,10 +80,12 @@ internal sealed partial class DownloadManager : IDownloadManager, IPartImportsSa
 
 	/// <summary>
 	/// Downloads the waiting items of the token one after another on a pool thread, then ends the
-	/// token.
+	/// token on the thread that began the download where it has a synchronization context (the
+	/// dialog's), else on the pool thread.
 	/// </summary>
 	public void BeginDownload(IDownloadToken token)
 	{
+		SynchronizationContext context = SynchronizationContext.Current;
 		Task.Factory.StartNew(() =>
 		{
 			foreach (DownloadItem item in token.DownloadQueue.OfType<DownloadItem>().Where(x => x.DownloadStatus == DownloadQueueItemStatus.Waiting).ToList())
@@ -95,7 +98,10 @@ internal sealed partial class DownloadManager : IDownloadManager, IPartImportsSa
 				DownloadBook(item);
 				token.Step(1);
 			}
-			token.EndTask();
+			if (context != null)
+				context.Post(state => token.EndTask(), null);
+			else
+				token.EndTask();
 		});
 	}
 

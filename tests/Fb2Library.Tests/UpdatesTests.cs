@@ -238,6 +238,38 @@ namespace Fb2Library.Tests
             return token;
         }
 
+        // A thread that runs what is posted to it, as the dialog's dispatcher does.
+        private sealed class ThreadContext : SynchronizationContext
+        {
+            public readonly BlockingCollection<Action> Work = new BlockingCollection<Action>();
+            public override void Post(SendOrPostCallback d, object state) { Work.Add(() => d(state)); }
+        }
+
+        [Fact]
+        public void DownloadBegunOnAThreadWithAContextEndsOnIt()
+        {
+            string downloads = Path.Combine(Path.GetTempPath(), "downloads-" + Guid.NewGuid().ToString("N"));
+            using (var server = new LocalServer(request => Tuple.Create(404, new byte[0])))
+            using (CompositionContainer container = ComposeDownloads(downloads, new LibraryWindowExports(), new DefaultFileSystemManager()))
+            {
+                IDownloadManager manager = container.GetExportedValue<IDownloadManager>();
+                IDownloadToken token = manager.Download(new BookInfo { BookId = 7, Extension = ".fb2", FilePath = "http://127.0.0.1:" + server.Port + "/b/7/download" });
+                var context = new ThreadContext();
+                int endedOn = 0;
+                var dialog = new Thread(() =>
+                {
+                    SynchronizationContext.SetSynchronizationContext(context);
+                    token.TaskCompleted += (sender, e) => { endedOn = Thread.CurrentThread.ManagedThreadId; context.Work.CompleteAdding(); };
+                    manager.BeginDownload(token);
+                    foreach (Action work in context.Work.GetConsumingEnumerable())
+                        work();
+                });
+                dialog.Start();
+                Assert.True(dialog.Join(20000));
+                Assert.Equal(dialog.ManagedThreadId, endedOn);
+            }
+        }
+
         [Fact]
         public void DownloadAnsweredWith404MarksTheItemFailed()
         {
