@@ -83,7 +83,7 @@ namespace Fb2Library.Dialogs
             if (viewModel != null)
                 PropertyChangedEventManager.AddListener(viewModel, this, string.Empty);
 
-            // The ProgressBar bindings read TotalSize and DownloadedSize from here. A value that
+            // The ProgressBar bindings read TotalSize and Progress from here. A value that
             // is not a token leaves DataContext null.
             DataContext = token;
         }
