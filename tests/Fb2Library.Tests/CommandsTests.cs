@@ -1,6 +1,8 @@
 using System;
+using System.Linq;
 using System.Windows.Input;
 using Fb2Library.Commands;
+using Fb2Library.Dialogs;
 using Xunit;
 
 namespace Fb2Library.Tests
@@ -73,6 +75,14 @@ namespace Fb2Library.Tests
             zoom.Execute(2.0);
             Assert.Null(other.Executed);
             GC.KeepAlive(handler);
+        }
+
+        // The buttons TaskDialog.Show and MainWindow.ShowNotification give a dialog for its standard buttons.
+        [Fact]
+        public void OkCancelGivesBothButtons()
+        {
+            Assert.Equal(new[] { TaskDialogButtons.OK, TaskDialogButtons.Cancel },
+                TaskDialogButtonData.FromStandardButtons(TaskDialogButtons.OK | TaskDialogButtons.Cancel).Select(b => b.Button).ToArray());
         }
     }
 }

@@ -76,8 +76,8 @@ namespace Fb2Library.Dialogs
 		/// </summary>
 		public static IEnumerable<TaskDialogButtonData> FromStandardButtons(TaskDialogButtons buttons)
 		{
-			return Enum.GetValues(typeof(TaskDialogButtons)).Cast<TaskDialogButtons>()
-				.Where(b => b != TaskDialogButtons.None && b != TaskDialogButtons.Ok && (buttons & b) == b)
+			return Enum.GetValues(typeof(TaskDialogButtons)).Cast<TaskDialogButtons>().Distinct()
+				.Where(b => b != TaskDialogButtons.None && (buttons & b) == b)
 				.Select(b => new TaskDialogButtonData(b))
 				.ToList();
 		}
