@@ -208,6 +208,17 @@ namespace Fb2Library.Tests
             Assert.Equal(MimeTypeOpenAction.None, MimeTypeElement.CreateFromMimeType(new Fb2Library.Services.MimeType("inode/directory", null, "Folder")).Action);
         }
 
+        // A text box bound to a dynamic member of the Web Server page's wrapper sets the typed text.
+        [Fact]
+        public void WebServerPortTypedAsTextIsReadAsANumberAfterAccept()
+        {
+            var section = new Fb2Library.Httpd.Config.HttpdModuleConfigSection();
+            dynamic page = new ConfigSectionWrapper(section);
+            page.ServerPort = "8090";
+            page.AcceptChanges();
+            Assert.Equal(8090, section.ServerPort);
+        }
+
         [Fact]
         public void SettingGroupRejectsAnEmptyKeyOrNullValueAndDescribesItselfByTheFirstSetDescription()
         {

@@ -11,8 +11,8 @@ namespace Fb2Library.Config {
 	/// Edit buffer over a configuration section or element for the option pages: values set here
 	/// stay pending until AcceptChanges writes them to the element (or, for a snapshot, to the
 	/// wrapper it was made from); RejectChanges drops them. Every property of the element can be
-	/// bound by name, as a dynamic member. ConfigurationChanged tells of each value AcceptChanges
-	/// writes.
+	/// bound by name, as a dynamic member; a text set for it is kept in the property's type.
+	/// ConfigurationChanged tells of each value AcceptChanges writes.
 	/// </summary>
 	public class ConfigSectionWrapper : DynamicObject, INotifyPropertyChanged, INotifyConfigurationChanged {
 		private readonly ConfigurationElement configSection;
@@ -51,6 +51,9 @@ namespace Fb2Library.Config {
 		}
 
 		public void SetValue(string name, object value) {
+			PropertyInformation property = configSection.ElementInformation.Properties[name];
+			if (value is string && !property.Type.IsInstanceOfType(value))
+				value = property.Converter.ConvertFromInvariantString((string)value);
 			if (!Equals(GetValue(name), value)) {
 				values[name] = value;
 				NotifyPropertyChanged(name);
