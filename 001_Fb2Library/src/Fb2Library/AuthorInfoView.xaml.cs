@@ -676,8 +676,10 @@ namespace Fb2Library
 				case "NickName":
 					Title = viewModel.DisplayName;
 					break;
-				case "PhotoImage":
-					IsModified = viewModel.IsChanged;
+				case PhotoPropertyName:
+					// Raised only on a change; a first change's tracker hears it after this handler,
+					// so IsChanged would still read false here.
+					IsModified = true;
 					break;
 			}
 		}
