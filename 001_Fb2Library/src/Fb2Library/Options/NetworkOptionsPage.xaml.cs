@@ -196,10 +196,10 @@ namespace Fb2Library.Options
 
 		public void AcceptChanges()
 		{
-			// The proxy wrapper and every library wrapper are accepted in one pass, so all edits
-			// on the page are committed together; Union also drops a wrapper that appears twice,
-			// so none is accepted twice.
-			foreach (ConfigSectionWrapper settings in new ConfigSectionWrapper[] { HttpProxySettings }
+			// The proxy wrapper, the network section's wrapper and every library wrapper are
+			// accepted in one pass, so all edits on the page are committed together; Union also
+			// drops a wrapper that appears twice, so none is accepted twice.
+			foreach (ConfigSectionWrapper settings in new ConfigSectionWrapper[] { HttpProxySettings, NetworkConfig }
 				.Union(from entry in OnlineLibrariesSettings select entry.Settings))
 			{
 				// A library whose wrapper is null is skipped rather than stopping the loop for the
@@ -212,6 +212,11 @@ namespace Fb2Library.Options
 		public void RejectChanges()
 		{
 			// Никаких специальных действий по отмене не требуется.
+		}
+
+		private void ProxyPasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+		{
+			HttpProxySettings.PlainTextPassword = proxyPasswordBox.Password;
 		}
 
 		private void EditFolderCommand_Executed(object sender, ExecutedRoutedEventArgs e)
