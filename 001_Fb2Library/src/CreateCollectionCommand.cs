@@ -53,7 +53,7 @@ internal class CreateCollectionCommand : CollectionCommandBase
                 parentId = ((BookCollectionFolderViewModel)parent).CollectionId;
             }
             
-            // The smart collection's dialog holds its own filter editor and FilterControlAdapter.
+            // The smart collection's dialog holds its own FilterControlAdapter, drawn by the dialog's filter tree.
             TaskDialog dlg = _collectionType == CollectionType.SmartCollection ? (TaskDialog)new SmartCollectionDialog() : new ManualCollectionDialog { DataContext = new FilterHostBase() };
             var vm = (FilterHostBase)dlg.DataContext;
             dlg.Title = Fb2Library.Properties.Strings.NewBookCollection_Title;

@@ -36,7 +36,7 @@ internal sealed class EditCollectionCommand2 : CollectionCommandBase
 	private void EditSmartCollection(FilteredBookCollectionViewModel folder)
 	{
 		SmartCollectionDialog dialog = new SmartCollectionDialog();
-		FilterControlAdapter criteria = (FilterControlAdapter)dialog.DataContext;
+		FilterControlAdapter criteria = new FilterControlAdapter();
 		dialog.Title = StringTable.ejy(2004158489);
 		dialog.Owner = mainWindow;
 		dialog.Buttons.Add(new TaskDialogButtonData(TaskDialogButtons.OK));
@@ -44,11 +44,14 @@ internal sealed class EditCollectionCommand2 : CollectionCommandBase
 		criteria.Name = folder.Title;
 		criteria.Limit = folder.Limit;
 		criteria.MaxCount = folder.MaxCount;
-		// An empty filter is not parsed, and the dialog keeps its default criteria.
+		// An empty filter is not parsed, and the adapter keeps its default criteria (an empty And group).
 		if (!string.IsNullOrEmpty(folder.Filter))
 		{
 			criteria.FilterCriteria = CriteriaOperator.Parse(folder.Filter);
 		}
+		// The adapter announces its limit, count and filter tree under hidden names, so the dialog's
+		// view is given it once it holds the collection's settings.
+		dialog.DataContext = criteria;
 		// Execution continues only after the dialog has closed, because Result is read on the next
 		// line.
 		dialog.Show();

@@ -54,6 +54,22 @@ internal sealed partial class FilterControlAdapter : FilterHostBase, INodesFacto
 		this.groupTypes.Add(GroupType.Or, Fb2Library.Properties.FilterControlResources.Or);
 		this.groupTypes.Add(GroupType.NotAnd, Fb2Library.Properties.FilterControlResources.NotAnd);
 		this.groupTypes.Add(GroupType.NotOr, Fb2Library.Properties.FilterControlResources.NotOr);
+		// The book fields a smart collection's query filters on (the BookViewModel members
+		// FilteredBookCollectionViewModel.GetQuery projects), each shown under its member name.
+		this.AddColumns(Fb2Library.FilterColumnDataType.String, "BookTitle", "AuthorList", "Genrelist", "Sequence", "Lang");
+		this.AddColumns(Fb2Library.FilterColumnDataType.Numeric, "FileSize", "Rating");
+		this.AddColumns(Fb2Library.FilterColumnDataType.DateTime, "DateInserted");
+		this.AddColumns(Fb2Library.FilterColumnDataType.Boolean, "Readed", "Favorite", "ToRead");
+		// A new filter starts from an empty And group, so a condition can be added at once.
+		this.expressionRoot = (Fb2Library.FilterControl.GroupNode)this.Create(GroupType.And, new INode[0]);
+	}
+	
+	private void AddColumns(Fb2Library.FilterColumnDataType dataType, params string[] propertyNames)
+	{
+		foreach (string propertyName in propertyNames)
+		{
+			this.filterColumns.Add(new Fb2Library.FilterColumn { PropertyName = propertyName, Caption = propertyName, DataType = dataType });
+		}
 	}
 	
 	#endregion
