@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.Composition;
+using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -315,6 +316,12 @@ namespace Fb2Library
 			if (Confirm(Properties.Strings.ImportView_ClearFileListConfirmationHeader, Properties.Strings.ImportView_ClearFileListConfirmationContent))
 			{
 				viewModel.Entries.Clear();
+				// The log saved after each run goes with the list, so the next import from the file system asks for
+				// a folder again.
+				if (viewModel.Source.AutoSaveImportLog)
+				{
+					File.Delete(VariableManager.Substitute(Properties.ImportLog.Default.ImportLogPath, false));
+				}
 			}
 		}
 
