@@ -285,9 +285,11 @@ namespace Fb2Library.Dialogs
 
 			if (selectedButton != null)
 			{
-				// Validation runs only for Connect, so Cancel always closes even with invalid
-				// input.
-				if (selectedButton.Button == TaskDialogButtons.Ok && BindingGroup != null)
+				ConnectionSettings moduleSettings = ((TabItem)connectToServerTabControl.SelectedItem).Content as ConnectionSettings;
+
+				// Validation runs only for Connect on the Firebird tab, whose fields the checks are
+				// on, so Cancel always closes even with invalid input.
+				if (selectedButton.Button == TaskDialogButtons.Ok && BindingGroup != null && moduleSettings == null)
 				{
 					bool validates = BindingGroup.ValidateWithoutUpdate();
 
@@ -313,7 +315,6 @@ namespace Fb2Library.Dialogs
 				}
 
 				// A module's tab connects with the settings it holds, once the dialog closes.
-				ConnectionSettings moduleSettings = ((TabItem)connectToServerTabControl.SelectedItem).Content as ConnectionSettings;
 				if (selectedButton.Button == TaskDialogButtons.Ok && !args.Cancel && moduleSettings != null)
 				{
 					ConnectionSettings = moduleSettings;
