@@ -20,26 +20,21 @@ namespace Fb2Library.Dialogs
 		private readonly PasswordBox passwordBox = new PasswordBox();
 		private readonly CheckBox rememberBox = new CheckBox { Content = "Remember me" };
 		private readonly LoginDialogToolkit toolkit = new LoginDialogToolkit();
+		private readonly StackPanel panel = new StackPanel { Margin = new Thickness(8), MinWidth = 240 };
 
 		public LoginDialog()
 		{
-			SizeToContent = SizeToContent.WidthAndHeight;
-			ResizeMode = ResizeMode.NoResize;
-			WindowStartupLocation = WindowStartupLocation.CenterOwner;
-
 			Button okButton = new Button { Content = "OK", IsDefault = true, MinWidth = 75 };
-			okButton.Click += (sender, e) => DialogResult = true;
+			okButton.Click += (sender, e) => GetWindow(okButton).DialogResult = true;
 			Button cancelButton = new Button { Content = "Cancel", IsCancel = true, MinWidth = 75 };
 			StackPanel buttons = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
 			buttons.Children.Add(okButton);
 			buttons.Children.Add(cancelButton);
 
-			StackPanel panel = new StackPanel { Margin = new Thickness(8), MinWidth = 240 };
 			panel.Children.Add(userNameBox);
 			panel.Children.Add(passwordBox);
 			panel.Children.Add(rememberBox);
 			panel.Children.Add(buttons);
-			Content = panel;
 		}
 
 		public string DatabaseId { get; set; }
@@ -57,6 +52,27 @@ namespace Fb2Library.Dialogs
 		public LoginDialogToolkit Toolkit
 		{
 			get { return toolkit; }
+		}
+
+		/// <summary>
+		/// Shows the dialog's fields in a fresh window each time, as TaskDialog.Show does, since WPF shows a closed
+		/// window no more; the dialog itself is never shown and keeps its owner and fields from one showing to the next.
+		/// </summary>
+		public new bool? ShowDialog()
+		{
+			Window window = new Window
+			{
+				Title = Title,
+				Owner = Owner,
+				ShowInTaskbar = ShowInTaskbar,
+				SizeToContent = SizeToContent.WidthAndHeight,
+				ResizeMode = ResizeMode.NoResize,
+				WindowStartupLocation = WindowStartupLocation.CenterOwner,
+				Content = panel
+			};
+			bool? result = window.ShowDialog();
+			window.Content = null;
+			return result;
 		}
 
 		/// <summary>
