@@ -128,6 +128,9 @@ CREATE TABLE Books (
     CONSTRAINT PK_BOOKS PRIMARY KEY (BookId)
 );
 
+/* The database tools page counts the books and reads their first and last dates and total size from BOOK. */
+CREATE VIEW BOOK (BOOKID, DATEIN, FILESIZE) AS SELECT BookId, DateInserted, FileSize FROM Books;
+
 CREATE GENERATOR GEN_AUTHORS_ID;
 
 CREATE TABLE Authors (
@@ -151,11 +154,11 @@ CREATE TABLE Authors (
 );
 
 /* Editing an author (AuthorInfoView, AuthorInfoViewModel) reads and writes the author's row with its photo and
-   bibliography under this name. */
+   bibliography under this name; the database tools page counts the authors by AUTORID. */
 CREATE VIEW AUTOR (AuthorId, LastName, MiddleName, FirstName, NickName, FullName, FullNameFl, FullNameRu, DisplayName,
-    EMail, Homepage, Info, LibraryId, Visible, PHOTO, BIBLIOGRAPHI)
+    EMail, Homepage, Info, LibraryId, Visible, PHOTO, BIBLIOGRAPHI, AUTORID)
 AS SELECT AuthorId, LastName, MiddleName, FirstName, NickName, FullName, FullNameFl, FullNameRu, DisplayName,
-    EMail, Homepage, Info, LibraryId, Visible, Photo, Bibliography FROM Authors;
+    EMail, Homepage, Info, LibraryId, Visible, Photo, Bibliography, AuthorId FROM Authors;
 
 CREATE GENERATOR GEN_AUTOR_SYNONIMS_ID;
 

@@ -8,9 +8,13 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using BLToolkit.Data;
 using BLToolkit.Data.DataProvider;
+using EQATEC.Analytics.Monitor;
+using Fb2Library.Config;
 using Fb2Library.Data;
 using Fb2Library.Data.Migrations;
 using Fb2Library.DatabaseTools.Models;
+using Fb2Library.Entities;
+using Fb2Library.EventBroker;
 using Fb2Library.Import;
 using Fb2Library.Providers;
 using Fb2Library.Services;
@@ -159,6 +163,65 @@ namespace Fb2Library.Tests
                 Assert.Equal("12.0", viewModel.ODSVersion);
                 Assert.Contains("Firebird 3.0", viewModel.ServerVersion);
                 Assert.Equal("UTF8", viewModel.DatabaseCharset);
+            }
+            finally
+            {
+                LibraryDatabaseTests.DropFirebird(file);
+            }
+        }
+
+        /// <summary>DataAccessBase as the open Firebird library composes it: the write of the import and of a book's edit.</summary>
+        internal static CompositionContainer FirebirdWrite(IConnectionProvider provider)
+        {
+            var parts = new CompositionContainer(new TypeCatalog(typeof(DataAccessBase), typeof(GroupCatalog), typeof(EventAggregator), typeof(DatabaseSchemaManager)));
+            var batch = new CompositionBatch();
+            batch.AddExportedValue(provider);
+            batch.AddExportedValue<IUserInfoProvider>(new ImportTests.LibraryUser());
+            batch.AddExportedValue<IAnalyticsMonitor>(null);
+            batch.AddExportedValue<IConfigManager>(null);
+            parts.Compose(batch);
+            return parts;
+        }
+
+        /// <summary>
+        /// The Database page's statistics (DatabaseInfoView.UpdateCollectionStatistic's queries, run as it runs them: the
+        /// page is WPF) on a library the program creates count the books, authors and series written to it.
+        /// </summary>
+        [Fact]
+        public void FirebirdStatisticsCountTheBooksAuthorsAndSeriesWritten()
+        {
+            string file = LibraryDatabaseTests.FirebirdData + Guid.NewGuid().ToString("N") + ".fdb";
+            try
+            {
+                CompositionContainer factory = LibraryDatabaseTests.Compose(typeof(LegacyDatabaseFactory), typeof(FirebirdInitialSchema));
+                factory.GetExportedValue<LegacyDatabaseFactory>().CreateDatabase(file, LibraryDatabaseTests.NewLibrary(Guid.NewGuid().ToString()));
+                IConnectionProvider provider = LibraryDatabaseTests.FirebirdProvider(factory, file);
+                var books = new[]
+                {
+                    new ImportTests.Book { Title = "Solaris", Genre = "sf", DocumentId = "doc-1", Sequence = "Lem's novels", Authors = new[] { new ImportTests.Person { First = "Stanisław", Last = "Lem" } } },
+                    new ImportTests.Book { Title = "Roadside Picnic", Genre = "sf", DocumentId = "doc-2", Authors = new[] { new ImportTests.Person { First = "Arkady", Last = "Strugatsky" }, new ImportTests.Person { First = "Boris", Last = "Strugatsky" } } }
+                };
+                DataAccessBase access = FirebirdWrite(provider).GetExportedValue<DataAccessBase>();
+                using (var import = new ImportTests())
+                using (DbManager db = provider.CreateDbManager(provider.ConnectionString))
+                {
+                    foreach (ImportTests.Book book in books)
+                    {
+                        string path = book.Write(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".fb2"));
+                        access.UpdateFictionBook(db, new BookInfo(), import.ReadThroughFactory(path), UpdateBookFields.All);
+                        File.Delete(path);
+                    }
+                }
+
+                using (DbManager manager = new DbManager(provider.DataProvider, provider.ConnectionString))
+                {
+                    manager.SetCommand("SELECT COUNT(BOOKID) AS BOOKCOUNT, MIN(DATEIN) AS MINDATE, MAX(DATEIN) AS MAXDATE, SUM(FILESIZE) AS TOTALSIZE FROM BOOK");
+                    Assert.Equal(2, manager.ExecuteObject<BookInfoDataModel>().BookCount);
+                    manager.SetCommand("SELECT COUNT(AUTORID) FROM AUTOR");
+                    Assert.Equal(3, manager.ExecuteScalar<int>());
+                    manager.SetCommand("SELECT COUNT(SEQUENCEID) FROM SEQUENCES");
+                    Assert.Equal(1, manager.ExecuteScalar<int>());
+                }
             }
             finally
             {
