@@ -165,7 +165,8 @@ internal partial class DataAccessBase : IPartImportsSatisfiedNotification
 	}
 
 	/// <summary>
-	/// A new author is written to the author table and recorded in the transaction.
+	/// A new author is written to the author table and recorded in the transaction with the full and display names
+	/// the library stored for it.
 	/// </summary>
 	public virtual Author FindOrCreateAuthor(IAuthorInfoNode authorInfo, DbManager db, IDataAccessTransaction transaction)
 	{
@@ -175,6 +176,9 @@ internal partial class DataAccessBase : IPartImportsSatisfiedNotification
 		author = NewAuthor(authorInfo);
 		author.Info = authorInfo.AuthorInfo;
 		author.Id = Convert.ToInt32(db.GetTable<Author>().InsertWithIdentity(() => new Author { FirstName = author.FirstName, MiddleName = author.MiddleName, LastName = author.LastName, NickName = author.NickName, EMail = author.EMail, Homepage = author.Homepage, Info = author.Info }));
+		Author stored = db.GetTable<Author>().Where(a => a.AuthorId == author.AuthorId).Select(a => new Author { FullName = a.FullName, DisplayName = a.DisplayName }).First();
+		author.FullName = stored.FullName;
+		author.DisplayName = stored.DisplayName;
 		transaction.AddedAuthors.Add(author);
 		return author;
 	}

@@ -134,7 +134,7 @@ namespace Fb2Library.Tests
                 using (var command = connection.CreateCommand())
                 {
                     connection.Open();
-                    command.CommandText = "CREATE TABLE Authors (AuthorId INTEGER PRIMARY KEY, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT, EMail TEXT, Homepage TEXT, Info TEXT); " +
+                    command.CommandText = "CREATE TABLE Authors (AuthorId INTEGER PRIMARY KEY, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT, EMail TEXT, Homepage TEXT, Info TEXT, FullName TEXT, DisplayName TEXT); " +
                                           "CREATE TABLE AUTOR_SYNONIMS (Id INTEGER PRIMARY KEY, AuthorId INTEGER, FirstName TEXT, MiddleName TEXT, LastName TEXT, NickName TEXT); " +
                                           "INSERT INTO Authors (AuthorId, FirstName, LastName) VALUES (1, 'Lev', 'Tolstoy'); " +
                                           "INSERT INTO AUTOR_SYNONIMS (AuthorId, FirstName, LastName) VALUES (1, 'Leo', 'Tolstoy')";

@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using BLToolkit.Data;
 using BLToolkit.Data.DataProvider;
+using Fb2Library.Data;
 using Fb2Library.Entities;
 using Fb2Library.EventBroker;
 using Fb2Library.Events;
@@ -118,6 +119,39 @@ namespace Fb2Library.Tests
             }
 
             Assert.Equal(new[] { "author 1", "added 5 by 1", "author 2", "updated 5 from 1 to 2" }, heard);
+        }
+
+        /// <summary>
+        /// An author a book's write creates on a library the program creates is announced with the name the library
+        /// composed for it, which the authors page lists it by.
+        /// </summary>
+        [Fact]
+        public void AnAuthorTheWriteCreatesIsAnnouncedWithTheNameTheLibraryComposed()
+        {
+            string file = LibraryDatabaseTests.FirebirdData + Guid.NewGuid().ToString("N") + ".fdb";
+            try
+            {
+                CompositionContainer factory = LibraryDatabaseTests.Compose(typeof(LegacyDatabaseFactory), typeof(FirebirdInitialSchema));
+                factory.GetExportedValue<LegacyDatabaseFactory>().CreateDatabase(file, LibraryDatabaseTests.NewLibrary(Guid.NewGuid().ToString()));
+                IConnectionProvider provider = LibraryDatabaseTests.FirebirdProvider(factory, file);
+                CompositionContainer parts = DatabaseToolsTests.FirebirdWrite(provider);
+                var heard = new List<string>();
+                parts.GetExportedValue<IEventAggregator>().GetEvent<AuthorAddedEvent>().Subscribe(ThreadOption.PublisherThread, true, e => heard.Add(e.Author.FullName + " / " + e.Author.DisplayName));
+
+                using (var import = new ImportTests())
+                using (DbManager db = provider.CreateDbManager(provider.ConnectionString))
+                {
+                    string path = new ImportTests.Book { Title = "Solaris", Genre = "sf", DocumentId = "doc-2", Authors = new[] { new ImportTests.Person { First = "Stanisław", Last = "Lem" } } }
+                        .Write(Path.Combine(root, "solaris.fb2"));
+                    parts.GetExportedValue<DataAccessBase>().UpdateFictionBook(db, new BookInfo(), import.ReadThroughFactory(path), UpdateBookFields.All);
+                }
+
+                Assert.Equal(new[] { "Lem Stanisław / Lem Stanisław" }, heard);
+            }
+            finally
+            {
+                LibraryDatabaseTests.DropFirebird(file);
+            }
         }
 
         /// <summary>
