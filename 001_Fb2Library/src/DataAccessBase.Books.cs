@@ -98,7 +98,7 @@ internal partial class DataAccessBase : IStandardDataAccessProvider
 	}
 
 	/// <summary>
-	/// The record of a new book: its people, series and genres, and the title.
+	/// The record of a new book: its people, series and genres, the title, and the time it is inserted.
 	/// </summary>
 	protected virtual BookInfo CreateBookInfo(IFictionBook book, List<Author> authorList, List<Author> translatorList, List<Author> documentAuthorList, List<Fb2Library.Entities.SequenceInfo> sequenceInfoList, List<IGenreInfoNode> internalGenreList, List<SettingGroup> genreList)
 	{
@@ -106,6 +106,7 @@ internal partial class DataAccessBase : IStandardDataAccessProvider
 		info.BookTitle = book.TitleInfo.BookTitle;
 		info.Genrelist = TextSanitizer.JoinAll(fb2LibConfiguration.DefaultListDelimiter, genreList);
 		info.Userid = Gblid();
+		info.DateInserted = DateTime.Now;
 		return info;
 	}
 

@@ -216,7 +216,9 @@ namespace Fb2Library.Tests
                 using (DbManager manager = new DbManager(provider.DataProvider, provider.ConnectionString))
                 {
                     manager.SetCommand("SELECT COUNT(BOOKID) AS BOOKCOUNT, MIN(DATEIN) AS MINDATE, MAX(DATEIN) AS MAXDATE, SUM(FILESIZE) AS TOTALSIZE FROM BOOK");
-                    Assert.Equal(2, manager.ExecuteObject<BookInfoDataModel>().BookCount);
+                    BookInfoDataModel bookInfo = manager.ExecuteObject<BookInfoDataModel>();
+                    Assert.Equal(2, bookInfo.BookCount);
+                    Assert.NotEqual(default(DateTime), bookInfo.FirstBook);
                     manager.SetCommand("SELECT COUNT(AUTORID) FROM AUTOR");
                     Assert.Equal(3, manager.ExecuteScalar<int>());
                     manager.SetCommand("SELECT COUNT(SEQUENCEID) FROM SEQUENCES");
