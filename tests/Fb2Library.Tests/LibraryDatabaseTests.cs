@@ -174,14 +174,7 @@ namespace Fb2Library.Tests
                 IMimeType mimeType = formats.GetExportedValue<IMimeDatabase>().GetFileType(path);
                 IFictionBook document = formats.GetExportedValue<IBookFormatFactory>().ReadMetadata(manager.ResolveFile(path), mimeType);
 
-                // DataAccessBase as the open library composes it.
-                var parts = new CompositionContainer(new TypeCatalog(typeof(DataAccessBase), typeof(GroupCatalog), typeof(EventAggregator), typeof(DatabaseSchemaManager)));
-                var batch = new CompositionBatch();
-                batch.AddExportedValue(provider);
-                batch.AddExportedValue<IUserInfoProvider>(new ImportTests.LibraryUser());
-                batch.AddExportedValue<IAnalyticsMonitor>(null);
-                batch.AddExportedValue<IConfigManager>(null);
-                parts.Compose(batch);
+                CompositionContainer parts = DatabaseToolsTests.FirebirdWrite(provider);
                 var book = new BookInfo();
                 using (DbManager db = provider.CreateDbManager(provider.ConnectionString))
                     parts.GetExportedValue<DataAccessBase>().UpdateFictionBook(db, book, document, UpdateBookFields.All);
