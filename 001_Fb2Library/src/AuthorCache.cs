@@ -407,24 +407,21 @@ using Fb2Library.Entities;
         protected override void OnAuthorAdded(Author author)
         {
             base.OnAuthorAdded(author);
-            if (_authorsById == null)
+            lock (_syncRootA)
             {
-                lock (_syncRootA)
-                {
-                    if (_authorsById == null)
-                        LoadAuthors();
-                }
+                if (_authorsById == null)
+                    LoadAuthors();
+                // KeyedCollection.Add throws when an author with the same Id is already present.
+                _authorsById.Add(author);
+                AuthorKey key = new AuthorKey(author);
+                _fullAuthorCatalog[key] = author;
+                _fullNameAuthorCatalog[key] = author;
+                _partialAuthorCatalog[key] = author;
+                // Authors without a nickname stay out of the nickname catalog, matching what
+                // LoadAuthors does.
+                if (!String.IsNullOrEmpty(key.NickName))
+                    _nickNameCatalog[key] = author;
             }
-            // KeyedCollection.Add throws when an author with the same Id is already present.
-            _authorsById.Add(author);
-            AuthorKey key = new AuthorKey(author);
-            _fullAuthorCatalog[key] = author;
-            _fullNameAuthorCatalog[key] = author;
-            _partialAuthorCatalog[key] = author;
-            // Authors without a nickname stay out of the nickname catalog, matching what
-            // LoadAuthors does.
-            if (!String.IsNullOrEmpty(key.NickName))
-                _nickNameCatalog[key] = author;
         }
 
         /// <summary>
