@@ -22,7 +22,7 @@ internal class BookFileCommandBase : LibraryCommand
         {
             if (File.Exists(path))
             {
-                startInfo.Arguments = string.Format("{0}", path);
+                startInfo.Arguments = string.Format("\"{0}\"", path);
             }
         }
         catch (BookNotFoundException)
