@@ -489,6 +489,7 @@ sealed class BookFileStorage: BookStorageBase, IFileSystemStorage, IPartImportsS
     /// </summary>
     string ResolveFile(string fileName) {
         if(!string.IsNullOrEmpty(fileName)) {
+            string bookPath = Path.Combine(this.root, fileName);
             string extension = Path.GetExtension(fileName);
             if(!string.IsNullOrEmpty(extension)) {
                 IMimeType mimeType = this.mimeTypes.GetFileType(extension);
@@ -502,6 +503,11 @@ sealed class BookFileStorage: BookStorageBase, IFileSystemStorage, IPartImportsS
                 }
             }
             fileName = Path.Combine(this.root, Path.ChangeExtension(fileName, this.library.ArchiveExtension));
+            if(string.Compare(fileName, bookPath, StringComparison.OrdinalIgnoreCase) == 0) {
+                // The book itself is stored unwrapped under the archive extension, so the companion
+                // takes a second archive extension to stay a separate file.
+                fileName += this.library.ArchiveExtension;
+            }
         }
         return fileName;
     }
