@@ -271,9 +271,20 @@ internal sealed partial class BookInfoNode : IDocumentInfoNode, IChangeTracking,
 	public DateTime? Date
 	{
 		get { return _element.DocumentDateValue; }
-		// Unlike the other setters this one neither compares, creates the change set nor raises
-		// PropertyChanged, so a date set here is not seen as a change.
-		set { _element.DocumentDateValue = value; }
+		// Assigning the same value does nothing; otherwise the change set is created and
+		// PropertyChanged is raised, as in the other setters.
+		set
+		{
+			if (_element.DocumentDateValue != value)
+			{
+				if (_changes == null)
+				{
+					_changes = new DocumentChangeSet(_element, this);
+				}
+				_element.DocumentDateValue = value;
+				OnPropertyChanged("Date");
+			}
+		}
 	}
 
 	/// <summary>
