@@ -459,6 +459,8 @@ internal sealed partial class BookInfoNode2 : IAnnotationInfoNode, ITitleInfoNod
 		{
 			if (bookInfo.Keywords != value)
 			{
+				if (_changeSet == null)
+					_changeSet = new BookChangeTracker(bookInfo, this);
 				bookInfo.Keywords = value;
 				OnChanged("Keywords");
 			}
@@ -473,7 +475,13 @@ internal sealed partial class BookInfoNode2 : IAnnotationInfoNode, ITitleInfoNod
 		}
 		set
 		{
-			bookInfo.DateValue = value;
+			if (bookInfo.DateValue != value)
+			{
+				if (_changeSet == null)
+					_changeSet = new BookChangeTracker(bookInfo, this);
+				bookInfo.DateValue = value;
+				OnChanged("Date");
+			}
 		}
 	}
 
