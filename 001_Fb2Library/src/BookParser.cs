@@ -98,7 +98,7 @@ internal sealed class BookParser
 		string record;
 		while ((record = reader.ReadLine()) != null)
 		{
-			string[] parts = record.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+			string[] parts = record.Split(new char[] { ';' }, StringSplitOptions.None);
 			yield return ParseLine(parts, columns);
 		}
 	}
