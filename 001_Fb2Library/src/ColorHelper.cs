@@ -50,11 +50,11 @@ internal static class ColorHelper
 		{
 			// Находим Хю (в диапазоне от 0 до 360):
 			if (r == max)
-				h = ((double)(b - g)) / v;
+				h = ((double)(g - b)) / v;
 			else if (b == max)
-				h = 2 + ((double)(g - r)) / v;
+				h = 4 + ((double)(r - g)) / v;
 			else if (g == max)
-				h = 4 + ((double)(r - b)) / v;
+				h = 2 + ((double)(b - r)) / v;
 
 			h *= 60;
 			// Only the red branch can go negative. Adding 360 keeps h within 0 to 360.
