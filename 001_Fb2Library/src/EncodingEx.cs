@@ -23,9 +23,12 @@ internal abstract class Utf32DecoderBase : Decoder
  public override int GetCharCount(byte[] bytes, int index, int count)
  {
   var length = count;
-  // Counts only whole 4-byte units, including bytes held over from the previous call; for example
-  // 2 pending plus 7 new bytes gives 9/4 = 2 chars, leaving 1 byte pending.
-  return (length + pendingByteCount)/4;
+  // Counts the chars of whole 4-byte units only, including bytes held over from the previous call;
+  // for example 2 pending plus 7 new bytes gives 2 whole units, leaving 1 byte pending.
+  var block = new byte[pendingByteCount + length];
+  Array.Copy(pendingBytes, 0, block, 0, pendingByteCount);
+  Array.Copy(bytes, index, block, pendingByteCount, length);
+  return DecodeBlock(block, 0, block.Length, new char[block.Length / 2], 0);
  }
 
 
@@ -33,20 +36,21 @@ internal abstract class Utf32DecoderBase : Decoder
  {
   int charCount;
   // Bytes left over from the previous call are completed from the start of this buffer and decoded
-  // first, so a code unit split across calls still yields one char.
+  // first, so a code unit split across calls still decodes as a whole.
   if (pendingByteCount > 0)
   {
    // We have pending bytes.  Read the rest of the bytes.
-   while (pendingByteCount < 4)
+   while (pendingByteCount < 4 && byteCount > 0)
    { // Fill in the rest of the bytes.
     pendingBytes[pendingByteCount] = bytes[byteIndex];
     byteIndex++;
     byteCount--;
     pendingByteCount++;
    }
-   charCount = 1;
-   DecodeBlock(pendingBytes, 0, 4, chars, charIndex);
-   charIndex += 1;
+   if (pendingByteCount < 4)
+    return 0;
+   charCount = DecodeBlock(pendingBytes, 0, 4, chars, charIndex);
+   charIndex += charCount;
   }
   else
   {
@@ -73,16 +77,6 @@ internal abstract class Utf32DecoderBase : Decoder
    }
 
   return charCount;
- }
-
- /// <summary>
- /// Packs the surrogate pair of a supplementary code point into one char.
- /// </summary>
- internal char EncodeSurrogatePair(uint codePoint)
- {
-  byte highSurrogate = (byte)(0xD7C0u + (codePoint >> 10));
-  byte lowSurrogate = (byte)(0xDC00u | (codePoint & 0x3FFu));
-  return (char)(lowSurrogate << 8 | highSurrogate);
  }
 }
 
@@ -112,8 +106,9 @@ internal sealed class Utf32LittleEndianDecoder : Utf32DecoderBase
    {
     // A supplementary code point takes one extra output slot here, on top of the increment after
     // the branch.
-    chars[tmpCharIndex] = EncodeSurrogatePair(iChar);
+    chars[tmpCharIndex] = (char)(0xD7C0u + (iChar >> 10));
     tmpCharIndex++;
+    chars[tmpCharIndex] = (char)(0xDC00u | (iChar & 0x3FFu));
    }
    else
    {
@@ -153,8 +148,9 @@ internal sealed class Utf32BigEndianDecoder : Utf32DecoderBase
    // check for surrogates
    if (iChar > 0xffff)
    {
-    chars[tmpCharIndex] = EncodeSurrogatePair(iChar);
+    chars[tmpCharIndex] = (char)(0xD7C0u + (iChar >> 10));
     tmpCharIndex++;
+    chars[tmpCharIndex] = (char)(0xDC00u | (iChar & 0x3FFu));
    }
    else
    {
