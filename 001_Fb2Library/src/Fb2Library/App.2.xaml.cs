@@ -74,6 +74,10 @@ namespace Fb2Library
             get { return baseUri; }
         }
         [Import(typeof(IMimeDatabase))]
+        private IMimeDatabase MimeDatabaseImport
+        {
+            set { MimeDatabase = value; }
+        }
         public static IMimeDatabase MimeDatabase { get; private set; }
 
         public App(SplashScreen splashScreen)
