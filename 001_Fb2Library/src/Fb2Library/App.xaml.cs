@@ -111,6 +111,11 @@ namespace Fb2Library
         public static Uri BaseUri { get { return baseUri; } }
 
         [Import(typeof(IMimeDatabase))]
+        private IMimeDatabase MimeDatabaseImport
+        {
+            set { mimeDatabase = value; }
+        }
+
         public static IMimeDatabase MimeDatabase
         {
             get { return mimeDatabase; }
@@ -198,7 +203,7 @@ namespace Fb2Library
             if ( args.Trace == true )
             {
                 DbManager.TraceSwitch = new TraceSwitch("ConsoleDisplay", "BLToolkit tracing enabled", "0");
-                DbManager.WriteTraceLine = (msg, category) => App.ComposePart(string.Format("{0}: {1}", category, msg));
+                DbManager.WriteTraceLine = (msg, category) => Trace.WriteLine(string.Format("{0}: {1}", category, msg));
             }
 
 			// With this set to null, only a null string counts as BLToolkit's null value, so an
