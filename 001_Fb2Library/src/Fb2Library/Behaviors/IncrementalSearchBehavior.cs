@@ -291,7 +291,7 @@ namespace Fb2Library.Behaviors {
       }
 
       if (State == DataPresenterState.IncrementalSearch)
-        ProcessText(e);
+        e.Handled = ProcessText(e);
     }
 
     void OnPreviewKeyUp(object sender, KeyEventArgs e) {
