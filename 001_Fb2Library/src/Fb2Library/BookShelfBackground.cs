@@ -86,14 +86,14 @@ namespace Fb2Library
 			// The clip keeps rows drawn past the bottom edge from spilling outside the element.
 			dc.PushClip(new RectangleGeometry(new Rect(0, 0, this.RenderSize.Width, this.RenderSize.Height)));
 			// Rows start at 0 relative to the viewport; partialRowY alone does the scroll shift.
-			for(int row = 0; row <= firstRow + Math.Min(firstRow + visibleRowCount, itemCount); ++row) {
+			for(int row = 0; row < Math.Min(visibleRowCount + 1, itemCount - firstRow); ++row) {
 				double y = row * yStep - partialRowY;
 				dc.DrawRectangle(g1, null, new Rect(0, y, 50, backgroundImageHeight));
 				dc.DrawImage(LeftImage, new Rect(0, y + backgroundImageHeight, 50, centerImageHeight));
 
 				// The side images take fixed 50-wide columns, so the middle spans width minus 100.
-				dc.DrawRectangle(g1, null, new Rect(50, y, this.RenderSize.Width - 100, backgroundImageHeight));
-				dc.DrawRectangle(g2, null, new Rect(50, y + backgroundImageHeight, this.RenderSize.Width - 100, centerImageHeight));
+				dc.DrawRectangle(g1, null, new Rect(50, y, Math.Max(0, this.RenderSize.Width - 100), backgroundImageHeight));
+				dc.DrawRectangle(g2, null, new Rect(50, y + backgroundImageHeight, Math.Max(0, this.RenderSize.Width - 100), centerImageHeight));
 
 				dc.DrawRectangle(g1, null, new Rect(this.RenderSize.Width - 50, y, 50, backgroundImageHeight));
 				dc.DrawImage(RightImage, new Rect(this.RenderSize.Width - 50, y + backgroundImageHeight, 50, centerImageHeight));
