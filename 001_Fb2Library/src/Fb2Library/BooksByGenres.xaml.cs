@@ -468,7 +468,8 @@ namespace Fb2Library
 		}
 
 		/// <summary>
-		/// This runs on a worker thread and builds viewSource and genreMap in place. The page-level
+		/// This runs on a worker thread and builds genreMap in place. viewSource is assigned only
+		/// after the whole tree is built, because the page-level
 		/// null checks treat a non-null viewSource as meaning the tree is ready.
 		/// </summary>
 		private void LoadGenreTree(object sender, DoWorkEventArgs e)
@@ -485,11 +486,11 @@ namespace Fb2Library
 									 RuName = gg.RuName
 								 };
 
-					viewSource = new ListCollectionView(groups.ToList());
+					var groupsView = new ListCollectionView(groups.ToList());
 
-					var genreGroupDictonary = new Dictionary<string, GenreGroupViewModel>(viewSource.Count);
+					var genreGroupDictonary = new Dictionary<string, GenreGroupViewModel>(groupsView.Count);
 
-					foreach (GenreGroupViewModel i in viewSource)
+					foreach (GenreGroupViewModel i in groupsView)
 						genreGroupDictonary[i.Id] = i;
 
 					IQueryable<GenreViewModel> genres;
@@ -572,6 +573,8 @@ namespace Fb2Library
 							group.Genres.Add(genreViewModel);
 						}
 					}
+
+					viewSource = groupsView;
 				}
 			}
 			else
@@ -996,12 +999,13 @@ namespace Fb2Library
 				rightFields[i].Settings.LabelWidth = 0;
 				rightFields[i].Settings.AllowResize = false;
 				Binding binding1 = new Binding();
-				// The path "(0)" binds to the property given as the binding target, so the width
-				// and visibility come from the genre field at the same index.
-				binding1.Path = new PropertyPath("(0)");
+				// The width follows the label width of the genre field at the same index, and the
+				// visibility follows that field's visibility.
+				binding1.Path = new PropertyPath("Settings.LabelWidth");
 				binding1.Source = leftFields[i];
 				BindingOperations.SetBinding(rightFields[i].Settings, FieldSettings.CellWidthProperty, binding1);
-				Binding binding2 = new Binding("(0)");
+				Binding binding2 = new Binding();
+				binding2.Path = new PropertyPath("(0)", Field.VisibilityProperty);
 				binding2.Source = leftFields[i];
 				BindingOperations.SetBinding(rightFields[i], Field.VisibilityProperty, binding2);
 			}
