@@ -376,7 +376,7 @@ namespace Fb2Library
 								owner[pos] = parent;
 							}
 						}
-						parent = FindSequenceViewModelByLocation(parent);
+						parent = parent.SequenceId != parent.ParentId ? FindSequenceViewModelByLocation(parent) : null;
 					} while (parent != null);
 				}
 			}
@@ -1071,6 +1071,7 @@ namespace Fb2Library
 				// local books keep OnlineCount equal to Count.
 				foreach (SequenceViewModel sequence in viewModelsSource)
 				{
+					sequence.OnlineCount = 0;
 					sequence.OnlineCount = sequence.Count;
 				}
 
@@ -1081,6 +1082,7 @@ namespace Fb2Library
 						SequenceViewModel sequence = viewModelsSource[count.SequenceId];
 						// For example, Count 5 with 2 local books gives OnlineCount 3, and hidden
 						// mode then shows 5 - 3 = 2.
+						sequence.OnlineCount = 0;
 						sequence.OnlineCount = sequence.Count - count.BookCount;
 					}
 				}
@@ -1236,14 +1238,14 @@ namespace Fb2Library
 				// With no user filter, only the availability rule applies, at both levels.
 				if (ReferenceEquals(Filter, null))
 				{
+					foreach (SequenceViewModel n in viewModelsSource)
+					{
+						n.Filter = bookAvailabilityFilter;
+					}
+					
 					using (viewModels.DeferRefresh())
 					{
 						viewModels.Filter = item => MatchesAvailability(bookAvailabilityFilter, item);
-					}
-					
-					foreach (SequenceViewModel n in viewModels)
-					{
-						n.Filter = bookAvailabilityFilter;
 					}
 				}
 				else
