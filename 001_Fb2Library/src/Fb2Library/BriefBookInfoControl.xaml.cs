@@ -460,6 +460,7 @@ namespace Fb2Library
       if (_AuthorsParagraph != null)
       {
         var authors = new HashSet<string>();
+        if (complementaryBook.Authors != null)
         foreach (IAuthorInfoNode author in complementaryBook.Authors)
         {
           string authorFullName = author.DisplayName;
@@ -474,6 +475,7 @@ namespace Fb2Library
       if (_GenresParagraph != null)
       {
         var genres = new HashSet<string>();
+        if (complementaryBook.Genres != null)
         foreach (var genreRow in complementaryBook.Genres)
         {
           SettingGroup genreInfo = _GenreTable[genreRow.Genre];
@@ -586,6 +588,7 @@ namespace Fb2Library
       if (_DocumentAuthorsParagraph != null)
       {
         var authors = new HashSet<string>();
+        if (complementaryBook.DocumentAuthors != null)
         foreach (IAuthorInfoNode author in complementaryBook.DocumentAuthors)
         {
           string authorDisplayName = author.DisplayName;
@@ -600,6 +603,7 @@ namespace Fb2Library
       if (_TranslatorsParagraph != null)
       {
         var translators = new HashSet<string>();
+        if (complementaryBook.Translators != null)
         foreach (IAuthorInfoNode author in complementaryBook.Translators)
         {
           string authorDisplayName = author.DisplayName;
