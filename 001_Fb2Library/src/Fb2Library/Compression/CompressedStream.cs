@@ -31,8 +31,8 @@ namespace Fb2Library.Compression
                 throw new ArgumentException("Source stream must be readable.");
             this.offset = offset;
             this.length = length;
-            // The source stream must be seekable. Creating the stream moves the shared source, so
-            // two windows over one source disturb each other's reads.
+            // The source stream must be seekable. Creating the stream moves the shared source, and
+            // each read positions the source at this window's own position.
             baseStream.Position = offset;
         }
 
@@ -201,10 +201,11 @@ namespace Fb2Library.Compression
         {
             int size = 0;
 
-            // Once the source reaches the end of the window, Read returns 0, which tells callers
+            // Once the window position reaches the end of the window, Read returns 0, which tells callers
             // the stream has ended.
-            if (baseStream.Position < this.offset + length)
+            if (decompressedPosition < length)
             {
+                baseStream.Position = this.offset + decompressedPosition;
                 // This read can cross the window end; the overshoot is removed from the count just
                 // below.
                 size = baseStream.Read(buffer, offset, count);
