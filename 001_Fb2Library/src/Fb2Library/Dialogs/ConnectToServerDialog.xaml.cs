@@ -270,7 +270,16 @@ namespace Fb2Library.Dialogs
 			if (string.IsNullOrEmpty(fileName))
 				SaveAs(sender, e);
 			else
-				SerializeSettings(fileName);
+			{
+				try
+				{
+					SerializeSettings(fileName);
+				}
+				catch (UserCanceledException)
+				{
+					// Ignore
+				}
+			}
 		}
 
 
