@@ -26,7 +26,7 @@ namespace Fb2Library.Dialogs
 		public static BookCollection LocalCollection = new BookCollection
 		{
 			CollectionType = BookCollectionType.Backup,
-			Title = Strings.BackupCollection_Title,
+			Title = @"BackupCollection_Title",
 			ResourceType = typeof(Strings)
 		};
 
