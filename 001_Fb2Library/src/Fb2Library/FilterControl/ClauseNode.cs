@@ -50,7 +50,7 @@ namespace Fb2Library.FilterControl
       ClauseType.NotLike
     };
     public static readonly DependencyProperty FirstOperandProperty =
-      DependencyProperty.Register("InvalidOperation", typeof(OperandProperty), typeof(ClauseNode),
+      DependencyProperty.Register("FirstOperand", typeof(OperandProperty), typeof(ClauseNode),
                                   new UIPropertyMetadata(null, OnFirstOperandPropertyChanged));
 
     public static readonly DependencyProperty FirstOperandColumnProperty =
@@ -144,7 +144,7 @@ namespace Fb2Library.FilterControl
       {
         var operations = from clauseType in s_allClauses
 
-                         where IsSuitableOperation(clauseType, FirstOperandColumn.DataType)
+                         where FirstOperandColumn != null && IsSuitableOperation(clauseType, FirstOperandColumn.DataType)
 
                          select new
                                   {
