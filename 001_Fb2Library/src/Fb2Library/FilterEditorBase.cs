@@ -25,6 +25,7 @@ namespace Fb2Library
 			// Starts with an empty AND group so the tree always has a root to add conditions to.
 			rootItem = (GroupNode)Create(GroupType.And, new INode[0]);
 			PropertyChangedEventManager.AddListener(rootItem, this, "NodeType");
+			PropertyChangedEventManager.AddListener(rootItem, this, "DisplayText");
 			this.ItemsSource = new Fb2Library.FilterControl.GroupNode[] { rootItem };
 		}
 		public static readonly DependencyProperty FilterCriteriaProperty = DependencyProperty.Register("FilterCriteria", typeof(CriteriaOperator), typeof(FilterEditorBase), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (s, e) => ((FilterEditorBase)s).OnFilterCriteriaPropertyChanged()));
@@ -105,9 +106,11 @@ namespace Fb2Library
 				// The old root is unhooked first so its later changes no longer rewrite
 				// FilterCriteria.
 				PropertyChangedEventManager.RemoveListener(this.rootItem, this, "NodeType");
+				PropertyChangedEventManager.RemoveListener(this.rootItem, this, "DisplayText");
 			}
 			rootItem = node;
 			PropertyChangedEventManager.AddListener(this.rootItem, this, "NodeType");
+			PropertyChangedEventManager.AddListener(this.rootItem, this, "DisplayText");
 			this.ItemsSource = new Fb2Library.FilterControl.GroupNode[] { node };
 		}
 		readonly BusyScope _blocker;
@@ -122,6 +125,7 @@ namespace Fb2Library
 			switch (e.PropertyName)
 			{
 				case "NodeType":
+				case "DisplayText":
 					using (this.BlockReentrancy())
 					{
 						try
