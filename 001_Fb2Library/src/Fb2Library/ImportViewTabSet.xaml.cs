@@ -56,19 +56,19 @@ namespace Fb2Library
 
       legend = new List<ProcessLegendItem>
         {
-          new ProcessLegendItem(ImportStatus.ReadyToProcess, Strings.LegendItem_Ready_Tooltip),
-          new ProcessLegendItem(ImportStatus.Added, Strings.LegendItem_New_Tooltip),
-          new ProcessLegendItem(ImportStatus.Updated, Strings.LegendItem_Updated_Tooltip),
-          new ProcessLegendItem(ImportStatus.Duplicate, Strings.LegendItem_Duplicate_Tooltip),
-          new ProcessLegendItem(ImportStatus.DuplicateOlder, Strings.LegendItem_DuplicateOlder_Tooltip),
-          new ProcessLegendItem(ImportStatus.DuplicateIDsDiffer, Strings.LegendItem_DuplicateIDDiffer_Tooltip),
-          new ProcessLegendItem(ImportStatus.DuplicateTitleDiffer, Strings.LegendItem_DuplicateTitleDiffer_Tooltip),
-          new ProcessLegendItem(ImportStatus.DuplicateNewer, Strings.LegendItem_DuplicateNewer_Tooltip),
-          new ProcessLegendItem(ImportStatus.ParsingError, Strings.LegendItem_ParsingError_Tooltip),
-          new ProcessLegendItem(ImportStatus.ArchiveError, Strings.LegendItem_ArchiveError_Tooltip),
-          new ProcessLegendItem(ImportStatus.DatabaseError, Strings.LegendItem_DatabaseError_Tooltip),
-          new ProcessLegendItem(ImportStatus.NeedDescription, Strings.LegendItem_NeedDescription_Tooltip),
-          new ProcessLegendItem(ImportStatus.FilteredOut, Strings.LegendItem_FilteredOut_Tooltip)
+          new ProcessLegendItem(ImportStatus.ReadyToProcess, "LegendItem_Ready_Tooltip"),
+          new ProcessLegendItem(ImportStatus.Added, "LegendItem_New_Tooltip"),
+          new ProcessLegendItem(ImportStatus.Updated, "LegendItem_Updated_Tooltip"),
+          new ProcessLegendItem(ImportStatus.Duplicate, "LegendItem_Duplicate_Tooltip"),
+          new ProcessLegendItem(ImportStatus.DuplicateOlder, "LegendItem_DuplicateOlder_Tooltip"),
+          new ProcessLegendItem(ImportStatus.DuplicateIDsDiffer, "LegendItem_DuplicateIDDiffer_Tooltip"),
+          new ProcessLegendItem(ImportStatus.DuplicateTitleDiffer, "LegendItem_DuplicateTitleDiffer_Tooltip"),
+          new ProcessLegendItem(ImportStatus.DuplicateNewer, "LegendItem_DuplicateNewer_Tooltip"),
+          new ProcessLegendItem(ImportStatus.ParsingError, "LegendItem_ParsingError_Tooltip"),
+          new ProcessLegendItem(ImportStatus.ArchiveError, "LegendItem_ArchiveError_Tooltip"),
+          new ProcessLegendItem(ImportStatus.DatabaseError, "LegendItem_DatabaseError_Tooltip"),
+          new ProcessLegendItem(ImportStatus.NeedDescription, "LegendItem_NeedDescription_Tooltip"),
+          new ProcessLegendItem(ImportStatus.FilteredOut, "LegendItem_FilteredOut_Tooltip")
         };
       // The legend feeds the filter drop-down, so the order of this list is the order shown.
       this.FilterDropDown.ItemsSource = this.legend;
