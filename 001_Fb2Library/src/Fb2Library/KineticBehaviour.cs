@@ -636,8 +636,8 @@ namespace Fb2Library
                     // offset, so rounding does not build up across events. A drag upward gives a
                     // negative translation and so a larger offset. For example, with cumulative Y
                     // of -210 and DeltaPerVerticalOffset of 21, the offset becomes the original
-                    // plus Math.Round(10 * -210 / 21) negated, which is the original plus 100.
-                    xamDataGridPanel.SetVerticalOffset(listBoxData.OriginalVerticalOffset - Math.Round(10 * scrollViewmPortDelta / listBoxData.DeltaPerVerticalOffset));
+                    // plus Math.Round(1 * -210 / 21) negated, which is the original plus 10.
+                    xamDataGridPanel.SetVerticalOffset(listBoxData.OriginalVerticalOffset - Math.Round(1 * scrollViewmPortDelta / listBoxData.DeltaPerVerticalOffset));
                 }
 
                 listBoxData.UnusedTranslation = new Vector(listBoxData.UnusedTranslation.X, unUsed);
