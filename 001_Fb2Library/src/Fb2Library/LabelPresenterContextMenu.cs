@@ -148,6 +148,7 @@ namespace Fb2Library
 
 		protected override void OnOpened(RoutedEventArgs e)
 		{
+			base.OnOpened(e);
 			// The work area is captured once per opening, so moving the menu to another monitor
 			// mid-drag leaves the old bounds in use.
 			availableRect = GetAvailableRect();
