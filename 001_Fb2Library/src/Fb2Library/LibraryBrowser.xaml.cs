@@ -486,9 +486,9 @@ namespace Fb2Library {
     }
 
     /// <summary>
-    /// At each level, a match on the current folder's own name ends the search only on the last
-    /// name. Otherwise the name is looked up among the children, and the search goes one level
-    /// deeper. The first name that is not found returns null.
+    /// At each level, a match on the current folder's own name ends the search on the last name
+    /// and otherwise moves on to the next name. Any other name is looked up among the children,
+    /// and the search goes one level deeper. The first name that is not found returns null.
     /// </summary>
     private static AbstractFolderViewModel FindFolderByName(int index, IList<string> names, AbstractFolderViewModel root) {
       var folderName = names[index];
@@ -496,6 +496,7 @@ namespace Fb2Library {
         if(index == names.Count - 1) {
           return root;
         }
+        return FindFolderByName(index + 1, names, root);
       }
       var child = root.FindChild(folderName);
       if(child != null) {
