@@ -235,12 +235,12 @@ namespace Fb2Library
         private void fullScreenPopup_Opened(object sender, EventArgs e)
         {
             // Ticks are marshalled to the UI context because the callback reads IsMouseOver and
-            // changes window state, which must happen on the dispatcher thread.
+            // closes the popup, which must happen on the dispatcher thread.
             IObservable<long> ticks = Observable.Interval(TimeSpan.FromSeconds(2.0)).ObserveOn(SynchronizationContext.Current);
             
             // Fires at most once. If the mouse has left the window when a 2-second tick arrives,
-            // TakeWhile ends the sequence with nothing emitted and full-screen mode stays on; if
-            // the mouse is still over it on the first tick, full-screen mode is switched off.
+            // TakeWhile ends the sequence with nothing emitted and the popup stays open; if
+            // the mouse is still over it on the first tick, the hint popup is closed.
             IObservable<long> ticksOneTime = ticks
                 .TakeWhile(x => IsMouseOver)
                 .Take(1)
@@ -250,7 +250,7 @@ namespace Fb2Library
             // it stops by itself once TakeWhile or Take(1) completes it.
             IDisposable subscription = ticksOneTime.Subscribe(x =>
             {
-                SwitchFullScreenMode(false);
+                fullScreenPopup.IsOpen = false;
             });
         }
 
