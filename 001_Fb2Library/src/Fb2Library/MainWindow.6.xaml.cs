@@ -506,12 +506,19 @@ namespace Fb2Library
 
 				if (task.IsFaulted == true)
 				{
-					// A cancellation ends quietly here, and so does any other fault, with no
-					// dialog.
+					// A cancellation ends quietly here; any other fault is shown in an error box.
 					if (task.Exception != null && task.Exception.InnerException is OperationCanceledException)
 					{
 						return;
 					}
+
+					var errorBox = new ErrorBox();
+					errorBox.Title = Properties.Strings.ProgressMonitorDialog_Title;
+					errorBox.Content = task.Exception != null ? task.Exception.GetBaseException().Message : string.Empty;
+					errorBox.Owner = Host.mainWindow;
+					errorBox.Buttons.Add(new TaskDialogButtonData(TaskDialogButtons.OK));
+					errorBox.ExpansionContent = task.Exception;
+					errorBox.Show();
 				}
 				else if (task.Status == TaskStatus.RanToCompletion)
 				{
