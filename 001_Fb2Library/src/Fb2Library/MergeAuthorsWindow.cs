@@ -281,7 +281,7 @@ namespace Fb2Library {
             }
             DevExpress.Data.Filtering.Helpers.ExpressionEvaluator evaluator = new DevExpress.Data.Filtering.Helpers.ExpressionEvaluator(this.authorProperties, this.Filter, false);
             using (this.authorList.DeferRefresh()) {
-                this.authorList.Filter = new System.Predicate<object>(evaluator.Fit);
+                this.authorList.Filter = new System.Predicate<object>(item => this.IsNotSourceAndNotAlias(item) && evaluator.Fit(item));
             }
         }
         private void UpdateSimilarAuthors(Fb2Library.Entities.Author author) {
