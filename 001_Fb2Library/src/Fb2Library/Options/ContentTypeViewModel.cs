@@ -356,8 +356,8 @@ namespace Fb2Library.Options
 					OnPropertyChanged("Commands");
 				}
 			}
-			// Always false, even when an entry was removed.
-			return false;
+			// True only when an entry was removed.
+			return index >= 0;
 		}
 
 		#endregion
