@@ -180,11 +180,18 @@ namespace Fb2Library.Options
 				{
 					// Route the rethrown error past the dispatcher's unhandled-exception event,
 					// which marks it handled so the failure does not end the application. The
-					// handler is added on every failure and never removed.
-					Application.Current.DispatcherUnhandledException += (sender1, eventArgs) =>
+					// handler handles only this error and removes itself once it has.
+					DispatcherUnhandledExceptionEventHandler handler = null;
+					handler = (sender1, eventArgs) =>
 					{
-						eventArgs.Handled = true;
+						if (ReferenceEquals(eventArgs.Exception, args_.Error) ||
+							(eventArgs.Exception != null && ReferenceEquals(eventArgs.Exception.InnerException, args_.Error)))
+						{
+							eventArgs.Handled = true;
+							Application.Current.DispatcherUnhandledException -= handler;
+						}
 					};
+					Application.Current.DispatcherUnhandledException += handler;
 					// Rethrow on the UI dispatcher at Send priority so the worker's exception
 					// surfaces on the thread that owns the page, not inside the completion
 					// callback.
@@ -398,9 +405,11 @@ namespace Fb2Library.Options
 				foreach (var dirtyMime in m_Mime)
 				{
 					// Discarding calls AcceptChanges on each row. That only clears the changed
-					// state; edited values stay on screen until the page reloads.
+					// state; the rows are then reloaded from the saved configuration below.
 					dirtyMime.AcceptChanges();
 				}
+				m_Mime = null;
+				OnLoaded(this, null);
 			}
 		}
 
