@@ -212,8 +212,9 @@ namespace Fb2Library.Options
                         case 0:
                             // Download now, open download url
                             var downloadUri = latestVersionInfo.DownloadUri;
-                            // Without a download URI, the application website is opened instead.
-                            if (downloadUri == null)
+                            // Without an absolute http or https download URI, the application website is opened instead.
+                            if (downloadUri == null || !downloadUri.IsAbsoluteUri ||
+                                (downloadUri.Scheme != Uri.UriSchemeHttp && downloadUri.Scheme != Uri.UriSchemeHttps))
                             {
                                 downloadUri = new Uri(Constants.ApplicationWebsite);
                             }
