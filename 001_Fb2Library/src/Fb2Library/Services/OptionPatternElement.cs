@@ -37,7 +37,7 @@ namespace Fb2Library.Services
 					fileName = fileName.ToLower(CultureInfo.InvariantCulture);
 					break;
 				case "title":
-					fileName = TextSanitizer.Transliterate(fileName);
+					fileName = CultureInfo.InvariantCulture.TextInfo.ToTitleCase(fileName);
 					break;
 				default:
 					fileName = Regex.Replace(fileName, @"\w+", m_caseSensitivePattern);
