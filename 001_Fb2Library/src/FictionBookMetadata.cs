@@ -26,6 +26,11 @@ internal sealed class FictionBookMetadata : BookInfoBase
   {
     get
     {
+      if (this.book.TitleInfo == null)
+      {
+        yield break;
+      }
+
       foreach (var genre in this.book.TitleInfo.Genres.Select(g => g.Genre))
       {
         // Every genre is reported with a fixed match of "100".
@@ -73,8 +78,12 @@ internal sealed class FictionBookMetadata : BookInfoBase
   {
     get
     {
-      // Unlike Lang and SrcLang, this does not check TitleInfo for null, so a book without it
-      // fails when enumerated.
+      // Like Lang and SrcLang, this checks TitleInfo for null; a book without it yields no authors.
+      if (this.book.TitleInfo == null)
+      {
+        yield break;
+      }
+
       foreach (var author in this.book.TitleInfo.Authors)
       {
         yield return new { Names = ProcessName(author.FirstName, author.MiddleName, author.LastName), HomePage = author.Homepage.FirstOrDefault(), Email = author.Email.FirstOrDefault() };
