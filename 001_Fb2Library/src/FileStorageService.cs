@@ -228,7 +228,7 @@ internal sealed class FileStorageService : BookStorageBase, IExternalStorage, IP
 		if (!StoreBook(transaction, resultPath, stream))
 		{
 			// не менее корректно было бы проверить наличие объекта по абсолютному (считаем что таблице храняться только относительные) пути
-			if (!String.IsNullOrEmpty(mountPoint) && !StoreBook(transaction, Path.Combine(mountPoint, resultPath), stream))
+			if (String.IsNullOrEmpty(mountPoint) || !StoreBook(transaction, Path.Combine(mountPoint, resultPath), stream))
 				throw new BookNotFoundException(resultPath);
 		}
 	}
@@ -420,7 +420,7 @@ internal sealed class FileStorageService : BookStorageBase, IExternalStorage, IP
 
 	/// <summary>
 	/// The caller owns the returned file and must close it and its file system. When the first path
-	/// does not exist, that resolved object is not closed before the mountPoint retry.
+	/// does not exist, that resolved object is closed before the mountPoint retry.
 	/// </summary>
 	private IFileObject ResolveFilePath(string path)
 	{
@@ -428,6 +428,8 @@ internal sealed class FileStorageService : BookStorageBase, IExternalStorage, IP
 
 		if (!file.Exists)
 		{
+			file.Close();
+			manager.CloseFileSystem(file.FileSystem);
 			if (!String.IsNullOrEmpty(mountPoint))
 			{
 				file = manager.ResolveFile(Path.Combine(mountPoint, path));
