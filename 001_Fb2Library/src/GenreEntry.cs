@@ -90,7 +90,7 @@ internal sealed class GenreEntry : SerializableNode, IGenreInfoNode
 			return null;
 
 		if (genre != null)
-			element.InnerXml = genre;
+			element.InnerText = genre;
 
 		if (match.HasValue)
 		{
