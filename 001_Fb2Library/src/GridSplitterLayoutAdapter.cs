@@ -21,7 +21,7 @@ sealed partial class GridSplitterLayoutAdapter : ILayoutContolAdapter {
 		switch(direction) {
 			case GridResizeDirection.Rows:
 				int row = (int)splitter.GetValue(Grid.RowProperty);
-				switch(splitter.ResizeBehavior) {
+				switch(GetResizeBehavior(splitter, direction)) {
 					case GridResizeBehavior.CurrentAndNext:
 						// CurrentAndNext resizes the splitter's own track, so that track counts as
 						// the "previous" side.
@@ -36,7 +36,7 @@ sealed partial class GridSplitterLayoutAdapter : ILayoutContolAdapter {
 				break;
 			case GridResizeDirection.Columns:
 				int column = (int)splitter.GetValue(Grid.ColumnProperty);
-				switch(splitter.ResizeBehavior) {
+				switch(GetResizeBehavior(splitter, direction)) {
 					case GridResizeBehavior.CurrentAndNext:
 						return new ColumnTarget(grid.ColumnDefinitions[column]);
 					case GridResizeBehavior.PreviousAndCurrent:
@@ -60,7 +60,7 @@ sealed partial class GridSplitterLayoutAdapter : ILayoutContolAdapter {
 		switch(direction) {
 			case GridResizeDirection.Rows:
 				int row = (int)splitter.GetValue(Grid.RowProperty);
-				switch(splitter.ResizeBehavior) {
+				switch(GetResizeBehavior(splitter, direction)) {
 					case GridResizeBehavior.PreviousAndCurrent:
 						// PreviousAndCurrent resizes the splitter's own track, so that track
 						// counts as the "next" side.
@@ -75,7 +75,7 @@ sealed partial class GridSplitterLayoutAdapter : ILayoutContolAdapter {
 				break;
 			case GridResizeDirection.Columns:
 				int column = (int)splitter.GetValue(Grid.ColumnProperty);
-				switch(splitter.ResizeBehavior) {
+				switch(GetResizeBehavior(splitter, direction)) {
 					case GridResizeBehavior.PreviousAndCurrent:
 						return new ColumnTarget(grid.ColumnDefinitions[column]);
 					case GridResizeBehavior.CurrentAndNext:
@@ -110,6 +110,32 @@ sealed partial class GridSplitterLayoutAdapter : ILayoutContolAdapter {
 			}
 		}
 		return direction;
+	}
+
+
+	private static GridResizeBehavior GetResizeBehavior(GridSplitter splitter, GridResizeDirection direction) {
+		GridResizeBehavior behavior = splitter.ResizeBehavior;
+		if(behavior == GridResizeBehavior.BasedOnAlignment) {
+			if(direction == GridResizeDirection.Columns) {
+				switch(splitter.HorizontalAlignment) {
+					case HorizontalAlignment.Left:
+						return GridResizeBehavior.PreviousAndCurrent;
+					case HorizontalAlignment.Right:
+						return GridResizeBehavior.CurrentAndNext;
+					default:
+						return GridResizeBehavior.PreviousAndNext;
+				}
+			}
+			switch(splitter.VerticalAlignment) {
+				case VerticalAlignment.Top:
+					return GridResizeBehavior.PreviousAndCurrent;
+				case VerticalAlignment.Bottom:
+					return GridResizeBehavior.CurrentAndNext;
+				default:
+					return GridResizeBehavior.PreviousAndNext;
+			}
+		}
+		return behavior;
 	}
 
 
