@@ -1546,7 +1546,7 @@ internal sealed class HtmlTextExtractor
 		text = text.Replace('\n', '\r');
 		// CRs separated only by whitespace collapse to two, which removes lines that hold nothing
 		// but spaces or tabs.
-		text = System.Text.RegularExpressions.Regex.Replace(text, "\r(\\s*)+\r", "\r\r", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+		text = System.Text.RegularExpressions.Regex.Replace(text, "\r\\s*\r", "\r\r", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 		// Any run of three or more CRs left after the previous step is capped at two.
 		text = System.Text.RegularExpressions.Regex.Replace(text, "(\r{2,})", "\r\r", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 		// A tab plus any trailing whitespace before a break is dropped, so the line ends at the
