@@ -58,11 +58,10 @@ sealed class ImageLoadingService : IImageLoadingService, IPartImportsSatisfiedNo
 	public Task <byte[]> GetBookCoverpage(LoadingPriority priority, int bookId) {
 		return Task <byte[]>.Factory.StartNew(
 				() => {
-					// The check and the lookup are not atomic. The null-target check below also
+					// The check and the lookup are a single atomic call. The null-target check below also
 					// handles an entry whose value was collected.
-					if(_cache.ContainsKey(bookId) == true) {
-						WeakReference weakRefImage;
-						_cache.TryGetValue(bookId, out weakRefImage);
+					WeakReference weakRefImage;
+					if(_cache.TryGetValue(bookId, out weakRefImage) == true) {
 						byte[] coverpageBinary = weakRefImage.Target as byte[];
 						if(coverpageBinary != null) {
 							return coverpageBinary;
