@@ -105,9 +105,13 @@ sealed class ImportEntriesCommand : CollectionEditCommandBase
 					formatConverterWorker.RunWorkerCompleted += delegate(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
 					{
 						// Only exception results raise a dialog; any other non-null result is
-						// ignored. An exception thrown inside DoWork arrives in e.Error, which is
-						// not checked here.
-						if (e.Result != null)
+						// ignored. An exception thrown inside DoWork arrives in e.Error and is
+						// shown the same way.
+						if (e.Error != null)
+						{
+							completionHandler.ShowExceptionDialog(e.Error);
+						}
+						else if (e.Result != null)
 						{
 							var exception = e.Result as Exception;
 							if (exception != null)
