@@ -84,14 +84,20 @@ internal sealed partial class LibraryDataStore : ILibraryDataStore, IPartImports
             var fi = new FileInfo(fileName);
             if (fi.Exists)
             {
-                using (var reader = XmlReader.Create(fileName))
+                try
                 {
-                    // Unlike GetReaderData, a malformed file here throws out of the whole load and
-                    // faults the loading task.
-                    var item = (XmlDataItem)serializer.Deserialize(reader);
-                    // A later file with the same BookId overwrites an earlier one. The file's last
-                    // write time stands in for the last access time.
-                    result[item.BookId] = new ReaderInfo(fi.LastWriteTimeUtc, item.Position, item.Length);
+                    using (var reader = XmlReader.Create(fileName))
+                    {
+                        // As in GetReaderData, a malformed file is skipped and the other files still
+                        // load.
+                        var item = (XmlDataItem)serializer.Deserialize(reader);
+                        // A later file with the same BookId overwrites an earlier one. The file's last
+                        // write time stands in for the last access time.
+                        result[item.BookId] = new ReaderInfo(fi.LastWriteTimeUtc, item.Position, item.Length);
+                    }
+                }
+                catch (Exception)
+                {
                 }
             }
         }
@@ -113,6 +119,18 @@ internal sealed partial class LibraryDataStore : ILibraryDataStore, IPartImports
         Action<Task<ConcurrentDictionary<Int32, ReaderInfo>>> onSuccess = task =>
         // ReSharper restore ImplicitlyCapturedClosure
             {
+                if (task.IsFaulted)
+                {
+                    taskCompletionSource.SetException(task.Exception.InnerExceptions);
+                    return;
+                }
+
+                if (task.IsCanceled)
+                {
+                    taskCompletionSource.SetCanceled();
+                    return;
+                }
+
                 ReaderInfo readerInfo;
                 if (task.Result.TryGetValue(book.BookId, out readerInfo))
                 {
@@ -133,8 +151,8 @@ internal sealed partial class LibraryDataStore : ILibraryDataStore, IPartImports
         }
         else
         {
-            // The continuation runs even if the load faults; reading task.Result then throws
-            // inside it and the returned task never completes.
+            // The continuation runs even if the load faults; the fault is then passed on to the
+            // returned task.
             ct.ContinueWith(onSuccess);
         }
 
@@ -306,8 +324,8 @@ internal sealed partial class LibraryDataStore : ILibraryDataStore, IPartImports
     }
 
     /// <summary>
-    /// Starts the reader-info load only once per instance. It is never reset, so later file changes
-    /// are not seen by GetReaderInfoAsync.
+    /// Starts the reader-info load only once per database. It is reset only when the connection
+    /// string changes, so later file changes are not seen by GetReaderInfoAsync.
     /// </summary>
     private Task<ConcurrentDictionary<Int32, ReaderInfo>> LoadingTask
     {
@@ -348,6 +366,11 @@ internal sealed partial class LibraryDataStore : ILibraryDataStore, IPartImports
         lock (fullTextCatalogLock)
         {
             fullTextCatalog = null;
+        }
+
+        lock (loadingTaskLock)
+        {
+            loadingTask = null;
         }
     }
 
