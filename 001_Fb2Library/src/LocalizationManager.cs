@@ -13,12 +13,12 @@ internal sealed class LocalizationManager: ILocalizationManager, IPartImportsSat
 	private CultureInfo culture;
 
 	/// <summary>
-	/// Starting at invariant means a configured Invariant language at load applies nothing and
-	/// publishes no event.
+	/// Starting with no culture means any configured language at load, Invariant included, is
+	/// applied and published.
 	/// </summary>
 	public LocalizationManager()
 	{
-		culture = CultureInfo.InvariantCulture;
+		culture = null;
 	}
 
 	[Import]
@@ -85,6 +85,8 @@ internal sealed class LocalizationManager: ILocalizationManager, IPartImportsSat
 	{
 		// Loads first, then subscribes, so the initial load raises no configuration handler.
 		LoadCultureFromConfig();
+		if( culture == null )
+			culture = CultureInfo.InvariantCulture;
 		eventAggregator.GetEvent<ConfigurationChangedEvent>().Subscribe( ThreadOption.PublisherThread, OnConfigurationChanged );
 	}
 
