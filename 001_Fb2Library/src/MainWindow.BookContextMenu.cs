@@ -47,7 +47,7 @@ sealed partial class LabelColorMenu : LibraryCommand, IMenuItemContainerProvider
 
     [ImportingConstructor]
     public LabelColorMenu( IConnectionProvider cp, IEventAggregator eb, IUserInfoProvider uip, IDatabaseInfoProvider dip )
-        : base( "InstallPluginCommand", typeof( BookListControl ) )
+        : base( "ViewLabelsCommand", typeof( BookListControl ) )
     {
         _LabelColors = new ObservableCollection<CommandViewModel>();
         // The menu order follows this array, and each colour gets its own command bound to its
