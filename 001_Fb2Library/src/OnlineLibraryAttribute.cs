@@ -33,9 +33,6 @@ internal class OnlineLibraryBase
     private static readonly UriTemplate _booksReferTemplate =
         new UriTemplate("{schemeHostAndPort}/b/{id}");
 
-    private static readonly UriTemplate _bookDownloadTemplate =
-        new UriTemplate("{schemeHostAndPort}{path}");
-
     #endregion
 
     #region Construction
@@ -89,7 +86,7 @@ internal class OnlineLibraryBase
 
     protected virtual Uri BuildDownloadUri(Uri mirrorBaseUri, Uri bookBaseUri)
     {
-        return _bookDownloadTemplate.BindByPosition(mirrorBaseUri, bookBaseUri.PathAndQuery);
+        return new Uri(mirrorBaseUri, bookBaseUri.PathAndQuery);
     }
 
     /// <summary>
