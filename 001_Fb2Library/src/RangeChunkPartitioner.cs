@@ -25,14 +25,14 @@ internal sealed class RangeChunkPartitioner<T> : OrderablePartitioner<T>
 	/// <param name="source">The underlying data source.</param>
 	/// <param name="partitionCountFunc">The number of items to retrieve each time a chunk of work is taken.</param>
 	public RangeChunkPartitioner(IEnumerable<T> source, Func<int, int> partitionCountFunc)
-		: base(true, true, true)
+		: base(true, false, true)
 	{
 		if (source == null) throw new ArgumentNullException("source");
 		if (partitionCountFunc == null) throw new ArgumentNullException("partitionCountFunc");
 
-		// The base flags declare keys ordered within each partition, ordered across partitions and
-		// normalized. That holds because every key comes from one shared counter that is advanced
-		// under the source lock.
+		// The base flags declare keys ordered within each partition and normalized, but not ordered
+		// across partitions, since partitions take chunks in turn. That holds because every key comes
+		// from one shared counter that is advanced under the source lock.
 		_source = source;
 		_partitionCountFunc = partitionCountFunc;
 	}
