@@ -196,6 +196,11 @@ internal sealed class SaveToDiskCommand : LibraryCommand
 				                 		else
 				                 			SaveDocument(currentBook, mimeType, dlg.FileName);
 				                 	};
+				worker.RunWorkerCompleted += (s, e) =>
+				                             	{
+				                             		if (e.Error != null)
+				                             			MessageBox.Show(MainWindow, e.Error.Message);
+				                             	};
 				worker.RunWorkerAsync();
 			}
 
@@ -280,7 +285,12 @@ internal sealed class SaveToDiskCommand : LibraryCommand
 				                 		}
 				                 	};
 				worker.ProgressChanged += (s, e) => taskToken.ReportProgress(e.ProgressPercentage);
-				worker.RunWorkerCompleted += (s, e) => taskToken.EndTask();
+				worker.RunWorkerCompleted += (s, e) =>
+				                             	{
+				                             		taskToken.EndTask();
+				                             		if (e.Error != null)
+				                             			MessageBox.Show(MainWindow, e.Error.Message);
+				                             	};
 				worker.RunWorkerAsync();
 			}
 		}
