@@ -31,7 +31,7 @@ internal sealed class SqliteSeriesSchema : Migration
         AddOperation(new ActionOperation(IndexCacheInitProc ??
             (IndexCacheInitProc = o =>
             {
-                o.SetCommand("begin; pragma user_version = 0; end; end;")
+                o.SetCommand("begin; pragma user_version = 0; end;")
                     .ExecuteNonQuery();
 
                 o.SetCommand("update BOOK set Flags = 0")
