@@ -257,9 +257,9 @@ internal sealed class UpdatesManager : IUpdatesManager, IPartImportsSatisfiedNot
 			foreach (var updateInfo in updateInfos)
 			{
 				SyndicationLink syndicationLink = updateInfo.SyndicationLinks.FirstOrDefault(z => UpdatesManager.HasVersionAttributeExtension(z) && UpdatesManager.GetBuildFlavorExtension(z) == this.Platform);
-				if (syndicationLink != null)
+				Version version;
+				if (syndicationLink != null && Version.TryParse(UpdatesManager.GetVersionExtension(syndicationLink), out version))
 				{
-					Version version = new Version(UpdatesManager.GetVersionExtension(syndicationLink));
 					ApplicationUpdateInfo applicationUpdateInfo = new ApplicationUpdateInfo(version);
 					applicationUpdateInfo.ReleaseNotesLink = updateInfo.ReleaseNotesLink;
 					applicationUpdateInfo.DownloadUri = syndicationLink.Uri;
@@ -271,6 +271,10 @@ internal sealed class UpdatesManager : IUpdatesManager, IPartImportsSatisfiedNot
 			return applicationUpdateInfos;
 		}
 		catch (WebException)
+		{
+			return Enumerable.Empty<ApplicationUpdateInfo>();
+		}
+		catch (XmlException)
 		{
 			return Enumerable.Empty<ApplicationUpdateInfo>();
 		}
