@@ -143,12 +143,12 @@ internal sealed class EncodingDetectingReader : TextReader
         {
             case 60:
             case 4294901758:
-                bufferIndex += 4;
+                bufferIndex += code == 60 ? 0 : 4;
                 _encoding = Encoding.UTF8;
                 return new Utf32BigEndianDecoder();
             case 1006632960:
             case 4278189823:
-                bufferIndex += 4;
+                bufferIndex += code == 1006632960 ? 0 : 4;
                 _encoding = Encoding.UTF8;
                 return new Utf32LittleEndianDecoder();
         } 
@@ -164,14 +164,14 @@ internal sealed class EncodingDetectingReader : TextReader
         code >>= 8;
         switch (code)
         {
-            case 15360:
+            case 60:
             case 65279:
-                bufferIndex += 2;
+                bufferIndex += code == 60 ? 0 : 2;
                 _encoding = Encoding.BigEndianUnicode;
                 return Encoding.BigEndianUnicode.GetDecoder();
-            case 60:
+            case 15360:
             case 65534:
-                bufferIndex += 2;
+                bufferIndex += code == 15360 ? 0 : 2;
                 _encoding = new UnicodeEncoding(false, false);
                 return _encoding.GetDecoder();
             default:
