@@ -54,7 +54,7 @@ internal sealed class NavigationJournalTracker {
 		_navigationTargetHolderType = typeof(JournalEntry).Assembly.GetType(_JOURNAL_ENTRY_TYPE_NAVIGATION_TARGET_HOLDER);
 		if (_navigationTargetHolderType != null)
 		{
-			_navigationTargetHolderProperty = _navigationTargetHolderType.GetProperty(_NAVIGATION_TARGET_HOLDER_PROPERTY_IS_DEAD, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			_navigationTargetHolderProperty = Array.Find(_navigationTargetHolderType.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic), p => p.PropertyType.IsAssignableFrom(typeof(Fb2Library.NavigationTarget)));
 		}
 		_recordNavigationPersistanceProperty = typeof(JournalEntry).GetProperty(_JOURNAL_ENTRY_PROPERTY_RECORD_NAVIGATION_PERSISTANCE, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 	}
