@@ -314,19 +314,22 @@ namespace Fb2Library.DatabaseTools.Commands {
             batchBlock.Completion.ContinueWith(x => actionBlock.Complete());
 
             // The source is read on its own task so the reader never blocks the writers. An
-            // exception thrown while reading skips buffer.Complete and leaves the pipeline
-            // waiting.
+            // exception thrown while reading faults the action block, so the step fails with it.
             Task.Factory.StartNew(() => {
-                                      foreach (T item in dataset(source)) {
-                                          if (token.IsCancellationRequested) break;
-                                          
-                                          // The returned task is not awaited, and an unbounded
-                                          // buffer accepts every item, so reading can run far
-                                          // ahead of writing.
-                                          buffer.SendAsync(item);
+                                      try {
+                                          foreach (T item in dataset(source)) {
+                                              if (token.IsCancellationRequested) break;
+                                              
+                                              // The returned task is not awaited, and an unbounded
+                                              // buffer accepts every item, so reading can run far
+                                              // ahead of writing.
+                                              buffer.SendAsync(item);
+                                          }
+                                      } catch (Exception ex) {
+                                          ((IDataflowBlock)actionBlock).Fault(ex);
+                                      } finally {
+                                          buffer.Complete();
                                       }
-
-                                      buffer.Complete();
                                   });
 
             return actionBlock.Completion;
