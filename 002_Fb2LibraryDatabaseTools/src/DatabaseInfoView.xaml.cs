@@ -551,6 +551,8 @@ namespace Fb2Library.DatabaseTools
 
         private void BrowseFolderCommand_Executed(object sender, ExecutedRoutedEventArgs e)
         {
+            if (ViewModel == null)
+                return;
             VistaFolderBrowserDialog dialog = new VistaFolderBrowserDialog();
             dialog.SelectedPath = ViewModel.MountPoint;
             dialog.ShowNewFolderButton = true;
@@ -597,7 +599,7 @@ namespace Fb2Library.DatabaseTools
 
         private void EditPatternCommand_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = IsReadOnly == false;
+            e.CanExecute = ViewModel != null && IsReadOnly == false;
         }
     }
 }
