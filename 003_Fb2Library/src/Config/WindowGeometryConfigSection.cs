@@ -85,7 +85,7 @@ namespace Fb2Library.Config {
                 throw new ArgumentNullException("window");
             }
             var loc = new Point(Left, Top);
-            var size = new Size(Width, Height);
+            var size = (Width < 0 || Height < 0) ? Size.Empty : new Size(Width, Height);
             bool sizeValid = IsSizeValid(size);
 
             // The position is applied only together with a valid size, because the on-screen check
@@ -112,7 +112,7 @@ namespace Fb2Library.Config {
             if(window == null) {
                 throw new ArgumentNullException("window");
             }
-            var size = new Size(Width, Height);
+            var size = (Width < 0 || Height < 0) ? Size.Empty : new Size(Width, Height);
             if(IsSizeValid(size)) {
                 window.Width = Width;
                 window.Height = Height;
@@ -125,7 +125,7 @@ namespace Fb2Library.Config {
             if (dialog == null) {
                 throw new ArgumentNullException("dialog");
             }
-            var size = new Size(Width, Height);
+            var size = (Width < 0 || Height < 0) ? Size.Empty : new Size(Width, Height);
             if (IsSizeValid(size)) {
                 dialog.WindowWidth = Width;
                 dialog.WindowHeight = Height;
