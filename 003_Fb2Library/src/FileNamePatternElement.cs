@@ -53,10 +53,11 @@ namespace Fb2Library {
             // Null and empty strings come back unchanged, so callers may receive null.
             if (string.IsNullOrEmpty(value))
                 return value;
-            // Only Path.DirectorySeparatorChar is removed, so the value cannot introduce a
-            // subfolder. For example, "A\B " becomes "AB" on Windows. Trimming comes after
+            // Path.DirectorySeparatorChar and Path.AltDirectorySeparatorChar are removed, so the value
+            // cannot introduce a subfolder. For example, "A\B " becomes "AB" on Windows. Trimming comes after
             // removal, so spaces left next to a separator are trimmed too.
             value = value.Replace(Path.DirectorySeparatorChar.ToString(), "");
+            value = value.Replace(Path.AltDirectorySeparatorChar.ToString(), "");
             value = value.Trim();
             return value;
         }
