@@ -69,25 +69,25 @@ namespace Fb2Library.Providers
 
                     if (!string.IsNullOrEmpty(version))
                     {
-                         // These thresholds compare text, not numbers: "10" sorts before "2", so a
-                         // revision of "10" enables none of the four features below, while "9"
-                         // enables all of them.
-                         if (String.CompareOrdinal(version, "8") >= 0)
+                         // These thresholds compare as numbers when the revision is a whole number,
+                         // so "10" enables all four features below; other text falls back to an
+                         // ordinal comparison.
+                         if (CompareRevision(version, "8") >= 0)
                          {
                               hasImportHistoryTable = true;
                          }
 
-                         if (String.CompareOrdinal(version, "6") >= 0)
+                         if (CompareRevision(version, "6") >= 0)
                          {
                               hasSrcTitleColumn = true;
                          }
 
-                         if (String.CompareOrdinal(version, "3") >= 0)
+                         if (CompareRevision(version, "3") >= 0)
                          {
                               hasBookStorageTable = true;
                          }
 
-                         if (String.CompareOrdinal(version, "2") >= 0)
+                         if (CompareRevision(version, "2") >= 0)
                          {
                               hasCollectionTable = true;
                               hasBookLabelTable  = true;
@@ -160,6 +160,16 @@ namespace Fb2Library.Providers
           public bool HasImportHistoryTable
           {
                get { return hasImportHistoryTable; }
+          }
+
+          private static int CompareRevision(string version, string threshold)
+          {
+               int v, t;
+               if (int.TryParse(version, out v) && int.TryParse(threshold, out t))
+               {
+                    return v.CompareTo(t);
+               }
+               return String.CompareOrdinal(version, threshold);
           }
 
           /// <summary>
