@@ -230,7 +230,7 @@ namespace Fb2Library.Httpd.ViewModels
             {
                 // Longer prefixes are matched against GroupKey, not DisplayName. This is the same
                 // key used when grouping one level deeper.
-                string s = x.GroupKey;
+                string s = x.GroupKey ?? string.Empty;
 
                 if (string.IsNullOrEmpty(endWith))
                 {
