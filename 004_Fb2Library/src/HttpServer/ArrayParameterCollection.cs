@@ -129,7 +129,11 @@ namespace HttpServer
 
         string IParameterCollection.this[string name]
         {
-            get { return GetItem(name).Value; }
+            get
+            {
+                ArrayParameterCollection item = GetItem(name);
+                return item == null ? null : item.Value;
+            }
         }
 
         #endregion
