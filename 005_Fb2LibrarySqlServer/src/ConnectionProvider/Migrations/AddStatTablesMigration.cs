@@ -41,11 +41,11 @@ namespace Fb2Library.SqlServer.ConnectionProvider.Migrations {
                 AFTER INSERT, DELETE
                 AS 
                 BEGIN
-	                UPDATE b SET BOOK_COUNT = BOOK_COUNT - 1 FROM AUTOR_STATS b
-	                INNER JOIN Deleted ON Deleted.AUTORID = b.AUTORID;
+	                UPDATE b SET BOOK_COUNT = BOOK_COUNT - d.CNT FROM AUTOR_STATS b
+	                INNER JOIN (SELECT AUTORID, COUNT(*) AS CNT FROM Deleted GROUP BY AUTORID) AS d ON d.AUTORID = b.AUTORID;
 
 	                MERGE AUTOR_STATS AS Target
-	                USING (SELECT AUTORID, 1 AS BOOK_COUNT FROM Inserted) AS Source (AUTORID, BOOK_COUNT)
+	                USING (SELECT AUTORID, COUNT(*) AS BOOK_COUNT FROM Inserted GROUP BY AUTORID) AS Source (AUTORID, BOOK_COUNT)
 	                ON (Target.AUTORID = Source.AUTORID) 
 	                WHEN MATCHED THEN UPDATE SET Target.BOOK_COUNT = Target.BOOK_COUNT + Source.BOOK_COUNT
 	                WHEN NOT MATCHED THEN INSERT (AUTORID, BOOK_COUNT) VALUES (source.AUTORID, source.BOOK_COUNT);
@@ -56,11 +56,11 @@ namespace Fb2Library.SqlServer.ConnectionProvider.Migrations {
                 AFTER INSERT, DELETE
                 AS 
                 BEGIN
-	                UPDATE b SET BOOK_COUNT = BOOK_COUNT - 1 FROM GENRE_STATS b
-	                INNER JOIN Deleted ON Deleted.GENREID = b.GENREID;
+	                UPDATE b SET BOOK_COUNT = BOOK_COUNT - d.CNT FROM GENRE_STATS b
+	                INNER JOIN (SELECT GENREID, COUNT(*) AS CNT FROM Deleted GROUP BY GENREID) AS d ON d.GENREID = b.GENREID;
 
 	                MERGE GENRE_STATS AS Target
-	                USING (SELECT GENREID, 1 AS BOOK_COUNT FROM Inserted) AS Source (GENREID, BOOK_COUNT)
+	                USING (SELECT GENREID, COUNT(*) AS BOOK_COUNT FROM Inserted GROUP BY GENREID) AS Source (GENREID, BOOK_COUNT)
 	                ON (Target.GENREID = Source.GENREID) 
 	                WHEN MATCHED THEN UPDATE SET Target.BOOK_COUNT = Target.BOOK_COUNT + Source.BOOK_COUNT
 	                WHEN NOT MATCHED THEN INSERT (GENREID, BOOK_COUNT) VALUES (source.GENREID, source.BOOK_COUNT);
@@ -71,11 +71,11 @@ namespace Fb2Library.SqlServer.ConnectionProvider.Migrations {
                 AFTER INSERT, DELETE
                 AS 
                 BEGIN
-	                UPDATE b SET BOOK_COUNT = BOOK_COUNT - 1 FROM SEQUENCE_STATS b
-	                INNER JOIN Deleted ON Deleted.SEQUENCEID = b.SEQUENCEID;
+	                UPDATE b SET BOOK_COUNT = BOOK_COUNT - d.CNT FROM SEQUENCE_STATS b
+	                INNER JOIN (SELECT SEQUENCEID, COUNT(*) AS CNT FROM Deleted GROUP BY SEQUENCEID) AS d ON d.SEQUENCEID = b.SEQUENCEID;
 
 	                MERGE SEQUENCE_STATS AS Target
-	                USING (SELECT SEQUENCEID, 1 AS BOOK_COUNT FROM Inserted) AS Source (SEQUENCEID, BOOK_COUNT)
+	                USING (SELECT SEQUENCEID, COUNT(*) AS BOOK_COUNT FROM Inserted GROUP BY SEQUENCEID) AS Source (SEQUENCEID, BOOK_COUNT)
 	                ON (Target.SEQUENCEID = Source.SEQUENCEID) 
 	                WHEN MATCHED THEN UPDATE SET Target.BOOK_COUNT = Target.BOOK_COUNT + Source.BOOK_COUNT
 	                WHEN NOT MATCHED THEN INSERT (SEQUENCEID, BOOK_COUNT) VALUES (source.SEQUENCEID, source.BOOK_COUNT);
