@@ -652,8 +652,8 @@ namespace Fb2Library.SqlServer.ConnectionProvider
 
                 using (var command = connection.CreateCommand())
                 {
-                    // Only the first ROWS file is checked. A null, DBNull or missing-on-disk path
-                    // stops the method here without detaching anything.
+                    // Only the first ROWS file is checked. A null or DBNull path means no such
+                    // database is registered, and stops the method here without detaching anything.
                     const string commandText = @"SELECT physical_name FROM sys.master_files 
                           INNER JOIN sys.databases ON sys.databases.database_id = sys.master_files.database_id
                           WHERE sys.databases.name = @database AND type_desc = 'ROWS'";
@@ -662,15 +662,14 @@ namespace Fb2Library.SqlServer.ConnectionProvider
                     command.CommandTimeout = Math.Max(configSection.CommandTimeout, 0);
                     command.Parameters.Add("@database", SqlDbType.NVarChar, 30).Value = databaseName;
                     var value = command.ExecuteScalar();
-                    if (value == null || value == DBNull.Value || !File.Exists(Convert.ToString(value)))
+                    if (value == null || value == DBNull.Value)
                     {
                         return;
                     }
                 }
 
-                // Detach runs only when the row file exists on disk, so a database left registered
-                // after its .mdf was deleted is kept and the CREATE that follows can fail on a
-                // duplicate name.
+                // Detach runs whenever the database is registered, also when its .mdf was deleted,
+                // so the CREATE that follows does not fail on a duplicate name.
                 using (var command = connection.CreateCommand())
                 {
                     command.CommandText = template;
@@ -713,7 +712,7 @@ namespace Fb2Library.SqlServer.ConnectionProvider
                     // The database needs a FILESTREAM filegroup before any column can be declared
                     // FILESTREAM. StorageFolder is written into the statement as an escaped
                     // literal.
-                    command.CommandText = string.Format("ALTER DATABASE [{0}] ADD FILEGROUP StorageGroup CONTAINS FILESTREAM (NAME = Storage, FILENAME = '{1}')", EscapeIdentifier(name), EscapeLiteral(sqlOptions.StorageFolder));
+                    command.CommandText = string.Format("ALTER DATABASE [{0}] ADD FILEGROUP StorageGroup CONTAINS FILESTREAM; ALTER DATABASE [{0}] ADD FILE (NAME = Storage, FILENAME = '{1}') TO FILEGROUP StorageGroup;", EscapeIdentifier(name), EscapeLiteral(sqlOptions.StorageFolder));
                     command.CommandType = CommandType.Text;
                     command.CommandTimeout = Math.Max(configSection.CommandTimeout, 0);
                     command.ExecuteNonQuery();
@@ -731,7 +730,7 @@ namespace Fb2Library.SqlServer.ConnectionProvider
 
                 using (var command = connection.CreateCommand())
                 {
-                    command.CommandText = "ALTER TABLE BOOK_STORAGE ADD COLUMN [TEXT] VARBINARY(MAX) FILESTREAM NULL";
+                    command.CommandText = "ALTER TABLE BOOK_STORAGE ADD [TEXT] VARBINARY(MAX) FILESTREAM NULL";
                     command.CommandType = CommandType.Text;
                     command.CommandTimeout = Math.Max(configSection.CommandTimeout, 0);
                     command.ExecuteNonQuery();
