@@ -154,7 +154,7 @@ namespace Fb2Library.SqlServer.ConnectionProvider
 					writer.Write("timestamp");
 					break;
 				case SqlType.DateTimeOffset:
-					writer.Write("datetime2");
+					writer.Write("datetimeoffset");
 					break;
 				case SqlType.Binary:
 					writer.Write("binary(");
