@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
+using Fb2Library.Compression;
 using SharpCompress.Common;
 using SharpCompress.Writers.SevenZip;
 using SharpCompress.Writers.Zip;
@@ -209,6 +210,20 @@ namespace Fb2Library.Tests
             Assert.Equal(name, cyrillic.ToArray().Skip(30).Take(name.Length).ToArray());
             Assert.Equal("Кн.fb2", ReadZipName(cyrillic));
             Assert.Equal("Tōkyō і.fb2", ReadZipName(other));
+        }
+
+        [Fact]
+        public void StoredEntriesOfOneArchiveReadTheirOwnBytesWhileBothAreOpen()
+        {
+            // As CompressedFile lays out a stored zip: one stream per entry over the archive's shared stream.
+            byte[] first = Encoding.UTF8.GetBytes(Book);
+            byte[] second = Encoding.UTF8.GetBytes(Book.Replace("Война и мир", "Анна Каренина"));
+            var archive = new MemoryStream(first.Concat(second).ToArray());
+            Stream firstEntry = new CompressedStreamProvider(archive, 0, first.Length).GetStream();
+            Stream secondEntry = new CompressedStreamProvider(archive, first.Length, second.Length).GetStream();
+
+            Assert.Equal(first, new BinaryReader(firstEntry).ReadBytes(first.Length + 10));
+            Assert.Equal(second, new BinaryReader(secondEntry).ReadBytes(second.Length + 10));
         }
 
         [Fact]
