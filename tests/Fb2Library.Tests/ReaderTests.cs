@@ -223,6 +223,52 @@ namespace Fb2Library.Tests
             }
         }
 
+        [Fact]
+        public void BookKeptAsAZipArchiveIsNotTakenForItsOwnMetadata()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "reader-tests-" + Guid.NewGuid().ToString("N"));
+            string file = Path.Combine(root, "library.fbl");
+            string connectionString = "Data Source=" + file;
+            Directory.CreateDirectory(Path.Combine(root, "Толстой"));
+            File.WriteAllBytes(Path.Combine(root, "Толстой", "Собрание.zip"), Zip("Война и мир.fb2", Book));
+            try
+            {
+                using (SQLiteConnection connection = new SQLiteConnection(connectionString))
+                using (SQLiteCommand command = connection.CreateCommand())
+                {
+                    connection.Open();
+                    // A zip archive is stored as it is, under its own extension.
+                    command.CommandText = "CREATE TABLE Books (BookId INTEGER PRIMARY KEY, Extension TEXT, FileName TEXT)";
+                    command.ExecuteNonQuery();
+                    command.CommandText = "INSERT INTO Books (BookId, Extension, FileName) VALUES (4, 'zip', @name)";
+                    command.Parameters.AddWithValue("@name", Path.Combine("Толстой", "Собрание.zip"));
+                    command.ExecuteNonQuery();
+                }
+
+                using (CompositionContainer container = new CompositionContainer(new TypeCatalog(typeof(BookFileStorage), typeof(MimeDatabase), typeof(EventAggregator))))
+                {
+                    CompositionBatch batch = new CompositionBatch();
+                    batch.AddExportedValue<IConnectionProvider>(new ImportTests.OpenLibrary(connectionString));
+                    batch.AddExportedValue<IDatabaseInfoProvider>(new MountedLibrary(root));
+                    batch.AddExportedValue<IFileSystemManager>(null);
+                    batch.AddExportedValue(new SevenZipLibrary("7z.dll"));
+                    batch.AddExportedValue<INameCreationService>(null);
+                    batch.AddExportedValue<IBookFormatFactory>(null);
+                    container.Compose(batch);
+                    BookFileStorage storage = container.GetExportedValue<BookFileStorage>();
+                    container.GetExportedValue<IEventAggregator>().GetEvent<ConfigurationChangedEvent>().Publish(new ConfigurationChangedEventArgs("MountPoint"));
+
+                    // Saving the book to disk copies stored metadata beside it: none was saved for this one.
+                    Assert.False(storage.IsMetadataExists(new BookInfo(4)));
+                }
+            }
+            finally
+            {
+                SQLiteConnection.ClearAllPools();
+                Directory.Delete(root, true);
+            }
+        }
+
         private sealed class Settings : IConfigManager
         {
             public T GetConfigSection<T>(string sectionName) where T : ConfigurationSection, new() { throw new NotSupportedException(); }
