@@ -164,9 +164,9 @@ namespace Fb2Library.FilterControl
         /// </summary>
         private void SubNodePropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // Only DisplayText is passed up, so a change deep in the tree reaches every ancestor
-            // group one level at a time.
-            if (e.PropertyName == "DisplayText")
+            // DisplayText, and a condition's "RootNode.RawValue", are passed up as DisplayText, so a
+            // change deep in the tree reaches every ancestor group one level at a time.
+            if (e.PropertyName == "DisplayText" || e.PropertyName == "RootNode.RawValue")
                 RaisePropertyChanged("DisplayText");
         }
 
