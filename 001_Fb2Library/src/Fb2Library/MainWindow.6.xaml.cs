@@ -230,7 +230,7 @@ namespace Fb2Library
 						{
 							Uri uri = UpdateInfo.DownloadUri;
 
-							if (uri == null)
+							if (uri == null || !uri.IsAbsoluteUri || (uri.Scheme != Uri.UriSchemeHttp && uri.Scheme != Uri.UriSchemeHttps))
 								uri = new Uri(Constants.ApplicationWebsite);
 
 							OpenLinkInBrowser(uri.ToString());
