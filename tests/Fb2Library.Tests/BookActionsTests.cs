@@ -283,5 +283,23 @@ namespace Fb2Library.Tests
                 Assert.Equal("FictionBook Editor 2.6", db.GetTable<BookInfo>().Where(b => b.BookId == 10).Select(b => b.ProgrammUsed).Single());
             }
         }
+
+        /// <summary>
+        /// A document date edited on its own reaches the book's row.
+        /// </summary>
+        [Fact]
+        public void AnEditedDocumentDateAloneIsWrittenToTheBookRow()
+        {
+            FirebirdSchemaTests.Execute(library, "INSERT INTO Books (BookId, ProgrammUsed) VALUES (10, 'FB Editor')");
+            var node = new BookInfoNode(new BookInfo(10), library);
+
+            node.Date = new DateTime(2005, 3, 1);
+            Assert.True(node.IsChanged);
+            using (DbManager db = library.CreateDbManager(library.ConnectionString))
+            {
+                node.ChangeSet.ApplyToDatabase(null, db);
+                Assert.Equal(new DateTime(2005, 3, 1), db.GetTable<BookInfo>().Where(b => b.BookId == 10).Select(b => b.DocumentDateValue).Single());
+            }
+        }
     }
 }
