@@ -203,6 +203,29 @@ namespace Fb2Library.Tests
             }
         }
 
+        // The options page's check now: an entry whose version isn't one is passed over, the newer release beside it
+        // is still offered.
+        [Fact]
+        public void CheckPassesOverAnEntryWithAMalformedVersion()
+        {
+            Version offered = new Version(CurrentVersion.Major + 1, 0);
+            string feed = Encoding.UTF8.GetString(Feed(offered));
+            int item = feed.IndexOf("<item>");
+            string malformed = feed.Substring(item, feed.IndexOf("</item>") + "</item>".Length - item).Replace("fb:version=\"" + offered, "fb:version=\"2.1 beta");
+            using (var server = new LocalServer(request => Tuple.Create(200, Encoding.UTF8.GetBytes(feed.Insert(item, malformed)))))
+            using (CompositionContainer container = Compose(server.Port, (updates, network) => { }))
+                Assert.Equal(offered, container.GetExportedValue<IUpdatesManager>().GetLatestVersionInfo(null).Version);
+        }
+
+        // An answer that is no feed, such as a proxy's sign-in page, offers no update.
+        [Fact]
+        public void CheckAnsweredWithAPageThatIsNoFeedOffersNothing()
+        {
+            using (var server = new LocalServer(request => Tuple.Create(200, Encoding.UTF8.GetBytes("<html><body>Sign in<br></body></html>"))))
+            using (CompositionContainer container = Compose(server.Port, (updates, network) => { }))
+                Assert.Null(container.GetExportedValue<IUpdatesManager>().GetLatestVersionInfo(null));
+        }
+
         // What the main window hands the download manager: the paths as they are, and the open library's storage.
         [Export(typeof(IVariableManager))]
         [Export(typeof(Fb2Library.Providers.IServiceProvider))]
