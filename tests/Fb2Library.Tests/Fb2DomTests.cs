@@ -94,6 +94,21 @@ namespace Fb2Library.Tests
         }
 
         [Fact]
+        public void AGenreWithAnAmpersandIsWrittenBackAsText()
+        {
+            var source = new XmlDocument();
+            source.LoadXml("<genre xmlns='http://www.gribuser.ru/xml/fictionbook/2.0' match='80'>Детектив &amp; триллер</genre>");
+            var genre = new GenreEntry(null, null);
+            genre.ReadXml(source.DocumentElement);
+
+            var document = new XmlDocument();
+            XmlElement element = genre.WriteXml(document, document.CreateElement("genre", SerializableNode.FictionBookNamespaceUri));
+
+            Assert.Equal("Детектив & триллер", element.InnerText);
+            Assert.Equal("80", element.GetAttribute("match"));
+        }
+
+        [Fact]
         public void AnEditedPublishInfoIsWrittenAsFb2AndReadsBackTheSame()
         {
             var publishInfo = new PublishInfoElement { BookName = "Война и мир", Year = 2005 };
