@@ -360,6 +360,23 @@ namespace Fb2Library.Tests
             }
         }
 
+        /// <summary>
+        /// An author with an empty name (one a collection file may bring) leaves the two-letter prefix pages listing the others.
+        /// </summary>
+        [Fact]
+        public void ATwoLetterAuthorsPageListsItsAuthorsBesideOneWithAnEmptyName()
+        {
+            FirebirdSchemaTests.Execute(server.Library, "INSERT INTO Authors (AuthorId, FullName) VALUES (3, '')");
+            try
+            {
+                Assert.Equal(new[] { "Stanisław Lem" }, Titles(server.Feed("/opds/authors/St")));
+            }
+            finally
+            {
+                FirebirdSchemaTests.Execute(server.Library, "DELETE FROM Authors WHERE AuthorId = 3");
+            }
+        }
+
         [Fact]
         public void SearchIsDescribedAndABookDownloadsAsStoredOrZipped()
         {
