@@ -6,11 +6,11 @@ using Fb2Library.ObjectModel;
 
 public sealed class AuthorInfoNavigationTarget : NavigationTarget
 {
-    private readonly rh authorInfo;
+    private readonly AuthorInfoDataAdapter authorInfo;
 
     /// <summary>
     /// The public overload wraps the entity in an adapter, so callers outside the assembly never
-    /// touch rh.
+    /// touch AuthorInfoDataAdapter.
     /// </summary>
     public AuthorInfoNavigationTarget(Uri uri, Author author)
         : base(uri)
@@ -24,7 +24,7 @@ public sealed class AuthorInfoNavigationTarget : NavigationTarget
     /// <summary>
     /// The internal overload takes an adapter that already exists and reuses it as is.
     /// </summary>
-    internal AuthorInfoNavigationTarget(Uri uri, rh authorInfo)
+    internal AuthorInfoNavigationTarget(Uri uri, AuthorInfoDataAdapter authorInfo)
         : base(uri)
     {
         if (authorInfo == null)
@@ -33,7 +33,7 @@ public sealed class AuthorInfoNavigationTarget : NavigationTarget
         this.authorInfo = authorInfo;
     }
 
-    internal rh AuthorInfo
+    internal AuthorInfoDataAdapter AuthorInfo
     {
         get { return authorInfo; }
     }

@@ -517,12 +517,12 @@ internal sealed partial class BookInfoNode : IDocumentInfoNode, IChangeTracking,
 				.Set(b => b.Version, this._element.Version)
 				.Set(b => b.History, this._element.History)
 				.Update();
-			foreach (rh author in this.removedAuthors.OfType<rh>())
+			foreach (AuthorInfoDataAdapter author in this.removedAuthors.OfType<AuthorInfoDataAdapter>())
 			{
 				int authorId = author.AuthorId;
 				db.GetTable<BookDocAuthor>().Where(l => l.BookId == bookId && l.AuthorId == authorId).Delete();
 			}
-			foreach (rh author in this.addedAuthors.OfType<rh>().Where(a => a.HasAuthorId))
+			foreach (AuthorInfoDataAdapter author in this.addedAuthors.OfType<AuthorInfoDataAdapter>().Where(a => a.HasAuthorId))
 			{
 				int authorId = author.AuthorId;
 				db.Into(db.GetTable<BookDocAuthor>()).Value(l => l.BookId, bookId).Value(l => l.AuthorId, authorId).Insert();

@@ -779,7 +779,7 @@ namespace Fb2Library
 				AuthorViewModel = null;
 				return;
 			}
-			rh authorInfo = navigationTarget.AuthorInfo;
+			AuthorInfoDataAdapter authorInfo = navigationTarget.AuthorInfo;
 			AuthorInfo author = null;
 			if (authorInfo.HasAuthorId)
 			{
@@ -1580,7 +1580,7 @@ namespace Fb2Library
 				/// </summary>
 				public override bool ApplyTo(IAuthorInfoNode target)
 				{
-					rh author = target as rh;
+					AuthorInfoDataAdapter author = target as AuthorInfoDataAdapter;
 					if (author == null)
 					{
 						return false;

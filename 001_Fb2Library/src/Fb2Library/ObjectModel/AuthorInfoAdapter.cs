@@ -10,7 +10,7 @@ namespace Fb2Library.ObjectModel
 {
     [DebuggerDisplay("Id = {AuthorId}, Full = {FullName}")]
     [SuppressMessage("Microsoft.StyleCop.CSharp.DocumentationRules", "SA1600:ElementsMustBeDocumented")]
-    internal sealed class AuthorInfoAdapter : rh
+    internal sealed class AuthorInfoAdapter : AuthorInfoDataAdapter
     {
         /// <summary>
         /// Getters and setters write straight through to this entity, so SaveChanges persists any

@@ -10,7 +10,7 @@ namespace Fb2Library.ObjectModel
 {
     [DebuggerDisplay("Id = {GenreId}, Code = {GenreCode}, Alias = {GenreAlias}")]
     [SuppressMessage("Microsoft.StyleCop.CSharp.DocumentationRules", "SA1600:ElementsMustBeDocumented")]
-    internal sealed class GenreInfoAdapter : qe
+    internal sealed class GenreInfoAdapter : GenreInfoDataAdapter
     {
         private readonly Entities.GenreInfo readWriteFields;
         /// <summary>

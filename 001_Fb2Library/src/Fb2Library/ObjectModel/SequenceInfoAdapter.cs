@@ -10,7 +10,7 @@ namespace Fb2Library.ObjectModel
 {
     [DebuggerDisplay("Id = {SequenceId}, Name = {SequenceName}")]
     [SuppressMessage("Microsoft.StyleCop.CSharp.DocumentationRules", "SA1600:ElementsMustBeDocumented")]
-    internal sealed class SequenceInfoAdapter : qj
+    internal sealed class SequenceInfoAdapter : SequenceInfoDataAdapter
     {
         private readonly Entities.SequenceInfo readWriteFields;
 

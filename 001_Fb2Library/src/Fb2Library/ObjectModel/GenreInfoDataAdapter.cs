@@ -6,7 +6,7 @@ namespace Fb2Library.ObjectModel
     /// Base of the library's genre adapters (GenreInfoDataAdapter): a genre row seen as an FB2
     /// genre node, its alias editable and saved through SaveChanges.
     /// </summary>
-    internal abstract class qe : IGenreInfoNode
+    internal abstract class GenreInfoDataAdapter : IGenreInfoNode
     {
         public abstract int GenreId { get; }
 

@@ -10,7 +10,7 @@ namespace Fb2Library.ObjectModel
     /// Base of the library's author adapters (AuthorInfoDataAdapter): an author row seen as an FB2
     /// author node, editable through the name setters and saved through SaveChanges.
     /// </summary>
-    internal abstract class rh : IAuthorInfoNode
+    internal abstract class AuthorInfoDataAdapter : IAuthorInfoNode
     {
         public abstract int AuthorId { get; }
 

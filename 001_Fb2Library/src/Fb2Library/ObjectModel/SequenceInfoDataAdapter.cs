@@ -6,7 +6,7 @@ namespace Fb2Library.ObjectModel
     /// Base of the library's sequence adapters (SequenceInfoDataAdapter): a sequence row whose name
     /// is editable and saved through SaveChanges.
     /// </summary>
-    internal abstract class qj
+    internal abstract class SequenceInfoDataAdapter
     {
         public abstract int SequenceId { get; }
 
