@@ -42,7 +42,7 @@ internal sealed class CustomMigrationSqlGenerator : MigrationSqlGenerator
     protected override void Generate(MigrationOperation migrationOperation )
     {
         // Raw SQL is written verbatim and closed as one statement; action operations go through
-        // nc; every other kind falls to the base generator.
+        // ActionOperationStatement; every other kind falls to the base generator.
         if (migrationOperation is RawSqlOperation)
         {
             using (var writer = Writer())
@@ -53,7 +53,7 @@ internal sealed class CustomMigrationSqlGenerator : MigrationSqlGenerator
         }
         else if (migrationOperation is ActionOperation)
         {
-            Statement(new nc((ActionOperation)migrationOperation));
+            Statement(new ActionOperationStatement((ActionOperation)migrationOperation));
         }
         else 
         {

@@ -38,7 +38,7 @@ internal sealed class MigrationPlan : MigrationSqlGenerator
         }
         else if (migrationOperation is ActionOperation)
         {
-            Statement(new nc((ActionOperation)migrationOperation));
+            Statement(new ActionOperationStatement((ActionOperation)migrationOperation));
         }
         else
         {

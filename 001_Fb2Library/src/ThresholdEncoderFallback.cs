@@ -40,7 +40,7 @@ internal sealed class ThresholdEncoderFallback : EncoderFallback
 
 	public override EncoderFallbackBuffer CreateFallbackBuffer()
 	{
-		return new we(this);
+		return new ThresholdEncoderFallbackBuffer(this);
 	}
 
 	#endregion

@@ -16,7 +16,7 @@ public sealed class XslTransformer
 			StripFb2Spaces = new XslCompiledTransform();
 			// The stylesheet path is relative, so it resolves against the current directory. If
 			// the file is missing, the type fails to initialize.
-			StripFb2Spaces.Load("Resources/StripFB2Spaces.xslt", settings, new fk());
+			StripFb2Spaces.Load("Resources/StripFB2Spaces.xslt", settings, new System.Xml.XmlUrlResolver());
 		}
 
 	public static string TransformToText(System.Xml.XmlReader doc)

@@ -6,13 +6,13 @@ using System.Text;
 /// becomes "?", until more of them than the fallback's threshold have come in one run; the next one
 /// throws EncoderFallbackException.
 /// </summary>
-internal sealed class we : EncoderFallbackBuffer
+internal sealed class ThresholdEncoderFallbackBuffer : EncoderFallbackBuffer
 {
 	private readonly ThresholdEncoderFallback _fallback;
 	private Int64 _count;
 	private Int32 _remaining;
 
-	public we(ThresholdEncoderFallback fallback)
+	public ThresholdEncoderFallbackBuffer(ThresholdEncoderFallback fallback)
 	{
 		_fallback = fallback;
 	}

@@ -5,11 +5,11 @@ using Fb2Library.Data.Migrations;
 /// Migration statement that runs an <see cref="ActionOperation"/> on the migrator's database
 /// manager, in the place the operation was recorded.
 /// </summary>
-internal sealed class nc : MigrationStatement
+internal sealed class ActionOperationStatement : MigrationStatement
 {
     private readonly ActionOperation operation;
 
-    public nc(ActionOperation operation )
+    public ActionOperationStatement(ActionOperation operation )
     {
         this.operation = operation;
     }
