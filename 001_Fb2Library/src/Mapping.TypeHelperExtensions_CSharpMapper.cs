@@ -3,7 +3,10 @@ using System.Collections.Generic;
 using Fb2Library.Mapping;
 
 internal sealed partial class MapValueReaders {
-    private static Dictionary<TypePairKey, Object> entries;
+    /// <summary>
+    /// Shared across all instances; values are object, so lookups must cast.
+    /// </summary>
+    private static Dictionary<TypePairKey, object> entries;
 
     /// <summary>
     /// Returns null both when no reader is registered for the pair and when the registered reader's
