@@ -2,7 +2,7 @@ using System;
 using Fb2Library.Mapping;
 
 /// <summary>
-/// The readers the table in MapValueReaders.2.cs names that no other piece defines: a null field gives the
+/// The readers the table in MapValueReaders.Registrations.cs names that no other piece defines: a null field gives the
 /// target's default (null for string and nullable targets), anything else goes through Convert.
 /// </summary>
 internal sealed partial class MapValueReaders
