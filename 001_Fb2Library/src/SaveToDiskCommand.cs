@@ -141,14 +141,14 @@ internal sealed class SaveToDiskCommand : LibraryCommand
 			// An empty or unrecognised extension falls back to the default type, so mimeType is
 			// never null past this point.
 			if (mimeType == null)
-				mimeType = DefaultMimeTypes.hni;
+				mimeType = DefaultMimeTypes.FictionBook;
 
 			var dlg = new VistaSaveFileDialog();
 			dlg.Title = Strings.SaveToDiskCommand_SaveDialogTitle;
 			dlg.Filter = String.Join("|",
 			                         new[]
 			                         	{
-			                         		DefaultMimeTypes.hnq(mimeType), // Fb
+			                         		DefaultMimeTypes.GetFilter(mimeType), // Fb
 		                         			Strings.SaveToDiskCommand_AllFilesFilter + "|*.*" // All files
 			                         	}
 				);
@@ -273,7 +273,7 @@ internal sealed class SaveToDiskCommand : LibraryCommand
 				                 					mimeType = MimeDatabase.GetFileType(book.Extension);
 
 				                 				if (mimeType == null)
-				                 					mimeType = DefaultMimeTypes.hni;
+				                 					mimeType = DefaultMimeTypes.FictionBook;
 
 				                 				if (mimeType.Preferable)
 				                 					SaveFile(book, mimeType, settings, filePath);

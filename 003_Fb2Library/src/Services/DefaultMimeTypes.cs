@@ -17,16 +17,6 @@ namespace Fb2Library.Services
 			get { return Fb2; }
 		}
 
-		public static IMimeType hni
-		{
-			get { return Fb2; }
-		}
-
-		public static string hnq(IMimeType mimeType)
-		{
-			return GetFilter(mimeType);
-		}
-
 		public static string GetFilter(IMimeType mimeType)
 		{
 			var patterns = new List<string>();
