@@ -11,15 +11,15 @@ internal sealed class BookCollection2
     /// <summary>
     /// Backing field for CollectionId.
     /// </summary>
-    private int emc;
+    private int collectionId;
     /// <summary>
     /// Backing field for BookId.
     /// </summary>
-    private int emd;
+    private int bookId;
     /// <summary>
     /// Backing field for UserId.
     /// </summary>
-    private int eme;
+    private int userId;
     #endregion
 
     #region Properties
@@ -32,12 +32,12 @@ internal sealed class BookCollection2
     {
         get
         {
-            return emc;
+            return collectionId;
         }
         // No check is made here; any integer is stored and no change notification is raised.
         set
         {
-            emc = value;
+            collectionId = value;
         }
     }
 
@@ -49,11 +49,11 @@ internal sealed class BookCollection2
     {
         get
         {
-            return emd;
+            return bookId;
         }
         set
         {
-            emd = value;
+            bookId = value;
         }
     }
 
@@ -65,11 +65,11 @@ internal sealed class BookCollection2
     {
         get
         {
-            return eme;
+            return userId;
         }
         set
         {
-            eme = value;
+            userId = value;
         }
     }
     #endregion

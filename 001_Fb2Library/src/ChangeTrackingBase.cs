@@ -7,7 +7,7 @@ using System.ComponentModel;
 internal abstract class ChangeTrackingBase : IChangeTracking
 {
     #region Fields
-    private bool ema;
+    private bool isChanged;
     
     #endregion
 
@@ -33,15 +33,15 @@ internal abstract class ChangeTrackingBase : IChangeTracking
     {
         get
         {
-            return ema;
+            return isChanged;
         }
         protected set
         {
             // OnChanged fires only on a real transition, so setting the same value twice raises no
             // second notification.
-            if (ema != value)
+            if (isChanged != value)
             {
-                ema = value;
+                isChanged = value;
                 OnChanged();
             }
         }

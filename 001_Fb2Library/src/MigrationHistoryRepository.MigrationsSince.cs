@@ -31,7 +31,7 @@ internal sealed partial class MigrationHistoryRepository
         /// <summary>
         /// A migration is pending when its version is after the stored one.
         /// </summary>
-        public bool eob(IMigrationMetadata migration)
+        public bool IsPending(IMigrationMetadata migration)
         {
             return migration.Version > SinceVersion;
         }

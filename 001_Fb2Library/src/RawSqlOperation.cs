@@ -8,7 +8,7 @@ using Fb2Library.Data.Migrations;
 internal sealed class RawSqlOperation : MigrationOperation
 {
     #region Fields
-    private readonly string emb;
+    private readonly string sql;
     #endregion
 
     #region Constructors
@@ -19,7 +19,7 @@ internal sealed class RawSqlOperation : MigrationOperation
         {
             throw new ArgumentNullException(StringTable.ejy(2004219314));
         }
-        emb = sql;
+        this.sql = sql;
     }
     #endregion
 
@@ -31,7 +31,7 @@ internal sealed class RawSqlOperation : MigrationOperation
     {
         get
         {
-            return emb;
+            return sql;
         }
     }
     #endregion

@@ -2,21 +2,21 @@ using System;
 
 internal sealed class TypePairKey
 {
-	private Type m_field1;
+	private Type sourceType;
 
-	private Type m_field2;
+	private Type targetType;
 
-	internal TypePairKey(Type field1, Type field2)
+	internal TypePairKey(Type sourceType, Type targetType)
 	{
-		this.m_field1 = field1;
-		this.m_field2 = field2;
+		this.sourceType = sourceType;
+		this.targetType = targetType;
 	}
 
 	public override int GetHashCode()
 	{
 		// Overflow wraps silently in the default unchecked context. A null first type throws here,
 		// even though Equals tolerates nulls.
-		return this.m_field1.GetHashCode() + 29 * this.m_field2.GetHashCode();
+		return this.sourceType.GetHashCode() + 29 * this.targetType.GetHashCode();
 	}
 
 	public override bool Equals(object obj)
@@ -31,6 +31,6 @@ internal sealed class TypePairKey
 			return false;
 		}
 		// object.Equals compares Type identity, and treats two null fields as equal.
-		return object.Equals(this.m_field1, typePairKey.m_field1) && object.Equals(this.m_field2, typePairKey.m_field2);
+		return object.Equals(this.sourceType, typePairKey.sourceType) && object.Equals(this.targetType, typePairKey.targetType);
 	}
 }

@@ -59,7 +59,7 @@ namespace Fb2Library
       Color.FromRgb(180, 158, 222), Color.FromRgb(238, 149, 151), Color.FromRgb(183, 201, 151), Color.FromRgb(255, 216, 105)
     };
 
-    private PropertyChangedEventHandler kid;
+    private PropertyChangedEventHandler propertyChangedHandler;
     private TabControl tabControl;
     private SearchControl searchTextBox;
     private Action delayedAction;
@@ -153,23 +153,23 @@ namespace Fb2Library
       add
       {
         PropertyChangedEventHandler h;
-        PropertyChangedEventHandler k = kid;
+        PropertyChangedEventHandler k = propertyChangedHandler;
         do
         {
           h = k;
           PropertyChangedEventHandler hl = (PropertyChangedEventHandler)Delegate.Combine(h, value);
-          k = Interlocked.CompareExchange(ref kid, hl, h);
+          k = Interlocked.CompareExchange(ref propertyChangedHandler, hl, h);
         } while (k != h);
       }
       remove
       {
         PropertyChangedEventHandler h;
-        PropertyChangedEventHandler k = kid;
+        PropertyChangedEventHandler k = propertyChangedHandler;
         do
         {
           h = k;
           PropertyChangedEventHandler hl = (PropertyChangedEventHandler)Delegate.Remove(h, value);
-          k = Interlocked.CompareExchange(ref kid, hl, h);
+          k = Interlocked.CompareExchange(ref propertyChangedHandler, hl, h);
         } while (k != h);
       }
     }

@@ -231,7 +231,7 @@ namespace Fb2Library
 		[Localizable(false)]
 		private void NotifyPropertyChanged(string propertyName)
 		{
-			PropertyChangedEventHandler propertyChanged = kid;
+			PropertyChangedEventHandler propertyChanged = propertyChangedHandler;
 			if (propertyChanged != null)
 			{
 				propertyChanged(this, new PropertyChangedEventArgs(propertyName));
