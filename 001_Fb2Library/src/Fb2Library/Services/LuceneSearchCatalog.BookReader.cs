@@ -14,25 +14,25 @@ namespace Fb2Library.Services
     {
         private sealed partial class BookReader : IEnumerable<Book>, IEnumerator<Book>
         {
-            private int lkt;
-            private readonly int lku;
-            private Book lks;
+            private int state;
+            private readonly int threadId;
+            private Book current;
 
-            // The connection and the half-open window [lkx, lkz) the books are read for.
-            public FbConnection lkv;
-            public DateTime lkx;
-            public DateTime lkz;
+            // The connection and the half-open window [start, end) the books are read for.
+            public FbConnection connection;
+            public DateTime start;
+            public DateTime end;
 
-            private string llb;
-            private DbCommandWrapper llc;
-            private IObjectReader<Book> lld;
-            private Book lle;
+            private string sql;
+            private DbCommandWrapper command;
+            private IObjectReader<Book> reader;
+            private Book book;
 
             [DebuggerHidden]
             public BookReader(int state)
             {
-                lkt = state;
-                lku = Thread.CurrentThread.ManagedThreadId;
+                this.state = state;
+                threadId = Thread.CurrentThread.ManagedThreadId;
             }
 
             bool IEnumerator.MoveNext()
@@ -42,51 +42,51 @@ namespace Fb2Library.Services
                 {
                     // States: 0 before the first call, 1 while reading, 2 after yielding a book;
                     // any other value ends enumeration.
-                    switch (lkt)
+                    switch (state)
                     {
                         case 0:
                             // A failure during setup leaves state -1, so later calls return false.
-                            lkt = -1;
-                            llb = global::StringTable.ejy(2004289529);
-                            llc = new DbCommandWrapper(new FbCommand(llb, lkv));
-                            llc.CommandType = CommandType.Text;
-                            lld = llc.OpenReader<Book>();
-                            lkt = 1;
+                            state = -1;
+                            sql = global::StringTable.ejy(2004289529);
+                            command = new DbCommandWrapper(new FbCommand(sql, connection));
+                            command.CommandType = CommandType.Text;
+                            reader = command.OpenReader<Book>();
+                            state = 1;
                             break;
                         case 2:
-                            lkt = 1;
+                            state = 1;
                             break;
                         default:
                             completed = true;
                             return false;
                     }
 
-                    while ((lle = lld.Read()) != null)
+                    while ((book = reader.Read()) != null)
                     {
-                        // Half-open window: a date equal to lkx passes, one equal to lkz does not.
+                        // Half-open window: a date equal to start passes, one equal to end does not.
                         // An unset date never excludes a book, so a book with neither date set
                         // always passes.
-                        if (lle.DateInserted.HasValue &&
-                            !(lle.DateInserted >= lkx && lle.DateInserted < lkz))
+                        if (book.DateInserted.HasValue &&
+                            !(book.DateInserted >= start && book.DateInserted < end))
                         {
                             continue;
                         }
 
                         // Both dates must lie in the window when set, so a book inserted before
-                        // lkx but updated inside it is skipped.
-                        if (lle.DateUpdated.HasValue &&
-                            !(lle.DateUpdated >= lkx && lle.DateUpdated < lkz))
+                        // start but updated inside it is skipped.
+                        if (book.DateUpdated.HasValue &&
+                            !(book.DateUpdated >= start && book.DateUpdated < end))
                         {
                             continue;
                         }
 
-                        lks = lle;
-                        lkt = 2;
+                        current = book;
+                        state = 2;
                         completed = true;
                         return true;
                     }
 
-                    llg();
+                    CloseReader();
                     completed = true;
                     return false;
                 }
@@ -104,13 +104,13 @@ namespace Fb2Library.Services
             Book IEnumerator<Book>.Current
             {
                 [DebuggerHidden]
-                get { return lks; }
+                get { return current; }
             }
 
             object IEnumerator.Current
             {
                 [DebuggerHidden]
-                get { return lks; }
+                get { return current; }
             }
 
             [DebuggerHidden]
@@ -118,12 +118,12 @@ namespace Fb2Library.Services
             {
                 // The first enumeration on the creating thread uses this instance; any other gets
                 // its own copy.
-                if (lkt == -2 && lku == Thread.CurrentThread.ManagedThreadId)
+                if (state == -2 && threadId == Thread.CurrentThread.ManagedThreadId)
                 {
-                    lkt = 0;
+                    state = 0;
                     return this;
                 }
-                return new BookReader(0) { lkv = lkv, lkx = lkx, lkz = lkz };
+                return new BookReader(0) { connection = connection, start = start, end = end };
             }
 
             [DebuggerHidden]
@@ -142,27 +142,27 @@ namespace Fb2Library.Services
             void IDisposable.Dispose()
             {
                 // Stopping in the middle of the reading closes the reader and the command.
-                if (lkt == 1 || lkt == 2)
+                if (state == 1 || state == 2)
                 {
-                    llg();
+                    CloseReader();
                 }
             }
 
-            private void llg()
+            private void CloseReader()
             {
-                lkt = -1;
+                state = -1;
                 try
                 {
-                    if (lld != null)
+                    if (reader != null)
                     {
-                        lld.Dispose();
+                        reader.Dispose();
                     }
                 }
                 finally
                 {
-                    if (llc != null)
+                    if (command != null)
                     {
-                        llc.Dispose();
+                        command.Dispose();
                     }
                 }
             }
