@@ -9,7 +9,7 @@ using Xunit;
 namespace Fb2Library.Tests
 {
     /// <summary>
-    /// The FB2 DOM nodes (issue 9) spell their element names out, so they read a book's description
+    /// The FB2 DOM nodes spell their element names out, so they read a book's description
     /// parts as FB2 writes them, in the FictionBook namespace.
     /// </summary>
     public class Fb2DomTests

@@ -36,7 +36,7 @@ using Xunit;
 namespace Fb2Library.Tests
 {
     /// <summary>
-    /// The reader (issue 17): Fb2Reader asks the library's storage for the book's content and turns it into its
+    /// The reader: Fb2Reader asks the library's storage for the book's content and turns it into its
     /// document through Fb2Reader.xsl. The page itself is WPF and doesn't run here; the storage and the stylesheet
     /// do. Its reading position and annotations go through ILibraryDataStore, whose GetAnnotationStore names WPF's
     /// AnnotationStore, so LibraryDataStore can't be loaded under Mono (see README).
