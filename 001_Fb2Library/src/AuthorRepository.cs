@@ -15,14 +15,14 @@ internal sealed class AuthorRepository : DataAccessBase {
   /// </summary>
   public override Author FindAuthor(IAuthorInfoNode author, DbManager dbManager) {
     Author result = null;
-    object command;
+    string command;
 
     try {
       // A null middle name is sent as an empty string here and in most queries below. AuthorNames
       // binds it as given, so it may be null there.
       command = Resources.AuthorFirstLast;
       dbManager.SetCommand(
-        (string)command,
+        command,
         dbManager.Parameter("AFIRSTNAME_P", author.FirstName),
         dbManager.Parameter("AMIDDLENAME_P", author.MiddleName ?? string.Empty),
         dbManager.Parameter("ALASTNAME_P", author.LastName));
@@ -33,7 +33,7 @@ internal sealed class AuthorRepository : DataAccessBase {
 
       command = Resources.AuthorFirstLastTr;
       dbManager.SetCommand(
-        (string)command,
+        command,
         dbManager.Parameter("AFIRSTNAME_P", author.FirstName),
         dbManager.Parameter("AMIDDLENAME_P", author.MiddleName ?? string.Empty),
         dbManager.Parameter("ALASTNAME_P", author.LastName));
@@ -44,7 +44,7 @@ internal sealed class AuthorRepository : DataAccessBase {
 
       command = Resources.AuthorNames;
       dbManager.SetCommand(
-        (string)command,
+        command,
         dbManager.Parameter("AFIRSTNAME_P", author.FirstName),
         dbManager.Parameter("AMIDDLENAME_P", author.MiddleName),
         dbManager.Parameter("ALASTNAME_P", author.LastName),
@@ -56,7 +56,7 @@ internal sealed class AuthorRepository : DataAccessBase {
 
       command = Resources.AuthorFirstLastAlt;
       dbManager.SetCommand(
-        (string)command,
+        command,
         dbManager.Parameter("AFIRSTNAME_P", author.FirstName),
         dbManager.Parameter("AMIDDLENAME_P", author.MiddleName ?? string.Empty),
         dbManager.Parameter("ALASTNAME_P", author.LastName));
@@ -67,7 +67,7 @@ internal sealed class AuthorRepository : DataAccessBase {
 
       command = Resources.AuthorFirstLastTrAlt;
       dbManager.SetCommand(
-        (string)command,
+        command,
         dbManager.Parameter("AFIRSTNAME_P", author.FirstName),
         dbManager.Parameter("AMIDDLENAME_P", author.MiddleName ?? string.Empty),
         dbManager.Parameter("ALASTNAME_P", author.LastName));
@@ -81,7 +81,7 @@ internal sealed class AuthorRepository : DataAccessBase {
       if (string.IsNullOrEmpty(author.FirstName) && string.IsNullOrEmpty(author.LastName) && !string.IsNullOrEmpty(author.NickName)) {
         command = Resources.AuthorNickname;
         dbManager.SetCommand(
-          (string)command,
+          command,
           dbManager.Parameter("ANICKNAME_P", author.NickName));
         result = dbManager.ExecuteObject<Author>();
       }
@@ -96,9 +96,9 @@ internal sealed class AuthorRepository : DataAccessBase {
   /// nickname-only query is again reserved for authors with neither first nor last name.
   /// </summary>
   protected override Author FindAuthorByFullName(IAuthorInfoNode author, DbManager dbManager) {
-    object command = Resources.AuthorNicknameFirstLast;
+    string command = Resources.AuthorNicknameFirstLast;
     dbManager.SetCommand(
-      (string)command,
+      command,
       dbManager.Parameter("AFIRSTNAME_P", author.FirstName),
       dbManager.Parameter("AMIDDLENAME_P", author.MiddleName),
       dbManager.Parameter("ALASTNAME_P", author.LastName),
@@ -110,7 +110,7 @@ internal sealed class AuthorRepository : DataAccessBase {
 
     command = Resources.NicknameAuthorFirstLast;
     dbManager.SetCommand(
-      (string)command,
+      command,
       dbManager.Parameter("AFIRSTNAME_P", author.FirstName),
       dbManager.Parameter("AMIDDLENAME_P", author.MiddleName ?? string.Empty),
       dbManager.Parameter("ALASTNAME_P", author.LastName));
@@ -121,7 +121,7 @@ internal sealed class AuthorRepository : DataAccessBase {
 
     command = Resources.NicknameAuthorNames;
     dbManager.SetCommand(
-      (string)command,
+      command,
       dbManager.Parameter("AFIRSTNAME_P", author.FirstName),
       dbManager.Parameter("AMIDDLENAME_P", author.MiddleName ?? string.Empty),
       dbManager.Parameter("ALASTNAME_P", author.LastName));
@@ -133,7 +133,7 @@ internal sealed class AuthorRepository : DataAccessBase {
     if (string.IsNullOrEmpty(author.FirstName) && string.IsNullOrEmpty(author.LastName) && !string.IsNullOrEmpty(author.NickName)) {
       command = Resources.NicknameAuthorNickname;
       dbManager.SetCommand(
-        (string)command,
+        command,
         dbManager.Parameter("ANICKNAME_P", author.NickName));
       result = dbManager.ExecuteObject<Author>();
       if (result != null) {
@@ -147,9 +147,9 @@ internal sealed class AuthorRepository : DataAccessBase {
   /// Mirrors FindAuthorByFullName, using the Tr variants of each query in the same order.
   /// </summary>
   protected override Author FindAuthorByNameParts(IAuthorInfoNode author, DbManager dbManager) {
-    object command = Resources.AuthorNicknameFirstLastTr;
+    string command = Resources.AuthorNicknameFirstLastTr;
     dbManager.SetCommand(
-      (string)command,
+      command,
       dbManager.Parameter("AFIRSTNAME_P", author.FirstName),
       dbManager.Parameter("AMIDDLENAME_P", author.MiddleName),
       dbManager.Parameter("ALASTNAME_P", author.LastName),
@@ -161,7 +161,7 @@ internal sealed class AuthorRepository : DataAccessBase {
 
     command = Resources.NicknameAuthorFirstLastTr;
     dbManager.SetCommand(
-      (string)command,
+      command,
       dbManager.Parameter("AFIRSTNAME_P", author.FirstName),
       dbManager.Parameter("AMIDDLENAME_P", author.MiddleName ?? string.Empty),
       dbManager.Parameter("ALASTNAME_P", author.LastName));
@@ -172,7 +172,7 @@ internal sealed class AuthorRepository : DataAccessBase {
 
     command = Resources.NicknameAuthorNamesTr;
     dbManager.SetCommand(
-      (string)command,
+      command,
       dbManager.Parameter("AFIRSTNAME_P", author.FirstName),
       dbManager.Parameter("AMIDDLENAME_P", author.MiddleName ?? string.Empty),
       dbManager.Parameter("ALASTNAME_P", author.LastName));
@@ -184,7 +184,7 @@ internal sealed class AuthorRepository : DataAccessBase {
     if (string.IsNullOrEmpty(author.FirstName) && string.IsNullOrEmpty(author.LastName) && !string.IsNullOrEmpty(author.NickName)) {
       command = Resources.NicknameAuthorNicknameTr;
       dbManager.SetCommand(
-        (string)command,
+        command,
         dbManager.Parameter("ANICKNAME_P", author.NickName));
       result = dbManager.ExecuteObject<Author>();
       if (result != null) {
@@ -200,9 +200,9 @@ internal sealed class AuthorRepository : DataAccessBase {
   /// that name.
   /// </summary>
   protected override Fb2Library.Entities.SequenceInfo FindSequenceInfo(ISequenceInfoNode ssequence, DbManager dbManager) {
-    object command = Resources.SequenceName;
+    string command = Resources.SequenceName;
     dbManager.SetCommand(
-      (string)command,
+      command,
       dbManager.Parameter("SNAME_P", ssequence.Name));
     Fb2Library.Entities.SequenceInfo dbSequence = dbManager.ExecuteObject<Fb2Library.Entities.SequenceInfo>();
     if (dbSequence != null) {

@@ -39,7 +39,7 @@ internal sealed class DefaultGenreTable : IGenreTable
 	public IEnumerator<IGenreInfo> GetEnumerator()
 	{
 		// Enumerating the catalog gives the genres, each with its group.
-		return ((IEnumerable<SettingGroup>)catalog).Select(x => (IGenreInfo)new GenreEntryInfo(x)).GetEnumerator();
+		return catalog.Select(x => (IGenreInfo)new GenreEntryInfo(x)).GetEnumerator();
 	}
 
 	IEnumerator IEnumerable.GetEnumerator()

@@ -140,7 +140,7 @@ internal sealed partial class MapValueReaders {
   }
   internal sealed class NullableInt16ToInt16Reader : ValueReader<Int16> {
     public override Int16 Map( IMapDataSource source, object data, int index ) {
-      return source.IsNull(data,index)? (short)0 : (short)System.Convert.ToInt16(source.GetNullableInt16(data, index));
+      return source.IsNull(data,index)? (short)0 : System.Convert.ToInt16(source.GetNullableInt16(data, index));
     }
   }
   internal sealed class Int32ToInt64Reader : ValueReader<long> {

@@ -44,7 +44,7 @@ internal sealed partial class MigrationHistoryRepository : IHistoryRepository
                     return migrations;
 
                 // ToList runs the filter before the connection is disposed.
-                return migrations.Where(new Func<IMigrationMetadata, bool>(filter.IsPending)).ToList();
+                return migrations.Where(filter.IsPending).ToList();
             }
             catch (DataException)
             {

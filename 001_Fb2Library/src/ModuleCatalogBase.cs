@@ -60,7 +60,7 @@ public partial class ModuleCatalog : IModuleCatalog
                {
                   // One delegate is created and reused. Only filter.module changes between steps,
                   // so the same predicate matches the next module.
-                  this.predicate = new Func<ModuleInfo, bool>(this.filter.Matches);
+                  this.predicate = this.filter.Matches;
                }
                // First throws InvalidOperationException if no source entry matches the ordered
                // item.

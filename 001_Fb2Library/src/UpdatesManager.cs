@@ -301,7 +301,7 @@ internal sealed class UpdatesManager : IUpdatesManager, IPartImportsSatisfiedNot
 
 	private ApplicationUpdateInfo GetLatestVersionInfo(Version skippedVersion, string channel)
 	{
-		return this.GetUpdateInfos(channel).OrderByDescending<ApplicationUpdateInfo, Version>(new Func<ApplicationUpdateInfo, Version>(UpdatesManager.GetVersion)).FirstOrDefault<ApplicationUpdateInfo>((ApplicationUpdateInfo x) => x.Version > skippedVersion && x.Version > this.CurrentVersion);
+		return this.GetUpdateInfos(channel).OrderByDescending<ApplicationUpdateInfo, Version>(UpdatesManager.GetVersion).FirstOrDefault<ApplicationUpdateInfo>((ApplicationUpdateInfo x) => x.Version > skippedVersion && x.Version > this.CurrentVersion);
 	}
 
 	private void OnConfigurationChanged(ConfigurationChangedEventArgs eventArgs)

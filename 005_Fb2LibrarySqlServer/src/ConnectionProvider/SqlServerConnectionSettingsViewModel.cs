@@ -69,7 +69,7 @@ namespace Fb2Library.SqlServer.ConnectionProvider
 
 										result.Add(item);
 									}
-									return (IEnumerable<string>)result;
+									return result;
 								});
 
 							this.dataSourcesLoadingTask
