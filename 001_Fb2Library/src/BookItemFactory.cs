@@ -19,7 +19,6 @@ internal sealed class BookItemFactory : ImportEntryBase<BookImportEntry>
     /// </summary>
     protected override BookImportEntry CreateEntry()
     {
-        var entry = new BookImportEntry(Book);
-        return entry;
+        return new BookImportEntry(Book);
     }
 }

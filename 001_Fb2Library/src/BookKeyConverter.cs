@@ -24,7 +24,6 @@ internal sealed class BookKeyConverter : DocumentEntryBase<BookDocumentEntry, Bo
             return null;
         }
 
-        var documentEntry = new BookDocumentEntry(entry);
-        return documentEntry;
+        return new BookDocumentEntry(entry);
     }
 }

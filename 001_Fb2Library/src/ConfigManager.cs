@@ -217,8 +217,7 @@ sealed class ConfigManager: IConfigManager, IPartImportsSatisfiedNotification
                   : threads;
     //  Расчет реального количества параллельных загрузчиков
     tasks = Math.Max(initParallelThreadsCount, tasks);
-    var parallelOptions = new ParallelOptions {MaxDegreeOfParallelism = tasks};
-    return parallelOptions;
+    return new ParallelOptions {MaxDegreeOfParallelism = tasks};
   }
 
   /// <summary>

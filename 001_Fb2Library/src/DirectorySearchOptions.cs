@@ -17,8 +17,7 @@ internal sealed class DirectorySearchOptions : Builder<FileSystemImportSource>
 	/// </summary>
 	protected override FileSystemImportSource CreateTarget()
 	{
-		FileSystemImportSource source = new FileSystemImportSource(DatabaseId);
-		return source;
+		return new FileSystemImportSource(DatabaseId);
 	}
 
 	private bool includeSubDirs;

@@ -5,8 +5,7 @@ internal sealed class DatabaseSettingsBuilder : Builder<DatabaseSettings> {
 	public string LibraryFolder { get; set; }
 
 	protected override DatabaseSettings CreateTarget() {
-		var result = new DatabaseSettings(DatabaseId, FileName, LibraryFolder);
-		return result;
+		return new DatabaseSettings(DatabaseId, FileName, LibraryFolder);
 	}
 }
 

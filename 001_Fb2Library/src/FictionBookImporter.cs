@@ -203,8 +203,7 @@ internal partial class FictionBookImporter
             {
                 // An unparseable date yields null instead of stopping the import. The result has
                 // DateTimeKind.Unspecified.
-                DateTime result = XmlConvert.ToDateTime(value, XmlDateTimeSerializationMode.Unspecified);
-                return result;
+                return XmlConvert.ToDateTime(value, XmlDateTimeSerializationMode.Unspecified);
             }
             catch (FormatException)
             {                    

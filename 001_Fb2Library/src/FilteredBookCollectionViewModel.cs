@@ -121,8 +121,7 @@ public sealed partial class FilteredBookCollectionViewModel : BookCollectionView
             return books;
         }
 
-        var empty = Enumerable.Empty<BookViewModel>().AsQueryable();
-        return empty;
+        return Enumerable.Empty<BookViewModel>().AsQueryable();
     }
 
     private sealed partial class CriteriaOperandCollector : ICriteriaVisitor

@@ -221,8 +221,7 @@ internal sealed class InteractionState
         if (e == null)
             throw new ArgumentNullException("e");
 
-        var isEnabled = Control.IsEnabled;
-        return isEnabled;
+        return Control.IsEnabled;
     }
 
     public bool EndKeyPress(KeyEventArgs e)
@@ -230,7 +229,6 @@ internal sealed class InteractionState
         if (e == null)
             throw new ArgumentNullException("e");
 
-        var isEnabled = Control.IsEnabled;
-        return isEnabled;
+        return Control.IsEnabled;
     }
 }

@@ -27,8 +27,7 @@ internal sealed class NamedUriSetting : ImportEntryBase<ImportRecord>
 	protected override ImportRecord CreateEntry()
 	{
 		// Only NameURI reaches the record; Id is not passed on.
-		var record = new ImportRecord(NameURI);
-		return record;
+		return new ImportRecord(NameURI);
 	}
 
 	private string nameUri;

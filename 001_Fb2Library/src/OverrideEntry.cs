@@ -20,7 +20,6 @@ internal sealed class OverrideEntry : DocumentEntryBase<ImportTask, ImportRecord
         // OverrideMetadata is written onto the record even when the caller passed one in, so the
         // record passed in is changed.
         a.OverrideMetadata = OverrideMetadata;
-        var result = new ImportTask(a);
-        return result;
+        return new ImportTask(a);
     }
 }

@@ -29,8 +29,7 @@ public sealed class XslTransformer
 				// to keep them.
 				arguments.AddParam("remove_empty_lines", "", "true");
 				StripFb2Spaces.Transform(doc, arguments, writer);
-				var stripped = writer.ToString();
-				return stripped;
+				return writer.ToString();
 			}
 		
 	}
@@ -43,8 +42,7 @@ public sealed class XslTransformer
 				XsltArgumentList arguments = new XsltArgumentList();
 				arguments.AddParam("remove_empty_lines", "", "true");
 				StripFb2Spaces.Transform(doc, arguments, writer);
-				var stripped = writer.ToString();
-				return stripped;
+				return writer.ToString();
 			}
 		
 	}
@@ -60,8 +58,7 @@ public sealed class XslTransformer
 				XsltArgumentList arguments = new XsltArgumentList();
 				arguments.AddParam("remove_empty_lines", "", "false");
 				StripFb2Spaces.Transform(doc, arguments, writer);
-				var stripped = writer.ToString();
-				return stripped;
+				return writer.ToString();
 			}
 		
 	}
@@ -74,8 +71,7 @@ public sealed class XslTransformer
 				XsltArgumentList arguments = new XsltArgumentList();
 				arguments.AddParam("remove_empty_lines", "", "false");
 				StripFb2Spaces.Transform(doc, arguments, writer);
-				var stripped = writer.ToString();
-				return stripped;
+				return writer.ToString();
 			}
 		
 	}

@@ -981,8 +981,7 @@ namespace Fb2Library
 					        IsBusy = true;
 					        var taskToken = progressMonitor.BeginTask(Properties.Strings.AuthorInfoView_SaveChangesTaskName, 100, false);
 					        var saveTask = UpdateSourceFilesAsync(taskToken, changeSet, updateSourceFiles);
-					        var continueWithOnSaveChangesCompleted = saveTask.ContinueWith(_ => OnSaveChangesCompleted(taskToken), scheduler);
-					        return continueWithOnSaveChangesCompleted;
+					        return saveTask.ContinueWith(_ => OnSaveChangesCompleted(taskToken), scheduler);
 					    }
 					    case ConflictChoice.MergeAuthors:
 					    case ConflictChoice.MergeAndMakeSynonym:
@@ -996,8 +995,7 @@ namespace Fb2Library
 					            // The edited author is merged with the existing one. The last
 					            // argument adds a synonym only for MergeAndMakeSynonym.
 					            var mergeTask = authorInfoService.MergeAuthors(taskToken, viewModel.AuthorId, existingAuthor.Id, updateSourceFiles, authorAction == ConflictChoice.MergeAndMakeSynonym);
-					            var continueWithOnMergeAuthorsCompleted = mergeTask.ContinueWith(_ => OnMergeAuthorsCompleted(taskToken), scheduler);
-					            return continueWithOnMergeAuthorsCompleted;
+					            return mergeTask.ContinueWith(_ => OnMergeAuthorsCompleted(taskToken), scheduler);
 					        }
 					        break;
 					    }
@@ -1008,8 +1006,7 @@ namespace Fb2Library
 					            IsBusy = true;
 					            var taskToken = progressMonitor.BeginTask(Properties.Strings.AuthorInfoView_MakeSynonymTaskName, 100, false);
 					            var createSynonymTask = authorInfoService.MakeSynonym(taskToken, viewModel.AuthorId, existingAuthor.Id);
-					            var continueWithOnSynonymCreated = createSynonymTask.ContinueWith(_ => OnSynonymCreated(taskToken), scheduler);
-					            return continueWithOnSynonymCreated;
+					            return createSynonymTask.ContinueWith(_ => OnSynonymCreated(taskToken), scheduler);
 					        }
 					        break;
 					    }

@@ -457,14 +457,12 @@ namespace Fb2Library
 
 		private Task LoadOnlineCountsAsync()
 		{
-			Task task = Task.Factory.StartNew(LoadOnlineCounts);
-			return task;
+			return Task.Factory.StartNew(LoadOnlineCounts);
 		}
 
 		private Task LoadAvailableCountsAsync()
 		{
-			Task task = Task.Factory.StartNew(LoadAvailableCounts);
-			return task;
+			return Task.Factory.StartNew(LoadAvailableCounts);
 		}
 
 		/// <summary>

@@ -1014,14 +1014,12 @@ namespace Fb2Library
 
 		private Task CountAllBooksAsync()
 		{
-			Task task = Task.Factory.StartNew(CountAllBooks);
-			return task;
+			return Task.Factory.StartNew(CountAllBooks);
 		}
 
 		private Task CountLocalBooksAsync()
 		{
-			Task task = Task.Factory.StartNew(CountLocalBooks);
-			return task;
+			return Task.Factory.StartNew(CountLocalBooks);
 		}
 
 		/// <summary>

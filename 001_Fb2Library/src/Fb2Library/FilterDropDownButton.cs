@@ -13,8 +13,7 @@ namespace Fb2Library
 	{
 		protected override DependencyObject GetContainerForItemOverride()
 		{
-			var control = new ContentPresenter();
-			return control;
+			return new ContentPresenter();
 		}
 	}
 }
