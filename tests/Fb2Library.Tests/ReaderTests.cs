@@ -193,19 +193,9 @@ namespace Fb2Library.Tests
                     command.ExecuteNonQuery();
                 }
 
-                using (CompositionContainer container = new CompositionContainer(new TypeCatalog(typeof(BookFileStorage), typeof(MimeDatabase), typeof(EventAggregator))))
+                using (CompositionContainer container = ComposeFileStorage(connectionString, root, manager, library))
                 {
-                    CompositionBatch batch = new CompositionBatch();
-                    batch.AddExportedValue<IConnectionProvider>(new ImportTests.OpenLibrary(connectionString));
-                    batch.AddExportedValue<IDatabaseInfoProvider>(new MountedLibrary(root));
-                    batch.AddExportedValue<IFileSystemManager>(manager);
-                    batch.AddExportedValue(library);
-                    batch.AddExportedValue<INameCreationService>(null);
-                    batch.AddExportedValue<IBookFormatFactory>(null);
-                    container.Compose(batch);
                     BookFileStorage storage = container.GetExportedValue<BookFileStorage>();
-                    // The storage takes its root from the library's mount point when that setting changes.
-                    container.GetExportedValue<IEventAggregator>().GetEvent<ConfigurationChangedEvent>().Publish(new ConfigurationChangedEventArgs("MountPoint"));
 
                     Assert.True(storage.IsBookExists(new BookInfo(1)));
                     Assert.False(storage.IsBookExists(new BookInfo(3)));
@@ -221,6 +211,26 @@ namespace Fb2Library.Tests
                 SQLiteConnection.ClearAllPools();
                 Directory.Delete(root, true);
             }
+        }
+
+        /// <summary>
+        /// BookFileStorage as the program composes it over a library whose mount point is the given root; the storage
+        /// takes its root from the library's mount point when that setting changes.
+        /// </summary>
+        private static CompositionContainer ComposeFileStorage(string connectionString, string root, IFileSystemManager manager, SevenZipLibrary library)
+        {
+            var container = new CompositionContainer(new TypeCatalog(typeof(BookFileStorage), typeof(MimeDatabase), typeof(EventAggregator)));
+            CompositionBatch batch = new CompositionBatch();
+            batch.AddExportedValue<IConnectionProvider>(new ImportTests.OpenLibrary(connectionString));
+            batch.AddExportedValue<IDatabaseInfoProvider>(new MountedLibrary(root));
+            batch.AddExportedValue(manager);
+            batch.AddExportedValue(library);
+            batch.AddExportedValue<INameCreationService>(null);
+            batch.AddExportedValue<IBookFormatFactory>(null);
+            container.Compose(batch);
+            container.GetExportedValue<BookFileStorage>();
+            container.GetExportedValue<IEventAggregator>().GetEvent<ConfigurationChangedEvent>().Publish(new ConfigurationChangedEventArgs("MountPoint"));
+            return container;
         }
 
         [Fact]
@@ -245,18 +255,9 @@ namespace Fb2Library.Tests
                     command.ExecuteNonQuery();
                 }
 
-                using (CompositionContainer container = new CompositionContainer(new TypeCatalog(typeof(BookFileStorage), typeof(MimeDatabase), typeof(EventAggregator))))
+                using (CompositionContainer container = ComposeFileStorage(connectionString, root, null, new SevenZipLibrary("7z.dll")))
                 {
-                    CompositionBatch batch = new CompositionBatch();
-                    batch.AddExportedValue<IConnectionProvider>(new ImportTests.OpenLibrary(connectionString));
-                    batch.AddExportedValue<IDatabaseInfoProvider>(new MountedLibrary(root));
-                    batch.AddExportedValue<IFileSystemManager>(null);
-                    batch.AddExportedValue(new SevenZipLibrary("7z.dll"));
-                    batch.AddExportedValue<INameCreationService>(null);
-                    batch.AddExportedValue<IBookFormatFactory>(null);
-                    container.Compose(batch);
                     BookFileStorage storage = container.GetExportedValue<BookFileStorage>();
-                    container.GetExportedValue<IEventAggregator>().GetEvent<ConfigurationChangedEvent>().Publish(new ConfigurationChangedEventArgs("MountPoint"));
 
                     // Saving the book to disk copies stored metadata beside it: none was saved for this one.
                     Assert.False(storage.IsMetadataExists(new BookInfo(4)));
