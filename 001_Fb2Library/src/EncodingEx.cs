@@ -78,6 +78,15 @@ internal abstract class Utf32DecoderBase : Decoder
 
   return charCount;
  }
+
+ /// <summary>
+ /// Writes the surrogate pair of a supplementary code point into two chars, at index and the one after.
+ /// </summary>
+ internal static void WriteSurrogatePair(uint codePoint, char[] chars, int index)
+ {
+  chars[index] = (char)(0xD7C0u + (codePoint >> 10));
+  chars[index + 1] = (char)(0xDC00u | (codePoint & 0x3FFu));
+ }
 }
 
 internal sealed class Utf32LittleEndianDecoder : Utf32DecoderBase
@@ -106,9 +115,8 @@ internal sealed class Utf32LittleEndianDecoder : Utf32DecoderBase
    {
     // A supplementary code point takes one extra output slot here, on top of the increment after
     // the branch.
-    chars[tmpCharIndex] = (char)(0xD7C0u + (iChar >> 10));
+    WriteSurrogatePair(iChar, chars, tmpCharIndex);
     tmpCharIndex++;
-    chars[tmpCharIndex] = (char)(0xDC00u | (iChar & 0x3FFu));
    }
    else
    {
@@ -148,9 +156,8 @@ internal sealed class Utf32BigEndianDecoder : Utf32DecoderBase
    // check for surrogates
    if (iChar > 0xffff)
    {
-    chars[tmpCharIndex] = (char)(0xD7C0u + (iChar >> 10));
+    WriteSurrogatePair(iChar, chars, tmpCharIndex);
     tmpCharIndex++;
-    chars[tmpCharIndex] = (char)(0xDC00u | (iChar & 0x3FFu));
    }
    else
    {
