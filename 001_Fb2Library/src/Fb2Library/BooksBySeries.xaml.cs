@@ -1069,8 +1069,7 @@ namespace Fb2Library
 				// local books keep OnlineCount equal to Count.
 				foreach (SequenceViewModel sequence in viewModelsSource)
 				{
-					sequence.OnlineCount = 0;
-					sequence.OnlineCount = sequence.Count;
+					sequence.OnlineCount = sequence.TotalCount;
 				}
 
 				foreach (var count in counts)
@@ -1080,8 +1079,7 @@ namespace Fb2Library
 						SequenceViewModel sequence = viewModelsSource[count.SequenceId];
 						// For example, Count 5 with 2 local books gives OnlineCount 3, and hidden
 						// mode then shows 5 - 3 = 2.
-						sequence.OnlineCount = 0;
-						sequence.OnlineCount = sequence.Count - count.BookCount;
+						sequence.OnlineCount = sequence.TotalCount - count.BookCount;
 					}
 				}
 
@@ -1650,6 +1648,14 @@ namespace Fb2Library
 						NotifyPropertyChanged("Count");
 					}
 				}
+			}
+
+			/// <summary>
+			/// All the series' books, whether or not unavailable ones are hidden.
+			/// </summary>
+			public int TotalCount
+			{
+				get { return count; }
 			}
 
 			public int OnlineCount
