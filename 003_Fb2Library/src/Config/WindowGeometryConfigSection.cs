@@ -80,12 +80,19 @@ namespace Fb2Library.Config {
             }
         }
 
+        /// <summary>
+        /// The stored size; one never saved (the -1 defaults) gives Size.Empty.
+        /// </summary>
+        private Size StoredSize {
+            get { return (Width < 0 || Height < 0) ? Size.Empty : new Size(Width, Height); }
+        }
+
         public void LoadWindowState(Window window) {
             if(window == null) {
                 throw new ArgumentNullException("window");
             }
             var loc = new Point(Left, Top);
-            var size = (Width < 0 || Height < 0) ? Size.Empty : new Size(Width, Height);
+            var size = StoredSize;
             bool sizeValid = IsSizeValid(size);
 
             // The position is applied only together with a valid size, because the on-screen check
@@ -112,7 +119,7 @@ namespace Fb2Library.Config {
             if(window == null) {
                 throw new ArgumentNullException("window");
             }
-            var size = (Width < 0 || Height < 0) ? Size.Empty : new Size(Width, Height);
+            var size = StoredSize;
             if(IsSizeValid(size)) {
                 window.Width = Width;
                 window.Height = Height;
@@ -125,7 +132,7 @@ namespace Fb2Library.Config {
             if (dialog == null) {
                 throw new ArgumentNullException("dialog");
             }
-            var size = (Width < 0 || Height < 0) ? Size.Empty : new Size(Width, Height);
+            var size = StoredSize;
             if (IsSizeValid(size)) {
                 dialog.WindowWidth = Width;
                 dialog.WindowHeight = Height;
