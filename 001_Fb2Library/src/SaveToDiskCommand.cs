@@ -196,11 +196,7 @@ internal sealed class SaveToDiskCommand : LibraryCommand
 				                 		else
 				                 			SaveDocument(currentBook, mimeType, dlg.FileName);
 				                 	};
-				worker.RunWorkerCompleted += (s, e) =>
-				                             	{
-				                             		if (e.Error != null)
-				                             			MessageBox.Show(MainWindow, e.Error.Message);
-				                             	};
+				worker.RunWorkerCompleted += ShowWorkerError;
 				worker.RunWorkerAsync();
 			}
 
@@ -285,12 +281,8 @@ internal sealed class SaveToDiskCommand : LibraryCommand
 				                 		}
 				                 	};
 				worker.ProgressChanged += (s, e) => taskToken.ReportProgress(e.ProgressPercentage);
-				worker.RunWorkerCompleted += (s, e) =>
-				                             	{
-				                             		taskToken.EndTask();
-				                             		if (e.Error != null)
-				                             			MessageBox.Show(MainWindow, e.Error.Message);
-				                             	};
+				worker.RunWorkerCompleted += (s, e) => taskToken.EndTask();
+				worker.RunWorkerCompleted += ShowWorkerError;
 				worker.RunWorkerAsync();
 			}
 		}
@@ -349,6 +341,15 @@ internal sealed class SaveToDiskCommand : LibraryCommand
 				MetadataService.Write(document, writer);
 			}
 		}
+	}
+
+	/// <summary>
+	/// A save's worker that failed tells the user why.
+	/// </summary>
+	private void ShowWorkerError(object sender, RunWorkerCompletedEventArgs e)
+	{
+		if (e.Error != null)
+			MessageBox.Show(MainWindow, e.Error.Message);
 	}
 
 	private void ShowDownloadDialog(IDownloadToken token)
