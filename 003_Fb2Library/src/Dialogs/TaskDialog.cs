@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Media;
 
 namespace Fb2Library.Dialogs
@@ -150,10 +151,28 @@ namespace Fb2Library.Dialogs
 
 		/// <summary>
 		/// Called for a click on a button or command link before the dialog closes; setting
-		/// args.Cancel keeps it open.
+		/// args.Cancel keeps it open. For OK on a dialog with a BindingGroup, the rules are checked
+		/// without updating the source, then bindings with rules or data-error checks are pushed to
+		/// the source so that source-side checks run too; any error keeps the dialog open.
 		/// </summary>
 		protected virtual void OnButtonClick(object selectedItem, CancelEventArgs args)
 		{
+			var btn = selectedItem as TaskDialogButtonData;
+			if (btn != null && btn.Button == TaskDialogButtons.OK && BindingGroup != null)
+			{
+				bool isValid = BindingGroup.ValidateWithoutUpdate();
+				foreach (BindingExpression bindingExpression in BindingGroup.BindingExpressions)
+				{
+					var binding = bindingExpression.ParentBinding;
+					if (binding.ValidationRules.Count > 0 || binding.ValidatesOnDataErrors)
+					{
+						bindingExpression.UpdateSource();
+					}
+					if (bindingExpression.HasError) isValid = false;
+				}
+
+				args.Cancel = !isValid;
+			}
 		}
 
 		protected virtual void OnShown()

@@ -1,4 +1,3 @@
-using System.ComponentModel;
 using System.Windows.Data;
 using Fb2Library.ViewModels;
 
@@ -22,31 +21,6 @@ namespace Fb2Library.Dialogs
         {
             get { return (CreateDbOptions)Content; }
             set { Content = value; DataContext = value; }
-        }
-
-        /// <summary>
-        /// For OK only, the rules are checked without updating the source. Bindings with rules or
-        /// data-error checks are then pushed to the source so that source-side checks run too. Any
-        /// error cancels the click and keeps the dialog open.
-        /// </summary>
-        protected override void OnButtonClick(object sender, CancelEventArgs e)
-        {
-            var btn = sender as TaskDialogButtonData;
-            if (btn != null && btn.Button == TaskDialogButtons.OK)
-            {
-                bool isValid = BindingGroup.ValidateWithoutUpdate();
-                foreach (BindingExpression bindingExpression in BindingGroup.BindingExpressions)
-                {
-                    var binding = bindingExpression.ParentBinding;
-                    if (binding.ValidationRules.Count > 0 || binding.ValidatesOnDataErrors)
-                    {
-                        bindingExpression.UpdateSource();
-                    }
-                    if (bindingExpression.HasError) isValid = false;
-                }
-
-                e.Cancel = !isValid;
-            }
         }
     }
 }
