@@ -337,13 +337,7 @@ namespace Fb2Library.Tests
         [Fact]
         public void AnAuthorTheProgramWritesIsListedByName()
         {
-            var parts = new CompositionContainer(new TypeCatalog(typeof(DataAccessBase), typeof(GroupCatalog), typeof(EventAggregator), typeof(DatabaseSchemaManager)));
-            var batch = new CompositionBatch();
-            batch.AddExportedValue(server.Library);
-            batch.AddExportedValue<IUserInfoProvider>(new ImportTests.LibraryUser());
-            batch.AddExportedValue<IAnalyticsMonitor>(null);
-            batch.AddExportedValue<IConfigManager>(null);
-            parts.Compose(batch);
+            CompositionContainer parts = DatabaseToolsTests.FirebirdWrite(server.Library);
             // The fixture's authors were written with their ids, past which the library's generator is set.
             FirebirdSchemaTests.Execute(server.Library, "SET GENERATOR GEN_AUTHORS_ID TO 2");
             using (DbManager db = server.Library.CreateDbManager(server.Library.ConnectionString))
