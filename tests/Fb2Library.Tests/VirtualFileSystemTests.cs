@@ -224,6 +224,9 @@ namespace Fb2Library.Tests
 
             Assert.Equal(first, new BinaryReader(firstEntry).ReadBytes(first.Length + 10));
             Assert.Equal(second, new BinaryReader(secondEntry).ReadBytes(second.Length + 10));
+            // Closing an entry leaves the archive open for the next one.
+            secondEntry.Dispose();
+            Assert.Equal(first, new BinaryReader(new CompressedStreamProvider(archive, 0, first.Length).GetStream()).ReadBytes(first.Length));
         }
 
         [Fact]

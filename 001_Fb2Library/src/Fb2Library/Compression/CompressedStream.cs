@@ -232,10 +232,7 @@ namespace Fb2Library.Compression
         {
             try
             {
-                // The source stream is closed even though other windows or the archive may share
-                // it.
-                baseStream.Close();
-
+                // The source stream stays open: other windows and the archive share it.
                 if (disposing)
                 {
                     GC.SuppressFinalize(this);
