@@ -94,11 +94,10 @@ sealed class DistanceTree<T> where T : IMetricItem<T>
 		public void CollectMatches(T query, int threshold, ConcurrentDictionary<T, int> results)
 		{
 			int distance = item.DistanceTo(query);
-			// An exact match at the threshold is recorded and its children are not searched.
+			// A match at the threshold is recorded, and its children are still searched.
 			if (distance == threshold)
 			{
 				results.TryAdd(item, distance);
-				return;
 			}
 			if (distance < threshold)
 			{

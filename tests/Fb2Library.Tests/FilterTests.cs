@@ -121,5 +121,26 @@ namespace Fb2Library.Tests
             Assert.True(new CriteriaEvaluatorVisitor(descriptor, CriteriaOperator.Parse("[Rating] = '5'")).Evaluate(row));
             Assert.False(new CriteriaEvaluatorVisitor(descriptor, CriteriaOperator.Parse("[Authors] = 'Gogol'")).Evaluate(row));
         }
+
+        private sealed class Number : IMetricItem<Number>
+        {
+            public int Value;
+            public int DistanceTo(Number other) { return Math.Abs(Value - other.Value); }
+        }
+
+        [Fact]
+        public void DistanceTreeFindsItemsUnderANodeLyingJustAtTheThreshold()
+        {
+            var tree = new DistanceTree<Number>();
+            var numbers = new[] { 10, 12, 11 }.Select(v => new Number { Value = v }).ToArray();
+            foreach (Number number in numbers)
+            {
+                tree.Add(number);
+            }
+
+            // 10 lies at the threshold; 12 and 11 hang under it.
+            var found = tree.FindWithin(new Number { Value = 12 }, 2);
+            Assert.Equal(new[] { 10, 11, 12 }, found.Keys.Select(n => n.Value).OrderBy(v => v));
+        }
     }
 }
