@@ -127,6 +127,17 @@ namespace Fb2Library.Tests
         }
 
         [Fact]
+        public void CreateOptionsKeepAnOlderSchemaThatSwitchesToTheLocalCollection()
+        {
+            var options = new FdpCreateDbOptions { Collection = new Fb2Library.ViewModels.BookCollection { CollectionType = Fb2Library.ViewModels.CollectionType.Online } };
+            options.SchemaVersion = FdpCreateDbOptions.SchemaVersion40Legacy;
+
+            Assert.Same(Fb2Library.ViewModels.BookCollection.LocalCollection, options.Collection);
+            Assert.Equal(FdpCreateDbOptions.SchemaVersion40Legacy, options.SchemaVersion);
+            Assert.False(options.IsUnicode);
+        }
+
+        [Fact]
         public void FirebirdLibraryOneMigrationBehindTakesItAndRecordsIt()
         {
             string file = FirebirdData + "fb2library-test-" + Guid.NewGuid().ToString("N") + ".fdb";

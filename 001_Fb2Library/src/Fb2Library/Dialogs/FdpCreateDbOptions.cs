@@ -103,8 +103,9 @@ namespace Fb2Library.Dialogs
 
         /// <summary>
         /// The backing fields are written directly so the ForceWrites setter does not overwrite the
-        /// saved copy. Local saves the current value and turns it off, and Unicode restores it. A
-        /// null collection or any other type changes nothing.
+        /// saved copy. Local saves the current value and turns it off, and Online restores it and
+        /// takes schema 2.0, as the older schemas are local only. A null collection or any other
+        /// type changes nothing.
         /// </summary>
         protected override void OnCollectionChanged()
         {
@@ -113,12 +114,12 @@ namespace Fb2Library.Dialogs
                 switch (Collection.CollectionType)
                 {
                     case Fb2Library.ViewModels.CollectionType.Online:
+                        SchemaVersion = SchemaVersion_2_0;
                         _ForceWrites = _ForceWrites2;
                         OnPropertyChanged("ForceWrites");
                         break;
                     
                     case Fb2Library.ViewModels.CollectionType.Local:
-                        SchemaVersion = SchemaVersion_2_0;
                         _ForceWrites2 = ForceWrites;
                         _ForceWrites = false;
                         OnPropertyChanged("ForceWrites");
