@@ -163,11 +163,14 @@ sealed partial class ArchiveDatabaseFactory : IConnectionFactory
                 dbCommand.CommandText = query1;
                 dbCommand.CommandType = CommandType.Text;
 
-                dbCommand.Parameters.Add("@NameProduction", DbType.String, 15).Value = "SearchAndSortBooks";
-                dbCommand.Parameters.Add("@NameWorkMode", DbType.Int16).Value = options.WorkMode;
-                dbCommand.Parameters.Add("@NameMountPoint", DbType.String, 4096).Value = options.MountPoint;
-                dbCommand.Parameters.Add("@NameNamingPattern", DbType.String, 252).Value = options.NamingPattern;
-                dbCommand.Parameters.Add("@NameDatabaseId", DbType.String, 40).Value = options.DatabaseId;
+                dbCommand.Parameters.Add("@Production", DbType.String, 15).Value = "SearchAndSortBooks";
+                dbCommand.Parameters.Add("@WorkMode", DbType.Int16).Value = options.WorkMode;
+                dbCommand.Parameters.Add("@MountPoint", DbType.String, 4096).Value = options.MountPoint;
+                dbCommand.Parameters.Add("@NamingPattern", DbType.String, 252).Value = options.NamingPattern;
+                dbCommand.Parameters.Add("@DatabaseId", DbType.String, 40).Value = options.DatabaseId;
+                foreach (string name in new[] { "Production", "WorkMode", "MountPoint", "NamingPattern", "DatabaseId" }) {
+                    dbCommand.Parameters.Add("@Name" + name, DbType.String).Value = name;
+                }
 
                 dbCommand.ExecuteNonQuery();
             }
