@@ -253,7 +253,7 @@ namespace Fb2Library
 			viewClosedSubscriptionToken = eventAggregator.GetEvent<ViewClosedEvent>().Subscribe(ThreadOption.UIThread, OnViewClosed);
 			connectionChangingSubscriptionToken = eventAggregator.GetEvent<ConnectionStringChangingEvent>().Subscribe(ThreadOption.UIThread, OnConnectionStringChanging);
 			connectionChangedSubscriptionToken = eventAggregator.GetEvent<ConnectionStringChangedEvent>().Subscribe(ThreadOption.UIThread, OnConnectionStringChanged);
-			authorRemovedSubscriptionToken = eventAggregator.GetEvent<AuthorRemovedEvent>().Subscribe(ThreadOption.BackgroundThread, OnAuthorRemoved);
+			authorRemovedSubscriptionToken = eventAggregator.GetEvent<AuthorRemovedEvent>().Subscribe(ThreadOption.UIThread, OnAuthorRemoved);
 			IsReadOnly = !userInfoProvider.IsAuthorized || !userInfoProvider.CanEdit;
 			currentUserChangedSubscriptionToken = eventAggregator.GetEvent<CurrentUserChangedEvent>().Subscribe(ThreadOption.UIThread, OnCurrentUserChanged);
 		}
