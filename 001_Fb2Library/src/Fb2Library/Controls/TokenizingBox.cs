@@ -286,9 +286,8 @@ namespace Fb2Library.Controls
             }
             TokenItem ti = new TokenItem();
             ti.DataContext = item;
-            // Binding IsEnabled to IsReadOnly means tokens are enabled only while the box is
-            // read-only.
-            ti.SetBinding(IsEnabledProperty, new Binding("IsReadOnly") { Source = this });
+            // Tokens are enabled while the box is; IsReadOnly goes to their own property.
+            ti.SetBinding(IsEnabledProperty, new Binding("IsEnabled") { Source = this });
             ti.SetBinding(TokenItem.IsReadOnlyProperty, new Binding("IsReadOnly") { Source = this });
             // Inserts before the last child so the search area always stays at the end of the
             // panel.
