@@ -138,7 +138,7 @@ internal sealed class MoveAllSourcesCommand : FileRelocationCommandBase
                                                  // with count 3 it reports 1, 2, 3.
                                                  reporter.ReportProgress(1, i + 1);
                                              }
-                                             DatabaseProxy.GetClient().EnqueueImportSource(importView.Data);
+                                             DatabaseProxy.GetClient().EnqueueImportSource(importView.ProcessLog[i]);
                                          }
                                      };
                 // The progress handlers are attached before RunWorkerAsync so no early report is
