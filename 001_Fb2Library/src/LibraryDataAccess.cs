@@ -154,7 +154,7 @@ internal sealed class LibraryDataAccess : DataAccessBase
 				cover = cover,
 				date_inserted = info.DateInserted,
 				date_updated = info.DateUpdated,
-				book_file_name = info.Extension,
+				book_file_name = info.FileName,
 				book_file_ext = info.Extension,
 				book_file_size = info.FileSize,
 				book_path = info.FilePath
