@@ -89,14 +89,13 @@ internal abstract class KeyedItemCollection<T0, T1> : KeyedCollection<T0, T1>, I
     }
 
     /// <summary>
-    /// Reset is raised before the items are cleared, so handlers run while the old contents are
-    /// still present.
+    /// Reset is raised after the items are cleared, so handlers re-read the empty collection.
     /// </summary>
     protected override void ClearItems()
     {
-        OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
-
         base.ClearItems();
+
+        OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
     }
 
     protected override void InsertItem(int index, T1 item)
