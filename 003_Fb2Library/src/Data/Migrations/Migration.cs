@@ -81,7 +81,7 @@ namespace Fb2Library.Data.Migrations
                 return new FluentColumn(name, SqlType.Guid);
             }
 
-            public static FluentColumn Custom(string name)
+            public static FluentCustomColumn Custom(string name)
             {
                 return new FluentCustomColumn(name);
             }
