@@ -233,6 +233,17 @@ namespace Fb2Library.Tests
             }
         }
 
+        /// <summary>
+        /// The library's owner has no password (a null one), and signs in with an empty one, as on the desktop.
+        /// </summary>
+        [Fact]
+        public void TheOwnerWithNoPasswordSignsInWithAnEmptyOne()
+        {
+            var users = new Fb2Library.Httpd.Authentication.UserValidator(server.Library, new EventAggregator());
+            Assert.NotNull(users.Validate("owner", ""));
+            Assert.Null(users.Validate("owner", "secret"));
+        }
+
         [Fact]
         public void StopReleasesThePort()
         {

@@ -43,7 +43,7 @@ namespace Fb2Library.Httpd.Authentication
             var userTable = db.GetTable<UserInfo>();
 
             IQueryable<Fb2LibraryUser> userNames = from user in userTable
-                                                   select new Fb2LibraryUser(user.UserName, user.UserPass);
+                                                   select new Fb2LibraryUser(user.UserName, user.UserPass ?? string.Empty);
 
             return userNames.ToList();
         }
