@@ -45,7 +45,6 @@
 
   <xsl:template match="fb:book-title">
     <Paragraph Style="{{DynamicResource HeaderBT}}">
-      <xsl:value-of select="."/>
       <xsl:value-of select="reader:BookTitle(text())"/>
     </Paragraph>
   </xsl:template>

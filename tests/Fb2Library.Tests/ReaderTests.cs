@@ -377,6 +377,7 @@ namespace Fb2Library.Tests
             XElement document = XElement.Parse(writer.ToString());
             Assert.Equal(p + "FlowDocument", document.Name);
             Assert.Equal("{DynamicResource HeaderBT}", (string)document.Elements(p + "Paragraph").First().Attribute("Style"));
+            Assert.Equal("Война и мир", (string)document.Elements(p + "Paragraph").First());
             XElement chapter = document.Descendants(p + "Section").Single(x => (string)x.Attribute("Name") == "_ch_1");
             Assert.Equal("{DynamicResource HeaderT}", (string)chapter.Element(p + "Paragraph").Attribute("Style"));
             Assert.Equal("{DynamicResource TextAuthor}", (string)chapter.Element(p + "Section").Elements(p + "Paragraph").Last().Attribute("Style"));
