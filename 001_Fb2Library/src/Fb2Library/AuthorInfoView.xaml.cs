@@ -1563,6 +1563,7 @@ namespace Fb2Library
 						.Set(a => a.MiddleName, author.MiddleName)
 						.Set(a => a.LastName, author.LastName)
 						.Set(a => a.NickName, author.NickName)
+						.Set(a => a.LibraryId, author.LibraryId)
 						.Set(a => a.EMail, author.EMail)
 						.Set(a => a.Homepage, author.Homepage)
 						.Set(a => a.Info, author.Info)
