@@ -488,7 +488,7 @@ namespace Fb2Library.Services
         [SuppressMessage("Microsoft.MaintainabilityRules", "SA1119:StatementMustNotUseUnnecessaryParenthesis", Justification = "This rule gets broken due to long expressions")]
         private IEnumerable<Book> GetData(FbConnection fbConnection, DateTime previousTimeStamp, DateTime currentTimeStamp)
         {
-            using (FbCommand fbCommand = new FbCommand($"SELECT B.BOOKID, B.TITLE, B.KEYWORDS, B.FILENAME || '.' || B.EXT AS EXTENSION, B.ANNOTATION, R.VALUE AS ISBN, X.SERNAME AS BOOKNAME, B.AUTORID, L.LANG, B.TRANSLATEID, B.PUBLISHER FROM BOOK B LEFT OUTER JOIN REFERENCES R ON (R.BOOKID = B.BOOKID AND R.REFID = 2) LEFT OUTER JOIN SERGES S ON (S.BOOKID = B.BOOKID) LEFT OUTER JOIN XSERIES X ON (S.SID = X.SID) LEFT OUTER JOIN LANGUAGES L ON (L.LID = B.LANGID) WHERE B.DELETED = {(_databaseInfoProvider.IsCompatibilityMode ? $"'1'" : "B.DELETED")} AND {(previousTimeStamp == DateTime.MinValue ? "1 = 1" : $"B.DATEINSERTED > @previousTimeStamp AND B.DATEINSERTED <= @currentTimeStamp UNION SELECT B.BOOKID, B.TITLE, B.KEYWORDS, B.FILENAME || '.' || B.EXT AS EXTENSION, B.ANNOTATION, R.VALUE AS ISBN, X.SERNAME AS BOOKNAME, B.AUTORID, L.LANG, B.TRANSLATEID, B.PUBLISHER FROM BOOK B LEFT OUTER JOIN REFERENCES R ON (R.BOOKID = B.BOOKID AND R.REFID = 2) LEFT OUTER JOIN SERGES S ON (S.BOOKID = B.BOOKID) LEFT OUTER JOIN XSERIES X ON (S.SID = X.SID) LEFT OUTER JOIN LANGUAGES L ON (L.LID = B.LANGID) WHERE B.DELETED = {(_databaseInfoProvider.IsCompatibilityMode ? $"'1'" : "B.DELETED")} AND B.DATEUPDATED > @previousTimeStamp AND B.DATEUPDATED <= @currentTimeStamp")}", fbConnection))
+            using (FbCommand fbCommand = new FbCommand($"SELECT B.BOOKID, B.LIBRATE, B.TITLE, B.KEYWORDS, B.FILENAME || '.' || B.EXT AS EXTENSION, B.ANNOTATION, R.VALUE AS ISBN, X.SERNAME AS BOOKNAME, B.AUTORID, L.LANG, B.TRANSLATEID, B.PUBLISHER FROM BOOK B LEFT OUTER JOIN REFERENCES R ON (R.BOOKID = B.BOOKID AND R.REFID = 2) LEFT OUTER JOIN SERGES S ON (S.BOOKID = B.BOOKID) LEFT OUTER JOIN XSERIES X ON (S.SID = X.SID) LEFT OUTER JOIN LANGUAGES L ON (L.LID = B.LANGID) WHERE B.DELETED = {(_databaseInfoProvider.IsCompatibilityMode ? $"'1'" : "B.DELETED")} AND {(previousTimeStamp == DateTime.MinValue ? "1 = 1" : $"B.DATEINSERTED > @previousTimeStamp AND B.DATEINSERTED <= @currentTimeStamp UNION SELECT B.BOOKID, B.LIBRATE, B.TITLE, B.KEYWORDS, B.FILENAME || '.' || B.EXT AS EXTENSION, B.ANNOTATION, R.VALUE AS ISBN, X.SERNAME AS BOOKNAME, B.AUTORID, L.LANG, B.TRANSLATEID, B.PUBLISHER FROM BOOK B LEFT OUTER JOIN REFERENCES R ON (R.BOOKID = B.BOOKID AND R.REFID = 2) LEFT OUTER JOIN SERGES S ON (S.BOOKID = B.BOOKID) LEFT OUTER JOIN XSERIES X ON (S.SID = X.SID) LEFT OUTER JOIN LANGUAGES L ON (L.LID = B.LANGID) WHERE B.DELETED = {(_databaseInfoProvider.IsCompatibilityMode ? $"'1'" : "B.DELETED")} AND B.DATEUPDATED > @previousTimeStamp AND B.DATEUPDATED <= @currentTimeStamp")}", fbConnection))
             {
                 // Parameters are bound only for incremental loads. The full-load query text has no
                 // placeholders.
@@ -513,10 +513,10 @@ namespace Fb2Library.Services
                             BookTitle = (string)fbDataReader["TITLE"],
                             Lang = fbDataReader["LANG"] as string,
                             TimeStamp = currentTimeStamp,
-                            Publisher = (string)fbDataReader["PUBLISHER"],
-                            Keywords = (string)fbDataReader["KEYWORDS"],
-                            Extension = (string)fbDataReader["EXTENSION"],
-                            Annotation = (string)fbDataReader["ANNOTATION"],
+                            Publisher = fbDataReader["PUBLISHER"] as string,
+                            Keywords = fbDataReader["KEYWORDS"] as string,
+                            Extension = fbDataReader["EXTENSION"] as string,
+                            Annotation = fbDataReader["ANNOTATION"] as string,
                             Isbn = fbDataReader["ISBN"] as string,
                             BookName = fbDataReader["BOOKNAME"] as string
                         };
