@@ -94,12 +94,8 @@ sealed class DistanceTree<T> where T : IMetricItem<T>
 		public void CollectMatches(T query, int threshold, ConcurrentDictionary<T, int> results)
 		{
 			int distance = item.DistanceTo(query);
-			// A match at the threshold is recorded, and its children are still searched.
-			if (distance == threshold)
-			{
-				results.TryAdd(item, distance);
-			}
-			if (distance < threshold)
+			// A match at the threshold is recorded too, and its children are still searched.
+			if (distance <= threshold)
 			{
 				results.TryAdd(item, distance);
 			}

@@ -132,10 +132,9 @@ namespace Fb2Library.Tests
         public void DistanceTreeFindsItemsUnderANodeLyingJustAtTheThreshold()
         {
             var tree = new DistanceTree<Number>();
-            var numbers = new[] { 10, 12, 11 }.Select(v => new Number { Value = v }).ToArray();
-            foreach (Number number in numbers)
+            foreach (int value in new[] { 10, 12, 11 })
             {
-                tree.Add(number);
+                tree.Add(new Number { Value = value });
             }
 
             // 10 lies at the threshold; 12 and 11 hang under it.
