@@ -78,11 +78,14 @@ internal sealed class SequenceInfoElement : SerializableNode, ISequenceInfoNode
 		{
 			try
 			{
-				// A number that is not an integer is ignored and stays null; a value out of Int32
-				// range throws OverflowException, which this handler does not catch.
+				// A number that is not an integer, or is out of Int32 range, is ignored and stays
+				// null.
 				_number = Int32.Parse(numberAttribute.Value, CultureInfo.InvariantCulture);
 			}
 			catch (FormatException)
+			{
+			}
+			catch (OverflowException)
 			{
 			}
 		}

@@ -19,7 +19,7 @@ namespace Fb2Library.Tests
             "<title-info><author><first-name>Лев</first-name><middle-name>Николаевич</middle-name>" +
             "<last-name>Толстой</last-name><home-page>http://tolstoy.ru</home-page><id>lt-1</id></author></title-info>" +
             "<publish-info><book-name>Война и мир</book-name><publisher>Эксмо</publisher><city>Москва</city>" +
-            "<year>2005</year><isbn>5-699-12014-7</isbn><sequence name='Русская классика' number='3'><sequence name='Толстой' number='1'/></sequence></publish-info>" +
+            "<year>2005</year><isbn>5-699-12014-7</isbn><sequence name='Русская классика' number='3'><sequence name='Толстой' number='99999999999'/></sequence></publish-info>" +
             "</description></FictionBook>";
 
         [Fact]
@@ -48,6 +48,7 @@ namespace Fb2Library.Tests
             Assert.Equal("Русская классика", sequence.Name);
             Assert.Equal(3, sequence.Number);
             Assert.Equal("Толстой", Assert.Single(sequence.Children).Name);
+            Assert.Null(sequence.Children[0].Number);
         }
 
         /// <summary>
