@@ -290,9 +290,9 @@ internal sealed class SaveToDiskCommand : LibraryCommand
 
 	/// <summary>
 	/// Stored metadata is copied byte for byte. If it turns out to be missing, a document is
-	/// generated instead. Without stored metadata, a file is written only when the format has no
-	/// provider, has no embedded metadata, or AlwaysExportBookMetadata is set; otherwise no file is
-	/// written.
+	/// generated instead. Without stored metadata, a document is generated when the format has no
+	/// provider, has no embedded metadata, or AlwaysExportBookMetadata is set; otherwise the book's
+	/// own content, which carries its metadata, is copied.
 	/// </summary>
 	private void SaveFile(BookInfo book, IMimeType mimeType, ExportsConfigSection settings, String fileName)
 	{
@@ -318,6 +318,10 @@ internal sealed class SaveToDiskCommand : LibraryCommand
 			IBookFormatProvider formatProvider = FormatFactory.GetFormatProvider(mimeType);
 			if (formatProvider == null || (!formatProvider.HasEmbeddedMetadata || settings.AlwaysExportBookMetadata))
 				SaveDocument(book, mimeType, fileName);
+			else
+				using (Stream readStream = Provider.Storage.GetBookContent(book))
+				using (FileStream writeStream = File.Open(fileName, FileMode.Create, FileAccess.Write, FileShare.Read))
+					readStream.CopyTo(writeStream);
 		}
 	}
 
