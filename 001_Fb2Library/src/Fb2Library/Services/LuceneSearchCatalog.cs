@@ -302,10 +302,9 @@ namespace Fb2Library.Services
                     {
                         if (!_databaseInfoProvider.IsCompatibilityMode)
                         {
-                            // Any book with an id above the indexed maximum, or whose insert and
-                            // update dates are each either missing or not older than the index
-                            // timestamp, makes the index outdated.
-                            if (dbManager.GetTable<BookInfo>().Where(b => b.BookId > indexMaxId || ((b.DateInserted == default(DateTime?) || b.DateInserted >= timeStamp) && (b.DateUpdated == default(DateTime?) || b.DateUpdated >= timeStamp))).Select(b => b.BookId).Any())
+                            // Any book with an id above the indexed maximum, or inserted or
+                            // updated at or after the index timestamp, makes the index outdated.
+                            if (dbManager.GetTable<BookInfo>().Where(b => b.BookId > indexMaxId || b.DateInserted >= timeStamp || b.DateUpdated >= timeStamp).Select(b => b.BookId).Any())
                             {
                                 return IndexStatus.RequireUpdate;
                             }
@@ -488,7 +487,7 @@ namespace Fb2Library.Services
         [SuppressMessage("Microsoft.MaintainabilityRules", "SA1119:StatementMustNotUseUnnecessaryParenthesis", Justification = "This rule gets broken due to long expressions")]
         private IEnumerable<Book> GetData(FbConnection fbConnection, DateTime previousTimeStamp, DateTime currentTimeStamp)
         {
-            using (FbCommand fbCommand = new FbCommand($"SELECT B.BOOKID, B.LIBRATE, B.TITLE, B.KEYWORDS, B.FILENAME || '.' || B.EXT AS EXTENSION, B.ANNOTATION, R.VALUE AS ISBN, X.SERNAME AS BOOKNAME, B.AUTORID, L.LANG, B.TRANSLATEID, B.PUBLISHER FROM BOOK B LEFT OUTER JOIN REFERENCES R ON (R.BOOKID = B.BOOKID AND R.REFID = 2) LEFT OUTER JOIN SERGES S ON (S.BOOKID = B.BOOKID) LEFT OUTER JOIN XSERIES X ON (S.SID = X.SID) LEFT OUTER JOIN LANGUAGES L ON (L.LID = B.LANGID) WHERE B.DELETED = {(_databaseInfoProvider.IsCompatibilityMode ? $"'1'" : "B.DELETED")} AND {(previousTimeStamp == DateTime.MinValue ? "1 = 1" : $"B.DATEINSERTED > @previousTimeStamp AND B.DATEINSERTED <= @currentTimeStamp UNION SELECT B.BOOKID, B.LIBRATE, B.TITLE, B.KEYWORDS, B.FILENAME || '.' || B.EXT AS EXTENSION, B.ANNOTATION, R.VALUE AS ISBN, X.SERNAME AS BOOKNAME, B.AUTORID, L.LANG, B.TRANSLATEID, B.PUBLISHER FROM BOOK B LEFT OUTER JOIN REFERENCES R ON (R.BOOKID = B.BOOKID AND R.REFID = 2) LEFT OUTER JOIN SERGES S ON (S.BOOKID = B.BOOKID) LEFT OUTER JOIN XSERIES X ON (S.SID = X.SID) LEFT OUTER JOIN LANGUAGES L ON (L.LID = B.LANGID) WHERE B.DELETED = {(_databaseInfoProvider.IsCompatibilityMode ? $"'1'" : "B.DELETED")} AND B.DATEUPDATED > @previousTimeStamp AND B.DATEUPDATED <= @currentTimeStamp")}", fbConnection))
+            using (FbCommand fbCommand = new FbCommand($"SELECT B.BOOKID, B.LIBRATE, B.TITLE, B.KEYWORDS, B.FILENAME || '.' || B.EXT AS EXTENSION, B.ANNOTATION, R.VALUE AS ISBN, X.SERNAME AS BOOKNAME, B.AUTORID, L.LANG, B.TRANSLATEID, B.PUBLISHER FROM BOOK B LEFT OUTER JOIN REFERENCES R ON (R.BOOKID = B.BOOKID AND R.REFID = 2) LEFT OUTER JOIN SERGES S ON (S.BOOKID = B.BOOKID) LEFT OUTER JOIN XSERIES X ON (S.SID = X.SID) LEFT OUTER JOIN LANGUAGES L ON (L.LID = B.LANGID) WHERE B.DELETED = {(_databaseInfoProvider.IsCompatibilityMode ? $"'0'" : "B.DELETED")} AND {(previousTimeStamp == DateTime.MinValue ? "1 = 1" : $"B.DATEINSERTED > @previousTimeStamp AND B.DATEINSERTED <= @currentTimeStamp UNION SELECT B.BOOKID, B.LIBRATE, B.TITLE, B.KEYWORDS, B.FILENAME || '.' || B.EXT AS EXTENSION, B.ANNOTATION, R.VALUE AS ISBN, X.SERNAME AS BOOKNAME, B.AUTORID, L.LANG, B.TRANSLATEID, B.PUBLISHER FROM BOOK B LEFT OUTER JOIN REFERENCES R ON (R.BOOKID = B.BOOKID AND R.REFID = 2) LEFT OUTER JOIN SERGES S ON (S.BOOKID = B.BOOKID) LEFT OUTER JOIN XSERIES X ON (S.SID = X.SID) LEFT OUTER JOIN LANGUAGES L ON (L.LID = B.LANGID) WHERE B.DELETED = {(_databaseInfoProvider.IsCompatibilityMode ? $"'0'" : "B.DELETED")} AND B.DATEUPDATED > @previousTimeStamp AND B.DATEUPDATED <= @currentTimeStamp")}", fbConnection))
             {
                 // Parameters are bound only for incremental loads. The full-load query text has no
                 // placeholders.
