@@ -751,9 +751,9 @@ protected override ISqlProvider CreateSqlProvider()
 		if (query.IsUpdate)
 		{
 			var updateClause = query.Update;
-			// This only applies to updates whose resolved name equals this text. Only the first
-			// SchemaVersion assignment is dropped.
-			if (string.Compare(SqlTableNames.ResolveSourceTableName(query), "UPDATE DbHeader SET DatabaseId", StringComparison.OrdinalIgnoreCase) == 0)
+			// This only applies to updates of the DbHeader table. Only the first SchemaVersion
+			// assignment is dropped.
+			if (string.Compare(SqlTableNames.ResolveSourceTableName(query), "DbHeader", StringComparison.OrdinalIgnoreCase) == 0)
 			{
 				SqlQuery.SetExpression toRemove = null;
 				foreach (var se in updateClause.Items)
