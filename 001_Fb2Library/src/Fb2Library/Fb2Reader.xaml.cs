@@ -673,7 +673,7 @@ namespace Fb2Library
 			if (_hasPageOffset)
 			{
 				object documentPageView = _documentPageViewProperty.GetValue(reader, null);
-				TextPointer textPointer = _documentPageViewTextPointerProperty.GetValue(documentPageView, null) as TextPointer;
+				TextPointer textPointer = documentPageView == null ? null : _documentPageViewTextPointerProperty.GetValue(documentPageView, null) as TextPointer;
 				if (textPointer != null)
 				{
 					int startPageCharOffset = (int)_textPointerCharOffsetProperty.GetValue(textPointer, null);
