@@ -1625,8 +1625,8 @@ namespace Fb2Library
 		{
 			public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 			{
-				// Null shows the photo control, and any other value collapses it.
-				return value == null
+				// Photo bytes show the photo control; the unset marker or null collapses it.
+				return value is byte[]
 				       	? Visibility.Visible
 				       	: Visibility.Collapsed;
 			}
