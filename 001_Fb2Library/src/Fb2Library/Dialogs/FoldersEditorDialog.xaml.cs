@@ -22,9 +22,9 @@ namespace Fb2Library.Dialogs
 
             Buttons.Add(new TaskDialogButtonData(TaskDialogButtons.OK));
             Buttons.Add(new TaskDialogButtonData(TaskDialogButtons.Cancel));
+            _PathVariables = new System.Collections.ObjectModel.ObservableCollection<ValueNamePair>();
             // The XAML binds Label, SelectedPath and PathVariables to this dialog itself.
             this.DataContext = this;
-            _PathVariables = new System.Collections.ObjectModel.ObservableCollection<ValueNamePair>();
         }
 
         public static readonly DependencyProperty SelectedPathProperty = DependencyProperty.Register("SelectedPath", typeof(string), typeof(FoldersEditorDialog), new UIPropertyMetadata(null));
