@@ -257,8 +257,7 @@ namespace Fb2Library.Controls
         private void OnCollectionChanged(object item, NotifyCollectionChangedEventArgs e)
         {
             object newItem = null;
-            // Only Add and Remove update tokens; Replace, Move and Reset leave the panel
-            // unchanged.
+            // Add, Remove, Replace and Reset update tokens; Move leaves the panel unchanged.
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
@@ -272,6 +271,29 @@ namespace Fb2Library.Controls
                     foreach (object rItem in e.OldItems)
                     {
                         RemoveTokenItem(rItem);
+                    }
+                    break;
+                case NotifyCollectionChangedAction.Replace:
+                    foreach (object rItem in e.OldItems)
+                    {
+                        RemoveTokenItem(rItem);
+                    }
+                    foreach (object rItem in e.NewItems)
+                    {
+                        AddTokenItem(rItem);
+                    }
+                    break;
+                case NotifyCollectionChangedAction.Reset:
+                    if (tokenItemsPanel != null)
+                    {
+                        foreach (TokenItem token in tokenItemsPanel.Children.OfType<TokenItem>().ToList())
+                        {
+                            tokenItemsPanel.Children.Remove(token);
+                        }
+                    }
+                    foreach (object rItem in SelectedItems)
+                    {
+                        AddTokenItem(rItem);
                     }
                     break;
             }
@@ -413,6 +435,7 @@ namespace Fb2Library.Controls
                 SearchText = null;
                 UpdateTextValue(String.Empty, false);
                 SelectedItem = null;
+                selectedItem = null;
             }
         }
 
