@@ -250,6 +250,14 @@ internal sealed class SaveToDiskCommand : LibraryCommand
 				                 		Int64 counter = 0;
 				                 		foreach (BookInfo book in books)
 				                 		{
+				                 			// A book that is still not in storage (offline, or its
+				                 			// download failed) is skipped; only stored books are saved.
+				                 			if (!Provider.Storage.IsBookExists(book))
+				                 			{
+				                 				taskToken.ReportProgress(++counter);
+				                 				continue;
+				                 			}
+
 				                 			String defaultFileName = NameCreationService.CreateFileName(fileNamePattern,
 				                 			                                                            new BookInfoAdapter(book, ConnectionProvider));
 
