@@ -104,8 +104,8 @@ namespace Fb2Library.Dialogs
                         // The first match in list order wins, not the longest, and the comparison
                         // ignores case. Empty values are skipped because every path starts with
                         // them. E.g. variable Lib = C:\Books and path C:\Books\Fb2 give "$Lib\"
-                        // followed by PathUtil.GetRelativePath of the two.
-                        if (!string.IsNullOrEmpty(variable.Value) && path.StartsWith(variable.Value, StringComparison.InvariantCultureIgnoreCase))
+                        // followed by PathUtil.GetRelativePath of the two; C:\Books2 is no match.
+                        if (!string.IsNullOrEmpty(variable.Value) && (path + Path.DirectorySeparatorChar).StartsWith(variable.Value.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.InvariantCultureIgnoreCase))
                         {
                             path = string.Format("${0}{1}{2}", variable.Name, Path.DirectorySeparatorChar, PathUtil.GetRelativePath(variable.Value, path));
                             break;
