@@ -19,6 +19,7 @@ namespace Fb2Library.Dialogs
 		private readonly ObservableCollection<TaskDialogButtonData> buttons = new ObservableCollection<TaskDialogButtonData>();
 		private readonly ObservableCollection<TaskDialogButtonData> commandLinks = new ObservableCollection<TaskDialogButtonData>();
 		private Window window;
+		private bool closedByCode;
 		private CheckBox verificationBox;
 
 		public TaskDialog()
@@ -51,7 +52,7 @@ namespace Fb2Library.Dialogs
 		public object Verification { get; set; }
 
 		/// <summary>
-		/// When set, closing the window without a button counts as Cancel.
+		/// When set, the user's closing the window without a button counts as Cancel; Close does not.
 		/// </summary>
 		public bool AllowDialogCancellation { get; set; }
 
@@ -125,8 +126,9 @@ namespace Fb2Library.Dialogs
 				WindowHeight = window.ActualHeight;
 				((Panel)window.Content).Children.Clear();
 				window = null;
-				if (Result.ButtonData == null && AllowDialogCancellation)
+				if (Result.ButtonData == null && AllowDialogCancellation && !closedByCode)
 					Result = new TaskDialogResult(new TaskDialogButtonData(TaskDialogButtons.Cancel), false);
+				closedByCode = false;
 				OnClosed();
 			};
 			window.ShowDialog();
@@ -145,6 +147,7 @@ namespace Fb2Library.Dialogs
 		{
 			if (window != null)
 			{
+				closedByCode = true;
 				window.Close();
 			}
 		}

@@ -17,7 +17,6 @@ namespace Fb2Library.Dialogs
         IDownloadManager _DownloadManager;
         System.Windows.Shell.TaskbarItemInfo _WindowTaskbarItem;
         readonly System.Windows.Shell.TaskbarItemInfo _TaskItem;
-        bool _Completed;
 
         public DownloadStatusDialog()
         {
@@ -142,7 +141,6 @@ namespace Fb2Library.Dialogs
                     return;
                 }
             }
-            _Completed = true;
             Close();
         }
 
@@ -166,9 +164,9 @@ namespace Fb2Library.Dialogs
         protected override void OnClosed()
         {
             var result = Result.StandardButton;
-            // Only a Cancel or Abort result stops the download; closing because the download ended
-            // stops nothing. Any other result leaves it to the manager.
-            if (!_Completed && (result == TaskDialogButtons.Cancel || result == TaskDialogButtons.Abort))
+            // Only a Cancel or Abort result stops the download. Any other result leaves it to the
+            // manager.
+            if (result == TaskDialogButtons.Cancel || result == TaskDialogButtons.Abort)
             {
                 _DownloadManager.CancelDownload(this.DownloadToken);
             }
