@@ -284,17 +284,8 @@ namespace Fb2Library.Controls
                     }
                     break;
                 case NotifyCollectionChangedAction.Reset:
-                    if (tokenItemsPanel != null)
-                    {
-                        foreach (TokenItem token in tokenItemsPanel.Children.OfType<TokenItem>().ToList())
-                        {
-                            tokenItemsPanel.Children.Remove(token);
-                        }
-                    }
-                    foreach (object rItem in SelectedItems)
-                    {
-                        AddTokenItem(rItem);
-                    }
+                    // Rebuilds the tokens as setting the list does.
+                    OnSelectedItemsChanged(SelectedItems, SelectedItems);
                     break;
             }
         }
