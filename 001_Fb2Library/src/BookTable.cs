@@ -209,8 +209,13 @@ internal sealed class BookTable : IDocumentContainer, IFictionBook
 	{
 		get
 		{
-			// The split runs on first enumeration, not when the property is read, so a null
-			// GenreList throws only then. Empty entries are dropped: "a::b:" yields "a" and "b".
+			// The split runs on first enumeration, not when the property is read. A null
+			// GenreList yields nothing. Empty entries are dropped: "a::b:" yields "a" and "b".
+			if (GenreList == null)
+			{
+				yield break;
+			}
+
 			foreach (String g in GenreList.Split(new[] { ':' }, StringSplitOptions.RemoveEmptyEntries))
 			{
 				yield return g;

@@ -53,7 +53,8 @@ namespace Fb2Library.Tests
 
         /// <summary>
         /// Another library's book row (LibraryImportStrategy reads them as BookTable) is a book whose
-        /// title-info is the row: genre codes from its list, the annotation from its description.
+        /// title-info is the row: genre codes from its list (none where it has no list), the annotation
+        /// from its description.
         /// </summary>
         [Fact]
         public void AnotherLibrarysBookRowReadsAsABookThroughItsTitleInfo()
@@ -86,6 +87,7 @@ namespace Fb2Library.Tests
                 titleInfo.Annotation.Annotation = "Зона посещения.";
                 Assert.Equal("Зона посещения.", book.Description);
                 Assert.NotNull(((IFictionBook)book).DocumentInfo);
+                Assert.Empty(((IFictionBook)new BookTable()).TitleInfo.Genres);
             }
             finally
             {
